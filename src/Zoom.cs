@@ -1,0 +1,7 @@
+/// <summary>
+/// The two zoom levels.
+/// </summary>
+public enum Zoom {
+    MIN,
+    MAX
+}

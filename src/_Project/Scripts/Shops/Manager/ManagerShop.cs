@@ -1,0 +1,13 @@
+using _Project.Scripts.Persistence.Id;
+
+namespace _Project.Scripts.Shops.Manager
+{
+    internal class ManagerShop : Shop
+    {
+        public ManagerShop(ShopManager shopManager) : base(ShopId.ManagerShop)
+        {
+            // Opens once the prestige Managers upgrade is maxed.
+            Unlocked = () => shopManager.GetUpgradeItem(PrestigeShopItemId.Managers).IsMaxLevel;
+        }
+    }
+}

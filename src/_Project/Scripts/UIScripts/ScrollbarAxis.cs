@@ -1,0 +1,11 @@
+namespace _Project.Scripts.UIScripts
+{
+    /// <summary>
+    /// Axis a scrollbar moves along.
+    /// </summary>
+    public enum ScrollbarAxis
+    {
+        Horizontal,
+        Vertical
+    }
+}
