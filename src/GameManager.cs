@@ -425,7 +425,7 @@ public class GameManager : MonoBehaviour
         AnalyticsManager.LevelFailed(world, levelIndex);
 
         // play game over sound
-        SoundManager.PlayOnceDelayed(Audio.GAME_OVER);
+        SoundManager.PlayOnceDelayed(Audio.GAME_OVER, 0.25f);
 
         // wait some seconds and restart the level from the start
         StartCoroutine(RestartLevel());
@@ -477,6 +477,7 @@ public class GameManager : MonoBehaviour
                 // The shared level index is advanced before loading, so the next scene reads the
                 // new level from LevelArguments.
                 LevelArguments.levelIndex++;
+                LevelArguments.hasNext = LevelArguments.levelIndex < LevelArguments.world.GetLevelsCount() - 1;
                 transitionManager.GoToLevel(LevelArguments.world, LevelArguments.levelIndex);
             }
             else

@@ -220,7 +220,7 @@ public class LollyBig : MonoBehaviour
 
     public void PlaySteamSound()
     {
-        var sound = UnityEngine.Random.value > 0.5f ? Audio.STEAM_SHORT : Audio.STEAM_MEDIUM;
+        var sound = UnityEngine.Random.value > 0.5f ? Audio.LOLLY_STEAM_1 : Audio.LOLLY_STEAM_2;
         SoundManager.PlayOnceDelayed(sound, 2f);
     }
 
@@ -586,7 +586,7 @@ public class LollyBig : MonoBehaviour
 
     public void PlayScreamShortSound()
     {
-        SoundManager.PlayOnce(Random.value > 0.5f ? Audio.LOLLY_SCREAM_SHORT_A : Audio.LOLLY_SCREAM_SHORT_C);
+        SoundManager.PlayOnce(Random.value > 0.5f ? Audio.LOLLY_SCREAM_SHORT_1 : Audio.LOLLY_SCREAM_SHORT_2);
     }
 
     public void PlayScreamLongSound()

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>The colors of the doors keys.</summary>
-public enum DoorKeyColor {PINK, GREEN, YELLOW}
-
 /// <summary>
 /// A metal door that opens when the player brings a key of the matching color to its panel.
 /// </summary>

@@ -229,7 +229,7 @@ public class Rover : MonoBehaviour {
     if (Time.time - lastRoverSeePlayerSoundTime > roverSeePlayerSoundInterval) {
       lastRoverSeePlayerSoundTime = Time.time;
       float pitch = UnityEngine.Random.value > 0.5f ? 0.75f : 1.0f;
-      SoundManager.PlayOnceWithPitch (UnityEngine.Random.value > 0.5f ? Audio.ROVER_SEE_PLAYER1 : Audio.ROVER_SEE_PLAYER2, pitch);
+      SoundManager.PlayOnceWithPitch (UnityEngine.Random.value > 0.5f ? Audio.ROVER_SEE_PLAYER : Audio.ROVER_SEE_PLAYER_2, pitch);
     }
   }
 
@@ -807,7 +807,7 @@ public class Rover : MonoBehaviour {
 
     // The blaster angle is clamped to 0 to 90°.
     if (targetArmAngle < -140f) {
-      targetArmAngle = 140;
+      targetArmAngle = -140;
     } else if (targetArmAngle > 35f) {
       targetArmAngle = 35;
     }
