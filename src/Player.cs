@@ -324,6 +324,8 @@ public class Player : MonoBehaviour {
         DecreaseHealth();
         HurtJump();
       } else if (collision.gameObject.tag == "Dead Hurt") {
+        gameManager.OnHealthChanged(0);
+        gameManager.OnGameOver();
         Die();
       }
     }
