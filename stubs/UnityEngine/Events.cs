@@ -1,0 +1,118 @@
+// Stand-in for UnityEngine.Events (UnityAction delegates, UnityEvent): listeners added from code
+// ("runtime") and listeners wired like the inspector does ("persistent", see UnityEditor.Events.UnityEventTools
+// below); Invoke calls the persistent ones, then the runtime ones, in the order they were added.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
+    public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
+
+    [Serializable]
+    public abstract class UnityEventBase
+    {
+        private readonly List<Delegate> persistentCalls = new List<Delegate>();
+        private readonly List<Delegate> runtimeCalls = new List<Delegate>();
+
+        /// <summary>Listeners wired in the inspector (not those added with AddListener).</summary>
+        public int GetPersistentEventCount()
+        {
+            return persistentCalls.Count;
+        }
+
+        /// <summary>Removes the listeners added from code; the inspector's stay, as in Unity.</summary>
+        public void RemoveAllListeners()
+        {
+            runtimeCalls.Clear();
+        }
+
+        internal void AddPersistent(Delegate call)
+        {
+            if (call == null) throw new ArgumentNullException(nameof(call));
+            persistentCalls.Add(call);
+        }
+
+        protected void AddCall(Delegate call)
+        {
+            if (call == null) throw new ArgumentNullException(nameof(call));
+            runtimeCalls.Add(call);
+        }
+
+        protected void RemoveCall(Delegate call)
+        {
+            // Delegates compare by target and method, so a fresh method-group delegate removes the one added before.
+            for (int i = runtimeCalls.Count - 1; i >= 0; i--)
+            {
+                if (Equals(runtimeCalls[i], call))
+                {
+                    runtimeCalls.RemoveAt(i);
+                }
+            }
+        }
+
+        /// <summary>The calls to make now: a copy, so listeners may add or remove listeners while it runs.</summary>
+        protected List<Delegate> Calls()
+        {
+            var calls = new List<Delegate>(persistentCalls.Count + runtimeCalls.Count);
+            calls.AddRange(persistentCalls);
+            calls.AddRange(runtimeCalls);
+            return calls;
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent : UnityEventBase
+    {
+        public void AddListener(UnityAction call) { AddCall(call); }
+        public void RemoveListener(UnityAction call) { RemoveCall(call); }
+
+        public void Invoke()
+        {
+            foreach (var call in Calls())
+            {
+                ((UnityAction)call)();
+            }
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0> call) { AddCall(call); }
+        public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (var call in Calls())
+            {
+                ((UnityAction<T0>)call)(arg0);
+            }
+        }
+    }
+}
+
+namespace UnityEditor.Events
+{
+    using UnityEngine.Events;
+
+    /// <summary>
+    /// What the inspector does when a listener is wired to an event in a scene: scene builders (the examples, tests)
+    /// use it so the listener counts as persistent (GetPersistentEventCount, kept by RemoveAllListeners).
+    /// </summary>
+    public static class UnityEventTools
+    {
+        public static void AddPersistentListener(UnityEvent unityEvent, UnityAction call)
+        {
+            unityEvent.AddPersistent(call);
+        }
+
+        public static void AddPersistentListener<T0>(UnityEvent<T0> unityEvent, UnityAction<T0> call)
+        {
+            unityEvent.AddPersistent(call);
+        }
+    }
+}
