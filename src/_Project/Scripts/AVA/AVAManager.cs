@@ -3,7 +3,7 @@ using System.Linq;
 using _Project.Scripts.Dust;
 using _Project.Scripts.Logic;
 using _Project.Scripts.Persistence;
-using static _Project.Scripts.Persistence.Id;
+using _Project.Scripts.Persistence.Id;
 using UnityEngine;
 
 namespace _Project.Scripts.AVA

@@ -1,10 +1,11 @@
+global using Id = _Project.Scripts.Persistence.Id;
 namespace _Project.Scripts.Persistence
 {
     /// <summary>
     /// Shared identifier enums; where values are saved or looked up by ordinal, inserting or
     /// reordering members would shift the meaning of existing data.
     /// </summary>
-    public static class Id
+    namespace Id
     {
         /// <summary>
         /// Upgrades sold in the robot vacuum shop.
@@ -311,6 +312,7 @@ namespace _Project.Scripts.Persistence
             PersistentExclamationMarks,
             DustParticleOutline,
             TargetFrameRate,
+            Debug,
         }
         
         public enum ShopAutomationShopItemId

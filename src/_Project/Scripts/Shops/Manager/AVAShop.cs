@@ -13,7 +13,7 @@ namespace _Project.Scripts.Shops.Manager
     /// </summary>
     internal class AVAShop : Shop, IPrestigeable
     {
-        public AVAShop(ShopManager shopManager) : base(ShopId.AVAShop)
+        public AVAShop(ShopManager shopManager) : base(Id.ShopId.AVAShop)
         {
             // Null when no Money icon set is configured; items then get no currency icon rather
             // than failing.

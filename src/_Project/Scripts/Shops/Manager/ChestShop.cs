@@ -20,7 +20,7 @@ namespace _Project.Scripts.Shops.Manager
         /// they always reflect current values rather than values captured here.
         /// </summary>
         public ChestShop(ShopManager shopManager, ChestManager chestManager,
-            GlobalStatisticsManager globalStatisticsManager, GameStats gameStats) : base(ShopId.ChestShop)
+            GlobalStatisticsManager globalStatisticsManager, GameStats gameStats) : base(Id.ShopId.ChestShop)
         {
             // Opens while chests wait unopened or once any chest was ever collected, so it stays
             // open after all chests are opened.

@@ -47,7 +47,7 @@ namespace _Project.Scripts.Shops.Manager
 
                 // For the first dust type the unlock item only becomes available once the initial
                 // tutorial is completed.
-                if (dustSO.dustTypeId == DustTypeId.Dust)
+                if (dustSO.dustTypeId == DustTypeId.CommonDust)
                 {
                     unlockNextDust.RequiredOverlayHover = () => "You should get a new vacuum<br>before unlocking this.";
                     unlockNextDust.RequiredOverlaySpriteStack = () => new[] { shopManager.vacuumSprite };
@@ -62,7 +62,7 @@ namespace _Project.Scripts.Shops.Manager
                     unlockNextDust.RequiredOverlayHover = () =>
                     {
                         int prestiges = globalStatisticsManager.Prestiges;
-                        bool prestigeLocationLevelIsMax = shopManager.GetShop(ShopId.PrestigeShop).GetUpgradeItem(PrestigeShopItemId.Locations).IsMaxLevel;
+                        bool prestigeLocationLevelIsMax = shopManager.GetShop(Id.ShopId.PrestigeShop).GetUpgradeItem(PrestigeShopItemId.Locations).IsMaxLevel;
                         if (prestiges == 0)
                             return "Prestiging might reveal where<br>to find this dust.";
                         if (!prestigeLocationLevelIsMax)
@@ -76,7 +76,7 @@ namespace _Project.Scripts.Shops.Manager
                     unlockNextDust.RequiredOverlaySpriteStack = () =>
                     {
                         int prestiges = globalStatisticsManager.Prestiges;
-                        bool prestigeLocationLevelIsMax = shopManager.GetShop(ShopId.PrestigeShop).GetUpgradeItem(PrestigeShopItemId.Locations).IsMaxLevel;
+                        bool prestigeLocationLevelIsMax = shopManager.GetShop(Id.ShopId.PrestigeShop).GetUpgradeItem(PrestigeShopItemId.Locations).IsMaxLevel;
                         return new[]
                         {
                             prestiges == 0

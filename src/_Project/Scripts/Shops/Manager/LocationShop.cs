@@ -13,7 +13,7 @@ namespace _Project.Scripts.Shops.Manager
         private readonly ShopManager shopManager;
         private readonly SpriteWrapper[] currencyIcon;
 
-        public LocationShop(ShopManager shopManager, LocationManager locationManager, ManagersManager managersManager) : base(ShopId.LocationShop)
+        public LocationShop(ShopManager shopManager, LocationManager locationManager, ManagersManager managersManager) : base(Id.ShopId.LocationShop)
         {
             this.shopManager = shopManager;
             // The shop opens only after the prestige Locations upgrade reaches its max level.
@@ -52,7 +52,7 @@ namespace _Project.Scripts.Shops.Manager
 
                 managersManager.AddFreeManagers(ManagerType.School, 1);
 
-                NotificationManager.PublishNotification($"You found a new manager at the new location! Claim them in the manager tab!", duration: 3f);
+                NotificationManager.PublishNotification($"You found a new manager at the new location! Claim them in the manager tab!", time: 3f);
             };
         }
 

@@ -4,7 +4,7 @@ namespace _Project.Scripts.Shops.Manager
 {
     internal class ManagerShop : Shop
     {
-        public ManagerShop(ShopManager shopManager) : base(ShopId.ManagerShop)
+        public ManagerShop(ShopManager shopManager) : base(Id.ShopId.ManagerShop)
         {
             // Opens once the prestige Managers upgrade is maxed.
             Unlocked = () => shopManager.GetUpgradeItem(PrestigeShopItemId.Managers).IsMaxLevel;

@@ -18,7 +18,7 @@ namespace _Project.Scripts.Shops.Manager
         /// Items are built once here; sprite lookups by id yield null sprites for ids missing from
         /// premiumIcons.
         /// </summary>
-        public PremiumShop(ShopManager shopManager, TimeLapseManager timeLapseManager, GameStats gameStats, GlobalStatisticsManager globalStatisticsManager) : base(ShopId.PremiumShop)
+        public PremiumShop(ShopManager shopManager, TimeLapseManager timeLapseManager, GameStats gameStats, GlobalStatisticsManager globalStatisticsManager) : base(Id.ShopId.PremiumShop)
         {
             // Evaluated on each call, not at construction, so the shop opens as soon as the token
             // balance becomes positive and closes again if it falls to zero.
@@ -157,7 +157,7 @@ namespace _Project.Scripts.Shops.Manager
                     CurrencyIcon = tokenIcons,
                     CurrencyId = CurrencyId.VacuumTokens,
                     Sprites = shopManager.premiumIcons.Find(wrapper => wrapper.id == PremiumShopItemId.InfinityCapsule1)?.sprites,
-                    OnConsume = () => timeLapseManager.Timelapse(minutes, fake: true),
+                    OnConsume = () => timeLapseManager.Timelapse(minutes, showRewardMenu: true),
                 });
             }
         }

@@ -25,7 +25,7 @@ namespace _Project.Scripts.Shops.Manager
         public PrestigeShop(ShopManager shopManager, DustManager dustManager,
             GlobalStatisticsManager globalStatisticsManager,
             ManagersManager managersManager, GameStats gameStats, LocationManager locationManager) : base(
-            ShopId.PrestigeShop)
+            Id.ShopId.PrestigeShop)
         {
             // Hidden until the player has prestiged at least once.
             Unlocked = () => globalStatisticsManager.Prestiges > 0;

@@ -15,7 +15,7 @@ namespace _Project.Scripts.Shops.Manager
         /// Registered under ShopId.ShopAutomationShop.
         /// </summary>
         public ShopAutomationShop(ShopManager shopManager, DustManager dustManager, GameStats gameStats,
-            Statistics.GlobalStatisticsManager globalStatisticsManager) : base(ShopId.ShopAutomationShop)
+            Statistics.GlobalStatisticsManager globalStatisticsManager) : base(Id.ShopId.ShopAutomationShop)
         {
             // Visible only after the single-level Shop Bots prestige upgrade is bought.
             // GetUpgradeItem returns null if that item is missing, so this shop must be built

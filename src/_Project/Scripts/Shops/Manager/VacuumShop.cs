@@ -22,7 +22,7 @@ namespace _Project.Scripts.Shops.Manager
         public VacuumShop(ShopManager shopManager,
             VacuumManager vacuumManger,
             DustManager dustManager) :
-            base(ShopId.VacuumShop)
+            base(Id.ShopId.VacuumShop)
         {
             this.shopManager = shopManager;
             this.vacuumManger = vacuumManger;
@@ -238,7 +238,7 @@ namespace _Project.Scripts.Shops.Manager
 
             // Reads the items through the shop manager's registered VacuumShop rather than this
             // instance's own ShopItems.
-            foreach ((Enum id, ShopItem shopItem) in shopManager.GetShop(ShopId.VacuumShop).ShopItems)
+            foreach ((Enum id, ShopItem shopItem) in shopManager.GetShop(Id.ShopId.VacuumShop).ShopItems)
             {
                 // The starter goes back to 1 and not 0, because it is the root of the unlock
                 // chain; at 0 nothing further could ever unlock.
