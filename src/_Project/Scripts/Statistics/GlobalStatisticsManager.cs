@@ -97,9 +97,9 @@ namespace _Project.Scripts.Statistics
             yield return new IdObject<string, string>($"GS{CurrencyId.CompressedDustTokens}", $"Compressed Dust Tokens: {NumberNotationManager.Instance.FormatNumber(CompressedDustTokens, "N0")} <sprite name=\"CompressedDustToken\">");
             yield return new IdObject<string, string>("GS_TimeTravelled", $"Total Time Travelled: {GameStatisticsManager.FormatTime(timeLapseManager.TotalTimeLapsedMinutes)} <sprite name=\"InfinityCapsule\">");
             
-            // Every ChestId except None gets a collected row and an opened row. Ids never counted
+            // Every ChestId except Unknown gets a collected row and an opened row. Ids never counted
             // show 0.
-            foreach (ChestId chestId in ((ChestId[])System.Enum.GetValues(typeof(ChestId))).Where(id => id != ChestId.None))
+            foreach (ChestId chestId in ((ChestId[])System.Enum.GetValues(typeof(ChestId))).Where(id => id != ChestId.Unknown))
             {
                 yield return new IdObject<string, string>("GS_Chest_Col_" + chestId, $"Collected {chestId} Chest: {CollectedChests.GetValueOrDefault(chestId)} <sprite name=\"{chestId}Chest\">");
                 yield return new IdObject<string, string>("GS_Chest_Opn_" + chestId, $"Opened {chestId} Chest: {OpenedChests.GetValueOrDefault(chestId)} <sprite name=\"{chestId}Chest\">");

@@ -251,7 +251,7 @@ namespace _Project.Scripts.Features.Spawner
             SpawnableHolder.DestroyAllChildren();
         }
 
-        public int GetSpawnedCount(Enum key)
+        public int GetSpawnedCount(Enum key = null)
         {
             // A null key counts all spawned children.
             return SpawnableHolder.Cast<Transform>().Count(child =>

@@ -35,7 +35,7 @@ namespace _Project.Scripts.UIScripts.SpriteUtil
                  i++)
             {
                 // Parts marked Default keep whatever colour they already have.
-                if (sprites[i].colorPart != SpriteColorPart.Default)
+                if (sprites[i].colorPart != DustSO.ColorPart.None)
                 {
                     sprites[i].color = dustSO.GetColor(sprites[i].colorPart);
                 }
@@ -165,7 +165,7 @@ namespace _Project.Scripts.UIScripts.SpriteUtil
                 if (sprite.shadowOptions is { effectDistance: var effectDistance } &&
                     effectDistance != Vector2.zero)
                 {
-                    var shadow = image.AddComponent<Shadow>();
+                    var shadow = image.AddComponent<UnityEngine.UI.Shadow>();
                     shadow.effectColor = sprite.shadowOptions.effectColor;
                     shadow.effectDistance = sprite.shadowOptions.effectDistance;
                 }

@@ -29,7 +29,7 @@ namespace _Project.Scripts.Features.Achievements.Implementations
             }
             
             // The AVA is excluded, so only a different vacuum counts as the first vacuum.
-            if (vacuumId == VacuumId.AVA)
+            if (vacuumId == VacuumId.MegaAVA)
             {
                 return;
             }

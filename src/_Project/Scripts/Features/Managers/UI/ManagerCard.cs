@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using _Project.Scripts.Features.Managers.Models;
 using _Project.Scripts.Locations;
+using _Project.Scripts.Persistence.Id;
 using _Project.Scripts.ScriptableObjects.Resources.Menus;
 using _Project.Scripts.UIScripts.HUD;
 using _Project.Scripts.UIScripts.Menus;

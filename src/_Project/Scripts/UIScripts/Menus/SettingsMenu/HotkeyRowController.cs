@@ -131,7 +131,7 @@ namespace _Project.Scripts.UIScripts.Menus.SettingsMenu
                     if (key == KeyCode.Backspace)
                     {
                         if (activeKeys.KeyCode != KeyCode.None)
-                            Hotkey.SetKeyCode(KeyCode.None);
+                            Hotkey.SetKeyCode(KeyCode.None, false, false);
 
                         NotificationManager.PublishNotification(
                             "Hotkey removed.",

@@ -105,7 +105,7 @@ namespace _Project.Scripts.UIScripts.Menus.VacuumShop
             // Looks up the dust just before the required one in the order. The Dust check below
             // runs first, so the first type never indexes at -1.
             DustTypeId PreviousRequiredDustId() => DustManager.AllDustTypesOrdered[DustManager.AllDustTypesOrdered.IndexOf(requiredDustSO.dustTypeId) - 1];
-            return requiredDustSO.dustTypeId == DustTypeId.Dust || dustManager.GetDustSOById(PreviousRequiredDustId()).unlocked;
+            return requiredDustSO.dustTypeId == DustTypeId.CommonDust || dustManager.GetDustSOById(PreviousRequiredDustId()).unlocked;
         }
 
         private void Start()
