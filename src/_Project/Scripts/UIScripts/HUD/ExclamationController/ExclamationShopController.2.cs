@@ -7,7 +7,6 @@ using _Project.Scripts.ScriptableObjects.Resources.Menus;
 using _Project.Scripts.Shops;
 using _Project.Scripts.Shops.Currencies;
 using _Project.Scripts.Shops.Manager;
-using _Project.Scripts.UIScripts.HUD.MenuButtons;
 using JetBrains.Annotations;
 using UnityEngine;
 
@@ -17,7 +16,7 @@ namespace _Project.Scripts.UIScripts.HUD.ExclamationController
     /// Shows the exclamation for a whole shop, lit while any unlocked, available item is affordable
     /// in whichever currency that item uses.
     /// </summary>
-    public class ExclamationShopController : ExclamationController
+    public partial class ExclamationShopController : ExclamationController
     {
         [SerializeField, CanBeNull] private ShopId shopId;
         private List<ICurrencyContainer> currenciesInShop = new List<ICurrencyContainer>();
