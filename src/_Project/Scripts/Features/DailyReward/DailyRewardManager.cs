@@ -13,7 +13,7 @@ using Object = UnityEngine.Object;
 
 namespace _Project.Scripts.Features.DailyReward
 {
-    public class DailyRewardManager : MonoBehaviour
+    public class DailyRewardManager : MonoBehaviour, ISaveable
     {
         /// <summary>
         /// The JSON name LastDailyRewardClaimed keeps existing save data readable.

@@ -157,7 +157,7 @@ namespace _Project.Scripts.Features.Hotkeys
                             // Pressing a shop's key while that same shop is showing closes it; any
                             // other state opens the shop on that type.
                             if (menuManager.TryGetCachedMenu(dustMenu, out var menu) && menu.gameObject.activeSelf
-                                && menu.TryGetComponent<DustShopMenuController>(out var dustShopMenuController)
+                                && menu.TryGetComponent<UIScripts.Menus.UpgradeMenus.DustUpgradeMenu>(out var dustShopMenuController)
                                 && dustShopMenuController.CurrentDustSo != null && dustShopMenuController.CurrentDustSo.dustTypeId == dustTypeId)
                             {
                                 menu.gameObject.SetActive(false);

@@ -50,7 +50,7 @@ namespace _Project.Scripts.UIScripts.HUD.ExclamationController
             if (!MenuManager.TryGetCachedMenu(menuSo, out var foundMenu))
                 return;
 
-            var dustShopMenu = foundMenu.GetComponent<DustShopMenuController>();
+            var dustShopMenu = foundMenu.GetComponent<Menus.UpgradeMenus.DustUpgradeMenu>();
             // The dust menu is shared by all dust types, so the mark is hidden only when it is
             // showing this controller's dust.
             if (dustShopMenu.CurrentDustSo.dustTypeId != dustType.dustTypeId) return;

@@ -22,6 +22,8 @@ namespace _Project.Scripts.UIScripts.Menus.UpgradeMenus
         private DustSO dustType;
         private MenuManager menuManager;
 
+        public DustSO CurrentDustSo => dustType;
+
         protected override void Awake()
         {
             base.Awake();
