@@ -15,8 +15,8 @@ namespace UnityEngine.Events
     [Serializable]
     public abstract class UnityEventBase
     {
-        private readonly List<Delegate> persistentCalls = new List<Delegate>();
-        private readonly List<Delegate> runtimeCalls = new List<Delegate>();
+        private List<Delegate> persistentCalls = new List<Delegate>();
+        private List<Delegate> runtimeCalls = new List<Delegate>();
 
         /// <summary>Listeners wired in the inspector (not those added with AddListener).</summary>
         public int GetPersistentEventCount()
@@ -34,6 +34,33 @@ namespace UnityEngine.Events
         {
             if (call == null) throw new ArgumentNullException(nameof(call));
             persistentCalls.Add(call);
+        }
+
+        /// <summary>
+        /// For Instantiate: the copy Unity's serializer makes. Persistent listeners are kept, their target passed
+        /// through remap (so a listener on an object of the cloned hierarchy points at its clone); listeners added
+        /// from code are not copied.
+        /// </summary>
+        internal UnityEventBase CloneForInstantiate(Func<Object, Object> remap)
+        {
+            var copy = (UnityEventBase)MemberwiseClone();
+            copy.persistentCalls = new List<Delegate>(persistentCalls.Count);
+            copy.runtimeCalls = new List<Delegate>();
+            foreach (var call in persistentCalls)
+            {
+                if (call.Target is Object target && remap != null)
+                {
+                    Object mapped = remap(target);
+                    copy.persistentCalls.Add(ReferenceEquals(mapped, target)
+                        ? call
+                        : Delegate.CreateDelegate(call.GetType(), mapped, call.Method));
+                }
+                else
+                {
+                    copy.persistentCalls.Add(call);
+                }
+            }
+            return copy;
         }
 
         protected void AddCall(Delegate call)
