@@ -286,7 +286,8 @@ namespace _Project.Scripts.Persistence
             IGP,
             Chests,
             ShopAutomationManager,
-            Timers
+            Timers,
+            Locations
         }
 
         /// <summary>
