@@ -1,0 +1,292 @@
+// Not a Unity API: the host's side of the engine stand-in. It registers scene builders, runs frames,
+// delivers keyboard, mouse and pointer input, and reads commands (one a line) for the examples.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+    public static class Host
+    {
+        public static float FrameTime = 0.02f;                 // unscaled seconds per frame
+        public static string ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
+        public static List<string> Errors = new List<string>();
+        public static TextWriter Out = System.Console.Out;
+        public static Func<string, string> Console;             // handler of the `console` command
+
+        // Application.persistentDataPath (PlayerPrefs and saves live there).
+        public static string PersistentDataPath
+        {
+            get { return Application.persistentDataPath; }
+            set { Application.SetPersistentDataPath(value); PlayerPrefs.Reload(); }
+        }
+
+        public static bool QuitRequested { get { return Application.quitRequested; } }
+
+        public static void RegisterScene(string name, Action build)
+        {
+            Scenes.Builders.RemoveAll(b => b.Key == name);
+            Scenes.Builders.Add(new KeyValuePair<string, Action>(name, build));
+        }
+
+        // Destroys every object, forgets the scene builders and starts time again (for tests).
+        public static void Reset()
+        {
+            Engine.ResetWorld();
+            Scenes.Reset();
+            Time.Reset();
+            Input.Clear();
+            Resources.ClearCache();
+            PlayerPrefs.Reload();
+            SceneManager.ClearEvents();
+            Application.ClearEvents();
+            Application.quitRequested = false;
+            Debug.unityLogger.logEnabled = true;
+            Errors.Clear();
+        }
+
+        public static void Step(int frames = 1)
+        {
+            for (int i = 0; i < frames; i++) Engine.Frame();
+        }
+
+        // Runs frames for that many unscaled seconds.
+        public static void Run(float seconds)
+        {
+            Step(Math.Max(0, (int)Math.Ceiling(seconds / FrameTime - 1e-4)));
+        }
+
+        // A GameObject outside every scene (a prefab asset): no messages; Instantiate clones it into the scene.
+        public static GameObject Prefab(string name, Transform parent = null)
+        {
+            Engine.makingAsset = true;
+            GameObject go;
+            try { go = new GameObject(name); }
+            finally { Engine.makingAsset = false; }
+            if (parent != null) Engine.Reparent(go.transform, parent);
+            return go;
+        }
+
+        // Sets a field (private and [SerializeField] ones too, base types walked), as the inspector does.
+        public static T Set<T>(this T target, string field, object value)
+        {
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+            for (Type t = target.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(field, flags) ?? t.GetField("<" + field + ">k__BackingField", flags);
+                if (f != null) { f.SetValue(target, Convert(value, f.FieldType)); return target; }
+                PropertyInfo p = t.GetProperty(field, flags);
+                if (p != null && p.CanWrite) { p.SetValue(target, Convert(value, p.PropertyType)); return target; }
+            }
+            throw new ArgumentException(target.GetType().Name + " has no field " + field);
+        }
+
+        static object Convert(object value, Type type)
+        {
+            if (value == null || type.IsInstanceOfType(value)) return value;
+            if (type.IsEnum) return value is string s ? Enum.Parse(type, s) : Enum.ToObject(type, value);
+            if (type.IsArray && value is IEnumerable items)
+            {
+                object[] list = items.Cast<object>().ToArray();
+                Array array = Array.CreateInstance(type.GetElementType(), list.Length);
+                for (int i = 0; i < list.Length; i++) array.SetValue(Convert(list[i], type.GetElementType()), i);
+                return array;
+            }
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) && value is IEnumerable elements)
+            {
+                var list = (IList)Activator.CreateInstance(type);
+                foreach (object e in elements) list.Add(Convert(e, type.GetGenericArguments()[0]));
+                return list;
+            }
+            return System.Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        // ---- input ----
+
+        public static void KeyDown(KeyCode k) { Input.Press(k); }
+        public static void KeyUp(KeyCode k) { Input.Release(k); }
+
+        public static Vector3 MousePosition
+        {
+            get { return Input.mousePosition; }
+            set { Input.mousePosition = value; }
+        }
+
+        // Pointer events to the active object named so (or the nearest parent with a handler, as Unity's
+        // event system does). The handlers run as within a frame: a scene load they ask for happens after them.
+        public static bool Click(string name) { return Pointer(name, ExecuteEvents.pointerClickHandler) == PointerResult.Done; }
+        public static bool Down(string name) { return Pointer(name, ExecuteEvents.pointerDownHandler) == PointerResult.Done; }
+        public static bool Up(string name) { return Pointer(name, ExecuteEvents.pointerUpHandler) == PointerResult.Done; }
+
+        enum PointerResult { Done, NoObject, NoHandler }
+
+        static PointerResult Pointer<T>(string name, ExecuteEvents.EventFunction<T> handler) where T : IEventSystemHandler
+        {
+            GameObject go = GameObject.Find(name);
+            if (go == null) return PointerResult.NoObject;
+            var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
+            GameObject handled;
+            Engine.inFrame = true;
+            try { handled = ExecuteEvents.ExecuteHierarchy(go, data, handler); }
+            finally { Engine.inFrame = false; }
+            Engine.RunPendingLoads();
+            return handled != null ? PointerResult.Done : PointerResult.NoHandler;
+        }
+
+        // ---- the command loop ----
+
+        public static void RunCommands(TextReader input)
+        {
+            string line;
+            while (!QuitRequested && (line = input.ReadLine()) != null)
+                if (!RunCommand(line)) break;
+        }
+
+        // Runs one command line; false when the loop should end.
+        static bool RunCommand(string line)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#")) return true;
+            Out.WriteLine("> " + line);
+            int space = line.IndexOf(' ');
+            string command = space < 0 ? line : line.Substring(0, space);
+            string arg = space < 0 ? "" : line.Substring(space + 1).Trim();
+            switch (command)
+            {
+                case "click": PointerCommand(arg, ExecuteEvents.pointerClickHandler, "clicked"); break;
+                case "down": PointerCommand(arg, ExecuteEvents.pointerDownHandler, "pointer down on"); break;
+                case "up": PointerCommand(arg, ExecuteEvents.pointerUpHandler, "pointer up on"); break;
+                case "key":
+                    if (ParseKey(arg, out KeyCode key))
+                    {
+                        KeyDown(key); Step(); KeyUp(key); Step();
+                        Out.WriteLine("pressed " + key);
+                    }
+                    break;
+                case "keydown":
+                    if (ParseKey(arg, out KeyCode down)) { KeyDown(down); Out.WriteLine("holding " + down); }
+                    break;
+                case "keyup":
+                    if (ParseKey(arg, out KeyCode up)) { KeyUp(up); Out.WriteLine("released " + up); }
+                    break;
+                case "mouse":
+                    string[] xy = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    if (xy.Length == 2 && float.TryParse(xy[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float x)
+                        && float.TryParse(xy[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float y))
+                    {
+                        MousePosition = new Vector3(x, y, 0f);
+                        Out.WriteLine("mouse at " + x + " " + y);
+                    }
+                    else Out.WriteLine("usage: mouse X Y");
+                    break;
+                case "wait":
+                    if (float.TryParse(arg, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float seconds))
+                    {
+                        Run(seconds);
+                        Out.WriteLine("waited " + arg + " s");
+                    }
+                    else Out.WriteLine("usage: wait SECONDS");
+                    break;
+                case "text":
+                    GameObject named = GameObject.Find(arg);
+                    if (named == null) Out.WriteLine("no active object named " + arg);
+                    else
+                    {
+                        string text = TextOf(named);
+                        Out.WriteLine(text == null ? arg + " has no text" : arg + ": \"" + text + "\"");
+                    }
+                    break;
+                case "tree": PrintTree(); break;
+                case "scene":
+                    foreach (SceneData s in Scenes.Loaded)
+                        Out.WriteLine("scene " + s.path + (s == Scenes.Active ? " (active)" : ""));
+                    break;
+                case "pref":
+                    string value = PlayerPrefs.Describe(arg);
+                    Out.WriteLine(value == null ? "pref " + arg + " is not set" : "pref " + arg + " = " + value);
+                    break;
+                case "console":
+                    if (Console == null) Out.WriteLine("no console in this game");
+                    else Out.WriteLine(Console(arg) ?? "");
+                    break;
+                case "quit":
+                    Out.WriteLine("bye");
+                    return false;
+                default:
+                    Out.WriteLine("unknown command: " + command);
+                    break;
+            }
+            return true;
+        }
+
+        static void PointerCommand<T>(string name, ExecuteEvents.EventFunction<T> handler, string done) where T : IEventSystemHandler
+        {
+            PointerResult result = Pointer(name, handler);
+            if (result == PointerResult.Done) Out.WriteLine(done + " " + name);
+            else if (result == PointerResult.NoObject) Out.WriteLine("no active object named " + name);
+            else Out.WriteLine(name + " does not take that pointer event");
+        }
+
+        static bool ParseKey(string name, out KeyCode key)
+        {
+            if (Enum.TryParse(name, true, out key) && Enum.IsDefined(typeof(KeyCode), key)) return true;
+            Out.WriteLine("unknown key " + name);
+            return false;
+        }
+
+        // The text of an object: a component with a string `text` property (UI Text, TextMesh Pro...).
+        static string TextOf(GameObject go)
+        {
+            foreach (Component c in go.GetComponents<Component>())
+            {
+                PropertyInfo p = c.GetType().GetProperty("text", BindingFlags.Instance | BindingFlags.Public);
+                if (p != null && p.PropertyType == typeof(string) && p.CanRead) return (string)p.GetValue(c);
+            }
+            return null;
+        }
+
+        static void PrintTree()
+        {
+            foreach (SceneData s in Scenes.LoadedWithDontDestroy())
+            {
+                if (s.roots.Count == 0) continue;
+                Out.WriteLine("[" + (s == Scenes.DontDestroy ? "DontDestroyOnLoad" : "scene " + s.path) + "]");
+                foreach (Transform root in s.roots.ToArray()) PrintTree(root.gameObject, 1);
+            }
+        }
+
+        static void PrintTree(GameObject go, int depth)
+        {
+            if (!go.activeSelf) return;
+            string text = TextOf(go);
+            Out.WriteLine(new string(' ', depth * 2) + go.name + (text != null ? ": \"" + text.Replace("\n", "\\n") + "\"" : ""));
+            foreach (Transform child in go.transform.children.ToArray()) PrintTree(child.gameObject, depth + 1);
+        }
+
+        // For the examples: loads the first scene, then runs the commands read from standard input.
+        // With no input it runs the title screen for 3 seconds, prints the tree and ends.
+        public static void Main(string firstScene, string[] args)
+        {
+            SceneManager.LoadScene(firstScene);
+            if (!System.Console.IsInputRedirected)
+            {
+                RunCommands(System.Console.In);
+                return;
+            }
+            Task<string> first = Task.Run(() => System.Console.In.ReadLine());
+            if (!first.Wait(TimeSpan.FromSeconds(2)) || first.Result == null)
+            {
+                Run(3f);
+                PrintTree();
+                return;
+            }
+            if (RunCommand(first.Result) && !QuitRequested) RunCommands(System.Console.In);
+        }
+    }
+}

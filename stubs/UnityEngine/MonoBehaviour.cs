@@ -1,0 +1,360 @@
+// Stand-in for UnityEngine's Behaviour and MonoBehaviour, coroutines, yield instructions and Invoke.
+// Unity messages (Awake, Start, Update, ...) are found by name on the script's type (Messages below).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public class Behaviour : Component
+    {
+        bool isEnabled = true;
+
+        public bool enabled
+        {
+            get { return isEnabled; }
+            set
+            {
+                if (isEnabled == value) return;
+                isEnabled = value;
+                Engine.EnabledChanged(this);
+            }
+        }
+
+        public bool isActiveAndEnabled { get { return isEnabled && gameObject != null && gameObject.activeInHierarchy; } }
+
+        internal override bool IsEnabledForMessages { get { return isEnabled; } }
+    }
+
+    public class MonoBehaviour : Behaviour
+    {
+        // ---- coroutines ----
+
+        public Coroutine StartCoroutine(IEnumerator routine)
+        {
+            if (routine == null) throw new NullReferenceException("routine is null");
+            if (!gameObject.activeInHierarchy)
+            {
+                Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+                return null;
+            }
+            return Coroutines.Start(this, routine, null);
+        }
+
+        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
+
+        public Coroutine StartCoroutine(string methodName, object value)
+        {
+            MethodInfo m = Messages.Find(GetType(), methodName, value == null ? 0 : 1);
+            if (m == null || !typeof(IEnumerator).IsAssignableFrom(m.ReturnType))
+            {
+                Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
+                return null;
+            }
+            var routine = (IEnumerator)m.Invoke(this, BindingFlags.DoNotWrapExceptions, null,
+                m.GetParameters().Length == 0 ? null : new[] { value }, null);
+            if (!gameObject.activeInHierarchy)
+            {
+                Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+                return null;
+            }
+            return Coroutines.Start(this, routine, methodName);
+        }
+
+        public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, c => c == routine); }
+
+        public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, c => c.Root == routine); }
+
+        public void StopCoroutine(string methodName) { Coroutines.Stop(this, c => c.MethodName == methodName); }
+
+        public void StopAllCoroutines() { Coroutines.Stop(this, c => true); }
+
+        // ---- Invoke ----
+
+        public void Invoke(string methodName, float time) { Invokes.Add(this, methodName, time, -1f); }
+
+        public void InvokeRepeating(string methodName, float time, float repeatRate) { Invokes.Add(this, methodName, time, repeatRate); }
+
+        public void CancelInvoke() { Invokes.Cancel(this, null); }
+
+        public void CancelInvoke(string methodName) { Invokes.Cancel(this, methodName); }
+
+        public bool IsInvoking() { return Invokes.IsInvoking(this, null); }
+
+        public bool IsInvoking(string methodName) { return Invokes.IsInvoking(this, methodName); }
+
+        public static void print(object message) { Debug.Log(message); }
+    }
+
+    // ---- yield instructions ----
+
+    public class YieldInstruction { }
+
+    public sealed class WaitForSeconds : YieldInstruction
+    {
+        internal readonly float seconds;
+        public WaitForSeconds(float seconds) { this.seconds = seconds; }
+    }
+
+    public sealed class WaitForEndOfFrame : YieldInstruction { }
+
+    public sealed class WaitForFixedUpdate : YieldInstruction { }
+
+    // A yield instruction that waits while keepWaiting is true (checked once a frame).
+    public abstract class CustomYieldInstruction : IEnumerator
+    {
+        public abstract bool keepWaiting { get; }
+        public object Current { get { return null; } }
+        public bool MoveNext() { return keepWaiting; }
+        public virtual void Reset() { }
+    }
+
+    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
+    {
+        float waitUntil = -1f;
+        public float waitTime { get; set; }
+
+        public WaitForSecondsRealtime(float time) { waitTime = time; }
+
+        public override bool keepWaiting
+        {
+            get
+            {
+                if (waitUntil < 0f) waitUntil = Time.realtimeSinceStartup + waitTime;
+                bool wait = Time.realtimeSinceStartup < waitUntil;
+                if (!wait) waitUntil = -1f;
+                return wait;
+            }
+        }
+
+        public override void Reset() { waitUntil = -1f; }
+    }
+
+    public sealed class WaitUntil : CustomYieldInstruction
+    {
+        readonly Func<bool> predicate;
+        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
+        public override bool keepWaiting { get { return !predicate(); } }
+    }
+
+    public sealed class WaitWhile : CustomYieldInstruction
+    {
+        readonly Func<bool> predicate;
+        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
+        public override bool keepWaiting { get { return predicate(); } }
+    }
+
+    // A running coroutine: a stack of enumerators (a yielded IEnumerator runs nested) and what it waits for.
+    public sealed class Coroutine : YieldInstruction
+    {
+        internal MonoBehaviour owner;
+        internal IEnumerator Root;
+        internal string MethodName;
+        internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+        internal bool done;
+        internal object waitingOn;     // the yielded value being waited for
+        internal int yieldFrame;       // frame of the last yield
+        internal float resumeAt;       // for WaitForSeconds (scaled time)
+
+        internal Coroutine() { }
+    }
+
+    // Runs the coroutines of all behaviours.
+    internal static class Coroutines
+    {
+        internal static readonly List<Coroutine> running = new List<Coroutine>();
+
+        internal enum Phase { Update, Fixed, EndOfFrame }
+
+        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
+        {
+            var c = new Coroutine { owner = owner, Root = routine, MethodName = methodName };
+            c.stack.Push(routine);
+            running.Add(c);
+            Advance(c);
+            return c;
+        }
+
+        internal static void Stop(MonoBehaviour owner, Predicate<Coroutine> which)
+        {
+            foreach (Coroutine c in running.ToArray())
+                if (c.owner == (object)owner && !c.done && which(c)) Finish(c);
+        }
+
+        internal static void StopAll(MonoBehaviour owner) { Stop(owner, c => true); }
+
+        internal static void Clear() { running.Clear(); }
+
+        static void Finish(Coroutine c)
+        {
+            c.done = true;
+            c.stack.Clear();
+            running.Remove(c);
+        }
+
+        // Resumes every coroutine whose wait is over, for the given point of the frame.
+        internal static void Resume(Phase phase)
+        {
+            foreach (Coroutine c in running.ToArray())
+            {
+                if (c.done) continue;
+                if (!Object.IsAlive(c.owner) || !c.owner.gameObject.activeInHierarchy) { Finish(c); continue; }
+                if (Ready(c, phase)) Advance(c);
+            }
+        }
+
+        static bool Ready(Coroutine c, Phase phase)
+        {
+            object w = c.waitingOn;
+            if (w is WaitForEndOfFrame) return phase == Phase.EndOfFrame;
+            if (w is WaitForFixedUpdate) return phase == Phase.Fixed;
+            if (phase != Phase.Update) return false;
+            if (w is WaitForSeconds) return Time.time >= c.resumeAt && Time.frameCount > c.yieldFrame;
+            if (w is Coroutine other) return other.done;
+            if (w is AsyncOperation op) return op.isDone;
+            return Time.frameCount > c.yieldFrame;   // null and anything else: next frame
+        }
+
+        // Runs the coroutine until it yields something to wait for, or ends.
+        static void Advance(Coroutine c)
+        {
+            while (!c.done)
+            {
+                IEnumerator top = c.stack.Peek();
+                bool more;
+                try
+                {
+                    more = top.MoveNext();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                    Finish(c);
+                    return;
+                }
+                if (c.done) return;   // stopped from inside
+                if (!more)
+                {
+                    c.stack.Pop();
+                    if (c.stack.Count == 0) { Finish(c); return; }
+                    continue;
+                }
+                if (top is CustomYieldInstruction)
+                {
+                    // still waiting: check again next frame
+                    c.waitingOn = null;
+                    c.yieldFrame = Time.frameCount;
+                    return;
+                }
+                object value = top.Current;
+                if (value is IEnumerator nested && !(value is Coroutine))
+                {
+                    c.stack.Push(nested);
+                    continue;
+                }
+                if (value is Coroutine other && other.done) continue;
+                if (value is AsyncOperation op && op.isDone) continue;
+                c.waitingOn = value;
+                c.yieldFrame = Time.frameCount;
+                if (value is WaitForSeconds wait) c.resumeAt = Time.time + wait.seconds;
+                return;
+            }
+        }
+    }
+
+    // Invoke / InvokeRepeating calls waiting for their time (scaled).
+    internal static class Invokes
+    {
+        class Entry
+        {
+            public MonoBehaviour owner;
+            public string method;
+            public float at;
+            public float repeat;
+        }
+
+        static readonly List<Entry> entries = new List<Entry>();
+
+        internal static void Add(MonoBehaviour owner, string method, float time, float repeat)
+        {
+            entries.Add(new Entry { owner = owner, method = method, at = Time.time + time, repeat = repeat });
+        }
+
+        internal static void Cancel(MonoBehaviour owner, string method)
+        {
+            entries.RemoveAll(e => e.owner == (object)owner && (method == null || e.method == method));
+        }
+
+        internal static bool IsInvoking(MonoBehaviour owner, string method)
+        {
+            return entries.Exists(e => e.owner == (object)owner && (method == null || e.method == method));
+        }
+
+        internal static void Clear() { entries.Clear(); }
+
+        internal static void Run()
+        {
+            foreach (Entry e in entries.ToArray())
+            {
+                if (!entries.Contains(e)) continue;
+                if (!Object.IsAlive(e.owner)) { entries.Remove(e); continue; }
+                if (Time.time < e.at) continue;
+                if (e.repeat > 0f) e.at += e.repeat; else entries.Remove(e);
+                if (e.owner.gameObject.activeInHierarchy || e.repeat <= 0f)
+                    Messages.Call(e.owner, e.method);
+            }
+        }
+    }
+
+    // Finds Unity messages by name: public or private, declared on the type or inherited
+    // (the nearest declaration wins, so a `new` method hides the base one). Cached per type.
+    internal static class Messages
+    {
+        static readonly Dictionary<(Type, string, int), MethodInfo> cache = new Dictionary<(Type, string, int), MethodInfo>();
+
+        internal static MethodInfo Find(Type type, string name, int argCount)
+        {
+            var key = (type, name, argCount);
+            if (cache.TryGetValue(key, out MethodInfo found)) return found;
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+            for (Type t = type; t != null && t != typeof(Object); t = t.BaseType)
+            {
+                MethodInfo exact = null, noArgs = null;
+                foreach (MethodInfo m in t.GetMethods(flags))
+                {
+                    if (m.Name != name || m.IsGenericMethodDefinition) continue;
+                    int n = m.GetParameters().Length;
+                    if (n == argCount) exact = m;
+                    else if (n == 0) noArgs = m;
+                }
+                found = exact ?? noArgs;
+                if (found != null) break;
+            }
+            cache[key] = found;
+            return found;
+        }
+
+        internal static bool Has(Component c, string name) { return Find(c.GetType(), name, 0) != null; }
+
+        // Calls the message if the component has it; exceptions are logged, as Unity does.
+        // A message returning IEnumerator (e.g. IEnumerator Start) runs as a coroutine.
+        internal static bool Call(Component c, string name, params object[] args)
+        {
+            MethodInfo m = Find(c.GetType(), name, args.Length);
+            if (m == null) return false;
+            try
+            {
+                object result = m.Invoke(c, BindingFlags.DoNotWrapExceptions, null,
+                    m.GetParameters().Length == 0 ? null : args, null);
+                if (result is IEnumerator routine && c is MonoBehaviour mb && mb.gameObject.activeInHierarchy)
+                    Coroutines.Start(mb, routine, name);
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e, c);
+            }
+            return true;
+        }
+    }
+}

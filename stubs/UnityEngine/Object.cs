@@ -1,0 +1,344 @@
+// Stand-in for UnityEngine's Object: the base of everything the engine owns.
+// Unity's null rules: a destroyed object compares equal to null and converts to false.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class Object
+    {
+        static int nextId = 1;
+        readonly int instanceId;
+        string objectName = "";
+        internal bool destroyed;
+
+        public Object()
+        {
+            instanceId = nextId++;
+            Engine.AllObjects.Add(this);
+        }
+
+        public string name
+        {
+            get { return GetName(); }
+            set { SetName(value); }
+        }
+
+        internal virtual string GetName() { return objectName; }
+        internal virtual void SetName(string value) { objectName = value ?? ""; }
+
+        public int GetInstanceID() { return instanceId; }
+
+        public override string ToString()
+        {
+            return destroyed ? "null" : name + " (" + GetType().FullName + ")";
+        }
+
+        public override bool Equals(object other)
+        {
+            return other is Object o ? this == o : other == null && !IsAlive(this);
+        }
+
+        public override int GetHashCode() { return instanceId; }
+
+        internal static bool IsAlive(Object o) { return !ReferenceEquals(o, null) && !o.destroyed; }
+
+        public static implicit operator bool(Object o) { return IsAlive(o); }
+
+        public static bool operator ==(Object a, Object b)
+        {
+            bool aNull = !IsAlive(a), bNull = !IsAlive(b);
+            if (aNull || bNull) return aNull && bNull;
+            return ReferenceEquals(a, b);
+        }
+
+        public static bool operator !=(Object a, Object b) { return !(a == b); }
+
+        // ---- Instantiate ----
+
+        public static T Instantiate<T>(T original) where T : Object
+        {
+            return (T)Cloner.Clone(original, null, false, null, null);
+        }
+
+        public static T Instantiate<T>(T original, Transform parent) where T : Object
+        {
+            return (T)Cloner.Clone(original, parent, false, null, null);
+        }
+
+        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object
+        {
+            return (T)Cloner.Clone(original, parent, instantiateInWorldSpace, null, null);
+        }
+
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
+        {
+            return (T)Cloner.Clone(original, null, true, position, rotation);
+        }
+
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
+        {
+            return (T)Cloner.Clone(original, parent, true, position, rotation);
+        }
+
+        public static Object Instantiate(Object original)
+        {
+            return Cloner.Clone(original, null, false, null, null);
+        }
+
+        // ---- Destroy ----
+
+        public static void Destroy(Object obj) { Destroy(obj, 0f); }
+
+        public static void Destroy(Object obj, float t)
+        {
+            if (!IsAlive(obj)) return;
+            Engine.ScheduleDestroy(obj, t);
+        }
+
+        public static void DestroyImmediate(Object obj)
+        {
+            if (!IsAlive(obj)) return;
+            Engine.DestroyNow(obj);
+        }
+
+        public static void DontDestroyOnLoad(Object target)
+        {
+            GameObject go = target as GameObject ?? (target as Component)?.gameObject;
+            if (go == null) return;
+            Engine.MoveToDontDestroyOnLoad(go.transform.root.gameObject);
+        }
+
+        // ---- Find ----
+
+        public static T FindObjectOfType<T>() where T : Object { return FindObjectOfType<T>(false); }
+
+        public static T FindObjectOfType<T>(bool includeInactive) where T : Object
+        {
+            return (T)FindObjectOfType(typeof(T), includeInactive);
+        }
+
+        public static Object FindObjectOfType(Type type) { return FindObjectOfType(type, false); }
+
+        public static Object FindObjectOfType(Type type, bool includeInactive)
+        {
+            return Engine.FindObjects(type, includeInactive).FirstOrDefault();
+        }
+
+        public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType<T>(false); }
+
+        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object
+        {
+            return Engine.FindObjects(typeof(T), includeInactive).Cast<T>().ToArray();
+        }
+
+        public static Object[] FindObjectsOfType(Type type) { return FindObjectsOfType(type, false); }
+
+        public static Object[] FindObjectsOfType(Type type, bool includeInactive)
+        {
+            return Engine.FindObjects(type, includeInactive).ToArray();
+        }
+    }
+}
+
+namespace UnityEngine
+{
+    using System.Collections;
+    using System.Reflection;
+    using UnityEngine.Events;
+
+    // Unity's serialization rules: which fields of a type are serialized (and so copied by Instantiate
+    // and read from data files).
+    internal static class SerializedFieldRules
+    {
+        static readonly Dictionary<Type, FieldInfo[]> cache = new Dictionary<Type, FieldInfo[]>();
+        static readonly Assembly engineAssembly = typeof(Object).Assembly;
+
+        // A game type: public or [SerializeField] instance fields of a serializable type, not
+        // [NonSerialized] or readonly. A stand-in engine type: all its own data fields (not [NonSerialized]).
+        internal static FieldInfo[] SerializedFields(Type type)
+        {
+            if (cache.TryGetValue(type, out FieldInfo[] found)) return found;
+            var list = new List<FieldInfo>();
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+            for (Type t = type; t != null && t != typeof(object) && t != typeof(Object) && t != typeof(Component)
+                                && t != typeof(Transform); t = t.BaseType)
+            {
+                bool engineType = t.Assembly == engineAssembly;
+                foreach (FieldInfo f in t.GetFields(flags))
+                {
+                    if (f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
+                    if (engineType)
+                    {
+                        if (!typeof(Delegate).IsAssignableFrom(f.FieldType)) list.Add(f);
+                        continue;
+                    }
+                    if (f.IsInitOnly || f.IsLiteral) continue;
+                    if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
+                    if (IsSerializableType(f.FieldType)) list.Add(f);
+                }
+            }
+            found = list.ToArray();
+            cache[type] = found;
+            return found;
+        }
+
+        internal static bool IsSerializableType(Type t)
+        {
+            if (t.IsArray) return t.GetArrayRank() == 1 && IsSerializableElement(t.GetElementType());
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return IsSerializableElement(t.GetGenericArguments()[0]);
+            return IsSerializableElement(t);
+        }
+
+        static bool IsSerializableElement(Type t)
+        {
+            if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal)) return true;
+            if (typeof(Object).IsAssignableFrom(t)) return true;
+            if (typeof(Delegate).IsAssignableFrom(t) || t.IsInterface || t == typeof(object)) return false;
+            if (t.IsArray || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))) return false;
+            if (t.IsValueType && t.Assembly == engineAssembly) return true;
+            if (typeof(UnityEventBase).IsAssignableFrom(t)) return true;
+            return t.IsSerializable && !t.IsAbstract;
+        }
+
+        // "<Name>k__BackingField" (an auto-property with [field: SerializeField]) is "Name".
+        internal static string CleanName(string fieldName)
+        {
+            if (fieldName.StartsWith("<") && fieldName.EndsWith(">k__BackingField"))
+                return fieldName.Substring(1, fieldName.IndexOf('>') - 1);
+            return fieldName;
+        }
+    }
+
+    // Instantiate: copies a GameObject hierarchy (or a ScriptableObject), then wakes the copy.
+    internal static class Cloner
+    {
+        const int MaxDepth = 10;   // Unity's limit for nested serialized classes
+
+        internal static Object Clone(Object original, Transform parent, bool worldSpace, Vector3? position, Quaternion? rotation)
+        {
+            if (!Object.IsAlive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
+            GameObject sourceRoot = original as GameObject ?? (original as Component)?.gameObject;
+            if (sourceRoot == null) return CloneAsset(original);
+
+            var map = new Dictionary<Object, Object>();
+            GameObject copy = CopyTree(sourceRoot, map);
+            copy.name = sourceRoot.name + "(Clone)";
+
+            Transform src = sourceRoot.transform, dst = copy.transform;
+            if (parent != null) Engine.Reparent(dst, parent);
+            if (position.HasValue)
+            {
+                dst.position = position.Value;
+                dst.rotation = rotation.Value;
+            }
+            else if (parent == null || worldSpace)
+            {
+                dst.position = src.position;
+                dst.rotation = src.rotation;
+            }
+
+            foreach (var pair in map)
+                if (pair.Key is Component from && !(from is Transform))
+                    CopyFields(from, pair.Value, map, 0);
+                else if (pair.Key is RectTransform rfrom)
+                    CopyFields(rfrom, pair.Value, map, 0);
+
+            if (copy.activeInHierarchy) Engine.WakeTree(copy);
+            return map[original];
+        }
+
+        // Makes the objects and components of the copy, without running any message.
+        static GameObject CopyTree(GameObject source, Dictionary<Object, Object> map)
+        {
+            GameObject copy = source.transform is RectTransform
+                ? new GameObject(source.name, typeof(RectTransform))
+                : new GameObject(source.name);
+            copy.SetActiveFlag(source.activeSelf);
+            copy.tag = source.tag;
+            copy.layer = source.layer;
+            map[source] = copy;
+            copy.transform.CopyLocalFrom(source.transform);
+            map[source.transform] = copy.transform;
+            foreach (Component c in source.components)
+            {
+                if (c is Transform || c.destroyed) continue;
+                map[c] = Engine.CreateComponent(copy, c.GetType());
+            }
+            foreach (Transform child in source.transform.children)
+            {
+                GameObject childCopy = CopyTree(child.gameObject, map);
+                Engine.Reparent(childCopy.transform, copy.transform);
+            }
+            return copy;
+        }
+
+        static Object CloneAsset(Object original)
+        {
+            Type type = original.GetType();
+            if (original is ScriptableObject)
+            {
+                ScriptableObject so = ScriptableObject.CreateUnawakened(type);
+                CopyFields(original, so, null, 0);
+                so.name = original.name + "(Clone)";
+                so.Awaken();
+                return so;
+            }
+            var copy = (Object)Activator.CreateInstance(type, true);
+            CopyFields(original, copy, null, 0);
+            copy.name = original.name + "(Clone)";
+            return copy;
+        }
+
+        static void CopyFields(object from, object to, Dictionary<Object, Object> map, int depth)
+        {
+            foreach (FieldInfo f in SerializedFieldRules.SerializedFields(from.GetType()))
+                f.SetValue(to, CopyValue(f.GetValue(from), map, depth));
+        }
+
+        static object CopyValue(object value, Dictionary<Object, Object> map, int depth)
+        {
+            if (value == null) return null;
+            Type t = value.GetType();
+            if (value is Object o) return map != null && map.TryGetValue(o, out Object mapped) ? mapped : o;
+            if (t.IsPrimitive || t.IsEnum || value is string || value is decimal) return value;
+            if (value is UnityEventBase e) return e.CloneForInstantiate(x => Remap(x, map));
+            if (value is Delegate d) return d;
+            if (depth >= MaxDepth) return null;
+            if (value is Array array)
+            {
+                Array copy = Array.CreateInstance(t.GetElementType(), array.Length);
+                for (int i = 0; i < array.Length; i++) copy.SetValue(CopyValue(array.GetValue(i), map, depth + 1), i);
+                return copy;
+            }
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                var copy = (IList)Activator.CreateInstance(t);
+                foreach (object item in (IList)value) copy.Add(CopyValue(item, map, depth + 1));
+                return copy;
+            }
+            if (t.IsValueType)
+            {
+                if (t.Assembly == typeof(Object).Assembly) return value;
+                object boxed = value;   // a copy of the struct; its nested references are copied too
+                CopyFields(value, boxed, map, depth + 1);
+                return boxed;
+            }
+            if (t.IsSerializable && t.Assembly != typeof(Object).Assembly)
+            {
+                object copy = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                    ? Activator.CreateInstance(t, true)
+                    : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+                CopyFields(value, copy, map, depth + 1);
+                return copy;
+            }
+            return value;   // anything else is shared, as it is not serialized data
+        }
+
+        static Object Remap(Object o, Dictionary<Object, Object> map)
+        {
+            return map != null && map.TryGetValue(o, out Object mapped) ? mapped : o;
+        }
+    }
+}
