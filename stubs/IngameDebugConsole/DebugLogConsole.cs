@@ -54,6 +54,12 @@ namespace IngameDebugConsole
             }
         }
 
+        /// <summary>Forgets every command; the [ConsoleMethod] ones are found again on next use.</summary>
+        internal static void Reset()
+        {
+            commands = null;
+        }
+
         public static void AddCommand(string command, string description, Action method)
         {
             Add(command, description, method);

@@ -9,6 +9,11 @@ namespace UnityEngine.Monetization
 
         internal static bool isInitialized;
 
+        internal static void Reset()
+        {
+            isInitialized = false;
+        }
+
         public static void Initialize(string gameId, bool testMode)
         {
             isInitialized = true;

@@ -3,7 +3,7 @@
 // can yield it); result then tells Success, ConnectionError (no answer) or ProtocolError (an HTTP error status).
 // Post(uri, string) sends the string url-encoded, with Content-Type application/x-www-form-urlencoded unless
 // SetRequestHeader sets another.
-// Also here: ServiceRunner, the stand-ins' own hidden object that delivers service answers (HTTP callbacks,
+// Also here: ServiceStandIns.Reset (for Host.Reset) and ServiceRunner, the stand-ins' own hidden object that delivers service answers (HTTP callbacks,
 // Steam callbacks, remote settings) on the main thread during the player loop, as the real services do.
 using System;
 using System.Collections.Generic;
@@ -106,6 +106,23 @@ namespace UnityEngine.Networking
         internal UnityWebRequestAsyncOperation(Task task)
         {
             this.task = task;
+        }
+
+        public override bool isDone => task.IsCompleted;
+    }
+
+    /// <summary>For Host.Reset: every service stand-in back to a fresh start (nothing bought, installed or sent).</summary>
+    internal static class ServiceStandIns
+    {
+        internal static void Reset()
+        {
+            UnityEngine.Monetization.Monetization.Reset();
+            UnityEngine.Purchasing.StoreStandIn.Reset();
+            UnityEngine.Analytics.Analytics.enabled = true;
+            UnityEngine.Analytics.AnalyticsEvent.Sent.Clear();
+            RemoteSettings.Reset();
+            Steamworks.SteamStandIn.Reset();
+            IngameDebugConsole.DebugLogConsole.Reset();
         }
     }
 

@@ -24,6 +24,11 @@ namespace UnityEngine
             }
         }
 
+        internal static void Reset()
+        {
+            completed = null;
+        }
+
         public static float GetFloat(string key, float defaultValue)
         {
             return defaultValue;
