@@ -2,6 +2,7 @@
 // data here (no controller, clips, transitions or animation events): the Animator keeps its parameters and its
 // current state, whose time runs with scaled time times speed while the animator is enabled; every state is a
 // placeholder 1 second long.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -39,12 +40,13 @@ namespace UnityEngine
     {
         internal const float StateLength = 1f;
 
-        private readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
-        private readonly Dictionary<string, bool> triggers = new Dictionary<string, bool>();
+        // Parameters and state are runtime data: a copy made by Instantiate starts from the defaults.
+        [NonSerialized] private Dictionary<string, bool> bools = new Dictionary<string, bool>();
+        [NonSerialized] private Dictionary<string, bool> triggers = new Dictionary<string, bool>();
+        [NonSerialized] private string stateName = "";
+        [NonSerialized] private float stateSeconds;       // time in the current state, already multiplied by speed
+        [NonSerialized] private float accountedUntil = -1; // Time.time up to which stateSeconds is counted; -1 before the state starts
         private float animatorSpeed = 1f;
-        private string stateName = "";
-        private float stateSeconds;       // time spent in the current state, already multiplied by speed
-        private float accountedUntil = -1; // Time.time up to which stateSeconds is counted; -1 before the state starts
 
         public float speed
         {

@@ -228,7 +228,7 @@ namespace UnityEngine
     {
         private bool rendererEnabled = true;
         private Material sharedMat;
-        private bool ownsMaterial;
+        [NonSerialized] private bool ownsMaterial; // this renderer made or was given its own material (not copied by Instantiate)
 
         public bool enabled
         {
@@ -305,12 +305,16 @@ namespace UnityEngine
 
     public class SpriteRenderer : Renderer
     {
+        private static Material spritesDefault;
+
         private Sprite currentSprite;
         private Vector2 drawSize = Vector2.one;
 
+        /// <summary>Starts with the shared default sprite material, as in Unity.</summary>
         public SpriteRenderer()
         {
-            sharedMaterial = new Material { name = "Sprites-Default" };
+            if (spritesDefault == null) spritesDefault = new Material { name = "Sprites-Default" };
+            sharedMaterial = spritesDefault;
         }
 
         public Sprite sprite
