@@ -29,15 +29,14 @@ namespace UnityEngine.Rendering
     }
 
     /// <summary>
-    /// Delivers readbacks one frame after their request: Update calls back the requests made before the
-    /// previous frame's LateUpdate (which counts frames), so a request is never answered in its own frame.
+    /// Delivers readbacks one frame after their request: Update calls back the requests made in an earlier
+    /// frame (or between frames), never one made in the frame that is running.
     /// </summary>
     internal class GpuReadbackPump : MonoBehaviour
     {
         private static GpuReadbackPump instance;
         private static readonly List<(int frame, AsyncGPUReadbackRequest request, Action<AsyncGPUReadbackRequest> callback)>
             pending = new();
-        private static int frame;
 
         internal static void Enqueue(AsyncGPUReadbackRequest request, Action<AsyncGPUReadbackRequest> callback)
         {
@@ -47,13 +46,13 @@ namespace UnityEngine.Rendering
                 DontDestroyOnLoad(go);
                 instance = go.AddComponent<GpuReadbackPump>();
             }
-            pending.Add((frame, request, callback));
+            pending.Add((Time.frameCount, request, callback));
         }
 
         private void Update()
         {
-            var due = pending.FindAll(p => p.frame < frame);
-            pending.RemoveAll(p => p.frame < frame);
+            var due = pending.FindAll(p => p.frame < Time.frameCount);
+            pending.RemoveAll(p => p.frame < Time.frameCount);
             foreach (var (_, request, callback) in due)
             {
                 try
@@ -66,8 +65,6 @@ namespace UnityEngine.Rendering
                 }
             }
         }
-
-        private void LateUpdate() => frame++;
 
         // The world was torn down (Host.Reset): its requests have no one left to answer.
         private void OnDestroy()
