@@ -79,9 +79,14 @@ namespace UnityEngine
 
         public static void OpenURL(string url) { Host.Out.WriteLine("[open url] " + url); }
 
+        static bool raising;   // a handler that logs does not raise the event again
+
         internal static void RaiseLog(string condition, string stackTrace, LogType type)
         {
-            logMessageReceived?.Invoke(condition, stackTrace, type);
+            if (raising) return;
+            raising = true;
+            try { logMessageReceived?.Invoke(condition, stackTrace, type); }
+            finally { raising = false; }
         }
 
         internal static void ClearEvents() { logMessageReceived = null; }

@@ -112,7 +112,7 @@ namespace UnityEngine
 
     public sealed class WaitForSecondsRealtime : CustomYieldInstruction
     {
-        float waitUntil = -1f;
+        double waitUntil = -1;
         public float waitTime { get; set; }
 
         public WaitForSecondsRealtime(float time) { waitTime = time; }
@@ -121,14 +121,14 @@ namespace UnityEngine
         {
             get
             {
-                if (waitUntil < 0f) waitUntil = Time.realtimeSinceStartup + waitTime;
-                bool wait = Time.realtimeSinceStartup < waitUntil;
-                if (!wait) waitUntil = -1f;
+                if (waitUntil < 0) waitUntil = Time.realtimeAsDouble + waitTime;
+                bool wait = Time.realtimeAsDouble < waitUntil - Coroutines.TimeEpsilon;
+                if (!wait) waitUntil = -1;
                 return wait;
             }
         }
 
-        public override void Reset() { waitUntil = -1f; }
+        public override void Reset() { waitUntil = -1; }
     }
 
     public sealed class WaitUntil : CustomYieldInstruction
@@ -155,7 +155,7 @@ namespace UnityEngine
         internal bool done;
         internal object waitingOn;     // the yielded value being waited for
         internal int yieldFrame;       // frame of the last yield
-        internal float resumeAt;       // for WaitForSeconds (scaled time)
+        internal double resumeAt;      // for WaitForSeconds (scaled time)
 
         internal Coroutine() { }
     }
@@ -166,6 +166,9 @@ namespace UnityEngine
         internal static readonly List<Coroutine> running = new List<Coroutine>();
 
         internal enum Phase { Update, Fixed, EndOfFrame }
+
+        // Waits end when their time is reached up to this much (frame times are not exact in binary).
+        internal const double TimeEpsilon = 1e-5;
 
         internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
         {
@@ -193,6 +196,14 @@ namespace UnityEngine
             running.Remove(c);
         }
 
+        // A coroutine that ran to its end: those waiting for it go on at once, as in Unity.
+        static void Ended(Coroutine c)
+        {
+            Finish(c);
+            foreach (Coroutine waiter in running.ToArray())
+                if (!waiter.done && waiter.waitingOn == (object)c) Advance(waiter);
+        }
+
         // Resumes every coroutine whose wait is over, for the given point of the frame.
         internal static void Resume(Phase phase)
         {
@@ -210,7 +221,7 @@ namespace UnityEngine
             if (w is WaitForEndOfFrame) return phase == Phase.EndOfFrame;
             if (w is WaitForFixedUpdate) return phase == Phase.Fixed;
             if (phase != Phase.Update) return false;
-            if (w is WaitForSeconds) return Time.time >= c.resumeAt && Time.frameCount > c.yieldFrame;
+            if (w is WaitForSeconds) return Time.timeAsDouble >= c.resumeAt - TimeEpsilon && Time.frameCount > c.yieldFrame;
             if (w is Coroutine other) return other.done;
             if (w is AsyncOperation op) return op.isDone;
             return Time.frameCount > c.yieldFrame;   // null and anything else: next frame
@@ -237,7 +248,7 @@ namespace UnityEngine
                 if (!more)
                 {
                     c.stack.Pop();
-                    if (c.stack.Count == 0) { Finish(c); return; }
+                    if (c.stack.Count == 0) { Ended(c); return; }
                     continue;
                 }
                 if (top is CustomYieldInstruction)
@@ -257,7 +268,7 @@ namespace UnityEngine
                 if (value is AsyncOperation op && op.isDone) continue;
                 c.waitingOn = value;
                 c.yieldFrame = Time.frameCount;
-                if (value is WaitForSeconds wait) c.resumeAt = Time.time + wait.seconds;
+                if (value is WaitForSeconds wait) c.resumeAt = Time.timeAsDouble + wait.seconds;
                 return;
             }
         }
@@ -270,7 +281,7 @@ namespace UnityEngine
         {
             public MonoBehaviour owner;
             public string method;
-            public float at;
+            public double at;
             public float repeat;
         }
 
@@ -278,7 +289,7 @@ namespace UnityEngine
 
         internal static void Add(MonoBehaviour owner, string method, float time, float repeat)
         {
-            entries.Add(new Entry { owner = owner, method = method, at = Time.time + time, repeat = repeat });
+            entries.Add(new Entry { owner = owner, method = method, at = Time.timeAsDouble + time, repeat = repeat });
         }
 
         internal static void Cancel(MonoBehaviour owner, string method)
@@ -299,7 +310,7 @@ namespace UnityEngine
             {
                 if (!entries.Contains(e)) continue;
                 if (!Object.IsAlive(e.owner)) { entries.Remove(e); continue; }
-                if (Time.time < e.at) continue;
+                if (Time.timeAsDouble < e.at - Coroutines.TimeEpsilon) continue;
                 if (e.repeat > 0f) e.at += e.repeat; else entries.Remove(e);
                 if (e.owner.gameObject.activeInHierarchy || e.repeat <= 0f)
                     Messages.Call(e.owner, e.method);

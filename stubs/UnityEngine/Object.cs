@@ -155,8 +155,9 @@ namespace UnityEngine
         static readonly Dictionary<Type, FieldInfo[]> cache = new Dictionary<Type, FieldInfo[]>();
         static readonly Assembly engineAssembly = typeof(Object).Assembly;
 
-        // A game type: public or [SerializeField] instance fields of a serializable type, not
-        // [NonSerialized] or readonly. A stand-in engine type: all its own data fields (not [NonSerialized]).
+        // Fields of a serializable type that Unity would save: in a game type the public or [SerializeField]
+        // ones, not [NonSerialized], const or readonly; in a stand-in engine type all its own data fields
+        // (runtime helpers of other types stay as its constructor made them).
         internal static FieldInfo[] SerializedFields(Type type)
         {
             if (cache.TryGetValue(type, out FieldInfo[] found)) return found;
@@ -168,15 +169,10 @@ namespace UnityEngine
                 bool engineType = t.Assembly == engineAssembly;
                 foreach (FieldInfo f in t.GetFields(flags))
                 {
-                    if (f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
-                    if (engineType)
-                    {
-                        if (!typeof(Delegate).IsAssignableFrom(f.FieldType)) list.Add(f);
-                        continue;
-                    }
-                    if (f.IsInitOnly || f.IsLiteral) continue;
-                    if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
-                    if (IsSerializableType(f.FieldType)) list.Add(f);
+                    if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsLiteral) continue;
+                    if (!IsSerializableType(f.FieldType)) continue;
+                    if (!engineType && (f.IsInitOnly || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)))) continue;
+                    list.Add(f);
                 }
             }
             found = list.ToArray();
@@ -187,19 +183,27 @@ namespace UnityEngine
         internal static bool IsSerializableType(Type t)
         {
             if (t.IsArray) return t.GetArrayRank() == 1 && IsSerializableElement(t.GetElementType());
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return IsSerializableElement(t.GetGenericArguments()[0]);
+            if (IsList(t)) return IsSerializableElement(t.GetGenericArguments()[0]);
             return IsSerializableElement(t);
         }
+
+        internal static bool IsList(Type t) { return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>); }
 
         static bool IsSerializableElement(Type t)
         {
             if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal)) return true;
             if (typeof(Object).IsAssignableFrom(t)) return true;
-            if (typeof(Delegate).IsAssignableFrom(t) || t.IsInterface || t == typeof(object)) return false;
-            if (t.IsArray || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))) return false;
+            if (t.IsArray || IsList(t)) return false;
+            return IsSerializableClassOrStruct(t);
+        }
+
+        // A [Serializable] class or struct of the games or the stand-ins (Vector3, Color, UnityEvent, ...).
+        internal static bool IsSerializableClassOrStruct(Type t)
+        {
+            if (typeof(Delegate).IsAssignableFrom(t) || t.IsInterface || t.IsAbstract || t.IsPointer) return false;
+            if (t.Namespace != null && t.Namespace.StartsWith("System")) return false;
             if (t.IsValueType && t.Assembly == engineAssembly) return true;
-            if (typeof(UnityEventBase).IsAssignableFrom(t)) return true;
-            return t.IsSerializable && !t.IsAbstract;
+            return t.IsSerializable;
         }
 
         // "<Name>k__BackingField" (an auto-property with [field: SerializeField]) is "Name".
@@ -304,7 +308,6 @@ namespace UnityEngine
             if (value is Object o) return map != null && map.TryGetValue(o, out Object mapped) ? mapped : o;
             if (t.IsPrimitive || t.IsEnum || value is string || value is decimal) return value;
             if (value is UnityEventBase e) return e.CloneForInstantiate(x => Remap(x, map));
-            if (value is Delegate d) return d;
             if (depth >= MaxDepth) return null;
             if (value is Array array)
             {
@@ -312,7 +315,7 @@ namespace UnityEngine
                 for (int i = 0; i < array.Length; i++) copy.SetValue(CopyValue(array.GetValue(i), map, depth + 1), i);
                 return copy;
             }
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+            if (SerializedFieldRules.IsList(t))
             {
                 var copy = (IList)Activator.CreateInstance(t);
                 foreach (object item in (IList)value) copy.Add(CopyValue(item, map, depth + 1));
@@ -321,11 +324,11 @@ namespace UnityEngine
             if (t.IsValueType)
             {
                 if (t.Assembly == typeof(Object).Assembly) return value;
-                object boxed = value;   // a copy of the struct; its nested references are copied too
+                object boxed = value;   // already a copy of the struct; its nested references are copied too
                 CopyFields(value, boxed, map, depth + 1);
                 return boxed;
             }
-            if (t.IsSerializable && t.Assembly != typeof(Object).Assembly)
+            if (SerializedFieldRules.IsSerializableClassOrStruct(t))
             {
                 object copy = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
                     ? Activator.CreateInstance(t, true)
@@ -333,7 +336,7 @@ namespace UnityEngine
                 CopyFields(value, copy, map, depth + 1);
                 return copy;
             }
-            return value;   // anything else is shared, as it is not serialized data
+            return value;
         }
 
         static Object Remap(Object o, Dictionary<Object, Object> map)

@@ -18,7 +18,7 @@ namespace UnityEngine
         internal static SceneData building;           // the scene whose builder is running
         internal static bool inFrame;                 // a frame is running (scene loads wait for its end)
 
-        static readonly List<(Object obj, float at)> pendingDestroys = new List<(Object, float)>();
+        static readonly List<(Object obj, double at)> pendingDestroys = new List<(Object, double)>();
         internal static readonly List<Action> pendingLoads = new List<Action>();
         static bool anyDestroyed;
 
@@ -165,14 +165,15 @@ namespace UnityEngine
 
         internal static void ScheduleDestroy(Object obj, float delay)
         {
-            pendingDestroys.Add((obj, delay > 0f ? Time.time + delay : float.NegativeInfinity));
+            pendingDestroys.Add((obj, delay > 0f ? Time.timeAsDouble + delay : double.NegativeInfinity));
         }
 
         internal static void ProcessDestroys()
         {
             if (pendingDestroys.Count == 0) return;
-            var due = pendingDestroys.Where(p => p.at <= Time.time).ToList();
-            pendingDestroys.RemoveAll(p => p.at <= Time.time);
+            double now = Time.timeAsDouble + Coroutines.TimeEpsilon;
+            var due = pendingDestroys.Where(p => p.at <= now).ToList();
+            pendingDestroys.RemoveAll(p => p.at <= now);
             foreach (var p in due) DestroyNow(p.obj);
         }
 

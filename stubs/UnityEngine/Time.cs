@@ -4,18 +4,21 @@ namespace UnityEngine
 {
     public static class Time
     {
-        static float scaledTime, scaledDelta, realTime, realDelta, levelLoadTime;
+        static double scaledTime, realTime, levelLoadTime;   // doubles, so long runs keep their precision
+        static float scaledDelta, realDelta;
         static float scale = 1f;
         internal static float fixedAccumulator;
         internal static bool inFixedStep;   // inside FixedUpdate/physics, deltaTime is fixedDeltaTime
 
-        public static float time { get { return scaledTime; } }
+        public static float time { get { return (float)scaledTime; } }
+        internal static double timeAsDouble { get { return scaledTime; } }
         public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : scaledDelta; } }
-        public static float unscaledTime { get { return realTime; } }
+        public static float unscaledTime { get { return (float)realTime; } }
         public static float unscaledDeltaTime { get { return realDelta; } }
-        public static float realtimeSinceStartup { get { return realTime; } }
-        public static float timeSinceLevelLoad { get { return scaledTime - levelLoadTime; } }
-        public static float fixedTime { get { return scaledTime; } }
+        public static float realtimeSinceStartup { get { return (float)realTime; } }
+        internal static double realtimeAsDouble { get { return realTime; } }
+        public static float timeSinceLevelLoad { get { return (float)(scaledTime - levelLoadTime); } }
+        public static float fixedTime { get { return (float)scaledTime; } }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount { get; private set; }
 
@@ -38,7 +41,8 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            scaledTime = scaledDelta = realTime = realDelta = levelLoadTime = fixedAccumulator = 0f;
+            scaledTime = realTime = levelLoadTime = 0;
+            scaledDelta = realDelta = fixedAccumulator = 0f;
             scale = 1f;
             fixedDeltaTime = 0.02f;
             frameCount = 0;
