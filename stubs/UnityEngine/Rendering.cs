@@ -4,6 +4,7 @@
 // tagged "MainCamera"); a renderer's bounds are its transform position +- its size times lossyScale, halved.
 // Art loaded from Resources is a blank placeholder: a sprite is 1x1 unit (100x100 pixels at 100 pixels per unit).
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 
@@ -351,6 +352,8 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
+        private static readonly List<Camera> enabledCameras = new List<Camera>();
+
         private float? fixedAspect;
 
         /// <summary>The first enabled camera on an active object tagged "MainCamera".</summary>
@@ -358,12 +361,23 @@ namespace UnityEngine
         {
             get
             {
-                foreach (Camera cam in FindObjectsOfType<Camera>())
+                enabledCameras.RemoveAll(cam => cam == null);
+                foreach (Camera cam in enabledCameras)
                 {
-                    if (cam.enabled && cam.CompareTag("MainCamera")) return cam;
+                    if (cam.isActiveAndEnabled && cam.CompareTag("MainCamera")) return cam;
                 }
                 return null;
             }
+        }
+
+        private void OnEnable()
+        {
+            if (!enabledCameras.Contains(this)) enabledCameras.Add(this);
+        }
+
+        private void OnDisable()
+        {
+            enabledCameras.Remove(this);
         }
 
         public float orthographicSize { get; set; } = 5f;
