@@ -136,7 +136,7 @@ namespace UnityEngine
             try { handled = ExecuteEvents.ExecuteHierarchy(go, data, handler); }
             finally { Engine.inFrame = false; }
             Engine.RunPendingLoads();
-            return handled != null ? PointerResult.Done : PointerResult.NoHandler;
+            return (object)handled != null ? PointerResult.Done : PointerResult.NoHandler;   // even if the click destroyed it
         }
 
         // ---- the command loop ----

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Serialization;
 
 namespace UnityEngine
@@ -14,7 +15,17 @@ namespace UnityEngine
 
         public static string ToJson(object obj, bool prettyPrint)
         {
-            return JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, UnityJson.Settings);
+            Formatting formatting = prettyPrint ? Formatting.Indented : Formatting.None;
+            if (!(obj is Object)) return JsonConvert.SerializeObject(obj, formatting, UnityJson.Settings);
+            // an engine object itself is written as its fields (only the objects it refers to become paths)
+            var serializer = JsonSerializer.Create(UnityJson.Settings);
+            var json = new JObject();
+            foreach (FieldInfo f in SerializedFieldRules.SerializedFields(obj.GetType()))
+            {
+                object value = f.GetValue(obj);
+                json[SerializedFieldRules.CleanName(f.Name)] = value == null ? JValue.CreateNull() : JToken.FromObject(value, serializer);
+            }
+            return json.ToString(formatting);
         }
 
         public static T FromJson<T>(string json) { return (T)FromJson(json, typeof(T)); }
