@@ -182,23 +182,27 @@ namespace UnityEngine
         {
             var colliders = LiveColliders();
             var bodyOf = new Dictionary<Collider2D, Rigidbody2D>();
-            var bodies = new List<Rigidbody2D>();
             var own = new Dictionary<Rigidbody2D, List<Collider2D>>();
             foreach (var c in colliders)
             {
                 var b = c.body;
                 bodyOf[c] = b;
-                if (b == null) continue;
+                if (b == null || c.isTrigger) continue;
                 if (!own.TryGetValue(b, out var list)) own[b] = list = new List<Collider2D>();
                 list.Add(c);
             }
+            var bodies = new List<Rigidbody2D>();
             foreach (var c in Engine.Components)
                 if (c is Rigidbody2D b && !b.destroyed && b.gameObject.activeInHierarchy) bodies.Add(b);
 
-            var solids = colliders.FindAll(c => !c.isTrigger);
-
             foreach (var b in bodies)
                 if (KindOf(b) == Kind.Kinematic) Move(b, b.velocity.x * step, b.velocity.y * step);
+
+            // the solids where they stand; a body's own entries are renewed once it has moved
+            var solids = new List<(Collider2D c, Shape s)>();
+            var index = new Dictionary<Collider2D, int>();
+            foreach (var c in colliders)
+                if (!c.isTrigger) { index[c] = solids.Count; solids.Add((c, c.Shape())); }
 
             foreach (var b in bodies)
             {
@@ -211,18 +215,32 @@ namespace UnityEngine
                 if ((b.constraints & RigidbodyConstraints2D.FreezePositionX) != 0) v.x = 0f;
                 if ((b.constraints & RigidbodyConstraints2D.FreezePositionY) != 0) v.y = 0f;
                 b.velocity = v;
+                float dx = v.x * step, dy = v.y * step;
 
-                own.TryGetValue(b, out var mine);
-                var mySolids = mine == null ? null : mine.FindAll(c => !c.isTrigger);
-                if (mySolids == null || mySolids.Count == 0)
+                if (!own.TryGetValue(b, out var mine))
                 {
-                    Move(b, v.x * step, v.y * step);
+                    Move(b, dx, dy);
                     continue;
                 }
-                var others = solids.FindAll(c => !ReferenceEquals(bodyOf[c], b));
-                SweepAxis(b, mySolids, others, v.x * step, true);
-                SweepAxis(b, mySolids, others, v.y * step, false);
-                PushOut(b, mySolids, others);
+                // the solids near the way this body goes
+                var near = new List<Shape>();
+                foreach (var m in mine)
+                {
+                    var sm = m.Shape();
+                    float hx = sm.h.x + Math.Abs(dx) + skin, hy = sm.h.y + Math.Abs(dy) + skin;
+                    foreach (var o in solids)
+                        if (!ReferenceEquals(bodyOf[o.c], b) &&
+                            Math.Abs(o.s.c.x - sm.c.x) < hx + o.s.h.x && Math.Abs(o.s.c.y - sm.c.y) < hy + o.s.h.y)
+                            near.Add(o.s);
+                }
+                if (near.Count == 0) Move(b, dx, dy);
+                else
+                {
+                    SweepAxis(b, mine, near, dx, true);
+                    SweepAxis(b, mine, near, dy, false);
+                    PushOut(b, mine, near);
+                }
+                foreach (var m in mine) solids[index[m]] = (m, m.Shape());
             }
 
             SendMessages(colliders, bodyOf);
@@ -238,8 +256,9 @@ namespace UnityEngine
             b.transform.position = new Vector3(p.x + dx, p.y + dy, p.z);
         }
 
-        /// <summary>Moves the body along one axis and backs it out of the solids it ran into on that axis.</summary>
-        static void SweepAxis(Rigidbody2D b, List<Collider2D> mine, List<Collider2D> others, float d, bool x)
+        /// <summary>Moves the body along one axis and backs it out of the boxes it ran into on that axis
+        /// (ones it was already inside are left to PushOut).</summary>
+        static void SweepAxis(Rigidbody2D b, List<Collider2D> mine, List<Shape> others, float d, bool x)
         {
             if (d == 0f || (b.constraints & (x ? RigidbodyConstraints2D.FreezePositionX : RigidbodyConstraints2D.FreezePositionY)) != 0)
                 return;
@@ -249,13 +268,12 @@ namespace UnityEngine
             {
                 var sm = m.Shape();
                 if (sm.circle) continue;
-                foreach (var o in others)
+                foreach (var so in others)
                 {
-                    var so = o.Shape();
                     if (so.circle || BoxDepth(sm, so) <= slop) continue;
                     var before = sm;
                     if (x) before.c.x -= d; else before.c.y -= d;
-                    if (BoxDepth(before, so) > slop) continue;   // was inside already: PushOut's job
+                    if (BoxDepth(before, so) > slop) continue;
                     float need = x
                         ? (d > 0 ? sm.c.x + sm.h.x - (so.c.x - so.h.x) : so.c.x + so.h.x - (sm.c.x - sm.h.x))
                         : (d > 0 ? sm.c.y + sm.h.y - (so.c.y - so.h.y) : so.c.y + so.h.y - (sm.c.y - sm.h.y));
@@ -278,16 +296,16 @@ namespace UnityEngine
 
         /// <summary>Pushes the body out of any solid it still overlaps, the shortest way, and drops the
         /// velocity going into it.</summary>
-        static void PushOut(Rigidbody2D b, List<Collider2D> mine, List<Collider2D> others)
+        static void PushOut(Rigidbody2D b, List<Collider2D> mine, List<Shape> others)
         {
             for (var pass = 0; pass < 4; pass++)
             {
                 var moved = false;
                 foreach (var m in mine)
-                    foreach (var o in others)
+                    foreach (var so in others)
                     {
                         float depth; Vector2 n;
-                        Test(m.Shape(), o.Shape(), out n, out depth);
+                        Test(m.Shape(), so, out n, out depth);
                         if (depth <= slop) continue;
                         if ((b.constraints & RigidbodyConstraints2D.FreezePositionX) != 0) n.x = 0f;
                         if ((b.constraints & RigidbodyConstraints2D.FreezePositionY) != 0) n.y = 0f;
