@@ -48,6 +48,7 @@ namespace UnityEngine
             Application.ClearEvents();
             Application.quitRequested = false;
             Debug.unityLogger.logEnabled = true;
+            UnityEngine.Networking.ServiceStandIns.Reset();   // store, Steam, analytics... start unpaid and clean
             Errors.Clear();
         }
 
