@@ -17,11 +17,8 @@ namespace UnityEngine.EventSystems
     /// <summary>Base of the UI components: the Unity messages are protected virtual so that subclasses override them.</summary>
     public abstract class UIBehaviour : MonoBehaviour
     {
-        protected virtual void Awake() { }
         protected virtual void OnEnable() { }
-        protected virtual void Start() { }
         protected virtual void OnDisable() { }
-        protected virtual void OnDestroy() { }
 
         public virtual bool IsActive()
         {
@@ -54,12 +51,6 @@ namespace UnityEngine.EventSystems
                 }
                 return null;
             }
-            set
-            {
-                if (value == null) return;
-                systems.Remove(value);
-                systems.Insert(0, value);
-            }
         }
 
         public GameObject currentSelectedGameObject
@@ -72,19 +63,9 @@ namespace UnityEngine.EventSystems
             this.selected = selected;
         }
 
-        public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
-        {
-            this.selected = selected;
-        }
-
         public bool IsPointerOverGameObject()
         {
             return pointerOverObject != null && pointerOverObject.activeInHierarchy;
-        }
-
-        public bool IsPointerOverGameObject(int pointerId)
-        {
-            return IsPointerOverGameObject();
         }
 
         protected override void OnEnable()
@@ -100,28 +81,9 @@ namespace UnityEngine.EventSystems
         }
     }
 
-    public abstract class AbstractEventData
+    public class BaseEventData
     {
-        protected bool m_Used;
-        public virtual void Use() { m_Used = true; }
-        public virtual void Reset() { m_Used = false; }
-        public virtual bool used { get { return m_Used; } }
-    }
-
-    public class BaseEventData : AbstractEventData
-    {
-        private readonly EventSystem m_EventSystem;
-
-        public BaseEventData(EventSystem eventSystem)
-        {
-            m_EventSystem = eventSystem;
-        }
-
-        public GameObject selectedObject
-        {
-            get { return m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null; }
-            set { if (m_EventSystem != null) m_EventSystem.SetSelectedGameObject(value, this); }
-        }
+        public BaseEventData(EventSystem eventSystem) { }
     }
 
     public class PointerEventData : BaseEventData
@@ -138,9 +100,6 @@ namespace UnityEngine.EventSystems
         public InputButton button { get; set; } = InputButton.Left;
         public Vector2 position { get; set; }
         public int pointerId { get; set; } = -1;
-        public int clickCount { get; set; }
-        public GameObject pointerEnter { get; set; }
-        public GameObject pointerPress { get; set; }
     }
 
     public enum EventTriggerType

@@ -136,32 +136,16 @@ namespace UnityEngine
     {
         private Rect spriteRect;
         private float spritePixelsPerUnit;
-        private Texture2D spriteTexture;
 
         /// <summary>A blank placeholder sprite: 100x100 pixels at 100 pixels per unit, i.e. 1x1 unit, pivot at the centre.</summary>
-        internal Sprite() : this(null, new Rect(0, 0, 100, 100), 100f) { }
-
-        private Sprite(Texture2D texture, Rect rect, float pixelsPerUnit)
+        internal Sprite()
         {
-            spriteTexture = texture;
-            spriteRect = rect;
-            spritePixelsPerUnit = pixelsPerUnit;
+            spriteRect = new Rect(0, 0, 100, 100);
+            spritePixelsPerUnit = 100f;
         }
 
         public Rect rect { get { return spriteRect; } }
         public float pixelsPerUnit { get { return spritePixelsPerUnit; } }
-
-        public Texture2D texture
-        {
-            get
-            {
-                if (spriteTexture == null)
-                {
-                    spriteTexture = new Texture2D((int)spriteRect.width, (int)spriteRect.height) { name = name };
-                }
-                return spriteTexture;
-            }
-        }
 
         /// <summary>In local units, centred on the pivot (the middle of the sprite).</summary>
         public Bounds bounds
@@ -186,11 +170,9 @@ namespace UnityEngine
         public Material(Material source)
         {
             name = source.name;
-            shader = source.shader;
             mainTextureOffset = source.mainTextureOffset;
         }
 
-        public Shader shader { get; set; }
         public Vector2 mainTextureOffset { get; set; }
     }
 
@@ -333,7 +315,6 @@ namespace UnityEngine
 
         public Color color { get; set; } = Color.white;
         public bool flipX { get; set; }
-        public bool flipY { get; set; }
         public SpriteDrawMode drawMode { get; set; }
 
         /// <summary>The drawn size in local units; it is what the sprite covers in Sliced and Tiled modes.</summary>
@@ -381,7 +362,6 @@ namespace UnityEngine
         }
 
         public float orthographicSize { get; set; } = 5f;
-        public bool orthographic { get; set; } = true;
         public RenderTexture targetTexture { get; set; }
 
         /// <summary>Width over height of the target (the screen unless a render texture is set), unless set.</summary>
