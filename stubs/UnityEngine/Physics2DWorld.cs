@@ -181,8 +181,8 @@ namespace UnityEngine
         public static bool Simulate(float step)
         {
             var colliders = LiveColliders();
-            var bodyOf = new Dictionary<Collider2D, Rigidbody2D>();
-            var own = new Dictionary<Rigidbody2D, List<Collider2D>>();
+            var bodyOf = new Dictionary<Collider2D, Rigidbody2D>(ReferenceEqualityComparer.Instance);
+            var own = new Dictionary<Rigidbody2D, List<Collider2D>>(ReferenceEqualityComparer.Instance);
             foreach (var c in colliders)
             {
                 var b = c.body;
@@ -198,12 +198,9 @@ namespace UnityEngine
             foreach (var b in bodies)
                 if (KindOf(b) == Kind.Kinematic) Move(b, b.velocity.x * step, b.velocity.y * step);
 
-            // the solids where they stand; a body's own entries are renewed once it has moved
-            var solids = new List<(Collider2D c, Shape s)>();
-            var index = new Dictionary<Collider2D, int>();
-            foreach (var c in colliders)
-                if (!c.isTrigger) { index[c] = solids.Count; solids.Add((c, c.Shape())); }
-
+            // new velocities first, so that each solid's reach this step is known
+            var moving = new List<Rigidbody2D>();
+            var reach = new Dictionary<Rigidbody2D, Vector2>(ReferenceEqualityComparer.Instance);
             foreach (var b in bodies)
             {
                 if (KindOf(b) != Kind.Dynamic) { b.force = Vector2.zero; continue; }
@@ -215,36 +212,62 @@ namespace UnityEngine
                 if ((b.constraints & RigidbodyConstraints2D.FreezePositionX) != 0) v.x = 0f;
                 if ((b.constraints & RigidbodyConstraints2D.FreezePositionY) != 0) v.y = 0f;
                 b.velocity = v;
-                float dx = v.x * step, dy = v.y * step;
+                moving.Add(b);
+                reach[b] = new Vector2(Math.Abs(v.x * step) + 0.1f, Math.Abs(v.y * step) + 0.1f);
+            }
 
-                if (!own.TryGetValue(b, out var mine))
+            // the solids where they stand (a body's own entries are renewed once it has moved), and for
+            // each moving body the solids within reach of it (sort and sweep along x)
+            var solids = new List<(Shape s, Rigidbody2D b)>();
+            var index = new Dictionary<Collider2D, int>(ReferenceEqualityComparer.Instance);
+            var boxes = new List<(float x0, float x1, float y0, float y1, int i)>();
+            foreach (var c in colliders)
+            {
+                if (c.isTrigger) continue;
+                var sh = c.Shape();
+                var b = bodyOf[c];
+                var r = b != null && reach.TryGetValue(b, out var rv) ? rv : new Vector2(skin, skin);
+                index[c] = solids.Count;
+                boxes.Add((sh.c.x - sh.h.x - r.x, sh.c.x + sh.h.x + r.x, sh.c.y - sh.h.y - r.y, sh.c.y + sh.h.y + r.y, solids.Count));
+                solids.Add((sh, b));
+            }
+            boxes.Sort((p, q) => p.x0.CompareTo(q.x0));
+            var near = new Dictionary<Rigidbody2D, HashSet<int>>(ReferenceEqualityComparer.Instance);
+            for (var i = 0; i < boxes.Count; i++)
+                for (var j = i + 1; j < boxes.Count && boxes[j].x0 <= boxes[i].x1; j++)
+                {
+                    if (boxes[j].y0 > boxes[i].y1 || boxes[i].y0 > boxes[j].y1) continue;
+                    Rigidbody2D bi = solids[boxes[i].i].b, bj = solids[boxes[j].i].b;
+                    if (bi != null && ReferenceEquals(bi, bj)) continue;
+                    if (bi != null && reach.ContainsKey(bi)) Near(near, bi).Add(boxes[j].i);
+                    if (bj != null && reach.ContainsKey(bj)) Near(near, bj).Add(boxes[i].i);
+                }
+
+            foreach (var b in moving)
+            {
+                float dx = b.velocity.x * step, dy = b.velocity.y * step;
+                if (!own.TryGetValue(b, out var mine) || !near.TryGetValue(b, out var around))
                 {
                     Move(b, dx, dy);
+                    if (mine != null) foreach (var m in mine) solids[index[m]] = (m.Shape(), b);
                     continue;
                 }
-                // the solids near the way this body goes
-                var near = new List<Shape>();
-                foreach (var m in mine)
-                {
-                    var sm = m.Shape();
-                    float hx = sm.h.x + Math.Abs(dx) + skin, hy = sm.h.y + Math.Abs(dy) + skin;
-                    foreach (var o in solids)
-                        if (!ReferenceEquals(bodyOf[o.c], b) &&
-                            Math.Abs(o.s.c.x - sm.c.x) < hx + o.s.h.x && Math.Abs(o.s.c.y - sm.c.y) < hy + o.s.h.y)
-                            near.Add(o.s);
-                }
-                if (near.Count == 0) Move(b, dx, dy);
-                else
-                {
-                    SweepAxis(b, mine, near, dx, true);
-                    SweepAxis(b, mine, near, dy, false);
-                    PushOut(b, mine, near);
-                }
-                foreach (var m in mine) solids[index[m]] = (m, m.Shape());
+                var others = new List<Shape>();
+                foreach (var i in around) others.Add(solids[i].s);
+                SweepAxis(b, mine, others, dx, true);
+                SweepAxis(b, mine, others, dy, false);
+                PushOut(b, mine, others);
+                foreach (var m in mine) solids[index[m]] = (m.Shape(), b);
             }
 
             SendMessages(colliders, bodyOf);
             return true;
+        }
+
+        static HashSet<int> Near(Dictionary<Rigidbody2D, HashSet<int>> near, Rigidbody2D b)
+        {
+            if (!near.TryGetValue(b, out var set)) near[b] = set = new HashSet<int>();
+            return set;
         }
 
         static void Move(Rigidbody2D b, float dx, float dy)
