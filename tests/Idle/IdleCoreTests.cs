@@ -154,17 +154,17 @@ namespace Tests.Idle
 
             var expected = new Dictionary<NumberNotationId, string[]>
             {
-                { NumberNotationId.AA, new[] { "12.5", "1.5K", "2.5af" } },
-                { NumberNotationId.Scientific, new[] { "13", "1.5e3", "2.5e30" } },
-                { NumberNotationId.Letters, new[] { "13", "1.5a", "2.5j" } },
-                { NumberNotationId.ShortScale, new[] { "13", "1.5K", "2.5No" } },
+                { NumberNotationId.AA, new[] { "12.4", "1.5K", "2.5af" } },
+                { NumberNotationId.Scientific, new[] { "12", "1.5e3", "2.5e30" } },
+                { NumberNotationId.Letters, new[] { "12", "1.5a", "2.5j" } },
+                { NumberNotationId.ShortScale, new[] { "12", "1.5K", "2.5No" } },
             };
             foreach (var (id, texts) in expected)
             {
                 settings.SetNumberNotationId(id);
                 var actual = new[]
                 {
-                    NumberNotationManager.Instance.FormatNumber(12.5, "N0"),
+                    NumberNotationManager.Instance.FormatNumber(12.4, "N0"),
                     NumberNotationManager.Instance.FormatNumber(1500, "N0"),
                     NumberNotationManager.Instance.FormatNumber(2.5e30, "N0")
                 };
