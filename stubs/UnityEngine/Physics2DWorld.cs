@@ -9,7 +9,7 @@ namespace UnityEngine
 {
     public static class Physics2D
     {
-        public const int DefaultRaycastLayers = ~(1 << 2);
+        const int DefaultRaycastLayers = ~(1 << 2);   // every layer but "Ignore Raycast"
 
         static readonly Vector2 gravity = new Vector2(0f, -9.81f);
         // Shapes this close count as touching (Unity's default contact offset).
