@@ -35,6 +35,13 @@ namespace UnityEngine
             Scenes.Builders.Add(new KeyValuePair<string, Action>(name, build));
         }
 
+        // A prefab held by a Resources folder: Resources.Load of a GameObject (or of a component type) at that
+        // path answers it, so data files can name prefabs the host built. Forgotten by Reset.
+        public static void RegisterPrefab(string path, GameObject prefab)
+        {
+            Resources.RegisterPrefab(path, prefab);
+        }
+
         // Destroys every object, forgets the scene builders and starts time again (for tests).
         public static void Reset()
         {

@@ -13,6 +13,7 @@ namespace UnityEngine
     {
         static readonly Dictionary<(string, Type), Object> cache = new Dictionary<(string, Type), Object>();
         static readonly Dictionary<Object, string> paths = new Dictionary<Object, string>();
+        static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
 
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 
@@ -25,7 +26,12 @@ namespace UnityEngine
                 return LoadData(path, systemTypeInstance);
             if (typeof(GameObject).IsAssignableFrom(systemTypeInstance) || typeof(Component).IsAssignableFrom(systemTypeInstance)
                 || systemTypeInstance.IsAbstract || systemTypeInstance == typeof(Object))
-                return null;   // no prefabs or untyped assets here
+            {
+                // prefabs the host registered (Host.RegisterPrefab); no other untyped assets here
+                if (!prefabs.TryGetValue(path, out GameObject prefab) || prefab == null) return null;
+                if (typeof(Component).IsAssignableFrom(systemTypeInstance)) return prefab.GetComponent(systemTypeInstance);
+                return systemTypeInstance.IsInstanceOfType(prefab) ? prefab : null;
+            }
             return Placeholder(path, systemTypeInstance);
         }
 
@@ -60,10 +66,17 @@ namespace UnityEngine
 
         internal static string PathOf(Object o) { return paths.TryGetValue(o, out string p) ? p : null; }
 
+        internal static void RegisterPrefab(string path, GameObject prefab)
+        {
+            prefabs[path.Replace('\\', '/').Trim('/')] = prefab;
+            if (prefab != null) paths[prefab] = path;
+        }
+
         internal static void ClearCache()
         {
             cache.Clear();
             paths.Clear();
+            prefabs.Clear();
         }
 
         static Object Placeholder(string path, Type type)
