@@ -104,13 +104,6 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in components)
-                if (!c.destroyed && c.GetType().Name == type) return c;
-            return null;
-        }
-
         public bool TryGetComponent<T>(out T component)
         {
             component = GetComponent<T>();
@@ -210,18 +203,6 @@ namespace UnityEngine
             return null;
         }
 
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var list = new List<T>();
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                if (!includeInactive && !t.gameObject.activeInHierarchy) continue;
-                foreach (Component c in t.gameObject.components)
-                    if (!c.destroyed && c is T x) list.Add(x);
-            }
-            return list.ToArray();
-        }
-
         // ---- find ----
 
         // Finds an active object by name, or by path "A/B/C" (a leading '/' means A is a root).
@@ -254,21 +235,5 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject FindWithTag(string tag)
-        {
-            foreach (GameObject go in Engine.ActiveObjectsInHierarchyOrder())
-                if (go.CompareTag(tag)) return go;
-            return null;
-        }
-
-        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var list = new List<GameObject>();
-            foreach (GameObject go in Engine.ActiveObjectsInHierarchyOrder())
-                if (go.CompareTag(tag)) list.Add(go);
-            return list.ToArray();
-        }
     }
 }

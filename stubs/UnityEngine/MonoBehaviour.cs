@@ -99,8 +99,6 @@ namespace UnityEngine
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-
     // A yield instruction that waits while keepWaiting is true (checked once a frame).
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -165,7 +163,7 @@ namespace UnityEngine
     {
         internal static readonly List<Coroutine> running = new List<Coroutine>();
 
-        internal enum Phase { Update, Fixed, EndOfFrame }
+        internal enum Phase { Update, EndOfFrame }
 
         // Waits end when their time is reached up to this much (frame times are not exact in binary).
         internal const double TimeEpsilon = 1e-5;
@@ -219,7 +217,6 @@ namespace UnityEngine
         {
             object w = c.waitingOn;
             if (w is WaitForEndOfFrame) return phase == Phase.EndOfFrame;
-            if (w is WaitForFixedUpdate) return phase == Phase.Fixed;
             if (phase != Phase.Update) return false;
             if (w is WaitForSeconds) return Time.timeAsDouble >= c.resumeAt - TimeEpsilon && Time.frameCount > c.yieldFrame;
             if (w is Coroutine other) return other.done;

@@ -291,7 +291,6 @@ namespace UnityEngine
                     CallAll("FixedUpdate");
                     try { Physics2D.Simulate(Time.fixedDeltaTime); }
                     catch (Exception e) { Debug.LogException(e); }
-                    Coroutines.Resume(Coroutines.Phase.Fixed);
                     Time.inFixedStep = false;
                 }
                 CallAll("Update");

@@ -14,7 +14,6 @@ namespace UnityEngine
         public virtual bool isDone { get { return done; } }
         public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed;
 
         // Marks the operation done and tells the listeners of completed.
@@ -64,8 +63,6 @@ namespace UnityEngine.SceneManagement
         public string path { get { return data?.path; } }
         public int buildIndex { get { return data != null ? data.buildIndex : -1; } }
         public bool isLoaded { get { return data != null && data.isLoaded; } }
-        public int handle { get { return data != null ? data.id : 0; } }
-        public int rootCount { get { return data != null ? data.roots.Count : 0; } }
         public bool IsValid() { return data != null; }
 
         public GameObject[] GetRootGameObjects()
@@ -73,17 +70,11 @@ namespace UnityEngine.SceneManagement
             return data == null ? new GameObject[0] : data.roots.Select(t => t.gameObject).ToArray();
         }
 
-        public void GetRootGameObjects(List<GameObject> rootGameObjects)
-        {
-            rootGameObjects.Clear();
-            rootGameObjects.AddRange(GetRootGameObjects());
-        }
-
         public static bool operator ==(Scene a, Scene b) { return a.data == b.data; }
         public static bool operator !=(Scene a, Scene b) { return a.data != b.data; }
         public bool Equals(Scene other) { return data == other.data; }
         public override bool Equals(object other) { return other is Scene s && Equals(s); }
-        public override int GetHashCode() { return handle; }
+        public override int GetHashCode() { return data != null ? data.id : 0; }
     }
 
     // The loaded scenes, the active one and the builders the host registered.
@@ -151,7 +142,6 @@ namespace UnityEngine.SceneManagement
             foreach (Component c in Engine.Components.ToArray())
                 if (!c.destroyed && c.gameObject.transform.root.gameObject.ownScene == scene) Engine.Wake(c);
             scene.isLoaded = true;
-            Time.LevelLoaded();
             SceneManager.RaiseLoaded(scene.handle, mode);
             if (mode == LoadSceneMode.Single)
                 SceneManager.RaiseActiveChanged(previous != null ? previous.handle : default(Scene), scene.handle);
@@ -196,8 +186,6 @@ namespace UnityEngine.SceneManagement
 
         public static int sceneCount { get { return Scenes.Loaded.Count; } }
 
-        public static int sceneCountInBuildSettings { get { return Scenes.Builders.Count; } }
-
         public static Scene GetActiveScene() { return Scenes.Active.handle; }
 
         public static bool SetActiveScene(Scene scene)
@@ -217,8 +205,6 @@ namespace UnityEngine.SceneManagement
             return s != null ? s.handle : default(Scene);
         }
 
-        public static Scene GetSceneByPath(string path) { return GetSceneByName(path); }
-
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
 
         // Loads at the end of the current frame, or at once when no frame is running.
@@ -228,14 +214,6 @@ namespace UnityEngine.SceneManagement
             if (builder < 0) { LogUnknown(sceneName); return; }
             if (Engine.inFrame) Engine.pendingLoads.Add(() => Scenes.Load(builder, mode));
             else Scenes.Load(builder, mode);
-        }
-
-        public static void LoadScene(int sceneBuildIndex) { LoadScene(sceneBuildIndex, LoadSceneMode.Single); }
-
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode)
-        {
-            if (sceneBuildIndex < 0 || sceneBuildIndex >= Scenes.Builders.Count) { LogUnknown("#" + sceneBuildIndex); return; }
-            LoadScene(Scenes.Builders[sceneBuildIndex].Key, mode);
         }
 
         public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }

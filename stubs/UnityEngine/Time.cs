@@ -4,7 +4,7 @@ namespace UnityEngine
 {
     public static class Time
     {
-        static double scaledTime, realTime, levelLoadTime;   // doubles, so long runs keep their precision
+        static double scaledTime, realTime;   // doubles, so long runs keep their precision
         static float scaledDelta, realDelta;
         static float scale = 1f;
         internal static float fixedAccumulator;
@@ -17,8 +17,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get { return realDelta; } }
         public static float realtimeSinceStartup { get { return (float)realTime; } }
         internal static double realtimeAsDouble { get { return realTime; } }
-        public static float timeSinceLevelLoad { get { return (float)(scaledTime - levelLoadTime); } }
-        public static float fixedTime { get { return (float)scaledTime; } }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount { get; private set; }
 
@@ -37,11 +35,9 @@ namespace UnityEngine
             scaledTime += scaledDelta;
         }
 
-        internal static void LevelLoaded() { levelLoadTime = scaledTime; }
-
         internal static void Reset()
         {
-            scaledTime = realTime = levelLoadTime = 0;
+            scaledTime = realTime = 0;
             scaledDelta = realDelta = fixedAccumulator = 0f;
             scale = 1f;
             fixedDeltaTime = 0.02f;
