@@ -120,7 +120,18 @@ namespace UnityEngine.SceneManagement
             return Loaded.FirstOrDefault(s => s.path == sceneName) ?? Loaded.FirstOrDefault(s => s.name == sceneName);
         }
 
+        static bool loading;   // a load is running: loads asked for meanwhile (e.g. in Awake) wait for its end
+
         internal static void Load(int builder, LoadSceneMode mode)
+        {
+            if (loading) { Engine.pendingLoads.Add(() => Load(builder, mode)); return; }
+            loading = true;
+            try { LoadNow(builder, mode); }
+            finally { loading = false; }
+            if (!Engine.inFrame) Engine.RunPendingLoads();
+        }
+
+        static void LoadNow(int builder, LoadSceneMode mode)
         {
             string path = Builders[builder].Key;
             var scene = new SceneData(path, builder);
