@@ -309,8 +309,7 @@ namespace UnityEngine
                 if (!Object.IsAlive(e.owner)) { entries.Remove(e); continue; }
                 if (Time.timeAsDouble < e.at - Coroutines.TimeEpsilon) continue;
                 if (e.repeat > 0f) e.at += e.repeat; else entries.Remove(e);
-                if (e.owner.gameObject.activeInHierarchy || e.repeat <= 0f)
-                    Messages.Call(e.owner, e.method);
+                Messages.Call(e.owner, e.method);
             }
         }
     }
