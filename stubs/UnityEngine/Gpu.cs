@@ -98,6 +98,9 @@ namespace UnityEngine
         private readonly Dictionary<string, float> floats = new();
         private readonly Dictionary<string, Vector4> vectors = new();
 
+        /// <summary>An asset: Resources.Load gives it (Unity has no public constructor either).</summary>
+        internal ComputeShader() { }
+
         public void SetBuffer(int kernelIndex, string name, ComputeBuffer buffer)
         {
             GpuDustKernels.CheckKernel(kernelIndex);
