@@ -1,6 +1,8 @@
 // Stand-in for UnityEngine's Debug (and ILogger, LogType): messages print to Host.Out as
-// "[log] ...", "[warning] ...", "[error] ..."; errors and exceptions are also kept in Host.Errors.
+// "[log] ...", "[warning] ...", "[error] ..." (and to Player.log in the data folder, as a player does);
+// errors and exceptions are also kept in Host.Errors.
 using System;
+using System.IO;
 
 namespace UnityEngine
 {
@@ -40,7 +42,7 @@ namespace UnityEngine
             string text = exception.GetType().FullName + ": " + exception.Message;
             Host.Errors.Add(text);
             string where = FirstFrames(exception.StackTrace, 4);
-            Host.Out.WriteLine("[error] " + text + (where.Length > 0 ? "\n" + where : ""));
+            Print("[error] " + text + (where.Length > 0 ? "\n" + where : ""));
             Application.RaiseLog(text, exception.StackTrace ?? "", LogType.Exception);
         }
 
@@ -56,8 +58,35 @@ namespace UnityEngine
             if (error) Host.Errors.Add(text);
             else if (!logger.logEnabled) return;
             string tag = error ? "[error] " : type == LogType.Warning ? "[warning] " : "[log] ";
-            Host.Out.WriteLine(tag + text);
+            Print(tag + text);
             Application.RaiseLog(text, "", type);
+        }
+
+        // A line to Host.Out and, as Unity's player does, to Player.log in Application.persistentDataPath.
+        static void Print(string line)
+        {
+            Host.Out.WriteLine(line);
+            try
+            {
+                if (logFile == null)
+                {
+                    logFile = new StreamWriter(Path.Combine(Application.persistentDataPath, "Player.log"), !truncateLog) { AutoFlush = true };
+                    truncateLog = false;
+                }
+                logFile.WriteLine(line);
+            }
+            catch (IOException) { }
+        }
+
+        static StreamWriter logFile;
+        static bool truncateLog = true;
+
+        // The next line starts a new Player.log (a new run: Host.Reset, or another data folder).
+        internal static void StartLogFile()
+        {
+            logFile?.Dispose();
+            logFile = null;
+            truncateLog = true;
         }
 
         static string FirstFrames(string stack, int count)

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -24,7 +25,7 @@ namespace UnityEngine
         public static string PersistentDataPath
         {
             get { return Application.persistentDataPath; }
-            set { Application.SetPersistentDataPath(value); PlayerPrefs.Reload(); }
+            set { Application.SetPersistentDataPath(value); PlayerPrefs.Reload(); Debug.StartLogFile(); }
         }
 
         public static bool QuitRequested { get { return Application.quitRequested; } }
@@ -55,6 +56,7 @@ namespace UnityEngine
             Application.ClearEvents();
             Application.quitRequested = false;
             Debug.unityLogger.logEnabled = true;
+            Debug.StartLogFile();
             UnityEngine.Networking.ServiceStandIns.Reset();   // store, Steam, analytics... start unpaid and clean
             Errors.Clear();
         }
@@ -128,6 +130,8 @@ namespace UnityEngine
 
         // Pointer events to the active object named so (or the nearest parent with a handler, as Unity's
         // event system does). The handlers run as within a frame: a scene load they ask for happens after them.
+        // NAME may be a path "A/B", "NAME#N" for the N-th such object (1-based, hierarchy order), optionally
+        // followed by "/child/path"; when no object is named so, an object whose text is NAME is taken.
         public static bool Click(string name) { return Pointer(name, ExecuteEvents.pointerClickHandler) == PointerResult.Done; }
         public static bool Down(string name) { return Pointer(name, ExecuteEvents.pointerDownHandler) == PointerResult.Done; }
         public static bool Up(string name) { return Pointer(name, ExecuteEvents.pointerUpHandler) == PointerResult.Done; }
@@ -136,7 +140,7 @@ namespace UnityEngine
 
         static PointerResult Pointer<T>(string name, ExecuteEvents.EventFunction<T> handler) where T : IEventSystemHandler
         {
-            GameObject go = GameObject.Find(name);
+            GameObject go = FindTarget(name);
             if (go == null) return PointerResult.NoObject;
             var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
             GameObject handled;
@@ -145,6 +149,40 @@ namespace UnityEngine
             finally { Engine.inFrame = false; }
             Engine.RunPendingLoads();
             return (object)handled != null ? PointerResult.Done : PointerResult.NoHandler;   // even if the click destroyed it
+        }
+
+        static readonly Regex numbered = new Regex(@"^(.+?)#(\d+)(?:/(.+))?$");
+
+        // The active object a command names (see Click).
+        static GameObject FindTarget(string spec)
+        {
+            string name = spec, rest = null;
+            int index = 1;
+            Match m = numbered.Match(spec);
+            if (m.Success)
+            {
+                name = m.Groups[1].Value;
+                index = int.Parse(m.Groups[2].Value);
+                rest = m.Groups[3].Success ? m.Groups[3].Value : null;
+            }
+            List<GameObject> active = Engine.ActiveObjectsInHierarchyOrder().ToList();
+            List<GameObject> found = active.Where(go => Matches(go, name)).ToList();
+            if (found.Count == 0) found = active.Where(go => TextOf(go) == name).ToList();
+            if (index < 1 || index > found.Count) return null;
+            GameObject target = found[index - 1];
+            if (rest == null) return target;
+            Transform child = target.transform.Find(rest);
+            return child != null && child.gameObject.activeInHierarchy ? child.gameObject : null;
+        }
+
+        // Named so, or at the end of the path "A/B/C" (names of it and its parents).
+        static bool Matches(GameObject go, string path)
+        {
+            string[] parts = path.Split('/');
+            Transform t = go.transform;
+            for (int i = parts.Length - 1; i >= 0; i--, t = t.parent)
+                if (t == null || t.name != parts[i]) return false;
+            return true;
         }
 
         // ---- the command loop ----
@@ -202,7 +240,7 @@ namespace UnityEngine
                     else Out.WriteLine("usage: wait SECONDS");
                     break;
                 case "text":
-                    GameObject named = GameObject.Find(arg);
+                    GameObject named = FindTarget(arg);
                     if (named == null) Out.WriteLine("no active object named " + arg);
                     else
                     {
@@ -274,6 +312,10 @@ namespace UnityEngine
             if (!go.activeSelf) return;
             string text = TextOf(go);
             Out.WriteLine(new string(' ', depth * 2) + go.name + (text != null ? ": \"" + text.Replace("\n", "\\n") + "\"" : ""));
+            foreach (AudioSource source in go.GetComponents<AudioSource>())
+                if (source.isPlaying && source.clip != null)
+                    Out.WriteLine(new string(' ', depth * 2 + 2) + "[sound] " + (Resources.PathOf(source.clip) ?? source.clip.name)
+                                  + " (" + (source.loop ? "loop, " : "") + "volume " + source.volume.ToString(System.Globalization.CultureInfo.InvariantCulture) + ")");
             foreach (Transform child in go.transform.children.ToArray()) PrintTree(child.gameObject, depth + 1);
         }
 

@@ -206,6 +206,29 @@ namespace UnityEngine
             return t.IsSerializable;
         }
 
+        // As Unity's serializer does for a new script or data object: a serialized field of a game type left
+        // null gets an empty list, an empty array or a new instance of its [Serializable] class.
+        internal static void FillEmpty(object target, int depth = 0)
+        {
+            if (depth > 7) return;
+            foreach (FieldInfo f in SerializedFields(target.GetType()))
+            {
+                if (f.DeclaringType.Assembly == engineAssembly || f.GetValue(target) != null) continue;
+                Type t = f.FieldType;
+                object value = null;
+                if (t.IsArray) value = Array.CreateInstance(t.GetElementType(), 0);
+                else if (IsList(t)) value = Activator.CreateInstance(t);
+                else if (!t.IsValueType && t != typeof(string) && !typeof(Object).IsAssignableFrom(t) && IsSerializableClassOrStruct(t)
+                         && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                {
+                    value = Activator.CreateInstance(t, true);
+                    FillEmpty(value, depth + 1);
+                }
+                else if (t == typeof(string)) value = "";
+                if (value != null) f.SetValue(target, value);
+            }
+        }
+
         // "<Name>k__BackingField" (an auto-property with [field: SerializeField]) is "Name".
         internal static string CleanName(string fieldName)
         {
@@ -295,10 +318,14 @@ namespace UnityEngine
             return copy;
         }
 
+        // A null in the original leaves the copy's own value (its constructor's, or the serializer's empty one).
         static void CopyFields(object from, object to, Dictionary<Object, Object> map, int depth)
         {
             foreach (FieldInfo f in SerializedFieldRules.SerializedFields(from.GetType()))
-                f.SetValue(to, CopyValue(f.GetValue(from), map, depth));
+            {
+                object value = f.GetValue(from);
+                if (value != null) f.SetValue(to, CopyValue(value, map, depth));
+            }
         }
 
         static object CopyValue(object value, Dictionary<Object, Object> map, int depth)
@@ -333,6 +360,7 @@ namespace UnityEngine
                 object copy = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
                     ? Activator.CreateInstance(t, true)
                     : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+                SerializedFieldRules.FillEmpty(copy);
                 CopyFields(value, copy, map, depth + 1);
                 return copy;
             }

@@ -40,6 +40,7 @@ namespace UnityEngine
             try { c = (Component)Activator.CreateInstance(type, true); }
             finally { constructingFor = saved; }
             c.owner = go;
+            SerializedFieldRules.FillEmpty(c);
             go.components.Add(c);
             Components.Add(c);
             return c;

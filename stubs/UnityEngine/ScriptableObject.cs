@@ -19,6 +19,7 @@ namespace UnityEngine
         internal static ScriptableObject CreateUnawakened(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            SerializedFieldRules.FillEmpty(so);
             so.name = "";
             return so;
         }
