@@ -1,9 +1,14 @@
 // Stand-in for UnityEngine's Animator, AnimatorStateInfo and the legacy Animation component. There is no animation
-// data here (no controller, clips, transitions or animation events): the Animator keeps its parameters and its
-// current state, whose time runs with scaled time times speed while the animator is enabled; every state is a
-// placeholder 1 second long.
+// data here (no controller, clips or transitions): the Animator keeps its parameters and its current state, whose
+// time runs with scaled time times speed while the animator is enabled; every state is a placeholder 1 second long.
+// Animation events are the one piece of clip data the games need (their gameplay steps run only from them): a scene
+// builder gives an animator its events with AddEvent (host-facing, not Unity API). A state that carries events is
+// entered when the code plays it: Play(name), SetTrigger(name), SetBool(name, true) (SetBool(name, false) goes back
+// to "Entry"), and "Entry" whenever the animator is enabled. The event's method is then sent to the scripts of the
+// animator's object once the state's time reaches the event's time, and again every `repeat` seconds if given.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -47,6 +52,28 @@ namespace UnityEngine
         [NonSerialized] private float stateSeconds;       // time in the current state, already multiplied by speed
         [NonSerialized] private float accountedUntil = -1; // Time.time up to which stateSeconds is counted; -1 before the state starts
         private float animatorSpeed = 1f;
+        private AnimationEventEntry[] events;                // clip data: copied by Instantiate
+        [NonSerialized] private float firedUpTo;             // state time up to which events were sent
+
+        [Serializable]
+        internal struct AnimationEventEntry
+        {
+            public string state;
+            public float time;
+            public string method;
+            public float repeat;
+        }
+
+        /// <summary>
+        /// Host-facing (the clip data of a scene): when `state` plays, `method` is sent to this object's scripts at
+        /// `time` seconds of state time, and every `repeat` seconds after that while the state lasts (repeat > 0).
+        /// </summary>
+        public Animator AddEvent(string state, float time, string method, float repeat = 0f)
+        {
+            var entry = new AnimationEventEntry { state = state, time = time, method = method, repeat = repeat };
+            events = events == null ? new[] { entry } : events.Concat(new[] { entry }).ToArray();
+            return this;
+        }
 
         public float speed
         {
@@ -58,7 +85,14 @@ namespace UnityEngine
             }
         }
 
-        public void SetBool(string name, bool value) { bools[name] = value; }
+        public void SetBool(string name, bool value)
+        {
+            bool was = GetBool(name);
+            bools[name] = value;
+            if (!HasEvents(name)) return;
+            if (value && !was) Enter(name);
+            else if (!value && stateName == name) Enter(EntryState);
+        }
 
         public bool GetBool(string name)
         {
@@ -67,7 +101,11 @@ namespace UnityEngine
         }
 
         /// <summary>Set until reset: there are no transitions here to consume it.</summary>
-        public void SetTrigger(string name) { triggers[name] = true; }
+        public void SetTrigger(string name)
+        {
+            triggers[name] = true;
+            if (HasEvents(name)) Enter(name);
+        }
 
         public void ResetTrigger(string name) { triggers[name] = false; }
 
@@ -88,6 +126,7 @@ namespace UnityEngine
             {
                 stateSeconds = normalizedTime * StateLength;
             }
+            firedUpTo = stateSeconds - 1e-4f;
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
@@ -110,6 +149,49 @@ namespace UnityEngine
         private void OnEnable()
         {
             accountedUntil = Time.time;
+            if (events != null) Enter(EntryState);
+        }
+
+        internal const string EntryState = "Entry";
+
+        private bool HasEvents(string state)
+        {
+            return events != null && events.Any(e => e.state == state);
+        }
+
+        private void Enter(string state)
+        {
+            Play(state, 0, 0f);
+        }
+
+        // Sends the events of the current state whose time has come (enabled animators only get Update).
+        private void Update()
+        {
+            if (events == null) return;
+            Sample();
+            float from = firedUpTo, to = stateSeconds;
+            if (to <= from) return;
+            firedUpTo = to;
+            string state = stateName;
+            var due = new List<(float at, string method)>();
+            foreach (AnimationEventEntry e in events)
+            {
+                if (e.state != state) continue;
+                for (float at = e.time; at <= to; at += e.repeat)
+                {
+                    if (at > from) due.Add((at, e.method));
+                    if (e.repeat <= 0f) break;
+                }
+            }
+            foreach (var (at, method) in due.OrderBy(d => d.at))
+            {
+                if (this == null || !gameObject.activeInHierarchy || stateName != state) return;
+                bool received = false;
+                foreach (Component c in gameObject.GetComponents<Component>())
+                    if (c != null && Messages.Call(c, method)) received = true;
+                if (!received)
+                    Debug.LogError("'" + gameObject.name + "' AnimationEvent '" + method + "' on animation '" + state + "' has no receiver!");
+            }
         }
 
         private void OnDisable()
