@@ -1,0 +1,66 @@
+// Parts both scenes hold: the camera, the event system, the canvas, the error report prompt, and the
+// objects that outlive their scene (settings managers, dialog creator, exception manager).
+using System.Reflection;
+using _Project.Scripts.Persistence;
+using _Project.Scripts.UIScripts.HUD;
+using _Project.Scripts.Utils;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace IdleGame.Example
+{
+    internal static class Common
+    {
+        public static Camera Camera()
+        {
+            var go = Kit.Node("Main Camera", (Transform)null, false);
+            go.tag = "MainCamera";
+            go.transform.position = new Vector3(0, 0, -10);
+            var camera = go.AddComponent<Camera>();
+            camera.orthographicSize = 5f;
+            return camera;
+        }
+
+        public static void EventSystem() => Kit.Node("EventSystem", (Transform)null, false).AddComponent<EventSystem>();
+
+        public static Transform Canvas()
+        {
+            var go = Kit.Node("Canvas");
+            go.AddComponent<Canvas>();
+            return go.transform;
+        }
+
+        /// <summary>The objects the welcome scene starts that keep living (each moves itself to DontDestroyOnLoad).</summary>
+        public static void Persistent()
+        {
+            Kit.Node("GraphicsSettingsManager", (Transform)null, false).Add<GraphicsSettingsManager>();
+            Kit.Node("SoundEffectsSettingsManager", (Transform)null, false).Add<SoundEffectsSettingsManager>();
+            Kit.Node("ConfirmationDialogCreator", (Transform)null, false).Add<ConfirmationDialogCreator>()
+                .confirmationDialogPrefab = Prefabs.ConfirmationDialog;
+            Kit.Node("ExceptionManager", (Transform)null, false).Add<ExceptionManager>();
+        }
+
+        /// <summary>The "encountered an issue" prompt (it hides itself until an error is logged).</summary>
+        public static EncounteredIssueScript EncounteredIssue(Transform canvas)
+        {
+            var go = Kit.Node("EncounteredIssue", canvas);
+            var issue = go.Add<EncounteredIssueScript>();
+            Kit.Text(go, "Text", "Oops! The game encountered an issue. Would you like to send the log to the developer?");
+            issue.Set("playerLogsHttpSettings", Data.Http("PlayerLogsSettings"))
+                .Set("sendButton", Kit.Button(go, "SendLogsButton", "Send", issue.OnSendPlayerLogsClicked));
+            Kit.Button(go, "CloseIssueButton", "Close", issue.OnCloseButtonClicked);
+            return issue;
+        }
+
+        /// <summary>
+        /// The inspector's call of a method by name, also a non-public one (as a persistent call that names it).
+        /// </summary>
+        public static UnityAction Call(Component target, string method)
+        {
+            var info = target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic,
+                null, System.Type.EmptyTypes, null);
+            return (UnityAction)info.CreateDelegate(typeof(UnityAction), target);
+        }
+    }
+}

@@ -1,0 +1,185 @@
+// The example's part of Unity's editor work: making objects, prefabs and components as a scene file
+// would hold them (serialized lists and classes never null, buttons wired in the inspector).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using TMPro;
+using UnityEditor.Events;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+namespace IdleGame.Example
+{
+    internal static class Kit
+    {
+        static bool IsPrefabPart(Transform t) => t != null && !t.gameObject.scene.IsValid();
+
+        /// <summary>An object under parent (part of the prefab when parent belongs to one); UI objects get a RectTransform.</summary>
+        public static GameObject Node(string name, Transform parent = null, bool ui = true)
+        {
+            GameObject go;
+            if (IsPrefabPart(parent))
+            {
+                go = Host.Prefab(name, parent);
+            }
+            else
+            {
+                go = new GameObject(name);
+                if (parent != null) go.transform.SetParent(parent, false);
+            }
+            if (ui && !(go.transform is RectTransform)) go.AddComponent<RectTransform>();
+            return go;
+        }
+
+        public static GameObject Node(string name, GameObject parent, bool ui = true) => Node(name, parent.transform, ui);
+
+        /// <summary>A prefab asset (outside every scene), registered under path when one is given.</summary>
+        public static GameObject Prefab(string name, string path = null, bool ui = true)
+        {
+            var go = Host.Prefab(name);
+            if (ui) go.AddComponent<RectTransform>();
+            if (path != null) Host.RegisterPrefab(path, go);
+            return go;
+        }
+
+        /// <summary>AddComponent as a scene file holds it: serialized lists, arrays, strings and classes are never null.</summary>
+        public static T Add<T>(this GameObject go) where T : Component
+        {
+            var c = go.AddComponent<T>();
+            if (c != null && c.GetType().Assembly != typeof(Component).Assembly) Fill(c);
+            return c;
+        }
+
+        static void Fill(object target, int depth = 0)
+        {
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+            for (var t = target.GetType(); t != null && t.Assembly != typeof(Component).Assembly; t = t.BaseType)
+                foreach (var f in t.GetFields(flags))
+                {
+                    if (f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute))) continue;
+                    if (!f.IsPublic && !f.IsDefined(typeof(SerializeField))) continue;
+                    if (f.GetValue(target) != null) continue;
+                    var ft = f.FieldType;
+                    if (ft == typeof(string)) f.SetValue(target, "");
+                    else if (ft.IsArray) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(ft));
+                    else if (depth < 3 && ft.IsClass && !ft.IsAbstract && ft.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(ft)
+                             && !typeof(Delegate).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
+                    {
+                        var value = Activator.CreateInstance(ft);
+                        Fill(value, depth + 1);
+                        f.SetValue(target, value);
+                    }
+                }
+        }
+
+        static readonly Assembly Game = typeof(_Project.Scripts.WorldInfo).Assembly;
+
+        /// <summary>AddComponent of a game script by class name (for the game's internal classes).</summary>
+        public static Component Add(this GameObject go, string className)
+        {
+            Type type = null;
+            foreach (var t in Game.GetTypes())
+                if (t.Name == className) { type = t; break; }
+            if (type == null) throw new ArgumentException("no game class " + className);
+            var c = go.AddComponent(type);
+            Fill(c);
+            return c;
+        }
+
+        /// <summary>A public or private method of a component, as an inspector call.</summary>
+        public static UnityAction Call(Component target, string method) => Common.Call(target, method);
+
+        public static TextMeshProUGUI Text(Transform parent, string name, string text = "")
+        {
+            var t = Node(name, parent).Add<TextMeshProUGUI>();
+            t.text = text;
+            return t;
+        }
+
+        public static TextMeshProUGUI Text(GameObject parent, string name, string text = "") => Text(parent.transform, name, text);
+
+        public static Image Image(Transform parent, string name, string sprite = null)
+        {
+            var image = Node(name, parent).Add<Image>();
+            if (sprite != null) image.sprite = Resources.Load<Sprite>(sprite);
+            return image;
+        }
+
+        /// <summary>A button with a label text child; call is wired as in the inspector (kept by clones, retargeted).</summary>
+        public static Button Button(Transform parent, string name, string label = null, UnityAction call = null)
+        {
+            var go = Node(name, parent);
+            go.Add<Image>();
+            var button = go.Add<Button>();
+            if (label != null) Text(go.transform, "Text", label);
+            if (call != null) UnityEventTools.AddPersistentListener(button.onClick, call);
+            return button;
+        }
+
+        public static Button Button(GameObject parent, string name, string label = null, UnityAction call = null) =>
+            Button(parent.transform, name, label, call);
+
+        public static void OnClick(this Button button, UnityAction call) => UnityEventTools.AddPersistentListener(button.onClick, call);
+
+        /// <summary>A persistent listener that passes a fixed argument (the inspector's object or bool parameter).</summary>
+        public static void OnClick<T>(this Button button, UnityAction<T> call, T argument) =>
+            PersistentWithArgument(button.onClick, call, argument);
+
+        static void PersistentWithArgument<T>(UnityEventBase unityEvent, UnityAction<T> call, T argument)
+        {
+            var tools = typeof(UnityEventTools);
+            var name = typeof(UnityEngine.Object).IsAssignableFrom(typeof(T)) ? "AddObjectPersistentListener"
+                : typeof(T) == typeof(bool) ? "AddBoolPersistentListener" : null;
+            var method = name == null ? null : tools.GetMethod(name);
+            if (method != null)
+            {
+                if (method.IsGenericMethodDefinition) method = method.MakeGenericMethod(typeof(T));
+                method.Invoke(null, new object[] { unityEvent, call, argument });
+                return;
+            }
+            // Until the stand-in has the inspector's argument listeners: a code listener (not copied by Instantiate).
+            ((UnityEvent)unityEvent).AddListener(() => call(argument));
+        }
+
+        public static Toggle Toggle(Transform parent, string name, bool isOn, UnityAction<bool> call = null)
+        {
+            var go = Node(name, parent);
+            go.Add<Image>();
+            var toggle = go.Add<Toggle>();
+            toggle.SetIsOnWithoutNotify(isOn);
+            if (call != null) UnityEventTools.AddPersistentListener(toggle.onValueChanged, call);
+            return toggle;
+        }
+
+        public static Slider Slider(Transform parent, string name, UnityAction<float> call = null)
+        {
+            var slider = Node(name, parent).Add<Slider>();
+            if (call != null) UnityEventTools.AddPersistentListener(slider.onValueChanged, call);
+            return slider;
+        }
+
+        public static T Load<T>(string path) where T : UnityEngine.Object
+        {
+            var asset = Resources.Load<T>(path);
+            if (asset == null) throw new InvalidOperationException("missing data asset Resources/" + path);
+            return asset;
+        }
+
+        public static AudioSource Audio(GameObject go, string clip)
+        {
+            var source = go.AddComponent<AudioSource>();
+            source.clip = Resources.Load<AudioClip>("Audio/" + clip);
+            return source;
+        }
+
+        public static IList ListOf(Type elementType, IEnumerable items)
+        {
+            var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(elementType));
+            foreach (var item in items) list.Add(item);
+            return list;
+        }
+    }
+}
