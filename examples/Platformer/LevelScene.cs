@@ -101,7 +101,10 @@ namespace PlatformerExample
         {
             var player = new GameObject("Player") { tag = "Player", layer = LayerMask.NameToLayer("Player") };
             player.transform.position = new Vector3(0f, 0f, 0f);
-            player.AddComponent<Rigidbody2D>();
+            // Inspector values not known: chosen so that a jump (a force of 1700 for one step) rises about 3 units.
+            var body = player.AddComponent<Rigidbody2D>();
+            body.mass = 2.5f;
+            body.gravityScale = 3f;
             player.AddComponent<SpriteRenderer>().sprite = Sprite("player_idle");
             player.AddComponent<Animator>();
             var script = player.AddComponent<Player>();

@@ -160,6 +160,18 @@ namespace Tests.Platformer
             Host.Run(0.5f);
             Assert.True(walked > x + 1f);
             Assert.Equal(walked, Find("Player").transform.position.x, 2);   // stopped on release
+            Assert.Equal(0f, Find("Player").transform.position.y, 1);         // on the floor
+
+            Assert.True(Host.Down("Jump Button"));
+            Host.Run(0.3f);
+            Assert.True(Find("Player").transform.position.y > 1.5f);
+            Host.Run(2f);
+            Assert.Equal(0f, Find("Player").transform.position.y, 1);         // landed
+
+            Assert.True(Host.Down("Fire Button"));
+            Host.Run(0.1f);
+            Assert.True(Host.Up("Fire Button"));
+            Assert.NotNull(Find("Laser Beam(Clone)"));
             Assert.Empty(Host.Errors);
         }
 
