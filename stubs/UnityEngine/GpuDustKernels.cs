@@ -78,8 +78,8 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Moves each live particle; enabled attract points pull it, and one reaching a point's position is
-        /// vacuumed: freed and counted in particles_vacuumed[its type]. A particle leaving the map is vacuumed
+        /// Moves each live particle; enabled attract points pull it, and one reaching a point (within half its
+        /// attraction axis of its position) is vacuumed: freed and counted in particles_vacuumed[its type]. A particle leaving the map is vacuumed
         /// too when gutter is set, otherwise it stops at the map's edge.
         /// </summary>
         private static void Update(ComputeShader cs, int threads)
@@ -114,10 +114,11 @@ namespace UnityEngine
                 p.x += p.vx * dt;
                 p.y += p.vy * dt;
 
+                // Reached: this step passed within the nozzle's half width (half the attraction axis) of the point.
                 bool reached = false;
                 for (int i = 0; i < numPoints && !reached; i++)
-                    reached = points[i].enabled == 1 &&
-                              DistanceToSegment(points[i].x, points[i].y, fromX, fromY, p.x, p.y) <= p.size;
+                    reached = points[i].enabled == 1 && DistanceToSegment(points[i].x, points[i].y, fromX, fromY, p.x, p.y)
+                        <= p.size + points[i].axisLength / 2;
                 bool offMap = !(MathF.Abs(p.x) < halfWidth && MathF.Abs(p.y) < halfHeight);
 
                 if (reached || offMap && gutter)

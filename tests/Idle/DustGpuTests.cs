@@ -15,7 +15,6 @@ using _Project.Scripts.ScriptableObjects.Vacuums;
 using _Project.Scripts.Shops.Manager;
 using _Project.Scripts.Shops.Manager.IGP;
 using _Project.Scripts.Statistics;
-using _Project.Scripts.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -58,14 +57,13 @@ namespace Tests.Idle
             var dustManager = game.AddComponent<DustManager>().Set("DustTypes", new List<DustSO> { dust });
             var worldInfo = game.AddComponent<WorldInfo>().Set("worldDimension", map);
             game.AddComponent<LocationManager>();
-            var settings = game.AddComponent<GameplaySettingsManager>()
-                .Set("overrideDefaultState", new List<IdObject<SettingId, bool>>());
+            var settings = game.AddComponent<GameplaySettingsManager>();
             // Kept inactive (its Awake wants the currency and mouse-follow pieces): the spawner only reads its
             // dust statistics, empty here, so this is not a new game's first batch.
             var statistics = new GameObject("Statistics");
             statistics.SetActive(false);
-            var stack = ScriptableObject.CreateInstance<SpriteStackSO>(); stack.sprites = new _Project.Scripts.UIScripts.SpriteUtil.SpriteWrapper[0]; // TEMP
-            var shops = Lists(game.AddComponent<ShopManager>()).Set("dustManager", dustManager).Set("spriteStackSO", stack);
+            var shops = game.AddComponent<ShopManager>().Set("dustManager", dustManager)
+                .Set("spriteStackSO", ScriptableObject.CreateInstance<SpriteStackSO>());
             var igp = game.AddComponent<IGPShopManager>().Set("HasExpertPack", expertPack);
             var gameStats = game.AddComponent<GameStats>().Set("shopManager", shops).Set("dustManager", dustManager)
                 .Set("igpShopController", igp);
@@ -94,14 +92,6 @@ namespace Tests.Idle
             player.transform.position = playerPosition;
             gameStats.UpdateGameStats();
             return (dust, player, spawner);
-        }
-
-        static T Lists<T>(T o) // TEMP until core fills serialized lists
-        {
-            foreach (var f in typeof(T).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
-                if (f.GetValue(o) == null && f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>))
-                    f.SetValue(o, Activator.CreateInstance(f.FieldType));
-            return o;
         }
 
         [Fact]
