@@ -38,7 +38,7 @@ namespace PlatformerExample
             GameObject score = Ui("Score Panel", status, typeof(Image));
             Label("Score Value", score, "0");
 
-            Button pause = Button("Pause Button", hud, null, game.OnPauseTapped, game.PauseGame);
+            Button pause = Button("Pause Button", status, null, game.OnPauseTapped, game.PauseGame);   // in the top bar
             GameObject pausePanel = Ui("Pause Panel", hud, typeof(Image));
             pausePanel.SetActive(false);
             Button quit = Button("Quit Button", hud, "QUIT", transition.PlayMenuButtonClickSound, game.ShowQuiltLevelDialog);
