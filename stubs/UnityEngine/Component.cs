@@ -13,6 +13,8 @@ namespace UnityEngine
         internal bool awoken;        // Awake has run
         internal bool enableDone;    // OnEnable has run and OnDisable has not run since
         internal bool started;       // Start has run (or is running)
+        internal bool waitingStart;  // queued for Start at the next frame
+        internal Messages.Table messages;   // its per-frame messages
 
         public Component()
         {

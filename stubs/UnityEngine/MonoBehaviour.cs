@@ -207,9 +207,9 @@ namespace UnityEngine
         {
             foreach (Coroutine c in running.ToArray())
             {
-                if (c.done) continue;
+                if (c.done || !Ready(c, phase)) continue;
                 if (!Object.IsAlive(c.owner) || !c.owner.gameObject.activeInHierarchy) { Finish(c); continue; }
-                if (Ready(c, phase)) Advance(c);
+                Advance(c);
             }
         }
 
@@ -342,7 +342,29 @@ namespace UnityEngine
             return found;
         }
 
-        internal static bool Has(Component c, string name) { return Find(c.GetType(), name, 0) != null; }
+        // The per-frame messages of a type, looked up once.
+        internal sealed class Table
+        {
+            internal MethodInfo Start, FixedUpdate, Update, LateUpdate;
+        }
+
+        static readonly Dictionary<Type, Table> tables = new Dictionary<Type, Table>();
+
+        internal static Table For(Type type)
+        {
+            if (!tables.TryGetValue(type, out Table t))
+            {
+                t = new Table
+                {
+                    Start = Find(type, "Start", 0),
+                    FixedUpdate = Find(type, "FixedUpdate", 0),
+                    Update = Find(type, "Update", 0),
+                    LateUpdate = Find(type, "LateUpdate", 0),
+                };
+                tables[type] = t;
+            }
+            return t;
+        }
 
         // Calls the message if the component has it; exceptions are logged, as Unity does.
         // A message returning IEnumerator (e.g. IEnumerator Start) runs as a coroutine.
@@ -350,6 +372,12 @@ namespace UnityEngine
         {
             MethodInfo m = Find(c.GetType(), name, args.Length);
             if (m == null) return false;
+            Invoke(c, m, name, args);
+            return true;
+        }
+
+        internal static void Invoke(Component c, MethodInfo m, string name, object[] args)
+        {
             try
             {
                 object result = m.Invoke(c, BindingFlags.DoNotWrapExceptions, null,
@@ -361,7 +389,6 @@ namespace UnityEngine
             {
                 Debug.LogException(e, c);
             }
-            return true;
         }
     }
 }

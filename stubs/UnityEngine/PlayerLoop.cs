@@ -12,6 +12,7 @@ namespace UnityEngine
     {
         internal static readonly List<Object> AllObjects = new List<Object>();
         internal static readonly List<Component> Components = new List<Component>();
+        static readonly List<Component> toStart = new List<Component>();   // awoken, Start not run yet
 
         internal static GameObject constructingFor;   // the GameObject a component being constructed belongs to
         internal static bool makingAsset;             // new GameObjects become prefab assets (Host.Prefab)
@@ -40,6 +41,7 @@ namespace UnityEngine
             try { c = (Component)Activator.CreateInstance(type, true); }
             finally { constructingFor = saved; }
             c.owner = go;
+            c.messages = Messages.For(type);
             SerializedFieldRules.FillEmpty(c);
             go.components.Add(c);
             Components.Add(c);
@@ -119,6 +121,11 @@ namespace UnityEngine
                 c.awoken = true;
                 Messages.Call(c, "Awake");
                 if (c.destroyed || !c.gameObject.activeInHierarchy) return;
+            }
+            if (!c.started && !c.waitingStart)
+            {
+                c.waitingStart = true;
+                toStart.Add(c);
             }
             if (c.IsEnabledForMessages && !c.enableDone)
             {
@@ -289,15 +296,15 @@ namespace UnityEngine
                 {
                     Time.fixedAccumulator -= Time.fixedDeltaTime;
                     Time.inFixedStep = true;
-                    CallAll("FixedUpdate");
+                    CallAll(t => t.FixedUpdate, "FixedUpdate");
                     try { Physics2D.Simulate(Time.fixedDeltaTime); }
                     catch (Exception e) { Debug.LogException(e); }
                     Time.inFixedStep = false;
                 }
-                CallAll("Update");
+                CallAll(t => t.Update, "Update");
                 Coroutines.Resume(Coroutines.Phase.Update);
                 Invokes.Run();
-                CallAll("LateUpdate");
+                CallAll(t => t.LateUpdate, "LateUpdate");
                 Coroutines.Resume(Coroutines.Phase.EndOfFrame);
                 ProcessDestroys();
             }
@@ -319,31 +326,39 @@ namespace UnityEngine
             foreach (Action load in loads) load();
         }
 
-        // Start for every enabled component of an active object that has not started yet.
+        // Start for every enabled component of an active object that has not started yet
+        // (again for those its Starts created, within bounds).
         static void RunStarts()
         {
-            for (int pass = 0; pass < 10; pass++)
+            for (int pass = 0; pass < 10 && toStart.Count > 0; pass++)
             {
                 bool any = false;
-                foreach (Component c in Components.ToArray())
+                Component[] batch = toStart.ToArray();
+                toStart.Clear();
+                foreach (Component c in batch)
                 {
-                    if (c.started || !c.awoken || c.destroyed || !c.IsEnabledForMessages) continue;
-                    if (!c.gameObject.activeInHierarchy) continue;
+                    c.waitingStart = false;
+                    // disabled or inactive ones drop out; Wake queues them again when they come back
+                    if (c.destroyed || c.started || !c.IsEnabledForMessages || !c.gameObject.activeInHierarchy) continue;
                     c.started = true;
                     any = true;
-                    Messages.Call(c, "Start");
+                    if (c.messages.Start != null) Messages.Invoke(c, c.messages.Start, "Start", null);
                 }
                 if (!any) return;
             }
         }
 
-        static void CallAll(string message)
+        // Calls a per-frame message on every started, enabled component of an active object.
+        // Components added meanwhile are at the end of the list and have not started: they wait.
+        static void CallAll(Func<Messages.Table, System.Reflection.MethodInfo> message, string name)
         {
-            foreach (Component c in Components.ToArray())
+            for (int i = 0, n = Components.Count; i < n && i < Components.Count; i++)
             {
-                if (!c.started || c.destroyed || !c.IsEnabledForMessages) continue;
-                if (!Messages.Has(c, message) || !c.gameObject.activeInHierarchy) continue;
-                Messages.Call(c, message);
+                Component c = Components[i];
+                System.Reflection.MethodInfo m = message(c.messages);
+                if (m == null || !c.started || c.destroyed || !c.IsEnabledForMessages) continue;
+                if (!c.gameObject.activeInHierarchy) continue;
+                Messages.Invoke(c, m, name, null);
             }
         }
 
@@ -368,6 +383,7 @@ namespace UnityEngine
             foreach (Object o in AllObjects) o.destroyed = true;
             AllObjects.Clear();
             Components.Clear();
+            toStart.Clear();
             pendingDestroys.Clear();
             pendingLoads.Clear();
             Coroutines.Clear();
