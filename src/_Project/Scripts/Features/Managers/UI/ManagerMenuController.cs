@@ -181,8 +181,8 @@ namespace _Project.Scripts.Features.Managers.UI
 
         private void OnAssign(ManagerModel managerModel)
         {
-            // A manager not at Home is assigned somewhere, so clicking it unassigns it instead.
-            if (managerModel.LocationId != LocationId.Home)
+            // A manager with a location is assigned somewhere, so clicking it unassigns it instead.
+            if (managerModel.LocationId != LocationId.Undefined)
             {
                 OnUnAssign(managerModel);
                 return;
