@@ -10,6 +10,7 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 namespace UnityEngine
 {
@@ -302,21 +303,51 @@ namespace UnityEngine
             foreach (SceneData s in Scenes.LoadedWithDontDestroy())
             {
                 if (s.roots.Count == 0) continue;
-                Out.WriteLine("[" + (s == Scenes.DontDestroy ? "DontDestroyOnLoad" : "scene " + s.path) + "]");
-                foreach (Transform root in s.roots.ToArray()) PrintTree(root.gameObject, 1);
+                Out.WriteLine("[" + (s == Scenes.DontDestroy ? "DontDestroyOnLoad" : "scene " + (s.path.Length > 0 ? s.path : "(untitled)")) + "]");
+                PrintObjects(s.roots.Select(t => t.gameObject).ToList(), 1);
             }
         }
 
-        static void PrintTree(GameObject go, int depth)
+        // Active objects, one a line; a run of same-named bare leaves (no text, children, state or sound)
+        // is printed once with its count, e.g. "Tile x29".
+        static void PrintObjects(List<GameObject> objects, int depth)
         {
-            if (!go.activeSelf) return;
-            string text = TextOf(go);
-            Out.WriteLine(new string(' ', depth * 2) + go.name + (text != null ? ": \"" + text.Replace("\n", "\\n") + "\"" : ""));
-            foreach (AudioSource source in go.GetComponents<AudioSource>())
-                if (source.isPlaying && source.clip != null)
+            var active = objects.Where(go => go.activeSelf).ToList();
+            for (int i = 0; i < active.Count; i++)
+            {
+                GameObject go = active[i];
+                string line = Describe(go);
+                List<AudioSource> sounds = go.GetComponents<AudioSource>().Where(a => a.isPlaying && a.clip != null).ToList();
+                List<GameObject> children = go.transform.children.Select(t => t.gameObject).Where(c => c.activeSelf).ToList();
+                int run = 1;
+                if (line == go.name && sounds.Count == 0 && children.Count == 0)
+                    while (i + run < active.Count && IsBareLeaf(active[i + run], go.name)) run++;
+                Out.WriteLine(new string(' ', depth * 2) + line + (run > 1 ? " x" + run : ""));
+                i += run - 1;
+                foreach (AudioSource source in sounds)
                     Out.WriteLine(new string(' ', depth * 2 + 2) + "[sound] " + (Resources.PathOf(source.clip) ?? source.clip.name)
                                   + " (" + (source.loop ? "loop, " : "") + "volume " + source.volume.ToString(System.Globalization.CultureInfo.InvariantCulture) + ")");
-            foreach (Transform child in go.transform.children.ToArray()) PrintTree(child.gameObject, depth + 1);
+                PrintObjects(children, depth + 1);
+            }
+        }
+
+        static bool IsBareLeaf(GameObject go, string name)
+        {
+            return go.name == name && Describe(go) == name && go.transform.children.All(c => !c.gameObject.activeSelf)
+                   && !go.GetComponents<AudioSource>().Any(a => a.isPlaying && a.clip != null);
+        }
+
+        // The object's name, its text, a toggle's state and a control that can't be used.
+        static string Describe(GameObject go)
+        {
+            string line = go.name;
+            string text = TextOf(go);
+            if (text != null) line += ": \"" + text.Replace("\n", "\\n") + "\"";
+            Toggle toggle = go.GetComponent<Toggle>();
+            if (toggle != null) line += toggle.isOn ? " (on)" : " (off)";
+            Selectable selectable = go.GetComponent<Selectable>();
+            if (selectable != null && !selectable.interactable) line += " (not interactable)";
+            return line;
         }
 
         // For the examples: loads the first scene, then runs the commands read from standard input.
