@@ -1,0 +1,445 @@
+// The level's gameplay objects (scene data in Unity, not here): each with the components, inspector fields, tags,
+// layers and child names its script looks up, and the animation events its clips carried (Animator.AddEvent).
+// Laid out along the floor (top at y = 0) from left to right, so a player walking right meets them in turn
+// (a jump is about 3 units high and 9 long at full speed):
+//   x = 4, 5, 6, 7   thunder items at body height (walk through them)
+//   x = 17           spikes (0.6 high: walking into them kills) with a thunder item above them at y = 4.5:
+//                    jumping from x 10..15 clears the spikes and takes the item
+//   x = 28           "Dead Hurt" pool (walking into it kills): jump from x 21..26
+//   x = 36 / 40      green key / green metal door (its "Panel" is the 2 units in front of it)
+//   x = 44 / 48      pink key / pink metal door
+//   x = 52 / 56      yellow key / yellow metal door
+//   x = 61           "Single Hurt" plate (one health)
+//   x = 66 / 70      power button (walk onto it) / electric door fed by the button's wire
+//   x = 76 / 77.6    TNT box / wooden box behind it (shoot the TNT; standing against it, the blast hurts)
+//   x = 85.5 / 87    wooden box hanging at y 6..7.5 from a rope at x = 87 (y 2.8..12) above a 2-high stone block
+//                    at x 86..87.5: walk into the block (you stand under the box), jump and fire to cut the rope
+//   x = 94           breakable wall (3 laser hits)
+//   x = 105          LollySmall on a shelf (x 104.4..107.6, top y = 3): it turns when shot (jump and fire) and
+//                    gets fed up when you come within 4 units below it, then turns into a LollyBig
+//   x = 130          Rover, facing left (5 laser hits)
+//   x = 145          turret, facing left: fires while on screen (3 laser hits)
+//   x = 160          "Level Finish" (LevelScene.cs)
+using UnityEngine;
+
+namespace PlatformerExample
+{
+    public static class LevelGameplay
+    {
+        static int colliders, explodable, mob, rope;
+
+        /// <summary>Creates the gameplay objects in the scene being built.</summary>
+        public static void Build()
+        {
+            colliders = LayerMask.NameToLayer("Colliders");
+            explodable = LayerMask.NameToLayer("Explodable");
+            mob = LayerMask.NameToLayer("Mob");
+            rope = LayerMask.NameToLayer("Rope");
+
+            GameObject explosion = ExplosionPrefab();
+
+            foreach (float x in new[] { 4f, 5f, 6f, 7f }) Thunder(new Vector2(x, 1f));
+            Thunder(new Vector2(17f, 4.5f));
+
+            GameObject spikes = Solid("Spikes", null, new Vector2(17f, 0.3f), new Vector2(1.5f, 0.6f), "spikes");
+            spikes.AddComponent<Spikes>();
+            Area("Acid Pool", new Vector2(28f, 0.2f), new Vector2(1.5f, 0.4f), "Dead Hurt");
+
+            (float key, float door, DoorKeyColor color)[] doors =
+            {
+                (36f, 40f, DoorKeyColor.GREEN), (44f, 48f, DoorKeyColor.PINK), (52f, 56f, DoorKeyColor.YELLOW)
+            };
+            foreach (var d in doors)
+            {
+                Key(d.color, new Vector2(d.key, 1.2f));
+                GameObject metalDoor = Door("Metal Door (" + d.color + ")", d.door);
+                metalDoor.AddComponent<MetalDoor>().color = d.color;
+                Sprite(Part("Key Sign", metalDoor, new Vector2(-0.8f, 3f), 0.4f), "door_key_sign");
+                Sprite(Part("Ok Sign", metalDoor, new Vector2(-0.8f, 3f), 0.4f), "door_ok_sign");
+                GameObject panel = Part("Panel", metalDoor, new Vector2(-1.5f, 1.5f), 1f);
+                Collider(panel, new Vector2(2f, 3f), true);
+                var check = panel.AddComponent<TriggerCheck>();
+                check.checkCollidersLayer = false;
+                check.checkPlayerLayer = true;
+            }
+
+            Area("Hot Plate", new Vector2(61f, 0.25f), new Vector2(1f, 0.5f), "Single Hurt");
+
+            GameObject button = Object("Power Button", null, new Vector2(66f, 0.15f), new Vector2(1f, 0.3f));
+            Sprite(button, "power_button_off");
+            Collider(button, Vector2.one, true);
+            button.AddComponent<ElectricSource>();
+            var power = button.AddComponent<TouchablePowerButton>();
+            power.statePowerOffSprite = Art("power_button_off");
+            power.statePowerOnSprite = Art("power_button_on");
+            GameObject wireObject = Part("Wire", button, new Vector2(2f, 10f), 1f);
+            Sprite(wireObject, "wire_off");
+            var wire = wireObject.AddComponent<Wire>();
+            wire.powerOffStateSprite = Art("wire_off");
+            wire.powerOnStateSprite = Art("wire_on");
+            Door("Electric Door", 70f).AddComponent<ElectricDoor>().wire = wire;
+
+            GameObject tnt = Crate("TNT Box", new Vector2(76f, 0.75f), "tnt_box");
+            tnt.tag = "TNT Box";
+            tnt.layer = explodable;
+            var dynamite = tnt.AddComponent<BreakableEntity>();
+            dynamite.explosion = explosion;
+            dynamite.explosionAffectsPlayer = true;
+            dynamite.explosionAffectsBoxes = true;
+            dynamite.dynamiteBox = true;
+            tnt.AddComponent<DynamiteBox>();
+            WoodenBox(new Vector2(77.6f, 0.75f));
+
+            GameObject hanging = WoodenBox(new Vector2(85.5f, 6.75f));
+            Solid("Stone Block", null, new Vector2(86.75f, 1f), new Vector2(1.5f, 2f), "stone_block");
+            Rope(new Vector2(87f, 12f), 9.2f).hangObject = hanging;
+
+            GameObject wall = Solid("Breakable Wall", null, new Vector2(94f, 3f), new Vector2(1f, 6f), "breakable_wall");
+            wall.layer = explodable;
+            var wallEntity = wall.AddComponent<BreakableEntity>();
+            wallEntity.health = 3;
+            wallEntity.explosion = explosion;
+            wallEntity.explosionAffectsBoxes = true;
+
+            Solid("Shelf", null, new Vector2(106f, 2.75f), new Vector2(3.2f, 0.5f), "shelf");
+            LollySmall(new Vector2(105f, 3f), LollyBigPrefab());
+            Rover(new Vector2(130f, 0f), explosion);
+            Turret(new Vector2(145f, 0.75f), explosion);
+        }
+
+        // ---- pickups and hazards ----
+
+        static void Thunder(Vector2 position)
+        {
+            GameObject item = Object("Thunder Item", null, position, Vector2.one);
+            Sprite(item, "thunder");
+            item.AddComponent<Animator>().AddEvent("collected", 0.5f, "DestroySelf");
+            var circle = item.AddComponent<CircleCollider2D>();
+            circle.radius = 0.4f;
+            circle.isTrigger = true;
+            item.AddComponent<ThunderItem>();
+        }
+
+        static void Key(DoorKeyColor color, Vector2 position)
+        {
+            GameObject key = Object("Door Key (" + color + ")", null, position, Vector2.one);
+            Collider(key, Vector2.one, true);
+            key.AddComponent<DoorKey>().keyColor = color;
+            Sprite(Part("Key", key, Vector2.zero, 1f), "door_key");
+            foreach (string glow in new[] { "Glow Top", "Glow Bottom", "Glow Left", "Glow Right" })
+                Sprite(Part(glow, key, Vector2.zero, 1f), "door_key_glow");
+        }
+
+        /// <summary>A trigger area with a tag the player reacts to.</summary>
+        static void Area(string name, Vector2 center, Vector2 size, string tag)
+        {
+            GameObject area = Object(name, null, center, size);
+            area.tag = tag;
+            Sprite(area, name.ToLowerInvariant().Replace(' ', '_'));
+            Collider(area, Vector2.one, true);
+        }
+
+        /// <summary>A door of two gates (3 units high each, on "Colliders", tagged "Door") at x on the floor.</summary>
+        static GameObject Door(string name, float x)
+        {
+            GameObject door = Object(name, null, new Vector2(x, 0f), Vector2.one);
+            foreach (var gate in new[] { ("Gate Bottom", 1.5f), ("Gate Top", 4.5f) })
+            {
+                GameObject g = Solid(gate.Item1, door, new Vector2(0f, gate.Item2), new Vector2(1f, 3f), "door_gate");
+                g.tag = "Door";
+            }
+            return door;
+        }
+
+        // ---- boxes ----
+
+        /// <summary>A 1.5-unit box with a dynamic body (sprite 1x1 scaled).</summary>
+        static GameObject Crate(string name, Vector2 center, string sprite)
+        {
+            GameObject box = Object(name, null, center, new Vector2(1.5f, 1.5f));
+            Sprite(box, sprite);
+            Collider(box, Vector2.one, false);
+            box.AddComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezeRotation;
+            return box;
+        }
+
+        static GameObject WoodenBox(Vector2 center)
+        {
+            GameObject box = Crate("Wooden Box", center, "wooden_box");
+            box.tag = "Box";
+            box.layer = colliders;
+            box.AddComponent<Box>();
+            GameObject parts = Part("Box Parts", box, Vector2.zero, 1f);
+            parts.AddComponent<BoxParts>();
+            parts.SetActive(false);
+            int n = 1;
+            foreach (var p in new[] { new Vector2(-0.25f, -0.25f), new Vector2(0.25f, -0.25f), new Vector2(-0.25f, 0.25f), new Vector2(0.25f, 0.25f) })
+                Sprite(Part("Part " + n++, parts, p, 0.5f), "wooden_box_part");
+            return box;
+        }
+
+        static GameObject ExplosionPrefab()
+        {
+            GameObject explosion = Host.Prefab("Explosion");
+            Sprite(explosion, "explosion");
+            explosion.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+            var blast = explosion.AddComponent<CircleCollider2D>();
+            blast.isTrigger = true;
+            blast.radius = 2f;
+            explosion.AddComponent<Explosion>();
+            return explosion;
+        }
+
+        // ---- rope ----
+
+        /// <summary>A vertical rope hanging `length` down from `top`: a top and a bottom half, each with its parts.</summary>
+        static Rope Rope(Vector2 top, float length)
+        {
+            GameObject root = Object("Rope", null, top, Vector2.one);
+            root.layer = rope;
+            float half = length / 2f;
+            GameObject upper = Part("Top", root, Vector2.zero, 1f);
+            Sprite(Part("Hang", upper, Vector2.zero, 1f), "rope_hang");
+            RopeSprite(Part("Rope", upper, new Vector2(0f, -half / 2f), 1f), half);
+            Sprite(Part("Cut", upper, new Vector2(0f, -half), 1f), "rope_cut").enabled = false;
+            GameObject lower = Part("Bottom", root, Vector2.zero, 1f);
+            Sprite(Part("Cut", lower, new Vector2(0f, -half), 1f), "rope_cut").enabled = false;
+            RopeSprite(Part("Rope", lower, new Vector2(0f, -half * 1.5f), 1f), half);
+            Sprite(Part("Hang", lower, new Vector2(0f, -length), 1f), "rope_hang");
+            Sprite(Part("Clip", lower, new Vector2(-0.8f, -5.25f), 1f), "rope_clip");
+            return root.AddComponent<Rope>();
+        }
+
+        static void RopeSprite(GameObject part, float length)
+        {
+            SpriteRenderer sprite = Sprite(part, "rope");
+            sprite.drawMode = SpriteDrawMode.Tiled;
+            sprite.size = new Vector2(0.1f, length);
+        }
+
+        // ---- enemies ----
+
+        static void LollySmall(Vector2 feet, GameObject lollyBig)
+        {
+            GameObject lolly = Object("Lolly Small", null, feet, Vector2.one);
+            lolly.layer = mob;
+            lolly.tag = "Mob";
+            Sized(lolly, "lolly_small", new Vector2(1.5f, 2.5f));
+            lolly.AddComponent<Animator>();
+            var body = Collider(lolly, new Vector2(1.5f, 2.5f), false);
+            body.offset = new Vector2(0f, 1.25f);
+            lolly.AddComponent<LollySmall>();
+            Sprite(Part(Objects.LollySmall.BalloonName, lolly, new Vector2(0f, 3.2f), 1f), "lolly_balloon");
+            Sprite(Part(Objects.LollySmall.GreenBulb, lolly, new Vector2(0f, 2f), 0.2f), "bulb_green");
+            Sprite(Part(Objects.LollySmall.RedBulb, lolly, new Vector2(0f, 2f), 0.2f), "bulb_red");
+            GameObject flash = Part(Objects.LollySmall.TransformFlash, lolly, new Vector2(0f, 1.25f), 1f);
+            Sprite(flash, "lolly_transform_flash");
+            flash.AddComponent<Animator>()
+                .AddEvent("Entry", 0f, "PlayTransformSound")
+                .AddEvent("Entry", 0.5f, "PlayBangSound")
+                .AddEvent("Entry", 0.5f, "HideParentRobot")
+                .AddEvent("Entry", 0.6f, "InstantiateChildRobot")
+                .AddEvent("Entry", 0.6f, "DestroyParentRobot");
+            var transformation = flash.AddComponent<LollyTransformation>();
+            transformation.parentRobotParts = new[] { lolly };
+            transformation.childRobot = lollyBig;
+            transformation.yOffset = -1.25f;
+            flash.SetActive(false);
+        }
+
+        static GameObject LollyBigPrefab()
+        {
+            GameObject lolly = Host.Prefab("Lolly Big");
+            lolly.layer = mob;
+            lolly.tag = "Mob";
+            Sized(lolly, "lolly_big", new Vector2(2f, 3f));
+            lolly.AddComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezeRotation;
+            Collider(lolly, new Vector2(2f, 3f), false).offset = new Vector2(0f, 1.5f);
+            lolly.AddComponent<MetalObject>();
+            var animator = lolly.AddComponent<Animator>();
+            foreach (var walk in new[] { ("walkingLeft", "StepLeft"), ("walkingRight", "StepRight") })
+                animator.AddEvent(walk.Item1, 0.15f, walk.Item2, 0.15f).AddEvent(walk.Item1, 0.15f, "PlayStepSound", 0.3f);
+            foreach (var attack in new[] { ("attackLeft", "PlayAttackSideSound"), ("attackRight", "PlayAttackSideSound"), ("attackCenter", "PlayAttackCenterSound") })
+                animator.AddEvent(attack.Item1, 0.3f, attack.Item2, 0.8f).AddEvent(attack.Item1, 0.4f, "DoSmallEarthquake", 0.8f);
+            lolly.AddComponent<LollyBig>();
+            Sprite(Part(Objects.LollyBig.GreenBulb, lolly, new Vector2(0f, 2.6f), 0.2f), "bulb_green");
+            Sprite(Part(Objects.LollyBig.RedBulb, lolly, new Vector2(0f, 2.6f), 0.2f), "bulb_red");
+            foreach (var side in new[] { ("Left", -1f), ("Right", 1f) })
+            {
+                Check(side.Item1 + "GroundCheck", lolly, new Vector2(side.Item2 * 1.2f, -0.1f), new Vector2(0.3f, 0.3f), true, false, false);
+                Check(side.Item1 + "WallCheck", lolly, new Vector2(side.Item2 * 1.2f, 1.5f), new Vector2(0.3f, 2.4f), true, true, true);
+                Check(side.Item1 + "PlayerCheck", lolly, new Vector2(side.Item2 * 2f, 1.5f), new Vector2(1.6f, 3f), false, false, true);
+            }
+            return lolly;
+        }
+
+        static void Rover(Vector2 feet, GameObject explosion)
+        {
+            GameObject root = Object("Rover", null, feet, new Vector2(-1f, 1f));   // facing left
+            Sprite(root, "rover_turn").enabled = false;
+            root.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+            root.AddComponent<RoverDestroyer>();
+            Check("Wall Check", root, new Vector2(1.3f, 1.5f), new Vector2(0.3f, 2f), true, true, false);
+            Check("Ground Check", root, new Vector2(1.3f, -0.1f), new Vector2(0.3f, 0.3f), true, false, false);
+
+            GameObject legs = Part(Objects.Rover.Legs, root, Vector2.zero, 1f);
+            legs.layer = mob;
+            legs.tag = "Mob";
+            Sized(legs, "rover_legs", new Vector2(2f, 3f));
+            Collider(legs, new Vector2(2f, 3f), false).offset = new Vector2(0f, 1.5f);
+            legs.AddComponent<Animator>()
+                .AddEvent(Objects.Rover.Animation.WalkState, 0.125f, "DoStep", 0.25f)
+                .AddEvent(Objects.Rover.Animation.WalkState, 0.125f, "PlayStepSoundLeft", 0.5f)
+                .AddEvent(Objects.Rover.Animation.WalkState, 0.375f, "PlayStepSoundRight", 0.5f)
+                .AddEvent(Objects.Rover.Animation.StompState, 0.4f, "DoSmallEarthquake")
+                .AddEvent(Objects.Rover.Animation.StompState, 0.45f, "FirePlasma");
+            var entity = legs.AddComponent<BreakableEntity>();
+            entity.health = 5;
+            entity.explosion = explosion;
+            legs.AddComponent<Rover>().plasma = PlasmaPrefab();
+
+            GameObject body = Part(Objects.Rover.Body, legs, new Vector2(0f, 2.2f), 1f);
+            Sprite(body, "rover_body");
+            Sprite(Part(Objects.Rover.LeftBulb, body, new Vector2(-0.3f, 0.3f), 0.2f), "rover_bulb");
+            Sprite(Part(Objects.Rover.RighBulb, body, new Vector2(0.3f, 0.3f), 0.2f), "rover_bulb");
+            GameObject hand = Part(Objects.Rover.HandRight, body, new Vector2(0.3f, 0f), 1f);
+            Sprite(hand, "rover_hand");
+            GameObject blaster = Part(Objects.Rover.Blaster, hand, new Vector2(0.6f, 0f), 1f);
+            Sprite(blaster, "rover_blaster");
+            Sprite(Part(Objects.Rover.Pump, blaster, new Vector2(0.2f, 0f), 1f), "rover_pump");
+
+            GameObject rayObject = Part(Objects.Rover.LaserRay, blaster, new Vector2(0.5f, 0f), 1f);
+            var ray = rayObject.AddComponent<LaserRay>();
+            ray.smokeCloud = Host.Prefab("Laser Drain Smoke");
+            Sprite(ray.smokeCloud, "laser_smoke");
+            ray.smokeCloud.AddComponent<LaserDrainSmoke>();
+            ray.sourceSprite1 = ray.sourceSprite2 = Art("rover_laser_source");
+            ray.beamSprite1 = ray.beamSprite2 = Art("rover_laser_beam");
+            ray.drainSprite1 = ray.drainSprite2 = Art("rover_laser_drain");
+            GameObject source = Part(Objects.Rover.LaserSource, rayObject, Vector2.zero, 1f);
+            Sprite(source, "rover_laser_source");
+            source.SetActive(false);
+            GameObject beam = Part("Beam", rayObject, Vector2.zero, 1f);
+            Sprite(beam, "rover_laser_beam");
+            Sprite(Part("Drain", beam, new Vector2(1.2f, 0f), 1f), "rover_laser_drain");
+            beam.SetActive(false);
+            GameObject prepare = Part(Objects.Rover.LaserPrepare, rayObject, Vector2.zero, 1f);
+            Sprite(prepare, "rover_laser_prepare");
+            prepare.AddComponent<Animator>().AddEvent("Entry", 0.8f, "OnComplete");
+            prepare.AddComponent<LaserPrepare>().ray = ray;
+            prepare.SetActive(false);
+        }
+
+        static GameObject PlasmaPrefab()
+        {
+            GameObject plasma = Host.Prefab("Rover Plasma");
+            Sprite(plasma, "rover_plasma");
+            plasma.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+            var circle = plasma.AddComponent<CircleCollider2D>();
+            circle.isTrigger = true;
+            circle.radius = 0.4f;
+            circle.offset = new Vector2(0f, 0.6f);
+            var script = plasma.AddComponent<RoverPlasma>();
+            script.plasmaSprite0 = script.plasmaSprite1 = Art("rover_plasma");
+            Check(Objects.Rover.Plasma.WallCheck, plasma, new Vector2(0.5f, 0.6f), new Vector2(0.2f, 0.6f), true, false, false);
+            Check(Objects.Rover.Plasma.GroundCheck, plasma, new Vector2(0.5f, -0.1f), new Vector2(0.3f, 0.3f), true, false, false);
+            return plasma;
+        }
+
+        static void Turret(Vector2 center, GameObject explosion)
+        {
+            GameObject turret = Object("Turret", null, center, new Vector2(1.5f, 1.5f));   // scale x > 0: fires left
+            turret.layer = mob;
+            turret.tag = "Mob";
+            Sprite(turret, "turret");
+            Collider(turret, Vector2.one, false);
+            var entity = turret.AddComponent<BreakableEntity>();
+            entity.health = 3;
+            entity.explosion = explosion;
+            Sprite(Part("Pump", turret, new Vector2(-0.45f, 0.15f), 0.3f), "turret_pump");
+
+            GameObject laser = Host.Prefab("Mob Laser");
+            laser.tag = "Mob Laser";
+            Sprite(laser, "mob_laser");
+            Collider(laser, new Vector2(0.5f, 0.15f), false);
+            GameObject bang = Host.Prefab("Mob Laser Bang");
+            Sprite(bang, "laser_bang");
+            bang.AddComponent<LaserBang>();
+            laser.AddComponent<MobLaser>().laserBang = bang;
+            turret.AddComponent<TurretShot>().laser = laser;
+
+            GameObject bar = Part("Health Bar", turret, new Vector2(0f, 0.8f), 0.5f);
+            Sprite(bar, "health_bar");
+            Sprite(Part("Indicator", bar, Vector2.zero, 1f), "health_bar_indicator");
+            bar.AddComponent<MobHealthIndicator>().entity = entity;
+        }
+
+        // ---- helpers ----
+
+        static Sprite Art(string name)
+        {
+            return Resources.Load<Sprite>("Sprites/" + name);
+        }
+
+        /// <summary>An object at a local position and scale; a child of a prefab is part of that prefab.</summary>
+        static GameObject Object(string name, GameObject parent, Vector2 local, Vector2 scale)
+        {
+            bool asset = parent != null && !parent.scene.IsValid();
+            GameObject go = asset ? Host.Prefab(name, parent.transform) : new GameObject(name);
+            if (parent != null && !asset) go.transform.SetParent(parent.transform, false);
+            go.transform.localPosition = local;
+            go.transform.localScale = new Vector3(scale.x, scale.y, 1f);
+            go.layer = parent != null ? parent.layer : 0;
+            return go;
+        }
+
+        static GameObject Part(string name, GameObject parent, Vector2 local, float scale)
+        {
+            return Object(name, parent, local, new Vector2(scale, scale));
+        }
+
+        static SpriteRenderer Sprite(GameObject go, string sprite)
+        {
+            var renderer = go.AddComponent<SpriteRenderer>();
+            renderer.sprite = Art(sprite);
+            return renderer;
+        }
+
+        /// <summary>A sprite drawn at a given size (in local units) without scaling the object.</summary>
+        static void Sized(GameObject go, string sprite, Vector2 size)
+        {
+            SpriteRenderer renderer = Sprite(go, sprite);
+            renderer.drawMode = SpriteDrawMode.Sliced;
+            renderer.size = size;
+        }
+
+        static BoxCollider2D Collider(GameObject go, Vector2 size, bool trigger)
+        {
+            var box = go.AddComponent<BoxCollider2D>();
+            box.size = size;
+            box.isTrigger = trigger;
+            return box;
+        }
+
+        /// <summary>A static box on "Colliders" (no body): a 1x1 sprite and collider, scaled to size.</summary>
+        static GameObject Solid(string name, GameObject parent, Vector2 center, Vector2 size, string sprite)
+        {
+            GameObject go = Object(name, parent, center, size);
+            go.layer = colliders;
+            Sprite(go, sprite);
+            Collider(go, Vector2.one, false);
+            return go;
+        }
+
+        /// <summary>A TriggerCheck sensor box.</summary>
+        static void Check(string name, GameObject parent, Vector2 local, Vector2 size, bool colliderLayer, bool explodableLayer, bool playerLayer)
+        {
+            GameObject go = Object(name, parent, local, Vector2.one);
+            Collider(go, size, true);
+            var check = go.AddComponent<TriggerCheck>();
+            check.checkCollidersLayer = colliderLayer;
+            check.checkExplodableLayer = explodableLayer;
+            check.checkPlayerLayer = playerLayer;
+        }
+    }
+}
