@@ -130,7 +130,8 @@ namespace UnityEngine
         }
 
         // Pointer events to the active object named so (or the nearest parent with a handler, as Unity's
-        // event system does). The handlers run as within a frame: a scene load they ask for happens after them.
+        // event system does). The handlers run as within a frame: what they destroy goes, and a scene load they ask
+        // for happens, after them.
         // NAME may be a path "A/B", "NAME#N" for the N-th such object (1-based, hierarchy order), optionally
         // followed by "/child/path"; when no object is named so, an object whose text is NAME is taken.
         public static bool Click(string name) { return Pointer(name, ExecuteEvents.pointerClickHandler) == PointerResult.Done; }
@@ -148,6 +149,7 @@ namespace UnityEngine
             Engine.inFrame = true;
             try { handled = ExecuteEvents.ExecuteHierarchy(go, data, handler); }
             finally { Engine.inFrame = false; }
+            Engine.ProcessDestroys();   // as at the end of the frame the event came in
             Engine.RunPendingLoads();
             return (object)handled != null ? PointerResult.Done : PointerResult.NoHandler;   // even if the click destroyed it
         }
