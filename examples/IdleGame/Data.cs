@@ -19,8 +19,14 @@ namespace IdleGame.Example
         public const string WorldDimension = "Map/WorldDimension";
         public const string DustLumpStack = "SpriteStacks/DustLump";
 
-        /// <summary>The dust types in DustManager's order (CommonDust first).</summary>
+        /// <summary>
+        /// Every dust type in DustManager's order (CommonDust first): the eight in the game, then the ones
+        /// after Rocket Dust that the code already names (hotkeys, vacuum requirements).
+        /// </summary>
         public static IEnumerable<DustSO> Dusts() =>
+            DustManager.AllDustTypesOrdered.Select(id => Kit.Load<DustSO>("Dust/" + id));
+
+        public static IEnumerable<DustSO> DustsInGame() =>
             DustManager.AllDustTypesOrderedInGame.Select(id => Kit.Load<DustSO>("Dust/" + id));
 
         public static IEnumerable<VacuumSO> Vacuums() =>

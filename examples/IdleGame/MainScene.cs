@@ -432,7 +432,7 @@ namespace IdleGame.Example
             Achievement<OpenGoldenChestAchievement>("OpenGoldenChest").Set("chestManager", chestManager)
                 .Set("globalStatisticsManager", globalStatistics);
             Achievement<ExceedChestStorageCapacityAchievement>("ExceedChestStorageCapacity").Set("chestManager", chestManager);
-            foreach (var dust in dusts)
+            foreach (var dust in dusts.Where(d => DustManager.AllDustTypesOrderedInGame.Contains(d.dustTypeId)))
                 Achievement<DustCollectedAchievement>(dust.dustTypeId.ToString(), "Dust/" + dust.dustTypeId).dustSO = dust;
             return manager;
         }

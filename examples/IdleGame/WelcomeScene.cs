@@ -57,7 +57,7 @@ namespace IdleGame.Example
             avas.Set("avaCount", 3);
             Kit.Node("WelcomeLumpSpawner", (Transform)null, false).Add<WelcomeLumpSpawner>()
                 .Set("lumpPrefab", Prefabs.WelcomeLump).Set("worldInfo", worldInfo)
-                .Set("dusts", Data.Dusts().ToList());
+                .Set("dusts", Data.DustsInGame().ToList());
         }
     }
 }
