@@ -1,6 +1,6 @@
 // The level scenes (Scenes/forest/0..4, Scenes/city/0..3): their layouts were scene data that is not here,
 // so every level gets this one plain layout: the HUD on the "GameManager" canvas, the pause and complete-level
-// panels, the camera with its bounds, the player, a floor and the finish.
+// panels, the camera with its bounds, the player, a floor and the finish; the gameplay objects are in LevelGameplay.cs.
 using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -76,15 +76,16 @@ namespace PlatformerExample
             camera.AddComponent<Camera>().orthographicSize = Objects.MainCamera.MinZoom;
             camera.AddComponent<CameraFollow>();
             Bound("Camera Bound Left", -12f, 4f);
-            Bound("Camera Bound Right", 40f, 4f);
-            Bound("Camera Bound Bottom", 14f, -3f);
-            Bound("Camera Bound Top", 14f, 30f);
+            Bound("Camera Bound Right", 172f, 4f);
+            Bound("Camera Bound Bottom", 80f, -3f);
+            Bound("Camera Bound Top", 80f, 30f);
             var background = new GameObject("Background").AddComponent<Parallaxing>();
             background.sprite = Sprite("background");
             background.speedFactor = 0.5f;
 
-            Static("Floor", new Vector2(14f, -0.5f), new Vector2(60f, 1f));
-            GameObject finish = Static("Level Finish", new Vector2(30f, 1.5f), new Vector2(1f, 3f));
+            Static("Floor", new Vector2(80f, -5f), new Vector2(192f, 10f));   // top at y = 0, x -16..176
+            LevelGameplay.Build();
+            GameObject finish = Static("Level Finish", new Vector2(160f, 1.5f), new Vector2(1f, 3f));
             finish.tag = "Level Finish";
             finish.GetComponent<BoxCollider2D>().isTrigger = true;
 
