@@ -89,6 +89,7 @@ namespace IdleGame.Example
             upgrade.OnClick<MenuSO>(card.OnUpgradeButtonClicked, Data.Menu("ManagerMergeMenu"));
             Kit.Button(go, "DeleteManagerButton", "Delete", card.OnDeleteButtonClicked);
             var selected = Kit.Image(go.transform, "Selected");
+            selected.gameObject.SetActive(false);   // shown only for the merge menu's selection
             card.Set("managerName", Kit.Text(go, "Name")).Set("upgradeButton", upgrade)
                 .Set("icon", Kit.Image(go.transform, "Icon")).Set("currentLocation", Kit.Image(go.transform, "Location"))
                 .Set("stars", Stars(go)).Set("goldStar", GoldStar).Set("whiteStar", WhiteStar).Set("faceSilhouette", Face)

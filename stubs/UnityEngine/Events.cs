@@ -48,7 +48,11 @@ namespace UnityEngine.Events
             copy.runtimeCalls = new List<Delegate>();
             foreach (var call in persistentCalls)
             {
-                if (call.Target is Object target && remap != null)
+                if (call.Target is ArgumentCall argumentCall && remap != null)
+                {
+                    copy.persistentCalls.Add(Delegate.CreateDelegate(call.GetType(), argumentCall.Remapped(remap), call.Method));
+                }
+                else if (call.Target is Object target && remap != null)
                 {
                     Object mapped = remap(target);
                     copy.persistentCalls.Add(ReferenceEquals(mapped, target)
@@ -88,6 +92,52 @@ namespace UnityEngine.Events
             calls.AddRange(persistentCalls);
             calls.AddRange(runtimeCalls);
             return calls;
+        }
+    }
+
+    /// <summary>
+    /// A persistent call with an argument fixed in the inspector (an object or a bool): it calls Call(Argument),
+    /// whatever the event's own arguments. Instantiate retargets Call and an object Argument like other listeners.
+    /// </summary>
+    internal sealed class ArgumentCall
+    {
+        internal Delegate Call;
+        internal object Argument;
+
+        internal void Invoke()
+        {
+            try { Call.DynamicInvoke(Argument); }
+            catch (System.Reflection.TargetInvocationException e) when (e.InnerException != null)
+            {
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+            }
+        }
+        internal void InvokeIgnoring<T0>(T0 _) { Invoke(); }
+
+        internal ArgumentCall Remapped(Func<Object, Object> remap)
+        {
+            var call = Call;
+            if (call.Target is Object target)
+            {
+                Object mapped = remap(target);
+                if (!ReferenceEquals(mapped, target)) call = Delegate.CreateDelegate(call.GetType(), mapped, call.Method);
+            }
+            return new ArgumentCall { Call = call, Argument = Argument is Object argument ? remap(argument) : Argument };
+        }
+
+        /// <summary>The delegate the event invokes: UnityAction, or UnityAction&lt;T0&gt; for an event with an argument.</summary>
+        internal Delegate For(UnityEventBase unityEvent)
+        {
+            if (unityEvent is UnityEvent) return (UnityAction)Invoke;
+            for (var t = unityEvent.GetType(); t != null; t = t.BaseType)
+                if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(UnityEvent<>))
+                {
+                    var arg = t.GetGenericArguments()[0];
+                    var method = typeof(ArgumentCall).GetMethod(nameof(InvokeIgnoring),
+                        System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).MakeGenericMethod(arg);
+                    return Delegate.CreateDelegate(typeof(UnityAction<>).MakeGenericType(arg), this, method);
+                }
+            throw new ArgumentException("unsupported event type " + unityEvent.GetType());
         }
     }
 
@@ -140,6 +190,18 @@ namespace UnityEditor.Events
         public static void AddPersistentListener<T0>(UnityEvent<T0> unityEvent, UnityAction<T0> call)
         {
             unityEvent.AddPersistent(call);
+        }
+
+        /// <summary>The inspector's listener with an object argument: calls call(argument) whatever the event passes.</summary>
+        public static void AddObjectPersistentListener<T>(UnityEventBase unityEvent, UnityAction<T> call, T argument) where T : UnityEngine.Object
+        {
+            unityEvent.AddPersistent(new ArgumentCall { Call = call, Argument = argument }.For(unityEvent));
+        }
+
+        /// <summary>The inspector's listener with a bool argument: calls call(argument) whatever the event passes.</summary>
+        public static void AddBoolPersistentListener(UnityEventBase unityEvent, UnityAction<bool> call, bool argument)
+        {
+            unityEvent.AddPersistent(new ArgumentCall { Call = call, Argument = argument }.For(unityEvent));
         }
     }
 }
