@@ -77,7 +77,7 @@ namespace Tests.Idle
                 var quantityManager = gameManager.AddComponent<QuantityManager>();
                 var dustManager = gameManager.AddComponent<DustManager>();
                 dustManager.DustTypes = new List<DustSO> { dust };
-                gameStats = gameManager.AddComponent<GameStats>().Set("MaxOfflineTimeMinutes", 600);
+                gameStats = gameManager.AddComponent<GameStats>().Set("MaxOfflineTimeMinutes", 90);
                 var menuManager = gameManager.AddComponent<MenuManager>()
                     .Set("menuParent", new GameObject("Canvas").transform)
                     .Set("quantityManager", quantityManager);
@@ -92,25 +92,26 @@ namespace Tests.Idle
             });
             Host.Step();
 
-            // Common dust at 60 particle lumps and 15 lumps a minute, no helpers: offline pays 3%
-            // of that, 2.25 lumps a minute.
+            // Common dust at 60 particle lumps and 60/7 lumps a minute, no helpers: offline pays 3%
+            // of that, about 2.057 lumps a minute.
             gameStats.ComputedDustStats[DustTypeId.CommonDust] = new DustStats
             {
                 ParticleSpawnAmount = 10, ParticlesPerLump = 5, ParticleSpawnRate = 2, ParticlesVacuumedMultiplier = 1,
-                LumpSpawning = true, LumpSpawnRate = 4, LumpVacuumedMultiplier = 1
+                LumpSpawning = true, LumpSpawnRate = 7, LumpVacuumedMultiplier = 1
             };
-            // The save says the last session was saved 90 minutes ago; then the stats are
-            // computed, as after every load (computing them for real needs every shop).
-            offlineRewards.RestoreState(JToken.FromObject(new { LastLogoutTime = DateTime.UtcNow.AddMinutes(-90) }));
+            // The save says the last session was saved 2 hours ago, of which the game pays at most
+            // 90 minutes; then the stats are computed, as after every load (computing them for
+            // real needs every shop).
+            offlineRewards.RestoreState(JToken.FromObject(new { LastLogoutTime = DateTime.UtcNow.AddHours(-2) }));
             ((Delegate)typeof(GameStats).GetField(nameof(GameStats.OnGameStatComputeEvent), BindingFlags.NonPublic | BindingFlags.Static)
                 .GetValue(null)).DynamicInvoke();
 
             var menu = UnityEngine.Object.FindObjectOfType<OfflineRewardsMenuController>();
             Assert.NotNull(menu);
             Assert.Contains("1h 30m", menu.transform.Find("TimeAway").GetComponent<TextMeshProUGUI>().text);
-            Assert.Equal($"{dust.Name}: 202.5 <sprite name=\"CommonDustFontIcon\">",
+            Assert.Equal($"{dust.Name}: 185.14 <sprite name=\"CommonDustFontIcon\">",
                 menu.transform.Find("Rewards").GetComponent<TextMeshProUGUI>().text);
-            Assert.Equal(202.5, dust.StoredLumps, 2);
+            Assert.Equal(185.143, dust.StoredLumps, 3);
             Assert.Empty(Host.Errors);
         }
 

@@ -10,6 +10,7 @@ namespace _Project.Scripts.UIScripts
     public class CloseOnContextLoss : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
     {
         private bool pointerInside;
+        private int openedFrame;
 
         public void OnPointerEnter(PointerEventData eventData)
         {
@@ -21,6 +22,12 @@ namespace _Project.Scripts.UIScripts
             pointerInside = false;
         }
 
+        private void OnEnable()
+        {
+            // The click that opened the menu is not one outside of it.
+            openedFrame = Time.frameCount;
+        }
+
         private void OnDisable()
         {
             // Closing gives no pointer exit, so the next opening starts from outside.
@@ -30,7 +37,8 @@ namespace _Project.Scripts.UIScripts
         private void Update()
         {
             // Like EscapeClose, nothing closes during prestige.
-            if (!Input.GetMouseButtonDown(0) || pointerInside || PrestigeManager.IsPrestiging) return;
+            if (!Input.GetMouseButtonDown(0) || pointerInside || Time.frameCount == openedFrame ||
+                PrestigeManager.IsPrestiging) return;
             gameObject.SetActive(false);
         }
     }
