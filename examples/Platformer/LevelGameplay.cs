@@ -12,8 +12,8 @@
 //   x = 61           "Single Hurt" plate (one health)
 //   x = 66 / 70      power button (walk onto it) / electric door fed by the button's wire
 //   x = 76 / 77.6    TNT box / wooden box behind it (shoot the TNT; standing against it, the blast hurts)
-//   x = 85.5 / 87    wooden box hanging at y 6..7.5 from a rope at x = 87 (y 2.8..12) above a 2-high stone block
-//                    at x 86..87.5: walk into the block (you stand under the box), jump and fire to cut the rope
+//   x = 85.5 / 87    wooden box hanging at y 6..7.5 from a rope at x = 87 (y 2.8..12): walking on passes under
+//                    the rope; standing under the box (x 84.5..86), jump and fire to cut the rope: the box drops
 //   x = 94           breakable wall (3 laser hits)
 //   x = 105          LollySmall on a shelf (x 104.4..107.6, top y = 3): it turns when shot (jump and fire) and
 //                    gets fed up when you come within 4 units below it, then turns into a LollyBig
@@ -91,7 +91,6 @@ namespace PlatformerExample
             WoodenBox(new Vector2(77.6f, 0.75f));
 
             GameObject hanging = WoodenBox(new Vector2(85.5f, 6.75f));
-            Solid("Stone Block", null, new Vector2(86.75f, 1f), new Vector2(1.5f, 2f), "stone_block");
             Rope(new Vector2(87f, 12f), 9.2f).hangObject = hanging;
 
             GameObject wall = Solid("Breakable Wall", null, new Vector2(94f, 3f), new Vector2(1f, 6f), "breakable_wall");
