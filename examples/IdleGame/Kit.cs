@@ -124,25 +124,13 @@ namespace IdleGame.Example
 
         public static void OnClick(this Button button, UnityAction call) => UnityEventTools.AddPersistentListener(button.onClick, call);
 
-        /// <summary>A persistent listener that passes a fixed argument (the inspector's object or bool parameter).</summary>
-        public static void OnClick<T>(this Button button, UnityAction<T> call, T argument) =>
-            PersistentWithArgument(button.onClick, call, argument);
+        /// <summary>An inspector call with a fixed object argument (e.g. the MenuSO a button opens).</summary>
+        public static void OnClick<T>(this Button button, UnityAction<T> call, T argument) where T : UnityEngine.Object =>
+            UnityEventTools.AddObjectPersistentListener(button.onClick, call, argument);
 
-        static void PersistentWithArgument<T>(UnityEventBase unityEvent, UnityAction<T> call, T argument)
-        {
-            var tools = typeof(UnityEventTools);
-            var name = typeof(UnityEngine.Object).IsAssignableFrom(typeof(T)) ? "AddObjectPersistentListener"
-                : typeof(T) == typeof(bool) ? "AddBoolPersistentListener" : null;
-            var method = name == null ? null : tools.GetMethod(name);
-            if (method != null)
-            {
-                if (method.IsGenericMethodDefinition) method = method.MakeGenericMethod(typeof(T));
-                method.Invoke(null, new object[] { unityEvent, call, argument });
-                return;
-            }
-            // Until the stand-in has the inspector's argument listeners: a code listener (not copied by Instantiate).
-            ((UnityEvent)unityEvent).AddListener(() => call(argument));
-        }
+        /// <summary>An inspector call with a fixed bool argument.</summary>
+        public static void OnClick(this Button button, UnityAction<bool> call, bool argument) =>
+            UnityEventTools.AddBoolPersistentListener(button.onClick, call, argument);
 
         public static Toggle Toggle(Transform parent, string name, bool isOn, UnityAction<bool> call = null)
         {

@@ -33,6 +33,7 @@ using _Project.Scripts.Persistence.Id;
 using _Project.Scripts.Player;
 using _Project.Scripts.ScriptableObjects;
 using _Project.Scripts.ScriptableObjects.Dust;
+using _Project.Scripts.ScriptableObjects.Resources.Menus;
 using _Project.Scripts.ScriptableObjects.Vacuums;
 using _Project.Scripts.Shops.Currencies;
 using _Project.Scripts.Shops.Manager;
@@ -339,9 +340,9 @@ namespace IdleGame.Example
             GameObject Button(string id)
             {
                 var menu = Data.Menu(id);
-                var button = id == "DustMenu"
-                    ? Kit.Button(bar, id + "Button", menu.Title, menuManager.OpenDustMenu)
-                    : Kit.Button(bar, id + "Button", menu.Title, () => menuManager.OpenMenuVoid(menu));
+                var button = Kit.Button(bar, id + "Button", menu.Title);
+                if (id == "DustMenu") button.OnClick(menuManager.OpenDustMenu);
+                else button.OnClick<MenuSO>(menuManager.OpenMenuVoid, menu);
                 return button.gameObject;
             }
 

@@ -140,8 +140,8 @@ namespace IdleGame.Example
             var row = Prefabs.BuildUpgradeRow("ShopBotRow", typeof(UpgradeRow).Assembly.GetType("_Project.Scripts.Features.ShopAutomation.UI.ShopAutomationUpgradeRow"));
             row.GetComponent<UpgradeRow>().Set("shopBotToggle", Kit.Toggle(row.transform, "ShopBotToggle", true));
             UpgradeMenu(menu, root, row);
-            Kit.Button(root, "EnableAllBotsButton", "Enable all").OnClick<bool>(menu.SetAllShopBotEnabledState, true);
-            Kit.Button(root, "DisableAllBotsButton", "Disable all").OnClick<bool>(menu.SetAllShopBotEnabledState, false);
+            Kit.Button(root, "EnableAllBotsButton", "Enable all").OnClick(menu.SetAllShopBotEnabledState, true);
+            Kit.Button(root, "DisableAllBotsButton", "Disable all").OnClick(menu.SetAllShopBotEnabledState, false);
         }
 
         static void VacuumShop(GameObject root)
