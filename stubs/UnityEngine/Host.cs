@@ -339,7 +339,7 @@ namespace UnityEngine
                    && !go.GetComponents<AudioSource>().Any(a => a.isPlaying && a.clip != null);
         }
 
-        // The object's name, its text, a toggle's state and a control that can't be used.
+        // The object's name, its text, a toggle's state, a control that can't be used and a hidden image or text.
         static string Describe(GameObject go)
         {
             string line = go.name;
@@ -349,6 +349,8 @@ namespace UnityEngine
             if (toggle != null) line += toggle.isOn ? " (on)" : " (off)";
             Selectable selectable = go.GetComponent<Selectable>();
             if (selectable != null && !selectable.interactable) line += " (not interactable)";
+            Graphic graphic = go.GetComponent<Graphic>();
+            if (graphic != null && !graphic.enabled) line += " (hidden)";
             return line;
         }
 
