@@ -149,7 +149,10 @@ namespace IngameDebugConsole
         {
             foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
             {
-                if (assembly.IsDynamic)
+                // Only assemblies that can hold [ConsoleMethod]: this one's and those that reference it (reading the
+                // attributes of others, e.g. a test host's, may fail to load types they name).
+                var own = typeof(ConsoleMethodAttribute).Assembly;
+                if (assembly.IsDynamic || (assembly != own && !assembly.GetReferencedAssemblies().Any(n => n.Name == own.GetName().Name)))
                 {
                     continue;
                 }
