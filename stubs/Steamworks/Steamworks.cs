@@ -1,6 +1,6 @@
-// Stand-in for Steamworks.NET (namespace Steamworks): a signed-in Steam user who owns no DLC, has no overlay and
+// Stand-in for Steamworks.NET (namespace Steamworks): a signed-in Steam user who owns no DLC, has the overlay on and
 // authorises no micro-transaction. Achievements and stats are kept in memory; RequestCurrentStats answers with
-// UserStatsReceived_t on the next frame. Only a test's own calls on SteamStandIn install a DLC, enable the overlay
+// UserStatsReceived_t on the next frame. Only a test's own calls on SteamStandIn install a DLC, disable the overlay
 // or raise a callback (e.g. an authorised MicroTxnAuthorizationResponse_t).
 using System;
 using System.Collections.Generic;
@@ -181,7 +181,7 @@ namespace Steamworks
         internal static readonly HashSet<uint> installedDlc = new HashSet<uint>();
         internal static readonly HashSet<string> achievements = new HashSet<string>();
         internal static readonly Dictionary<string, float> stats = new Dictionary<string, float>();
-        internal static bool overlayEnabled;
+        internal static bool overlayEnabled = true;
         internal static readonly List<Action> resets = new List<Action>();
 
         /// <summary>Test only: calls every registered Callback&lt;T&gt; handler with this data, as Steam would.</summary>
@@ -209,13 +209,13 @@ namespace Steamworks
             overlayEnabled = enabled;
         }
 
-        /// <summary>Test only: no DLC, no overlay, no achievements or stats, no registered callbacks.</summary>
+        /// <summary>Test only: no DLC, the overlay on, no achievements or stats, no registered callbacks.</summary>
         public static void Reset()
         {
             installedDlc.Clear();
             achievements.Clear();
             stats.Clear();
-            overlayEnabled = false;
+            overlayEnabled = true;
             foreach (var reset in resets)
             {
                 reset();
