@@ -93,7 +93,7 @@ namespace _Project.Scripts.ConsoleCommands
         {
             var shopManager = FindObjectOfType<ShopManager>();
             var dustManager = FindObjectOfType<DustManager>();
-            foreach (DustTypeId dustTypeId in DustManager.AllDustTypesOrdered)
+            foreach (DustTypeId dustTypeId in DustManager.AllDustTypesOrderedInGame)
             {
                 // Types without an unlock-next-dust item are skipped and stay locked.
                 var item = shopManager.GetShop(dustTypeId).GetUpgradeItem(DustShopItemId.UnlockNextDust);

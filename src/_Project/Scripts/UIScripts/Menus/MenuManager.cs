@@ -68,6 +68,7 @@ namespace _Project.Scripts.UIScripts.Menus
 
         public void OpenDustMenu(DustTypeId dustTypeId)
         {
+            if (!DustManager.AllDustTypesOrderedInGame.Contains(dustTypeId)) return;
             currentDustTypeId = dustTypeId;
             OpenMenu(dustMenu, true,
                 menu => menu.GetComponent<DustUpgradeMenu>().SetMenu(dustManager.GetDustSOById(dustTypeId)));
