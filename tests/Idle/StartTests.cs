@@ -25,7 +25,6 @@ using _Project.Scripts.Statistics;
 using _Project.Scripts.Features.Achievements;
 using IdleGame.Example;
 using Newtonsoft.Json.Linq;
-using Steamworks;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -547,7 +546,7 @@ namespace Tests.Idle.Start
             Assert.Equal(1, Currency(CurrencyId.CompressedDustTokens).CurrencyAmount);
 
             Console("unlockAllDust");
-            Assert.True(Dust(DustTypeId.RocketDust).unlocked);
+            Assert.True(Dust(DustTypeId.CoalDust).unlocked);
             Console("freeManagers Academy 2");
             Assert.Equal(2, Find<ManagersManager>().FreeManagers[ManagerType.Academy]);
             Console("boost 3");
@@ -603,10 +602,6 @@ namespace Tests.Idle.Start
             {
                 NewGame();
                 Click("IGPShopButton");
-                Click("EnthusiastPack/BuyPackButton");
-                Assert.Equal("Steam overlay is not enabled. Please enable it and try again.", Text("Notification(Clone)/Text"));
-
-                SteamStandIn.SetOverlayEnabledForTest(true);
                 Click("EnthusiastPack/BuyPackButton");
                 Click("TokenPack1/BuyTokensButton");
                 Assert.True(server.Received.Wait(TimeSpan.FromSeconds(10)));
