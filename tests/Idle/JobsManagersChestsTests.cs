@@ -156,8 +156,11 @@ namespace Tests.Idle
             Console("Prestige");   // a prestige completes the initial tutorial, which starts the chest spawner
             Host.Run(3f);
             Console("spawn chest");
-            var chest = GameObject.Find("ChestSpawnerHolder").transform.GetChild(0);
-            Host.MousePosition = Camera.main.WorldToScreenPoint(chest.position);
+            var chest = GameObject.Find("ChestSpawnerHolder").transform.GetChild(0).position;
+            // The vacuum goes to the side away from the chest, then runs at it (its head leads).
+            Host.MousePosition = Camera.main.WorldToScreenPoint(new Vector3(chest.x > 0 ? -6f : 6f, chest.y, 0f));
+            Host.Run(1.5f);
+            Host.MousePosition = Camera.main.WorldToScreenPoint(chest);
             Host.Run(3f);
             var chests = Object.FindObjectOfType<ChestManager>();
             Assert.Equal(1, chests.GetStoredChestCount(ChestId.Common));
@@ -171,11 +174,12 @@ namespace Tests.Idle
             Assert.Equal(1, Object.FindObjectOfType<GlobalStatisticsManager>().OpenedChests[ChestId.Common]);
 
             Console("addCurrency VacuumTokens 10");
+            var tokens = Currency(CurrencyId.VacuumTokens);   // the chest may have given some too
             Click("ChestShopButton");   // closed and opened again: the buy button reads the tokens
             Click("ChestShopButton");
             Click("CommonChest/BuyChestButton");
             Assert.Equal(1, chests.GetStoredChestCount(ChestId.Common));
-            Assert.Equal(0, Currency(CurrencyId.VacuumTokens));
+            Assert.Equal(tokens - 10, Currency(CurrencyId.VacuumTokens));
             Assert.Empty(Host.Errors);
         }
 
