@@ -74,8 +74,11 @@ namespace IdleGame.Example
             return card;
         }
 
-        /// <summary>A manager's card: a click assigns or unassigns it; upgrade opens the merge menu; delete asks first.</summary>
-        static ManagerCard ManagerCardParts(GameObject go)
+        /// <summary>
+        /// A manager's card: a click assigns or unassigns it; upgrade opens the merge menu; delete asks first (not on the
+        /// manager menu's two location slots, whose deletion the menu does not follow).
+        /// </summary>
+        static ManagerCard ManagerCardParts(GameObject go, bool delete = true)
         {
             go.Add<Image>();
             var card = go.Add<ManagerCard>();
@@ -87,7 +90,7 @@ namespace IdleGame.Example
             secondaryHover.panelPrefab = Prefabs.SingleLineHoverPanel;
             var upgrade = Kit.Button(go, "UpgradeManagerButton", "Merge");
             upgrade.OnClick<MenuSO>(card.OnUpgradeButtonClicked, Data.Menu("ManagerMergeMenu"));
-            Kit.Button(go, "DeleteManagerButton", "Delete", card.OnDeleteButtonClicked);
+            if (delete) Kit.Button(go, "DeleteManagerButton", "Delete", card.OnDeleteButtonClicked);
             var selected = Kit.Image(go.transform, "Selected");
             selected.gameObject.SetActive(false);   // shown only for the merge menu's selection
             card.Set("managerName", Kit.Text(go, "Name")).Set("upgradeButton", upgrade)
@@ -113,8 +116,8 @@ namespace IdleGame.Example
             var slot2Locked = Kit.Node("Slot2Locked", root);
             Kit.Text(slot2Locked, "Text", "Buy the Extra Manager Slot in the Golden Vacuum Shop");
             menu.Set("cardContainer", Kit.Node("Cards", root))
-                .Set("currentManagerAtLocationCardSlot1", ManagerCardParts(Kit.Node("Slot1Card", root)))
-                .Set("currentManagerAtLocationCardSlot2", ManagerCardParts(Kit.Node("Slot2Card", root)))
+                .Set("currentManagerAtLocationCardSlot1", ManagerCardParts(Kit.Node("Slot1Card", root), delete: false))
+                .Set("currentManagerAtLocationCardSlot2", ManagerCardParts(Kit.Node("Slot2Card", root), delete: false))
                 .Set("slot2LockedOverlay", slot2Locked).Set("cardPrefab", cardPrefab).Set("cardRowPrefab", cardRowPrefab)
                 .Set("cardsPerRow", 2)
                 .Set("locationName", Kit.Text(location, "LocationName")).Set("locationIcon", Kit.Image(location.transform, "LocationIcon"))
