@@ -1,5 +1,5 @@
 // The example's part of Unity's editor work: making objects, prefabs and components as a scene file
-// would hold them (serialized lists and classes never null, buttons wired in the inspector).
+// would hold them, and wiring buttons as the inspector does.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -44,36 +44,8 @@ namespace IdleGame.Example
             return go;
         }
 
-        /// <summary>AddComponent as a scene file holds it: serialized lists, arrays, strings and classes are never null.</summary>
-        public static T Add<T>(this GameObject go) where T : Component
-        {
-            var c = go.AddComponent<T>();
-            if (c != null && c.GetType().Assembly != typeof(Component).Assembly) Fill(c);
-            return c;
-        }
-
-        static void Fill(object target, int depth = 0)
-        {
-            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-            for (var t = target.GetType(); t != null && t.Assembly != typeof(Component).Assembly; t = t.BaseType)
-                foreach (var f in t.GetFields(flags))
-                {
-                    if (f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute))) continue;
-                    if (!f.IsPublic && !f.IsDefined(typeof(SerializeField))) continue;
-                    if (f.GetValue(target) != null) continue;
-                    var ft = f.FieldType;
-                    if (ft == typeof(string)) f.SetValue(target, "");
-                    else if (ft.IsArray) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
-                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(ft));
-                    else if (depth < 3 && ft.IsClass && !ft.IsAbstract && ft.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(ft)
-                             && !typeof(Delegate).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
-                    {
-                        var value = Activator.CreateInstance(ft);
-                        Fill(value, depth + 1);
-                        f.SetValue(target, value);
-                    }
-                }
-        }
+        /// <summary>AddComponent (the engine gives a new script's serialized lists and classes their empty values).</summary>
+        public static T Add<T>(this GameObject go) where T : Component => go.AddComponent<T>();
 
         static readonly Assembly Game = typeof(_Project.Scripts.WorldInfo).Assembly;
 
@@ -84,9 +56,7 @@ namespace IdleGame.Example
             foreach (var t in Game.GetTypes())
                 if (t.Name == className) { type = t; break; }
             if (type == null) throw new ArgumentException("no game class " + className);
-            var c = go.AddComponent(type);
-            Fill(c);
-            return c;
+            return go.AddComponent(type);
         }
 
         /// <summary>A public or private method of a component, as an inspector call.</summary>
