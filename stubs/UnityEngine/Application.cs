@@ -85,7 +85,15 @@ namespace UnityEngine
         {
             if (raising) return;
             raising = true;
-            try { logMessageReceived?.Invoke(condition, stackTrace, type); }
+            try
+            {
+                // A handler that throws is logged (not raised again) and the others still run, as in Unity.
+                foreach (LogCallback handler in logMessageReceived?.GetInvocationList() ?? new Delegate[0])
+                {
+                    try { handler(condition, stackTrace, type); }
+                    catch (Exception e) { Debug.LogException(e); }
+                }
+            }
             finally { raising = false; }
         }
 

@@ -24,7 +24,7 @@ namespace _Project.Scripts.Utils
             // Warnings, asserts and plain logs are ignored.
             if (type!=LogType.Exception&&type!=LogType.Error) return;
             
-            GetEncounteredIssueScript()?.ExceptionEncountered();
+            GetEncounteredIssueScript().ExceptionEncountered();
         }
 
         private EncounteredIssueScript GetEncounteredIssueScript()
