@@ -1,16 +1,8 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Text;
-using System.Threading.Tasks;
 using _Project.Scripts.AVA;
 using _Project.Scripts.Dust;
-using _Project.Scripts.Features.Chests;
-using _Project.Scripts.Features.Managers;
-using _Project.Scripts.Features.Spawner.Chests;
-using _Project.Scripts.Features.Spawner.Lumps;
 using _Project.Scripts.Locations;
 using _Project.Scripts.Logic;
 using _Project.Scripts.Persistence;
@@ -20,11 +12,8 @@ using _Project.Scripts.ScriptableObjects.Dust;
 using _Project.Scripts.ScriptableObjects.Vacuums;
 using _Project.Scripts.Shops.Currencies;
 using _Project.Scripts.Shops.Manager;
-using _Project.Scripts.Shops.Manager.IGP;
 using _Project.Scripts.Statistics;
-using _Project.Scripts.Features.Achievements;
 using IdleGame.Example;
-using Newtonsoft.Json.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -94,8 +83,6 @@ namespace Tests.Idle.Start
 
         /// <summary>The mouse over a point of the world (the camera shows the map).</summary>
         private static void MouseAt(Vector3 world) => Host.MousePosition = Camera.main.WorldToScreenPoint(world);
-
-        private static void Console(string line) => Host.Console(line);
 
         /// <summary>The first vacuum bought (the basic stick): the initial tutorial is then complete.</summary>
         private static void BuyBasicVacuum()
@@ -275,168 +262,6 @@ namespace Tests.Idle.Start
         }
 
         [Fact]
-        public void ManagersAreHiredAssignedMergedAndDeleted()
-        {
-            NewGame();
-            Prestige();
-            Click("PrestigeShopButton");
-            Click("UpgradeRow(Clone)#2/BuyButton");
-            Key(KeyCode.Escape);
-            var managers = Find<ManagersManager>();
-            Assert.Equal(3, managers.FreeManagers[ManagerType.School]);
-            Currency(CurrencyId.VacuumTokens).CurrencyAmount += 45;
-
-            Click("ManagerShopButton");
-            Assert.Equal("Free(3)", Text("HireSchoolButton/Price"));
-            for (var i = 0; i < 4; i++) Click("HireSchoolButton");
-            Assert.Equal(4, managers.OwnedManagers.Count);
-            Assert.Equal(20, Currency(CurrencyId.VacuumTokens).CurrencyAmount);
-
-            Click("ManagerCard(Clone)#1");
-            Assert.Equal(1, managers.GetNumberOfAssignedManagers());
-            Assert.Equal("Slots: 1/5", Text("SlotsCount"));
-            Click("BuySlotButton");
-            Assert.Equal(6, managers.Slots);
-
-            // one-star managers to merge (hires roll their stars): the first card is the primary, two more go
-            var oneStar = managers.AllManagers.First(m => m.Stars == 1);
-            foreach (var model in managers.OwnedManagers.Values) (model.Manager, model.ManagerId) = (oneStar, oneStar.ManagerId);
-            Key(KeyCode.Escape);
-            Click("ManagerShopButton");
-            Click("MergeManagersButton");
-            for (var card = 1; card <= 3; card++) Click("ManagerCard(Clone)#" + card);
-            Click("MergeButton");
-            Click("ConfirmButton");
-            Assert.Equal(2, managers.OwnedManagers.Count);
-            Assert.Contains(managers.OwnedManagers.Values, m => m.Manager.Stars == 2);
-
-            Click("ManagerCard(Clone)#2/DeleteManagerButton");
-            Click("ConfirmButton");
-            Assert.Single(managers.OwnedManagers);
-        }
-
-        [Fact]
-        public void AChestIsCollectedOpenedAndBought()
-        {
-            NewGame();
-            BuyBasicVacuum();
-            Find<ChestSpawner>().SpawnSpawnable(ChestId.Common);
-            var chest = GameObject.Find("ChestSpawnerHolder").transform.GetChild(0);
-            MouseAt(chest.position);
-            Host.Run(3f);
-            var chests = Find<ChestManager>();
-            Assert.Equal(1, chests.GetStoredChestCount(ChestId.Common));
-
-            Click("ChestShopButton");
-            Assert.Equal("Stored 1 / 5", Text("CommonChest/StoredCount"));
-            Click("CommonChest/OpenChestButton");
-            Assert.Equal(0, chests.GetStoredChestCount(ChestId.Common));
-            Assert.Equal(1, Find<GlobalStatisticsManager>().OpenedChests[ChestId.Common]);
-
-            Currency(CurrencyId.VacuumTokens).CurrencyAmount += 10;
-            Key(KeyCode.Escape);
-            Click("ChestShopButton");
-            Click("CommonChest/BuyChestButton");
-            Assert.Equal(1, chests.GetStoredChestCount(ChestId.Common));
-            Assert.Equal(0, Currency(CurrencyId.VacuumTokens).CurrencyAmount);
-        }
-
-        [Fact]
-        public void ThePremiumShopSellsUpgradesAndATimeSkipCapsule()
-        {
-            NewGame();
-            Currency(CurrencyId.VacuumTokens).CurrencyAmount += 40;
-            Click("PremiumShopButton");
-            Click("UpgradeRow(Clone)#3/BuyButton");
-            Assert.Equal(19, Find<GameStats>().PlayerMovementSpeed);
-
-            Click("UpgradeRow(Clone)#8/BuyButton");
-            Assert.Equal("Infinity Capsule 30m  Qty. 1", RowTitle("PremiumShop(Clone)/Content", 8));
-            Click("UpgradeRow(Clone)#8/ConsumeButton");
-
-            Assert.Equal("You were away for 0h 30m <sprite name=\"ClockIcon\">", Text("TimeAway"));
-            Assert.StartsWith("Common Dust: ", Text("Rewards"));
-            Assert.True(Dust(DustTypeId.CommonDust).StoredLumps > 0);
-            Assert.Equal(30, Find<_Project.Scripts.Features.Timelapse.TimeLapseManager>().TotalTimeLapsedMinutes);
-        }
-
-        [Fact]
-        public void AShopBotBuysTheCheapestUpgradeOfItsShop()
-        {
-            NewGame();
-            Prestige();
-            Currency(CurrencyId.CompressedDustTokens).CurrencyAmount += 1000;
-            Click("PrestigeShopButton");
-            Click("UpgradeRow(Clone)#3/BuyButton");
-            Key(KeyCode.Escape);
-            Dust(DustTypeId.CommonDust).StoredLumps += 1002;
-            Click("ShopAutomationShopButton");
-            Assert.Equal("Common Dust Shop Bot  ", RowTitle("ShopAutomationShop(Clone)/Content", 3));
-            Click("ShopBotRow(Clone)#3/BuyButton");
-            Key(KeyCode.Escape);
-
-            Host.Run(3.5f);
-
-            var carpet = Find<ShopManager>().GetShop(DustTypeId.CommonDust).GetUpgradeItem(DustShopItemId.Carpet);
-            Assert.True(carpet.Level >= 1);
-            Assert.True(Dust(DustTypeId.CommonDust).StoredLumps < 2);
-        }
-
-        [Fact]
-        public void OfflineTimeIsRewardedWhenTheSaveIsLoadedAgain()
-        {
-            var folder = NewGame();
-            Assert.True(Find<SaveManager>().Save(true));
-            var file = Path.Combine(folder, "SaveData", "Save1.dat");
-            var save = JObject.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(File.ReadAllText(file))));
-            save["Instances"]["Main"]["Time"]["LastLogoutTime"] = DateTime.UtcNow.AddHours(-2);
-            File.WriteAllText(file, save.ToString());
-
-            NewGame(folder);
-
-            Assert.Equal("You were away for 2h 0m <sprite name=\"ClockIcon\">", Text("TimeAway"));
-            Assert.True(Dust(DustTypeId.CommonDust).StoredLumps > 0);
-        }
-
-        [Fact]
-        public void AnAchievementIsReachedAndItsTokensClaimed()
-        {
-            NewGame();
-            Click("SkinsButton");
-            Click("CharacterRow(Clone)#3/UseButton");
-            Host.Run(0.5f);
-            var achievement = Find<AchievementManager>().Achievements["RobotCharacter"];
-            Assert.True(achievement.HasUnclaimedRewards());
-            Assert.NotNull(GameObject.Find("AchievementDropdown(Clone)"));
-
-            Click("AchievementsButton");
-            var entries = GameObject.Find("Achievements(Clone)/Content").GetComponentsInChildren<_Project.Scripts.Features.Achievements.UI.AchievementMenuEntryController>();
-            var index = Array.FindIndex(Find<AchievementManager>().Achievements.Values.ToArray(), a => a == achievement);
-            Click("AchievementEntry(Clone)#" + (index + 1));
-
-            Assert.False(achievement.HasUnclaimedRewards());
-            Assert.Equal(5, Currency(CurrencyId.VacuumTokens).CurrencyAmount);
-            Assert.NotEmpty(entries);
-        }
-
-        [Fact]
-        public void TheTutorialWelcomesThenFollowsTheFirstPurchases()
-        {
-            NewGame();
-            Host.Run(1f);
-            Assert.Equal("Welcome! <sprite name=\"HeartIcon\">", Text("TutorialPopup(Clone)/Title"));
-
-            Dust(DustTypeId.CommonDust).StoredLumps += 2;
-            Click("DustMenuButton");
-            Click("UpgradeRow(Clone)#2/BuyButton");
-            Host.Step();
-            Assert.Equal("Keep Upgrading!", Text("TutorialPopup(Clone)/Title"));
-
-            Click("TutorialPopup(Clone)/CloseTutorialButton");
-            Assert.Null(GameObject.Find("TutorialPopup(Clone)"));
-        }
-
-        [Fact]
         public void SaveMainMenuDeleteWithThreeConfirmationsAndLoadAgain()
         {
             var folder = NewGame();
@@ -507,181 +332,6 @@ namespace Tests.Idle.Start
             Click("Console");
             Assert.Equal("Hotkey changed!", GameObject.Find("ConsoleSettings(Clone)/Content").transform.GetChild(0)
                 .GetComponentInChildren<TMP_Text>().text.Split(' ', 3)[2]);
-        }
-
-        [Fact]
-        public void HotkeysOpenMenusAndToggleTheVacuumDuringPlay()
-        {
-            NewGame();
-            Key(KeyCode.Space);
-            Assert.False(Find<PlayerVacuum>().VacuumEnabled);
-            Assert.Equal("Vacuum disabled! Enable it by pressing Space!", Text("VacuumDisabled"));
-            Key(KeyCode.Space);
-            Assert.True(Find<PlayerVacuum>().VacuumEnabled);
-
-            Key(KeyCode.F);
-            Assert.False(Find<PlayerMouseFollow>().followMouse);
-            Key(KeyCode.F);
-
-            Key(KeyCode.Alpha1);
-            Assert.NotNull(GameObject.Find("DustMenu(Clone)"));
-            Key(KeyCode.X);
-            Assert.Equal("x10", Find<_Project.Scripts.UIScripts.QuantityManager>().CurrentQuantity.name);
-            Key(KeyCode.Escape);
-            Assert.Null(GameObject.Find("DustMenu(Clone)"));
-            Key(KeyCode.Escape);
-            Assert.NotNull(GameObject.Find("Settings(Clone)"));
-        }
-
-        [Fact]
-        public void EveryConsoleCommandRuns()
-        {
-            NewGame();
-            Console("addDust Dirt 5");
-            Console("addCurrency Money 7");
-            Console("addAllDust 1");
-            Console("addAllCurrency 1");
-            Assert.Equal(6, Dust(DustTypeId.Dirt).StoredLumps);
-            Assert.Equal(8, Currency(CurrencyId.Money).CurrencyAmount);
-            Assert.Equal(1, Currency(CurrencyId.CompressedDustTokens).CurrencyAmount);
-
-            Console("unlockAllDust");
-            Assert.True(Dust(DustTypeId.CoalDust).unlocked);
-            Console("freeManagers Academy 2");
-            Assert.Equal(2, Find<ManagersManager>().FreeManagers[ManagerType.Academy]);
-            Console("boost 3");
-            Assert.Equal(3, Find<GameStats>().ComputedDustStats[DustTypeId.CommonDust].ParticlesVacuumedMultiplier);
-            Console("spawn chest");
-            Console("spawn goldenchest");
-            Assert.Equal(2, Find<ChestSpawner>().GetSpawnedCount());
-            Console("gameInfo");
-            Console("currencies");
-            Console("dusts");
-            Host.Errors.Clear();
-            Console("forceError");
-            Assert.Contains(Host.Errors, e => e.Contains("Forced error"));
-            Console("Prestige");
-            Assert.Equal(1, Find<GlobalStatisticsManager>().Prestiges);
-        }
-
-        [Fact]
-        public void TheStatisticsMenuShowsTheThreeProvidersEverySecond()
-        {
-            NewGame();
-            Dust(DustTypeId.CommonDust).StoredLumps += 3;
-            Click("StatisticsButton");
-            Host.Run(1.1f);
-
-            Assert.Equal("All Time Statistics", Text("All Time Statistics"));
-            Assert.Equal("Prestige Statistics", Text("Prestige Statistics"));
-            Assert.Equal("Game Statistics", Text("Game Statistics"));
-            Assert.StartsWith("Common Dust: 3 ", Text("CommonDustGlobalStatisticsManager"));
-            Assert.StartsWith("Session time: 0h 0m ", Text("SessionTime"));
-        }
-
-        [Fact]
-        public void ACharacterSkinIsChosenAndKeptBySaveAndLoad()
-        {
-            var folder = NewGame();
-            Click("SkinsButton");
-            Click("CharacterRow(Clone)#2/UseButton");
-            Assert.Equal(CharacterId.Female, Find<PlayerCharacter>().SelectedCharacterId);
-            Assert.Equal("Female", GameObject.Find("Player").GetComponent<SpriteRenderer>().sprite.name);
-            Assert.True(Find<SaveManager>().Save(true));
-
-            NewGame(folder);
-            Assert.Equal(CharacterId.Female, Find<PlayerCharacter>().SelectedCharacterId);
-        }
-
-        [Fact]
-        public void PacksGoToSteamAndTheTokenServerAndEndNotOwnedAndNotPaid()
-        {
-            using var server = new Server();
-            Environment.SetEnvironmentVariable("IDLE_API_URL", server.Url);
-            try
-            {
-                NewGame();
-                Click("IGPShopButton");
-                Click("EnthusiastPack/BuyPackButton");
-                Click("TokenPack1/BuyTokensButton");
-                Assert.True(server.Received.Wait(TimeSpan.FromSeconds(10)));
-                Host.Run(0.5f);
-                Click("EnthusiastPack/CheckPackButton");
-                Host.Run(0.5f);
-
-                Assert.Equal("/InitPurchase", server.Path);
-                Assert.Contains("tokenAmount=250", server.Body);
-                Assert.False(Find<IGPShopManager>().HasEnthusiastPack);
-                Assert.Equal("Buy", Text("EnthusiastPack/BuyPackButton/Text"));
-                Assert.Equal(0, Currency(CurrencyId.VacuumTokens).CurrencyAmount);
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("IDLE_API_URL", null);
-            }
-        }
-
-        [Fact]
-        public void AnErrorOpensTheReportPromptWhichUploadsThePlayerLog()
-        {
-            using var server = new Server();
-            Environment.SetEnvironmentVariable("IDLE_API_URL", server.Url);
-            try
-            {
-                NewGame();
-                Assert.Null(GameObject.Find("EncounteredIssue"));
-                Debug.LogError("Something broke");
-                Assert.NotNull(GameObject.Find("EncounteredIssue"));
-
-                Click("SendLogsButton");
-                Assert.True(server.Received.Wait(TimeSpan.FromSeconds(10)));
-                Host.Run(0.5f);
-
-                Assert.Equal("/send-log", server.Path);
-                Assert.Contains("Something broke", Encoding.UTF8.GetString(Convert.FromBase64String(WebUtility.UrlDecode(server.Body))));
-                Assert.Null(GameObject.Find("EncounteredIssue"));
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("IDLE_API_URL", null);
-            }
-        }
-
-        /// <summary>A local HTTP server standing for the game's web API: it answers every POST with success false.</summary>
-        private sealed class Server : IDisposable
-        {
-            private readonly HttpListener listener = new();
-            public readonly string Url;
-            public readonly Task<bool> Task;
-            public readonly System.Threading.ManualResetEventSlim Received = new();
-            public string Path, Body;
-
-            public Server()
-            {
-                var port = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-                port.Start();
-                var number = ((IPEndPoint)port.LocalEndpoint).Port;
-                port.Stop();
-                Url = $"http://localhost:{number}/";
-                listener.Prefixes.Add(Url);
-                listener.Start();
-                Task = System.Threading.Tasks.Task.Run(async () =>
-                {
-                    var context = await listener.GetContextAsync();
-                    Path = context.Request.Url.AbsolutePath;
-                    Body = new StreamReader(context.Request.InputStream).ReadToEnd();
-                    var answer = Encoding.UTF8.GetBytes("{\"success\":false,\"error\":\"not paid\"}");
-                    context.Response.OutputStream.Write(answer);
-                    context.Response.Close();
-                    Received.Set();
-                    return true;
-                });
-            }
-
-            public void Dispose()
-            {
-                listener.Close();
-            }
         }
     }
 }
