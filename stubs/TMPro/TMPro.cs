@@ -1,10 +1,11 @@
 // Stand-in for TextMesh Pro (namespace TMPro): text components that hold their text and settings (nothing is
 // shaped or drawn), the font asset placeholder, and TMP_Dropdown, whose value (kept within its options) raises
-// onValueChanged and is shown in its caption text.
+// onValueChanged and is shown in its caption text; a click opens its option list, a click on an option chooses it.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace TMPro
@@ -61,7 +62,7 @@ namespace TMPro
     {
     }
 
-    public class TMP_Dropdown : Selectable
+    public class TMP_Dropdown : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class OptionData
@@ -117,6 +118,51 @@ namespace TMPro
             m_Value = Mathf.Clamp(input, 0, m_Options.Count - 1);
             RefreshShownValue();
             if (sendCallback) m_OnValueChanged.Invoke(m_Value);
+        }
+
+        /// <summary>
+        /// A click shows the option list, "Dropdown List/Viewport/Content" holding an "Item i: text" per option (a click
+        /// on one chooses it and closes the list), or closes a list that is open.
+        /// </summary>
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button != PointerEventData.InputButton.Left || !IsActive() || !IsInteractable()) return;
+            Transform open = transform.Find("Dropdown List");
+            if (open != null)
+            {
+                Destroy(open.gameObject);
+                return;
+            }
+            Transform content = Child(Child(Child(transform, "Dropdown List"), "Viewport"), "Content");
+            for (int i = 0; i < m_Options.Count; i++)
+            {
+                Transform item = Child(content, "Item " + i + ": " + m_Options[i].text);
+                var choice = item.gameObject.AddComponent<DropdownItem>();
+                choice.dropdown = this;
+                choice.index = i;
+                Child(item, "Item Label").gameObject.AddComponent<TextMeshProUGUI>().text = m_Options[i].text;
+            }
+        }
+
+        private static Transform Child(Transform parent, string name)
+        {
+            var go = new GameObject(name, typeof(RectTransform));
+            go.transform.SetParent(parent, false);
+            return go.transform;
+        }
+
+        /// <summary>One option of the open list.</summary>
+        public class DropdownItem : MonoBehaviour, IPointerClickHandler
+        {
+            internal TMP_Dropdown dropdown;
+            internal int index;
+
+            public virtual void OnPointerClick(PointerEventData eventData)
+            {
+                dropdown.value = index;
+                Transform list = dropdown.transform.Find("Dropdown List");
+                if (list != null) Destroy(list.gameObject);
+            }
         }
 
         /// <summary>Shows the chosen option's text in the caption.</summary>

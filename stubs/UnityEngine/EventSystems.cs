@@ -63,6 +63,16 @@ namespace UnityEngine.EventSystems
             this.selected = selected;
         }
 
+        /// <summary>The input module's move events: an arrow key moves the selected slider.</summary>
+        private void Update()
+        {
+            if (currentSelectedGameObject == null) return;
+            int direction = Input.GetKeyDown(KeyCode.RightArrow) || Input.GetKeyDown(KeyCode.UpArrow) ? 1
+                : Input.GetKeyDown(KeyCode.LeftArrow) || Input.GetKeyDown(KeyCode.DownArrow) ? -1 : 0;
+            var slider = direction == 0 ? null : currentSelectedGameObject.GetComponent<UnityEngine.UI.Slider>();
+            if (slider != null) slider.Move(direction);
+        }
+
         public bool IsPointerOverGameObject()
         {
             return pointerOverObject != null && pointerOverObject.activeInHierarchy;

@@ -2,7 +2,7 @@
 // Scrollbar), layout components and the Shadow effect, plus UnityEngine.RectOffset. Nothing is laid out or drawn:
 // they hold their values. A Button's click (OnPointerClick with the left button, when active, enabled and
 // interactable) invokes onClick; a Toggle's click flips isOn; setting Toggle.isOn / Slider.value raises
-// onValueChanged when the value changes.
+// onValueChanged when the value changes; a pressed Slider is selected and moved by the arrow keys.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -203,7 +203,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Slider : Selectable
+    public class Slider : Selectable, IPointerDownHandler
     {
         [Serializable]
         public class SliderEvent : UnityEvent<float> { }
@@ -248,6 +248,20 @@ namespace UnityEngine.UI
         public virtual void SetValueWithoutNotify(float input)
         {
             Set(input, false);
+        }
+
+        /// <summary>A press selects the slider (Selectable.OnPointerDown); the event system's arrow keys then move it.</summary>
+        public virtual void OnPointerDown(PointerEventData eventData)
+        {
+            if (!IsActive() || !IsInteractable() || EventSystem.current == null) return;
+            EventSystem.current.SetSelectedGameObject(gameObject);
+        }
+
+        /// <summary>One arrow-key move (Slider.OnMove): a whole step, or a tenth of the range.</summary>
+        internal void Move(int direction)
+        {
+            if (!IsActive() || !IsInteractable()) return;
+            Set(value + direction * (m_WholeNumbers ? 1f : (m_MaxValue - m_MinValue) * 0.1f), true);
         }
 
         private void Set(float input, bool sendCallback)
