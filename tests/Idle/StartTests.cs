@@ -312,13 +312,17 @@ namespace Tests.Idle.Start
             Click("Gameplay");
             Click("AVAsEnabledToggle");
             Assert.Equal(0, PlayerPrefs.GetInt("AVAsEnabled"));
-            GameObject.Find("NumberNotationDropdown").GetComponent<TMP_Dropdown>().value = (int)NumberNotationId.Scientific;
+            Click("NumberNotationDropdown");
+            Click("Scientific");
             Assert.Equal(NumberNotationId.Scientific, Find<GameplaySettingsManager>().GetNumberNotationId());
+            Assert.Equal("Scientific", Text("NumberNotationDropdown/Label"));
 
             Click("Volume");
-            GameObject.Find("MasterVolume/Slider").GetComponent<UnityEngine.UI.Slider>().value = 0.5f;
+            Assert.True(Host.Down("MasterVolume/Slider"));
+            for (var i = 0; i < 5; i++) Key(KeyCode.LeftArrow);
             Assert.Equal("Master Volume 50%", Text("MasterVolume/Title"));
-            Assert.Equal(0.5f, PlayerPrefs.GetFloat("MasterVolume"));
+            Assert.Equal(0.5f, PlayerPrefs.GetFloat("MasterVolume"), 3);
+            Assert.Equal(0.5f, Find<_Project.Scripts.SoundScripts.SoundManager>().MasterVolume, 3);
 
             Click("Sound Effects");
             Click("SoundEffectRow(Clone)#1/SoundEffectToggle");
