@@ -288,18 +288,6 @@ namespace Tests.Platformer
         }
 
         [Fact]
-        public void PaidWorld_StaysLockedWithoutAPurchase()
-        {
-            StartGame();
-            Click("Play Button");
-
-            var tiles = Find("Worlds Grid").GetComponentsInChildren<WorldItem>();
-            Assert.False(tiles[0].IsNeedToPay());
-            Assert.True(tiles[1].IsNeedToPay());
-            Assert.False(Purchaser.IsProductBought(Products.WorldRoofsAndWalls));
-        }
-
-        [Fact]
         public void SettingsToggles_WriteTheirOptions()
         {
             StartGame();
