@@ -305,6 +305,7 @@ namespace UnityEngine
                 Coroutines.Resume(Coroutines.Phase.Update);
                 Invokes.Run();
                 CallAll(t => t.LateUpdate, "LateUpdate");
+                ProcessDestroys();   // as in Unity: what the frame destroyed is gone before end-of-frame coroutines
                 Coroutines.Resume(Coroutines.Phase.EndOfFrame);
                 ProcessDestroys();
             }
