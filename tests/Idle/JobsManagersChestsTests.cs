@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using _Project.Scripts.Dust;
 using _Project.Scripts.Features.Chests;
@@ -8,16 +7,14 @@ using _Project.Scripts.Features.Managers.UI;
 using _Project.Scripts.Persistence;
 using _Project.Scripts.Persistence.Id;
 using _Project.Scripts.Shops;
-using _Project.Scripts.Shops.Currencies;
 using _Project.Scripts.Shops.Manager;
 using _Project.Scripts.Statistics;
-using IdleGame.Example;
 using IngameDebugConsole;
 using TMPro;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.Idle.IdlePlay;
 using Object = UnityEngine.Object;
 
 namespace Tests.Idle
@@ -28,36 +25,7 @@ namespace Tests.Idle
     /// </summary>
     public class JobsManagersChestsTests
     {
-        /// <summary>A new world (fresh save folder), the welcome scene, then save slot 1.</summary>
-        private static string NewGame(string folder = null)
-        {
-            Host.Reset();
-            if (folder == null)
-            {
-                folder = Path.Combine(Path.GetTempPath(), "idlejobs1-" + Guid.NewGuid().ToString("N"));
-                Directory.CreateDirectory(folder);
-            }
-            Host.PersistentDataPath = folder;
-            IdleScenes.Register();
-            SceneManager.LoadScene("WelcomeScene");
-            Host.Run(0.3f);
-            Click("PlayButton");
-            Host.Run(1f);
-            return folder;
-        }
-
-        private static void Click(string name)
-        {
-            Assert.True(Host.Click(name), "no active object " + name);
-            Host.Step();
-        }
-
         private static void Console(string line) => Host.Console(line);
-
-        private static string Text(string path) => GameObject.Find(path).GetComponent<TMP_Text>().text;
-
-        private static double Currency(CurrencyId id) =>
-            Object.FindObjectOfType<CurrencyManager>().GetCurrencyContainer(id).CurrencyAmount;
 
         /// <summary>`click NAME#N/BuyButton` for the open shop's row whose title starts with title.</summary>
         private static void BuyRow(string rowName, string title, string button = "BuyButton")
@@ -84,7 +52,7 @@ namespace Tests.Idle
         [Fact]
         public void ManagersAreHiredAssignedUnassignedAndASlotIsBought()
         {
-            NewGame();
+            NewGame(welcomeWait: 0.3f);
             PrestigeAndBuy("Managers", 20);
             Console("addCurrency VacuumTokens 100");
             Click("ManagerShopButton");
@@ -115,7 +83,7 @@ namespace Tests.Idle
         [Fact]
         public void ThreeManagersOfTheSameStarsMergeIntoOneWithAStarMoreAndOneIsDeleted()
         {
-            NewGame();
+            NewGame(welcomeWait: 0.3f);
             PrestigeAndBuy("Managers", 20);
             Console("freeManagers School 6");
             Click("ManagerShopButton");
@@ -152,7 +120,7 @@ namespace Tests.Idle
         [Fact]
         public void AChestOnTheFloorIsCollectedByTheVacuumThenOpenedAndAnotherIsBought()
         {
-            NewGame();
+            NewGame(welcomeWait: 0.3f);
             Console("Prestige");   // a prestige completes the initial tutorial, which starts the chest spawner
             Host.Run(3f);
             Console("spawn chest");
@@ -186,7 +154,7 @@ namespace Tests.Idle
         [Fact]
         public void PremiumShopSellsUpgradesAndACapsuleThatSkipsTime()
         {
-            NewGame();
+            NewGame(welcomeWait: 0.3f);
             Console("addCurrency VacuumTokens 1000");
             Click("PremiumShopButton");
             BuyRow("UpgradeRow(Clone)", "Extra Manager Slot");
@@ -207,7 +175,7 @@ namespace Tests.Idle
         [Fact]
         public void AShopBotBuysDustUpgradesUntilItIsSwitchedOff()
         {
-            NewGame();
+            NewGame(welcomeWait: 0.3f);
             PrestigeAndBuy("Shop Bots", 1000);
             Console("addDust CommonDust 2000");
             Click("ShopAutomationShopButton");
@@ -232,7 +200,7 @@ namespace Tests.Idle
         [Fact]
         public void AfterARestartTheTimeAwaySinceTheLastSaveBringsDust()
         {
-            var folder = NewGame();
+            var folder = NewGame(welcomeWait: 0.3f);
             Click("SettingsButton");
             Click("SaveButton");
             // Two hours pass before the next start: the saved logout time is moved back by that much.
@@ -243,7 +211,7 @@ namespace Tests.Idle
             time.Replace(DateTime.UtcNow.AddHours(-2));
             SaveFileIO.Save(new() { { SaveLocation.Local, local } }, true);
 
-            NewGame(folder);
+            NewGame(folder, welcomeWait: 0.3f);
             Assert.NotNull(GameObject.Find("OfflineRewards(Clone)"));
             Assert.StartsWith("You were away for 2h 0m", Text("OfflineRewards(Clone)/TimeAway"));
             Assert.StartsWith("Common Dust: ", Text("OfflineRewards(Clone)/Rewards"));

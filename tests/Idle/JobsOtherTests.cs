@@ -14,18 +14,14 @@ using _Project.Scripts.Logic;
 using _Project.Scripts.Persistence;
 using _Project.Scripts.Persistence.Id;
 using _Project.Scripts.Player;
-using _Project.Scripts.ScriptableObjects.Dust;
-using _Project.Scripts.Shops.Currencies;
 using _Project.Scripts.Shops.Manager.IGP;
 using _Project.Scripts.Statistics;
 using _Project.Scripts.UIScripts.Menus.UpgradeMenus;
-using IdleGame.Example;
 using TMPro;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
-using Object = UnityEngine.Object;
+using static Tests.Idle.IdlePlay;
 
 namespace Tests.Idle.JobsOther
 {
@@ -35,46 +31,6 @@ namespace Tests.Idle.JobsOther
     /// </summary>
     public class JobsOtherTests
     {
-        /// <summary>A fresh world in a new temp data folder: the welcome screen, then save slot 1's new game.</summary>
-        private static string NewGame(string folder = null)
-        {
-            Host.Reset();
-            folder ??= Path.Combine(Path.GetTempPath(), "idlejobs2-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            Host.PersistentDataPath = folder;
-            IdleScenes.Register();
-            SceneManager.LoadScene("WelcomeScene");
-            Host.Run(0.2f);
-            Click("SaveMenuEntry(Clone)#1/PlayButton");
-            Host.Run(1f);
-            Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
-            return folder;
-        }
-
-        private static void Click(string target)
-        {
-            Assert.True(Host.Click(target), "click " + target);
-            Host.Step();
-        }
-
-        private static void Key(KeyCode key, KeyCode modifier = KeyCode.None)
-        {
-            if (modifier != KeyCode.None) Host.KeyDown(modifier);
-            Host.KeyDown(key);
-            Host.Step();
-            Host.KeyUp(key);
-            if (modifier != KeyCode.None) Host.KeyUp(modifier);
-            Host.Step();
-        }
-
-        private static string Text(string path) => GameObject.Find(path).GetComponent<TMP_Text>().text;
-
-        private static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
-
-        private static DustSO Dust(DustTypeId id) => Find<DustManager>().GetDustSOById(id);
-
-        private static double Currency(CurrencyId id) => Find<CurrencyManager>().GetCurrencyContainer(id).CurrencyAmount;
-
         private static string Notifications() =>
             string.Join("\n", GameObject.Find("Notifications").GetComponentsInChildren<TMP_Text>().Select(t => t.text));
 
@@ -123,7 +79,7 @@ namespace Tests.Idle.JobsOther
             Click("UpgradeRow(Clone)#2/BuyButton");
             Assert.Equal("Keep Upgrading!", Text("TutorialPopup(Clone)/Title"));
 
-            Find<CurrencyManager>().GetCurrencyContainer(CurrencyId.VacuumTokens).CurrencyAmount += 1;
+            CurrencyContainer(CurrencyId.VacuumTokens).CurrencyAmount += 1;
             Host.Step();
             Assert.Equal("Golden Vacuum Tokens <sprite name=\"VacuumToken\">", Text("TutorialPopup(Clone)/Title"));
         }

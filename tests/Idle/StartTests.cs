@@ -1,24 +1,19 @@
-using System;
 using System.IO;
 using System.Linq;
 using _Project.Scripts.AVA;
-using _Project.Scripts.Dust;
 using _Project.Scripts.Locations;
 using _Project.Scripts.Logic;
 using _Project.Scripts.Persistence;
 using _Project.Scripts.Persistence.Id;
 using _Project.Scripts.Player;
-using _Project.Scripts.ScriptableObjects.Dust;
 using _Project.Scripts.ScriptableObjects.Vacuums;
-using _Project.Scripts.Shops.Currencies;
 using _Project.Scripts.Shops.Manager;
 using _Project.Scripts.Statistics;
-using IdleGame.Example;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
-using Object = UnityEngine.Object;
+using static Tests.Idle.IdlePlay;
 
 namespace Tests.Idle.Start
 {
@@ -30,56 +25,11 @@ namespace Tests.Idle.Start
     {
         // ---- playing ----
 
-        /// <summary>A fresh world with its data folder in a new temp folder, on the welcome screen.</summary>
-        private static string Welcome(string folder = null)
-        {
-            Host.Reset();
-            folder ??= Path.Combine(Path.GetTempPath(), "idlestart-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            Host.PersistentDataPath = folder;
-            IdleScenes.Register();
-            SceneManager.LoadScene("WelcomeScene");
-            Host.Run(0.2f);
-            return folder;
-        }
-
-        /// <summary>The welcome screen, then the first save slot's game.</summary>
-        private static string NewGame(string folder = null)
-        {
-            folder = Welcome(folder);
-            Click("SaveMenuEntry(Clone)#1/PlayButton");
-            Host.Run(1f);
-            Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
-            return folder;
-        }
-
-        private static void Click(string target)
-        {
-            Assert.True(Host.Click(target), "click " + target);
-            Host.Step();
-        }
-
-        private static void Key(KeyCode key)
-        {
-            Host.KeyDown(key);
-            Host.Step();
-            Host.KeyUp(key);
-            Host.Step();
-        }
-
-        private static string Text(string path) => GameObject.Find(path).GetComponent<TMP_Text>().text;
-
         /// <summary>The n-th (1-based) row of an open menu's list.</summary>
         private static Transform Row(string list, int n) => GameObject.Find(list).transform.GetChild(n - 1);
 
         private static string RowTitle(string list, int n) =>
             Row(list, n).Find("InformationVGroup/Title").GetComponent<TMP_Text>().text;
-
-        private static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
-
-        private static DustSO Dust(DustTypeId id) => Find<DustManager>().GetDustSOById(id);
-
-        private static ICurrencyContainer Currency(CurrencyId id) => Find<CurrencyManager>().GetCurrencyContainer(id);
 
         /// <summary>The mouse over a point of the world (the camera shows the map).</summary>
         private static void MouseAt(Vector3 world) => Host.MousePosition = Camera.main.WorldToScreenPoint(world);
@@ -87,7 +37,7 @@ namespace Tests.Idle.Start
         /// <summary>The first vacuum bought (the basic stick): the initial tutorial is then complete.</summary>
         private static void BuyBasicVacuum()
         {
-            Currency(CurrencyId.Money).CurrencyAmount += 10;
+            CurrencyContainer(CurrencyId.Money).CurrencyAmount += 10;
             Click("VacuumShopButton");
             Click("VacuumCard(Clone)#2/BuyVacuumButton");
             Key(KeyCode.Escape);
@@ -187,13 +137,13 @@ namespace Tests.Idle.Start
         public void AVacuumIsBoughtWithMoneyEquippedAndSwapped()
         {
             NewGame();
-            Currency(CurrencyId.Money).CurrencyAmount += 15;
+            CurrencyContainer(CurrencyId.Money).CurrencyAmount += 15;
             Click("VacuumShopButton");
             Click("VacuumCard(Clone)#2/BuyVacuumButton");
 
             var vacuums = Find<VacuumManager>();
             Assert.Equal(VacuumId.BasicStick, vacuums.EquippedVacuumId);
-            Assert.Equal(5, Currency(CurrencyId.Money).CurrencyAmount);
+            Assert.Equal(5, Currency(CurrencyId.Money));
             Assert.Equal(VacuumId.BasicStick, Find<PlayerVacuum>().CurrentVacuumInstance.VacuumSO.id);
             Assert.Equal("Equipped", Row("VacuumShop(Clone)/Content", 2).Find("EquipButton/Title").GetComponent<TMP_Text>().text);
 
@@ -206,7 +156,7 @@ namespace Tests.Idle.Start
         {
             NewGame();
             Dust(DustTypeId.CommonDust).StoredLumps += 50;
-            Currency(CurrencyId.Money).CurrencyAmount += 20;
+            CurrencyContainer(CurrencyId.Money).CurrencyAmount += 20;
             Click("DustMenuButton");
             Click("UpgradeRow(Clone)#6/BuyButton");
             Key(KeyCode.Escape);
@@ -219,7 +169,7 @@ namespace Tests.Idle.Start
 
             Assert.Equal(0.52f, Find<GameStats>().AVAStats.Scale, 3);
             Assert.Equal(0.52f, ava.transform.localScale.x, 3);
-            Assert.Equal(0, Currency(CurrencyId.Money).CurrencyAmount);
+            Assert.Equal(0, Currency(CurrencyId.Money));
         }
 
         [Fact]
@@ -228,7 +178,7 @@ namespace Tests.Idle.Start
             NewGame();
             Prestige();
 
-            Assert.Equal(24, Currency(CurrencyId.CompressedDustTokens).CurrencyAmount);
+            Assert.Equal(24, Currency(CurrencyId.CompressedDustTokens));
             Assert.Equal(1, Find<GlobalStatisticsManager>().Prestiges);
             Assert.Equal(0, Dust(DustTypeId.CommonDust).StoredLumps);
             Assert.False(Dust(DustTypeId.Dirt).unlocked);
@@ -237,7 +187,7 @@ namespace Tests.Idle.Start
             Click("PrestigeShopButton");
             Click("UpgradeRow(Clone)#1/BuyButton");
             Assert.True(Find<ShopManager>().GetUpgradeItem(PrestigeShopItemId.Locations).IsMaxLevel);
-            Assert.Equal(4, Currency(CurrencyId.CompressedDustTokens).CurrencyAmount);
+            Assert.Equal(4, Currency(CurrencyId.CompressedDustTokens));
         }
 
         [Fact]
@@ -248,7 +198,7 @@ namespace Tests.Idle.Start
             Click("PrestigeShopButton");
             Click("UpgradeRow(Clone)#1/BuyButton");
             Key(KeyCode.Escape);
-            Currency(CurrencyId.CompressedDustTokens).CurrencyAmount += 10;
+            CurrencyContainer(CurrencyId.CompressedDustTokens).CurrencyAmount += 10;
             Click("LocationShopButton");
             Assert.Equal("Neighbour's House", RowTitle("LocationShop(Clone)/Content", 2));
 
