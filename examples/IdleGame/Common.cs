@@ -1,11 +1,9 @@
 // Parts both scenes hold: the camera, the event system, the canvas, the error report prompt, and the
 // objects that outlive their scene (settings managers, dialog creator, exception manager).
-using System.Reflection;
 using _Project.Scripts.Persistence;
 using _Project.Scripts.UIScripts.HUD;
 using _Project.Scripts.Utils;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 namespace IdleGame.Example
@@ -51,16 +49,6 @@ namespace IdleGame.Example
                 .Set("sendButton", Kit.Button(go, "SendLogsButton", "Send", issue.OnSendPlayerLogsClicked));
             Kit.Button(go, "CloseIssueButton", "Close", issue.OnCloseButtonClicked);
             return issue;
-        }
-
-        /// <summary>
-        /// The inspector's call of a method by name, also a non-public one (as a persistent call that names it).
-        /// </summary>
-        public static UnityAction Call(Component target, string method)
-        {
-            var info = target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic,
-                null, System.Type.EmptyTypes, null);
-            return (UnityAction)info.CreateDelegate(typeof(UnityAction), target);
         }
     }
 }

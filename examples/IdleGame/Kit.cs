@@ -59,8 +59,15 @@ namespace IdleGame.Example
             return go.AddComponent(type);
         }
 
-        /// <summary>A public or private method of a component, as an inspector call.</summary>
-        public static UnityAction Call(Component target, string method) => Common.Call(target, method);
+        /// <summary>
+        /// The inspector's call of a method by name, also a non-public one (as a persistent call that names it).
+        /// </summary>
+        public static UnityAction Call(Component target, string method)
+        {
+            var info = target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic,
+                null, Type.EmptyTypes, null);
+            return (UnityAction)info.CreateDelegate(typeof(UnityAction), target);
+        }
 
         public static TextMeshProUGUI Text(Transform parent, string name, string text = "")
         {
