@@ -12,7 +12,7 @@ namespace IdleGame.Example
     {
         public static Camera Camera()
         {
-            var go = Kit.Node("Main Camera", (Transform)null, false);
+            var go = new GameObject("Main Camera");
             go.tag = "MainCamera";
             go.transform.position = new Vector3(0, 0, -10);
             var camera = go.AddComponent<Camera>();
@@ -20,7 +20,7 @@ namespace IdleGame.Example
             return camera;
         }
 
-        public static void EventSystem() => Kit.Node("EventSystem", (Transform)null, false).AddComponent<EventSystem>();
+        public static void EventSystem() => new GameObject("EventSystem").AddComponent<EventSystem>();
 
         public static Transform Canvas()
         {
@@ -32,11 +32,11 @@ namespace IdleGame.Example
         /// <summary>The objects the welcome scene starts that keep living (each moves itself to DontDestroyOnLoad).</summary>
         public static void Persistent()
         {
-            Kit.Node("GraphicsSettingsManager", (Transform)null, false).Add<GraphicsSettingsManager>();
-            Kit.Node("SoundEffectsSettingsManager", (Transform)null, false).Add<SoundEffectsSettingsManager>();
-            Kit.Node("ConfirmationDialogCreator", (Transform)null, false).Add<ConfirmationDialogCreator>()
+            new GameObject("GraphicsSettingsManager").Add<GraphicsSettingsManager>();
+            new GameObject("SoundEffectsSettingsManager").Add<SoundEffectsSettingsManager>();
+            new GameObject("ConfirmationDialogCreator").Add<ConfirmationDialogCreator>()
                 .confirmationDialogPrefab = Prefabs.ConfirmationDialog;
-            Kit.Node("ExceptionManager", (Transform)null, false).Add<ExceptionManager>();
+            new GameObject("ExceptionManager").Add<ExceptionManager>();
         }
 
         /// <summary>The "encountered an issue" prompt (it hides itself until an error is logged).</summary>

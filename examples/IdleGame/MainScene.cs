@@ -62,15 +62,12 @@ namespace IdleGame.Example
 {
     internal static class MainScene
     {
-        static GameObject Obj(string name) => Kit.Node(name, (Transform)null, false);
+        static SpriteWrapper Wrapper(string path) => new() { sprite = Resources.Load<Sprite>(path), color = Color.white };
 
-        static SpriteWrapper[] Sprites(string path) => new[] { new SpriteWrapper { sprite = Resources.Load<Sprite>(path), color = Color.white } };
-
+        /// <summary>One icon per id, at folder/id.</summary>
         static List<IdSpriteWrapper<T>> Icons<T>(string folder) where T : System.Enum =>
             System.Enum.GetValues(typeof(T)).Cast<T>()
-                .Select(id => new IdSpriteWrapper<T> { id = id, sprites = Sprites(folder + "/" + id) }).ToList();
-
-        static SpriteWrapper Wrapper(string path) => new() { sprite = Resources.Load<Sprite>(path), color = Color.white };
+                .Select(id => new IdSpriteWrapper<T> { id = id, sprites = new[] { Wrapper(folder + "/" + id) } }).ToList();
 
         public static void Build()
         {
@@ -80,7 +77,7 @@ namespace IdleGame.Example
             var dusts = Data.Dusts().ToList();
 
             // ---- the GameManager ----
-            var gameManager = Obj("GameManager");
+            var gameManager = new GameObject("GameManager");
             var worldInfo = gameManager.Add<WorldInfo>().Set("worldDimension", Kit.Load<Dimension2D>(Data.WorldDimension));
             gameManager.Add<GameInstanceManager>();
             var settings = gameManager.Add<GameplaySettingsManager>().Set("overrideDefaultState", new List<IdObject<SettingId, bool>>
@@ -100,15 +97,14 @@ namespace IdleGame.Example
             gameManager.Add<SaveableEntity>();
 
             // ---- the player and its vacuum ----
-            var player = Obj("Player");
+            var player = new GameObject("Player");
             var mouseFollow = player.Add<PlayerMouseFollow>();
             var playerCharacter = player.Add<PlayerCharacter>();
             var pivot = Kit.Node("VacuumPivot", player.transform).GetComponent<RectTransform>();
             var playerVacuum = player.Add<PlayerVacuum>().Set("vacuumPivot", pivot);
             player.Add<SaveableEntity>();
-            var characters = Obj("CharacterManager").Add("CharacterManager");
-            characters.Set("characterSprites", System.Enum.GetValues(typeof(CharacterId)).Cast<CharacterId>()
-                .Select(id => new IdSpriteWrapper<CharacterId> { id = id, sprites = Sprites("Characters/" + id) }).ToArray());
+            var characters = new GameObject("CharacterManager").Add("CharacterManager");
+            characters.Set("characterSprites", Icons<CharacterId>("Characters").ToArray());
             playerCharacter.Set("characterManager", characters);
 
             // ---- statistics (after the currency manager: their Awake reads its containers) ----
@@ -121,44 +117,44 @@ namespace IdleGame.Example
             statistics.Add<SaveableEntity>();
 
             // ---- feature managers ----
-            var vacuumObject = Obj("VacuumManager");
+            var vacuumObject = new GameObject("VacuumManager");
             var vacuumManager = vacuumObject.Add<VacuumManager>().Set("playerVacuum", playerVacuum)
                 .Set("Vacuums", Data.Vacuums().ToList());
             vacuumObject.Add<SaveableEntity>();
-            var managersObject = Obj("ManagersManager");
+            var managersObject = new GameObject("ManagersManager");
             var managersManager = managersObject.Add<ManagersManager>().Set("shopManager", shopManager)
                 .Set("AllManagers", Data.Managers());
             managersObject.Add<SaveableEntity>();
-            var chestObject = Obj("ChestManager");
+            var chestObject = new GameObject("ChestManager");
             var chestManager = chestObject.Add<ChestManager>();
             var chestRewards = chestObject.Add<ChestRewards>();
             chestObject.Add<SaveableEntity>();
-            var timeLapseObject = Obj("TimeLapseManager");
+            var timeLapseObject = new GameObject("TimeLapseManager");
             var timeLapseManager = timeLapseObject.Add<TimeLapseManager>();
             timeLapseObject.Add<SaveableEntity>();
-            var offlineObject = Obj("OfflineRewardsManager");
+            var offlineObject = new GameObject("OfflineRewardsManager");
             var offlineRewards = offlineObject.Add<OfflineRewardsManager>();
             var dustTimeCalculator = offlineObject.Add<DustTimeCalculator>();
             offlineObject.Add<SaveableEntity>();
-            var tutorialManager = Obj("TutorialManager").Add<TutorialManager>();
-            var prestigeManager = Obj("PrestigeManager").Add<PrestigeManager>();
-            var automationObject = Obj("ShopAutomationManager");
+            var tutorialManager = new GameObject("TutorialManager").Add<TutorialManager>();
+            var prestigeManager = new GameObject("PrestigeManager").Add<PrestigeManager>();
+            var automationObject = new GameObject("ShopAutomationManager");
             automationObject.Add<ShopAutomationManager>().Set("shopManager", shopManager).Set("currencyManager", currencyManager)
                 .Set("gameStats", gameStats).Set("locationManager", locationManager).Set("dustManager", dustManager);
             automationObject.Add<SaveableEntity>();
-            var dailyObject = Obj("DailyRewardManager");
+            var dailyObject = new GameObject("DailyRewardManager");
             var dailyReward = dailyObject.Add<DailyRewardManager>().Set("tutorialManager", tutorialManager);
             dailyObject.Add<SaveableEntity>();
-            var menuObject = Obj("MenuManager");
+            var menuObject = new GameObject("MenuManager");
             var menuManager = menuObject.Add<MenuManager>();
             var quantityManager = menuObject.Add<QuantityManager>().Set("gameplaySettingsManager", settings);
-            var hotkeyObject = Obj("HotkeyManager");
+            var hotkeyObject = new GameObject("HotkeyManager");
             var hotkeyManager = hotkeyObject.Add<HotkeyManager>().Set("menuManager", menuManager).Set("dustManger", dustManager)
                 .Set("globalStatisticsManager", globalStatistics);
             hotkeyManager.Set("Hotkeys", InspectorHotkeys(hotkeyManager));
             hotkeyObject.Add<HotkeyUILabelManager>();
             hotkeyObject.Add<SaveableEntity>();
-            var igpObject = Obj("IGPShopManager");
+            var igpObject = new GameObject("IGPShopManager");
             var igpShopManager = igpObject.Add<IGPShopManager>();
             var mtx = igpObject.Add<MtxGlobalSaveManager>();
             igpObject.Add<SaveableEntity>();
@@ -167,21 +163,21 @@ namespace IdleGame.Example
                 .Set("ClientSettings", Data.Http("IGPClientSettings"));
 
             // ---- dust on the GPU, attraction, spawners, robots ----
-            var dustShader = Obj("DustShaderManager").Add<DustShaderManager>();
+            var dustShader = new GameObject("DustShaderManager").Add<DustShaderManager>();
             dustShader.mesh = Resources.Load<Mesh>("Dust/ParticleMesh");
             dustShader.worldInfo = worldInfo;
             dustShader.dustManager = dustManager;
             dustShader.dustCompute = Resources.Load<ComputeShader>("Dust/DustCompute");
             dustShader.instancedMaterial = Resources.Load<Material>("Dust/ParticleMaterial");
-            Obj("AttractPointManager").Add<AttractPointManager>().Set("playerVacuum", playerVacuum);
-            var particleSpawner = Obj("DustParticleSpawner").Add<DustParticleSpawner>().Set("globalStatisticsManager", globalStatistics);
+            new GameObject("AttractPointManager").Add<AttractPointManager>().Set("playerVacuum", playerVacuum);
+            var particleSpawner = new GameObject("DustParticleSpawner").Add<DustParticleSpawner>().Set("globalStatisticsManager", globalStatistics);
             particleSpawner.dustShaderManager = dustShader;
             particleSpawner.dustManager = dustManager;
             particleSpawner.gameStats = gameStats;
-            var lumpSpawner = Obj("LumpSpawner").Add<LumpSpawner>().Set("spawnablePrefab", Prefabs.DustLump)
+            var lumpSpawner = new GameObject("LumpSpawner").Add<LumpSpawner>().Set("spawnablePrefab", Prefabs.DustLump)
                 .Set("worldInfo", worldInfo).Set("locationManager", locationManager).Set("dustManager", dustManager)
                 .Set("gameStats", gameStats).Set("vacuumManager", vacuumManager);
-            var chestSpawnerObject = Obj("ChestSpawner");
+            var chestSpawnerObject = new GameObject("ChestSpawner");
             var chestSpawner = chestSpawnerObject.Add<ChestSpawner>().Set("spawnablePrefab", Prefabs.Chest)
                 .Set("worldInfo", worldInfo).Set("locationManager", locationManager).Set("tutorialManager", tutorialManager)
                 .Set("chestManager", chestManager).Set("gameStats", gameStats).Set("globalStatisticsManager", globalStatistics)
@@ -190,12 +186,12 @@ namespace IdleGame.Example
                     new(ChestId.Common, Resources.Load<Sprite>("Chests/Common")), new(ChestId.Golden, Resources.Load<Sprite>("Chests/Golden"))
                 });
             chestSpawnerObject.Add<SaveableEntity>();
-            var avaManager = Obj("AVAManager").Add<AVAManager>().Set("gameplaySettingsManager", settings);
+            var avaManager = new GameObject("AVAManager").Add<AVAManager>().Set("gameplaySettingsManager", settings);
             avaManager.avaPrefab = Prefabs.AVA;
             avaManager.worldInfo = worldInfo;
 
             // ---- manager effects ----
-            var effects = Obj("EffectManagers");
+            var effects = new GameObject("EffectManagers");
             effects.Add<EffectManagerManager>().Set("gameStats", gameStats);
             Kit.Node("AutoVacuum", effects.transform, false).Add<AutoVacuumEffectManager>().Set("managersManager", managersManager)
                 .Set("locationManager", locationManager).Set("dustTimeCalculator", dustTimeCalculator).Set("dustManager", dustManager);
@@ -209,10 +205,10 @@ namespace IdleGame.Example
             // ---- achievements ----
             var achievementManager = Achievements(dusts, shopManager, managersManager, globalStatistics, chestManager,
                 igpShopManager, menuManager, playerVacuum);
-            Obj("SteamAchievementManager").Add<SteamAchievementManager>().Set("achievementManager", achievementManager);
+            new GameObject("SteamAchievementManager").Add<SteamAchievementManager>().Set("achievementManager", achievementManager);
 
             // ---- sound ----
-            var sound = Obj("Sound");
+            var sound = new GameObject("Sound");
             var soundManager = sound.Add<SoundManager>();
             sound.Add<ThemePlayer>().Set("soundManager", soundManager).Set("audioSource", Kit.Audio(sound, "Theme"));
             sound.Add<ButtonClickSoundEffectPlayer>().Set("soundManager", soundManager).Set("buttonClickSound", Kit.Audio(sound, "ButtonClick"));
@@ -224,7 +220,7 @@ namespace IdleGame.Example
             sound.Add<VacuumSoundEffectPlayer>().Set("soundManager", soundManager).Set("vacuumOnSound", Kit.Audio(sound, "VacuumOn"))
                 .Set("vacuumOffSound", Kit.Audio(sound, "VacuumOff")).Set("vacuumLoopSound", Kit.Audio(sound, "VacuumLoop"));
 
-            Obj("ConsoleCommands").Add<_Project.Scripts.ConsoleCommands.ConsoleCommands>();
+            new GameObject("ConsoleCommands").Add<_Project.Scripts.ConsoleCommands.ConsoleCommands>();
 
             // ---- the HUD ----
             var canvas = Common.Canvas();
@@ -254,7 +250,7 @@ namespace IdleGame.Example
                 .Set("dustParticleSpawner", particleSpawner).Set("lumpSpawner", lumpSpawner).Set("chestSpawner", chestSpawner)
                 .Set("particlesText", Kit.Text(buildup, "Particles")).Set("lumpsText", Kit.Text(buildup, "Lumps"))
                 .Set("chestText", Kit.Text(buildup, "Chests"));
-            Obj("BuildupPanelManager").Add<BuildupPanelManager>().Set("gameplaySettingsManager", settings).Set("buildupPanel", buildup);
+            new GameObject("BuildupPanelManager").Add<BuildupPanelManager>().Set("gameplaySettingsManager", settings).Set("buildupPanel", buildup);
 
             var disabled = Kit.Node("DisabledControls", hud);
             var movementText = Kit.Text(disabled, "MovementDisabled");
@@ -270,7 +266,7 @@ namespace IdleGame.Example
             notifications.Add<NotificationManager>().Set("notificationPf", Prefabs.Notification);
             var tutorialHolder = Kit.Node("TutorialHolder", canvas);
             var dropdownHolder = Kit.Node("AchievementDropdownHolder", canvas);
-            Obj("AchievementDropdownManager").Add<AchievementDropdownManager>()
+            new GameObject("AchievementDropdownManager").Add<AchievementDropdownManager>()
                 .Set("achievementDropdownPrefab", Prefabs.AchievementDropdown).Set("holder", dropdownHolder.transform);
             var gutter = Kit.Node("Gutter", canvas);
             gutter.Add<GutterController>().Set("gameStats", gameStats).Set("gutterImage", gutter.GetComponent<Image>());
@@ -390,7 +386,7 @@ namespace IdleGame.Example
             GlobalStatisticsManager globalStatistics, ChestManager chestManager, IGPShopManager igpShopManager, MenuManager menuManager,
             PlayerVacuum playerVacuum)
         {
-            var root = Obj("AchievementManager");
+            var root = new GameObject("AchievementManager");
             var manager = root.Add<AchievementManager>();
 
             T Achievement<T>(string id, string asset = null) where T : AbstractAchievement

@@ -28,10 +28,10 @@ namespace IdleGame.Example
             Common.EventSystem();
             Common.Persistent();
 
-            var worldInfo = Kit.Node("WorldInfo", (Transform)null, false).Add<WorldInfo>()
+            var worldInfo = new GameObject("WorldInfo").Add<WorldInfo>()
                 .Set("worldDimension", Kit.Load<Dimension2D>(Data.WorldDimension));
 
-            var sound = Kit.Node("SoundManager", (Transform)null, false);
+            var sound = new GameObject("SoundManager");
             var soundManager = sound.Add<SoundManager>();
             sound.Add<ThemePlayer>().Set("soundManager", soundManager).Set("audioSource", Kit.Audio(sound, "Theme"));
             sound.Add<WelcomeLumpPickupSoundEffectPlayer>().Set("soundManager", soundManager)
@@ -51,11 +51,11 @@ namespace IdleGame.Example
             Kit.Node("DustFacts", canvas).Add<DustFactMarquee>().Set("dustFactText", Kit.Text(canvas, "DustFactText"));
             Common.EncounteredIssue(canvas);
 
-            var avas = Kit.Node("AVAWelcomeManager", (Transform)null, false).Add<AVAWelcomeManager>();
+            var avas = new GameObject("AVAWelcomeManager").Add<AVAWelcomeManager>();
             avas.avaPrefab = Prefabs.WelcomeAVA;
             avas.worldInfo = worldInfo;
             avas.Set("avaCount", 3);
-            Kit.Node("WelcomeLumpSpawner", (Transform)null, false).Add<WelcomeLumpSpawner>()
+            new GameObject("WelcomeLumpSpawner").Add<WelcomeLumpSpawner>()
                 .Set("lumpPrefab", Prefabs.WelcomeLump).Set("worldInfo", worldInfo)
                 .Set("dusts", Data.DustsInGame().ToList());
         }
