@@ -168,16 +168,7 @@ namespace IdleGame.Example
             Kit.Text(meta, "Description");
             var info = Kit.Node("InfoVGroup", meta);
             foreach (var name in new[] { "Power", "Radius", "Angle", "Width" }) Kit.Text(info, name);
-            var buy = Kit.Node("BuyVacuumButton", card);
-            buy.Add<Image>();
-            buy.Add<Button>();
-            buy.Add<MultiClickButton>();
-            Prefabs.RequiredOverlay(buy.transform, buy.Add<BuyButton>());
-            var content = Kit.Node("Content", buy);
-            Kit.Text(content, "AmountText");
-            var group = Kit.Node("HGroup", content);
-            Kit.Text(group, "PriceText");
-            Kit.Node("SpriteStack", group).Add<SpriteStack>();
+            var buy = Prefabs.BuyButton(card, "BuyVacuumButton");
             var equip = Kit.Node("EquipButton", card);
             equip.Add<Image>();
             equip.Add<Button>();

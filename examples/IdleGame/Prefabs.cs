@@ -216,7 +216,7 @@ namespace IdleGame.Example
         }
 
         /// <summary>A hoverable overlay that covers a buy button while its item's requirement is missing.</summary>
-        public static GameObject RequiredOverlay(Transform button, BuyButton buyButton)
+        static void RequiredOverlay(Transform button, BuyButton buyButton)
         {
             var overlay = Kit.Node("RequiredOverlay", button);
             var stack = Kit.Node("SpriteStack", overlay).Add<SpriteStack>();
@@ -224,7 +224,6 @@ namespace IdleGame.Example
             hover.panelPrefab = SingleLineHoverPanel;
             buyButton.Set("requiredOverlay", overlay).Set("requiredOverlaySpriteStack", stack).Set("requiredOverlayHover", hover);
             overlay.SetActive(false);
-            return overlay;
         }
 
         /// <summary>
@@ -238,7 +237,19 @@ namespace IdleGame.Example
             var info = Kit.Node("InformationVGroup", root);
             Kit.Text(info, "Title");
             Kit.Text(info, "Description");
-            var buy = Kit.Node("BuyButton", root);
+            BuyButton(root, "BuyButton");
+            Kit.Button(root, "ConsumeButton", "Use");
+            root.Add(rowType.Name);
+            return root;
+        }
+
+        /// <summary>
+        /// A shop item's buy button (multi-click, with the requirement overlay): Content/AmountText and
+        /// Content/HGroup with the price text and currency icon.
+        /// </summary>
+        public static GameObject BuyButton(GameObject parent, string name)
+        {
+            var buy = Kit.Node(name, parent);
             buy.Add<Image>();
             buy.Add<Button>();
             buy.Add<MultiClickButton>();
@@ -248,9 +259,7 @@ namespace IdleGame.Example
             var group = Kit.Node("HGroup", content);
             Kit.Text(group, "PriceText");
             Kit.Node("SpriteStack", group).Add<SpriteStack>();
-            Kit.Button(root, "ConsumeButton", "Use");
-            root.Add(rowType.Name);
-            return root;
+            return buy;
         }
 
         /// <summary>The HUD's lump counter of one dust type (a click opens its shop).</summary>
