@@ -7,7 +7,7 @@ using UnityEngine.Events;
 
 namespace UnityEngine
 {
-    // A load or unload in progress; done at the end of the frame it was asked in.
+    // A scene load in progress; done at the end of the frame it was asked in (or later, see allowSceneActivation).
     public class AsyncOperation : YieldInstruction
     {
         bool done;
@@ -65,11 +65,6 @@ namespace UnityEngine.SceneManagement
         public bool isLoaded { get { return data != null && data.isLoaded; } }
         public bool IsValid() { return data != null; }
 
-        public GameObject[] GetRootGameObjects()
-        {
-            return data == null ? new GameObject[0] : data.roots.Select(t => t.gameObject).ToArray();
-        }
-
         public static bool operator ==(Scene a, Scene b) { return a.data == b.data; }
         public static bool operator !=(Scene a, Scene b) { return a.data != b.data; }
         public bool Equals(Scene other) { return data == other.data; }
@@ -99,7 +94,6 @@ namespace UnityEngine.SceneManagement
                 }
                 return active;
             }
-            set { active = value; }
         }
 
         internal static IEnumerable<SceneData> LoadedWithDontDestroy()
@@ -135,7 +129,6 @@ namespace UnityEngine.SceneManagement
         {
             string path = Builders[builder].Key;
             var scene = new SceneData(path, builder);
-            SceneData previous = active;
             if (mode == LoadSceneMode.Single)
             {
                 foreach (SceneData old in Loaded.ToArray()) Unload(old);
@@ -154,8 +147,6 @@ namespace UnityEngine.SceneManagement
                 if (!c.destroyed && c.gameObject.transform.root.gameObject.ownScene == scene) Engine.Wake(c);
             scene.isLoaded = true;
             SceneManager.RaiseLoaded(scene.handle, mode);
-            if (mode == LoadSceneMode.Single)
-                SceneManager.RaiseActiveChanged(previous != null ? previous.handle : default(Scene), scene.handle);
         }
 
         internal static void Unload(SceneData scene)
@@ -182,39 +173,21 @@ namespace UnityEngine.SceneManagement
     {
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static event UnityAction<Scene> sceneUnloaded;
-        public static event UnityAction<Scene, Scene> activeSceneChanged;
 
         internal static void RaiseLoaded(Scene s, LoadSceneMode mode) { sceneLoaded?.Invoke(s, mode); }
         internal static void RaiseUnloaded(Scene s) { sceneUnloaded?.Invoke(s); }
-        internal static void RaiseActiveChanged(Scene a, Scene b) { activeSceneChanged?.Invoke(a, b); }
 
         internal static void ClearEvents()
         {
             sceneLoaded = null;
             sceneUnloaded = null;
-            activeSceneChanged = null;
         }
 
         public static int sceneCount { get { return Scenes.Loaded.Count; } }
 
         public static Scene GetActiveScene() { return Scenes.Active.handle; }
 
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (!scene.isLoaded || !Scenes.Loaded.Contains(scene.Data)) return false;
-            Scene previous = Scenes.Active.handle;
-            Scenes.Active = scene.Data;
-            if (previous != scene) RaiseActiveChanged(previous, scene);
-            return true;
-        }
-
         public static Scene GetSceneAt(int index) { return Scenes.Loaded[index].handle; }
-
-        public static Scene GetSceneByName(string name)
-        {
-            SceneData s = Scenes.FindLoaded(name);
-            return s != null ? s.handle : default(Scene);
-        }
 
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
 
@@ -253,31 +226,6 @@ namespace UnityEngine.SceneManagement
             if (s == null) return false;
             Scenes.Unload(s);
             return true;
-        }
-
-        public static bool UnloadScene(Scene scene)
-        {
-            if (!scene.isLoaded) return false;
-            Scenes.Unload(scene.Data);
-            return true;
-        }
-
-        public static AsyncOperation UnloadSceneAsync(string sceneName)
-        {
-            SceneData s = Scenes.FindLoaded(sceneName);
-            return s == null ? null : UnloadAsync(s);
-        }
-
-        public static AsyncOperation UnloadSceneAsync(Scene scene)
-        {
-            return scene.isLoaded ? UnloadAsync(scene.Data) : null;
-        }
-
-        static AsyncOperation UnloadAsync(SceneData s)
-        {
-            var op = new AsyncOperation();
-            Engine.pendingLoads.Add(() => { if (s.isLoaded) Scenes.Unload(s); op.Complete(); });
-            return op;
         }
 
         static void LogUnknown(string sceneName)
