@@ -18,13 +18,11 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        private readonly string stateName;
         private readonly float stateLength;
         private readonly float stateNormalizedTime;
 
-        internal AnimatorStateInfo(string name, float length, float normalizedTime)
+        internal AnimatorStateInfo(float length, float normalizedTime)
         {
-            stateName = name;
             stateLength = length;
             stateNormalizedTime = normalizedTime;
         }
@@ -34,11 +32,6 @@ namespace UnityEngine
 
         /// <summary>Time in the state, counted in loops: 1.5 is halfway through the second loop.</summary>
         public float normalizedTime { get { return stateNormalizedTime; } }
-
-        public bool IsName(string name)
-        {
-            return name == stateName;
-        }
     }
 
     public class Animator : Behaviour
@@ -132,7 +125,7 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             Sample();
-            return new AnimatorStateInfo(stateName, StateLength, stateSeconds / StateLength);
+            return new AnimatorStateInfo(StateLength, stateSeconds / StateLength);
         }
 
         /// <summary>Counts the scaled time since the last sample into the state's time (while enabled).</summary>

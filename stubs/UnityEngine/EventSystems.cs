@@ -109,7 +109,6 @@ namespace UnityEngine.EventSystems
 
         public InputButton button { get; set; } = InputButton.Left;
         public Vector2 position { get; set; }
-        public int pointerId { get; set; } = -1;
     }
 
     public enum EventTriggerType
@@ -167,10 +166,6 @@ namespace UnityEngine.EventSystems
     {
         public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
 
-        public static EventFunction<IPointerEnterHandler> pointerEnterHandler { get; } =
-            (handler, data) => handler.OnPointerEnter(ValidateEventData<PointerEventData>(data));
-        public static EventFunction<IPointerExitHandler> pointerExitHandler { get; } =
-            (handler, data) => handler.OnPointerExit(ValidateEventData<PointerEventData>(data));
         public static EventFunction<IPointerDownHandler> pointerDownHandler { get; } =
             (handler, data) => handler.OnPointerDown(ValidateEventData<PointerEventData>(data));
         public static EventFunction<IPointerUpHandler> pointerUpHandler { get; } =

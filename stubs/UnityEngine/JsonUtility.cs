@@ -4,40 +4,17 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Serialization;
 
 namespace UnityEngine
 {
     public static class JsonUtility
     {
-        public static string ToJson(object obj) { return ToJson(obj, false); }
-
-        public static string ToJson(object obj, bool prettyPrint)
-        {
-            Formatting formatting = prettyPrint ? Formatting.Indented : Formatting.None;
-            if (!(obj is Object)) return JsonConvert.SerializeObject(obj, formatting, UnityJson.Settings);
-            // an engine object itself is written as its fields (only the objects it refers to become paths)
-            var serializer = JsonSerializer.Create(UnityJson.Settings);
-            var json = new JObject();
-            foreach (FieldInfo f in SerializedFieldRules.SerializedFields(obj.GetType()))
-            {
-                object value = f.GetValue(obj);
-                json[SerializedFieldRules.CleanName(f.Name)] = value == null ? JValue.CreateNull() : JToken.FromObject(value, serializer);
-            }
-            return json.ToString(formatting);
-        }
-
         public static T FromJson<T>(string json) { return (T)FromJson(json, typeof(T)); }
 
         public static object FromJson(string json, Type type)
         {
             return JsonConvert.DeserializeObject(json, type, UnityJson.Settings);
-        }
-
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            JsonConvert.PopulateObject(json, objectToOverwrite, UnityJson.Settings);
         }
     }
 

@@ -324,10 +324,8 @@ namespace UnityEngine.UI
             PreferredSize
         }
 
-        [SerializeField] private FitMode m_HorizontalFit = FitMode.Unconstrained;
         [SerializeField] private FitMode m_VerticalFit = FitMode.Unconstrained;
 
-        public FitMode horizontalFit { get { return m_HorizontalFit; } set { m_HorizontalFit = value; } }
         public FitMode verticalFit { get { return m_VerticalFit; } set { m_VerticalFit = value; } }
     }
 
