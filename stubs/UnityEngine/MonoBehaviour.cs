@@ -366,9 +366,9 @@ namespace UnityEngine
             return t;
         }
 
-        // Calls the message if the component has it; exceptions are logged, as Unity does.
+        // Calls the message if the component (or data object) has it; exceptions are logged, as Unity does.
         // A message returning IEnumerator (e.g. IEnumerator Start) runs as a coroutine.
-        internal static bool Call(Component c, string name, params object[] args)
+        internal static bool Call(Object c, string name, params object[] args)
         {
             MethodInfo m = Find(c.GetType(), name, args.Length);
             if (m == null) return false;
@@ -376,7 +376,7 @@ namespace UnityEngine
             return true;
         }
 
-        internal static void Invoke(Component c, MethodInfo m, string name, object[] args)
+        internal static void Invoke(Object c, MethodInfo m, string name, object[] args)
         {
             try
             {

@@ -26,22 +26,14 @@ namespace UnityEngine
 
         internal void Awaken()
         {
-            CallMessage("Awake");
-            CallMessage("OnEnable");
+            Messages.Call(this, "Awake");
+            Messages.Call(this, "OnEnable");
         }
 
         internal void OnDestroyedByEngine()
         {
-            CallMessage("OnDisable");
-            CallMessage("OnDestroy");
-        }
-
-        void CallMessage(string message)
-        {
-            var m = Messages.Find(GetType(), message, 0);
-            if (m == null) return;
-            try { m.Invoke(this, System.Reflection.BindingFlags.DoNotWrapExceptions, null, null, null); }
-            catch (Exception e) { Debug.LogException(e); }
+            Messages.Call(this, "OnDisable");
+            Messages.Call(this, "OnDestroy");
         }
     }
 }
