@@ -45,8 +45,6 @@ namespace Duck.Http.Service
 
     internal sealed class HttpRequest : IHttpRequest
     {
-        private static readonly HttpClient Client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
-
         private readonly HttpMethod method;
         private readonly string uri;
         private readonly HttpContent content;
@@ -106,7 +104,7 @@ namespace Duck.Http.Service
             try
             {
                 using var request = new HttpRequestMessage(method, uri) { Content = content };
-                using var response = await Client.SendAsync(request, cancel.Token).ConfigureAwait(false);
+                using var response = await StandInHttp.Client.SendAsync(request, cancel.Token).ConfigureAwait(false);
                 var text = await response.Content.ReadAsStringAsync(cancel.Token).ConfigureAwait(false);
                 return (response.IsSuccessStatusCode ? 0 : 1, text);
             }
@@ -114,7 +112,7 @@ namespace Duck.Http.Service
             {
                 return (2, "Request timeout");
             }
-            catch (Exception e) when (e is HttpRequestException || e is InvalidOperationException || e is UriFormatException)
+            catch (Exception e) when (StandInHttp.IsNoAnswer(e))
             {
                 return (2, e.Message);
             }

@@ -3,7 +3,7 @@
 // can yield it); result then tells Success, ConnectionError (no answer) or ProtocolError (an HTTP error status).
 // Post(uri, string) sends the string url-encoded, with Content-Type application/x-www-form-urlencoded unless
 // SetRequestHeader sets another.
-// Also here: ServiceStandIns.Reset (for Host.Reset) and ServiceRunner, the stand-ins' own hidden object that delivers service answers (HTTP callbacks,
+// Also here: StandInHttp (the HttpClient shared with Duck.Http), ServiceStandIns.Reset (for Host.Reset) and ServiceRunner, the stand-ins' own hidden object that delivers service answers (HTTP callbacks,
 // Steam callbacks, remote settings) on the main thread during the player loop, as the real services do.
 using System;
 using System.Collections.Generic;
@@ -25,8 +25,6 @@ namespace UnityEngine.Networking
             ProtocolError,
             DataProcessingError
         }
-
-        private static readonly HttpClient Client = new HttpClient { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
 
         private readonly string method;
         private readonly string url;
@@ -84,11 +82,11 @@ namespace UnityEngine.Networking
                         message.Headers.TryAddWithoutValidation(header.Key, header.Value);
                     }
                 }
-                using var response = await Client.SendAsync(message).ConfigureAwait(false);
+                using var response = await StandInHttp.Client.SendAsync(message).ConfigureAwait(false);
                 await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
                 return response.IsSuccessStatusCode ? Result.Success : Result.ProtocolError;
             }
-            catch (Exception e) when (e is HttpRequestException || e is InvalidOperationException || e is UriFormatException)
+            catch (Exception e) when (StandInHttp.IsNoAnswer(e))
             {
                 return Result.ConnectionError;
             }
@@ -109,6 +107,18 @@ namespace UnityEngine.Networking
         }
 
         public override bool isDone => task.IsCompleted;
+    }
+
+    /// <summary>The HTTP side of the network stand-ins (UnityWebRequest, Duck.Http): one client, no timeout of its own.</summary>
+    internal static class StandInHttp
+    {
+        internal static readonly HttpClient Client = new HttpClient { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
+
+        /// <summary>An exception that means the request got no answer (refused, unreachable, a bad URL).</summary>
+        internal static bool IsNoAnswer(Exception e)
+        {
+            return e is HttpRequestException || e is InvalidOperationException || e is UriFormatException;
+        }
     }
 
     /// <summary>For Host.Reset: every service stand-in back to a fresh start (nothing bought, installed or sent).</summary>
