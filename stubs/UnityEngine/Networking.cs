@@ -4,7 +4,7 @@
 // Post(uri, string) sends the string url-encoded, with Content-Type application/x-www-form-urlencoded unless
 // SetRequestHeader sets another.
 // Also here: StandInHttp (the HttpClient shared with Duck.Http), ServiceStandIns.Reset (for Host.Reset) and ServiceRunner, the stand-ins' own hidden object that delivers service answers (HTTP callbacks,
-// Steam callbacks, remote settings) on the main thread during the player loop, as the real services do.
+// Steam callbacks, remote settings, GPU readbacks) on the main thread during the player loop, as the real services do.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -162,6 +162,13 @@ namespace UnityEngine.Networking
         internal static void PostOnce(object key, Action run)
         {
             Add(key, () => true, run);
+        }
+
+        /// <summary>Runs the action in a later frame than this one (or, between frames, in the next frame).</summary>
+        internal static void AfterThisFrame(Action run)
+        {
+            int frame = Time.frameCount;
+            Add(null, () => Time.frameCount > frame, run);
         }
 
         /// <summary>Runs the action in the first frame after the task has ended.</summary>
