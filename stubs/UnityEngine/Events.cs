@@ -48,23 +48,28 @@ namespace UnityEngine.Events
             copy.runtimeCalls = new List<Delegate>();
             foreach (var call in persistentCalls)
             {
-                if (call.Target is ArgumentCall argumentCall && remap != null)
-                {
-                    copy.persistentCalls.Add(Delegate.CreateDelegate(call.GetType(), argumentCall.Remapped(remap), call.Method));
-                }
-                else if (call.Target is Object target && remap != null)
-                {
-                    Object mapped = remap(target);
-                    copy.persistentCalls.Add(ReferenceEquals(mapped, target)
-                        ? call
-                        : Delegate.CreateDelegate(call.GetType(), mapped, call.Method));
-                }
-                else
+                if (remap == null)
                 {
                     copy.persistentCalls.Add(call);
                 }
+                else if (call.Target is ArgumentCall argumentCall)
+                {
+                    copy.persistentCalls.Add(Delegate.CreateDelegate(call.GetType(), argumentCall.Remapped(remap), call.Method));
+                }
+                else
+                {
+                    copy.persistentCalls.Add(Retargeted(call, remap));
+                }
             }
             return copy;
+        }
+
+        /// <summary>The call on its target's remapped object (the call itself when its target is no engine object or maps to itself).</summary>
+        internal static Delegate Retargeted(Delegate call, Func<Object, Object> remap)
+        {
+            if (!(call.Target is Object target)) return call;
+            Object mapped = remap(target);
+            return ReferenceEquals(mapped, target) ? call : Delegate.CreateDelegate(call.GetType(), mapped, call.Method);
         }
 
         protected void AddCall(Delegate call)
@@ -116,13 +121,7 @@ namespace UnityEngine.Events
 
         internal ArgumentCall Remapped(Func<Object, Object> remap)
         {
-            var call = Call;
-            if (call.Target is Object target)
-            {
-                Object mapped = remap(target);
-                if (!ReferenceEquals(mapped, target)) call = Delegate.CreateDelegate(call.GetType(), mapped, call.Method);
-            }
-            return new ArgumentCall { Call = call, Argument = Argument is Object argument ? remap(argument) : Argument };
+            return new ArgumentCall { Call = UnityEventBase.Retargeted(Call, remap), Argument = Argument is Object argument ? remap(argument) : Argument };
         }
 
         /// <summary>The delegate the event invokes: UnityAction, or UnityAction&lt;T0&gt; for an event with an argument.</summary>
