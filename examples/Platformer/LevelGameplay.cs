@@ -1,4 +1,4 @@
-// The level's gameplay objects (scene data in Unity, not here): each with the components, inspector fields, tags,
+// The level's gameplay objects (scene data in Unity, not here), built by BuildGameplay into the level scene (LevelScene.cs): each with the components, inspector fields, tags,
 // layers and child names its script looks up, and the animation events its clips carried (Animator.AddEvent).
 // Laid out along the floor (top at y = 0) from left to right, so a player walking right meets them in turn
 // (a jump is about 3 units high and 9 long at full speed):
@@ -24,12 +24,12 @@ using UnityEngine;
 
 namespace PlatformerExample
 {
-    public static class LevelGameplay
+    public static partial class PlatformerScenes
     {
         static int colliders, explodable, mob, rope;
 
-        /// <summary>Creates the gameplay objects in the scene being built.</summary>
-        public static void Build()
+        /// <summary>Creates the gameplay objects in the level scene being built.</summary>
+        static void BuildGameplay()
         {
             colliders = LayerMask.NameToLayer("Colliders");
             explodable = LayerMask.NameToLayer("Explodable");
@@ -70,13 +70,13 @@ namespace PlatformerExample
             Collider(button, Vector2.one, true);
             button.AddComponent<ElectricSource>();
             var power = button.AddComponent<TouchablePowerButton>();
-            power.statePowerOffSprite = Art("power_button_off");
-            power.statePowerOnSprite = Art("power_button_on");
+            power.statePowerOffSprite = Sprite("power_button_off");
+            power.statePowerOnSprite = Sprite("power_button_on");
             GameObject wireObject = Part("Wire", button, new Vector2(2f, 10f), 1f);
             Sprite(wireObject, "wire_off");
             var wire = wireObject.AddComponent<Wire>();
-            wire.powerOffStateSprite = Art("wire_off");
-            wire.powerOnStateSprite = Art("wire_on");
+            wire.powerOffStateSprite = Sprite("wire_off");
+            wire.powerOnStateSprite = Sprite("wire_on");
             Door("Electric Door", 70f).AddComponent<ElectricDoor>().wire = wire;
 
             GameObject tnt = Crate("TNT Box", new Vector2(76f, 0.75f), "tnt_box");
@@ -312,9 +312,9 @@ namespace PlatformerExample
             ray.smokeCloud = Host.Prefab("Laser Drain Smoke");
             Sprite(ray.smokeCloud, "laser_smoke");
             ray.smokeCloud.AddComponent<LaserDrainSmoke>();
-            ray.sourceSprite1 = ray.sourceSprite2 = Art("rover_laser_source");
-            ray.beamSprite1 = ray.beamSprite2 = Art("rover_laser_beam");
-            ray.drainSprite1 = ray.drainSprite2 = Art("rover_laser_drain");
+            ray.sourceSprite1 = ray.sourceSprite2 = Sprite("rover_laser_source");
+            ray.beamSprite1 = ray.beamSprite2 = Sprite("rover_laser_beam");
+            ray.drainSprite1 = ray.drainSprite2 = Sprite("rover_laser_drain");
             GameObject source = Part(Objects.Rover.LaserSource, rayObject, Vector2.zero, 1f);
             Sprite(source, "rover_laser_source");
             source.SetActive(false);
@@ -339,7 +339,7 @@ namespace PlatformerExample
             circle.radius = 0.4f;
             circle.offset = new Vector2(0f, 0.6f);
             var script = plasma.AddComponent<RoverPlasma>();
-            script.plasmaSprite0 = script.plasmaSprite1 = Art("rover_plasma");
+            script.plasmaSprite0 = script.plasmaSprite1 = Sprite("rover_plasma");
             Check(Objects.Rover.Plasma.WallCheck, plasma, new Vector2(0.5f, 0.6f), new Vector2(0.2f, 0.6f), true, false, false);
             Check(Objects.Rover.Plasma.GroundCheck, plasma, new Vector2(0.5f, -0.1f), new Vector2(0.3f, 0.3f), true, false, false);
             return plasma;
@@ -375,11 +375,6 @@ namespace PlatformerExample
 
         // ---- helpers ----
 
-        static Sprite Art(string name)
-        {
-            return Resources.Load<Sprite>("Sprites/" + name);
-        }
-
         /// <summary>An object at a local position and scale; a child of a prefab is part of that prefab.</summary>
         static GameObject Object(string name, GameObject parent, Vector2 local, Vector2 scale)
         {
@@ -400,7 +395,7 @@ namespace PlatformerExample
         static SpriteRenderer Sprite(GameObject go, string sprite)
         {
             var renderer = go.AddComponent<SpriteRenderer>();
-            renderer.sprite = Art(sprite);
+            renderer.sprite = Sprite(sprite);
             return renderer;
         }
 

@@ -84,7 +84,7 @@ namespace PlatformerExample
             background.speedFactor = 0.5f;
 
             Static("Floor", new Vector2(80f, -5f), new Vector2(192f, 10f));   // top at y = 0, x -16..176
-            LevelGameplay.Build();
+            BuildGameplay();
             GameObject finish = Static("Level Finish", new Vector2(160f, 1.5f), new Vector2(1f, 3f));
             finish.tag = "Level Finish";
             finish.GetComponent<BoxCollider2D>().isTrigger = true;
@@ -106,29 +106,26 @@ namespace PlatformerExample
             var body = player.AddComponent<Rigidbody2D>();
             body.mass = 2.5f;
             body.gravityScale = 3f;
-            player.AddComponent<SpriteRenderer>().sprite = Sprite("player_idle");
+            Sprite(player, "player_idle");
             player.AddComponent<Animator>();
             var script = player.AddComponent<Player>();
             script.hurtStateSprite = Sprite("player_hurt");
             script.whiteFlash = Host.Prefab("White Flash");
-            script.whiteFlash.AddComponent<SpriteRenderer>().sprite = Sprite("white_flash");
+            Sprite(script.whiteFlash, "white_flash");
             script.whiteFlash.AddComponent<WhiteFlash>();
 
-            GameObject collider = new GameObject("Collider") { layer = player.layer };
-            collider.transform.SetParent(player.transform, false);
-            collider.transform.localPosition = new Vector3(0f, 1f, 0f);
-            collider.AddComponent<BoxCollider2D>().size = new Vector2(1f, 2f);
+            Collider(Part("Collider", player, new Vector2(0f, 1f), 1f), new Vector2(1f, 2f), false);
 
             var laser = new GameObject("LaserSource").AddComponent<LaserSource>();
             laser.transform.SetParent(player.transform, false);
             laser.transform.localPosition = Objects.Laser.PlayerSource.ForIdleState;
             laser.laser = Host.Prefab("Laser Beam");
-            laser.laser.AddComponent<SpriteRenderer>().sprite = Sprite("laser_beam");
+            Sprite(laser.laser, "laser_beam");
             laser.laser.AddComponent<Rigidbody2D>().gravityScale = 0f;
             laser.laser.AddComponent<BoxCollider2D>().size = new Vector2(0.6f, 0.15f);
             laser.laser.tag = "Player Laser";
             GameObject bang = Host.Prefab("Laser Bang");
-            bang.AddComponent<SpriteRenderer>().sprite = Sprite("laser_bang");
+            Sprite(bang, "laser_bang");
             bang.AddComponent<LaserBang>();
             laser.laser.AddComponent<LaserBeam>().laserBang = bang;
             return player;
@@ -144,9 +141,7 @@ namespace PlatformerExample
         /// <summary>A camera bound marker (its sprite's extents count in the camera's limits).</summary>
         static void Bound(string name, float x, float y)
         {
-            var bound = new GameObject(name);
-            bound.transform.position = new Vector3(x, y, 0f);
-            bound.AddComponent<SpriteRenderer>().sprite = Sprite("camera_bound");
+            Sprite(Object(name, null, new Vector2(x, y), Vector2.one), "camera_bound");
         }
 
         /// <summary>A static box on the "Colliders" layer (no body: it never moves).</summary>
