@@ -321,7 +321,7 @@ namespace UnityEngine
 
         internal static void RunPendingLoads()
         {
-            // loads added while these run (an async load still held back) wait for the next frame
+            // loads added while these run wait for the next frame
             Action[] loads = pendingLoads.ToArray();
             pendingLoads.Clear();
             foreach (Action load in loads) load();

@@ -7,22 +7,13 @@ using UnityEngine.Events;
 
 namespace UnityEngine
 {
-    // A scene load in progress; done at the end of the frame it was asked in (or later, see allowSceneActivation).
+    // A scene load in progress; done at the end of the frame it was asked in.
     public class AsyncOperation : YieldInstruction
     {
         bool done;
         public virtual bool isDone { get { return done; } }
-        public float progress { get; internal set; }
-        public bool allowSceneActivation { get; set; } = true;
-        public event Action<AsyncOperation> completed;
 
-        // Marks the operation done and tells the listeners of completed.
-        protected internal void Complete()
-        {
-            done = true;
-            progress = 1f;
-            completed?.Invoke(this);
-        }
+        internal void Complete() { done = true; }
     }
 }
 
@@ -202,20 +193,13 @@ namespace UnityEngine.SceneManagement
 
         public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
 
-        // Loads at the end of the frame once allowSceneActivation is true; then isDone.
+        // Loads at the end of the frame; then isDone.
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             int builder = Scenes.FindBuilder(sceneName);
             if (builder < 0) { LogUnknown(sceneName); return null; }
-            var op = new AsyncOperation { progress = 0.9f };
-            Action load = null;
-            load = () =>
-            {
-                if (!op.allowSceneActivation) { Engine.pendingLoads.Add(load); return; }
-                Scenes.Load(builder, mode);
-                op.Complete();
-            };
-            Engine.pendingLoads.Add(load);
+            var op = new AsyncOperation();
+            Engine.pendingLoads.Add(() => { Scenes.Load(builder, mode); op.Complete(); });
             return op;
         }
 
