@@ -1,10 +1,8 @@
-using System;
-using System.IO;
-using PlatformerExample;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.Platformer.PlatformerWorld;
 
 namespace Tests.Platformer
 {
@@ -18,12 +16,7 @@ namespace Tests.Platformer
         /// <summary>A fresh world and data folder, level `index` of the forest loaded directly, the player at x once the level has faded in.</summary>
         private static void StartLevel(float x, int index = 0)
         {
-            Host.Reset();
-            string folder = Path.Combine(Path.GetTempPath(), "platplay-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            Host.PersistentDataPath = folder;
-            Host.Out = new StringWriter();
-            PlatformerScenes.Register();
+            Fresh();
             var game = new Game();
             game.RefreshWorldsInfo();
             LevelArguments.world = game.GetWorlds()[0];
@@ -52,8 +45,6 @@ namespace Tests.Platformer
                 return n;
             }
         }
-
-        private static string Text(string name) => GameObject.Find(name).GetComponent<Text>().text;
 
         private static void Hold(string button, float seconds)
         {

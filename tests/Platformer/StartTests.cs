@@ -1,12 +1,11 @@
-using System;
 using System.IO;
 using System.Linq;
-using PlatformerExample;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using Random = UnityEngine.Random;
+using static Tests.Platformer.PlatformerWorld;
 
 namespace Tests.Platformer
 {
@@ -21,22 +20,11 @@ namespace Tests.Platformer
         /// <summary>A fresh world and data folder, the scenes registered, the title screen after its intro.</summary>
         private void StartGame(string dataFolder = null)
         {
-            Host.Reset();
-            Host.PersistentDataPath = dataFolder ?? NewFolder();
-            output = new StringWriter();
-            Host.Out = output;
+            output = Fresh(dataFolder);
             MainScreenArguments.showInitialAnimation = true;   // the game's statics as a new program has them
             MainScreenArguments.showInitialShadow = false;
-            PlatformerScenes.Register();
             SceneManager.LoadScene("Scenes/Main");
             Host.Run(3f);
-        }
-
-        private static string NewFolder()
-        {
-            string folder = Path.Combine(Path.GetTempPath(), "platstart-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            return folder;
         }
 
         private static void Click(string name, float wait = 1f)
@@ -145,7 +133,7 @@ namespace Tests.Platformer
             StartGame();
             EnterFirstLevel();
 
-            Assert.Equal("0", Find("Score Value").GetComponent<Text>().text);
+            Assert.Equal("0", Text("Score Value"));
             foreach (string name in new[] { "Health 1", "Health 2", "Health 3", "Walk Buttons Panel", "Action Panel", "Pause Button" })
                 Assert.NotNull(Find(name));
             Assert.Contains("[analytics] level_start {level_name=FOREST_0}", output.ToString());
@@ -261,7 +249,7 @@ namespace Tests.Platformer
             Host.Run(10f);
 
             Assert.Contains("[analytics] level_complete {level_name=FOREST_0}", output.ToString());
-            Assert.StartsWith("Time spent: 0:0", Find("Time Text").GetComponent<Text>().text);
+            Assert.StartsWith("Time spent: 0:0", Text("Time Text"));
             Assert.Contains("[ad] video", output.ToString());
             Assert.Equal(1, PlayerPrefs.GetInt("forest_1"));
         }
