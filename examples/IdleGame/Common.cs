@@ -32,18 +32,18 @@ namespace IdleGame.Example
         /// <summary>The objects the welcome scene starts that keep living (each moves itself to DontDestroyOnLoad).</summary>
         public static void Persistent()
         {
-            new GameObject("GraphicsSettingsManager").Add<GraphicsSettingsManager>();
-            new GameObject("SoundEffectsSettingsManager").Add<SoundEffectsSettingsManager>();
-            new GameObject("ConfirmationDialogCreator").Add<ConfirmationDialogCreator>()
+            new GameObject("GraphicsSettingsManager").AddComponent<GraphicsSettingsManager>();
+            new GameObject("SoundEffectsSettingsManager").AddComponent<SoundEffectsSettingsManager>();
+            new GameObject("ConfirmationDialogCreator").AddComponent<ConfirmationDialogCreator>()
                 .confirmationDialogPrefab = Prefabs.ConfirmationDialog;
-            new GameObject("ExceptionManager").Add<ExceptionManager>();
+            new GameObject("ExceptionManager").AddComponent<ExceptionManager>();
         }
 
         /// <summary>The "encountered an issue" prompt (it hides itself until an error is logged).</summary>
         public static EncounteredIssueScript EncounteredIssue(Transform canvas)
         {
             var go = Kit.Node("EncounteredIssue", canvas);
-            var issue = go.Add<EncounteredIssueScript>();
+            var issue = go.AddComponent<EncounteredIssueScript>();
             Kit.Text(go, "Text", "Oops! The game encountered an issue. Would you like to send the log to the developer?");
             issue.Set("playerLogsHttpSettings", Data.Http("PlayerLogsSettings"))
                 .Set("sendButton", Kit.Button(go, "SendLogsButton", "Send", issue.OnSendPlayerLogsClicked));

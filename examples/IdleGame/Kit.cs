@@ -44,9 +44,6 @@ namespace IdleGame.Example
             return go;
         }
 
-        /// <summary>AddComponent (the engine gives a new script's serialized lists and classes their empty values).</summary>
-        public static T Add<T>(this GameObject go) where T : Component => go.AddComponent<T>();
-
         static readonly Assembly Game = typeof(_Project.Scripts.WorldInfo).Assembly;
 
         /// <summary>AddComponent of a game script by class name (for the game's internal classes).</summary>
@@ -71,7 +68,7 @@ namespace IdleGame.Example
 
         public static TextMeshProUGUI Text(Transform parent, string name, string text = "")
         {
-            var t = Node(name, parent).Add<TextMeshProUGUI>();
+            var t = Node(name, parent).AddComponent<TextMeshProUGUI>();
             t.text = text;
             return t;
         }
@@ -80,7 +77,7 @@ namespace IdleGame.Example
 
         public static Image Image(Transform parent, string name, string sprite = null)
         {
-            var image = Node(name, parent).Add<Image>();
+            var image = Node(name, parent).AddComponent<Image>();
             if (sprite != null) image.sprite = Resources.Load<Sprite>(sprite);
             return image;
         }
@@ -89,8 +86,8 @@ namespace IdleGame.Example
         public static Button Button(Transform parent, string name, string label = null, UnityAction call = null)
         {
             var go = Node(name, parent);
-            go.Add<Image>();
-            var button = go.Add<Button>();
+            go.AddComponent<Image>();
+            var button = go.AddComponent<Button>();
             if (label != null) Text(go.transform, "Text", label);
             if (call != null) UnityEventTools.AddPersistentListener(button.onClick, call);
             return button;
@@ -112,8 +109,8 @@ namespace IdleGame.Example
         public static Toggle Toggle(Transform parent, string name, bool isOn, UnityAction<bool> call = null)
         {
             var go = Node(name, parent);
-            go.Add<Image>();
-            var toggle = go.Add<Toggle>();
+            go.AddComponent<Image>();
+            var toggle = go.AddComponent<Toggle>();
             toggle.SetIsOnWithoutNotify(isOn);
             if (call != null) UnityEventTools.AddPersistentListener(toggle.onValueChanged, call);
             return toggle;
@@ -121,7 +118,7 @@ namespace IdleGame.Example
 
         public static Slider Slider(Transform parent, string name, UnityAction<float> call = null)
         {
-            var slider = Node(name, parent).Add<Slider>();
+            var slider = Node(name, parent).AddComponent<Slider>();
             if (call != null) UnityEventTools.AddPersistentListener(slider.onValueChanged, call);
             return slider;
         }

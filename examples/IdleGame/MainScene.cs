@@ -78,161 +78,161 @@ namespace IdleGame.Example
 
             // ---- the GameManager ----
             var gameManager = new GameObject("GameManager");
-            var worldInfo = gameManager.Add<WorldInfo>().Set("worldDimension", Kit.Load<Dimension2D>(Data.WorldDimension));
-            gameManager.Add<GameInstanceManager>();
-            var settings = gameManager.Add<GameplaySettingsManager>().Set("overrideDefaultState", new List<IdObject<SettingId, bool>>
+            var worldInfo = gameManager.AddComponent<WorldInfo>().Set("worldDimension", Kit.Load<Dimension2D>(Data.WorldDimension));
+            gameManager.AddComponent<GameInstanceManager>();
+            var settings = gameManager.AddComponent<GameplaySettingsManager>().Set("overrideDefaultState", new List<IdObject<SettingId, bool>>
             {
                 new(SettingId.PartialQuantities, false), new(SettingId.PersistentExclamationMarks, false)
             });
-            gameManager.Add<InGameConsoleManager>();
-            var dustManager = gameManager.Add<DustManager>();
+            gameManager.AddComponent<InGameConsoleManager>();
+            var dustManager = gameManager.AddComponent<DustManager>();
             dustManager.DustTypes = dusts;
-            var currencyManager = gameManager.Add<CurrencyManager>().Set("dustManager", dustManager);
-            gameManager.Add<NumberNotationManager>();
-            var locationManager = gameManager.Add<LocationManager>();
-            gameManager.Add<GameTimeTracker>();
-            var gameStats = gameManager.Add<GameStats>();
-            var shopManager = gameManager.Add<ShopManager>();
-            var saveManager = gameManager.Add<SaveManager>().Set("gameplaySettingsManager", settings);
-            gameManager.Add<SaveableEntity>();
+            var currencyManager = gameManager.AddComponent<CurrencyManager>().Set("dustManager", dustManager);
+            gameManager.AddComponent<NumberNotationManager>();
+            var locationManager = gameManager.AddComponent<LocationManager>();
+            gameManager.AddComponent<GameTimeTracker>();
+            var gameStats = gameManager.AddComponent<GameStats>();
+            var shopManager = gameManager.AddComponent<ShopManager>();
+            var saveManager = gameManager.AddComponent<SaveManager>().Set("gameplaySettingsManager", settings);
+            gameManager.AddComponent<SaveableEntity>();
 
             // ---- the player and its vacuum ----
             var player = new GameObject("Player");
-            var mouseFollow = player.Add<PlayerMouseFollow>();
-            var playerCharacter = player.Add<PlayerCharacter>();
+            var mouseFollow = player.AddComponent<PlayerMouseFollow>();
+            var playerCharacter = player.AddComponent<PlayerCharacter>();
             var pivot = Kit.Node("VacuumPivot", player.transform).GetComponent<RectTransform>();
-            var playerVacuum = player.Add<PlayerVacuum>().Set("vacuumPivot", pivot);
-            player.Add<SaveableEntity>();
+            var playerVacuum = player.AddComponent<PlayerVacuum>().Set("vacuumPivot", pivot);
+            player.AddComponent<SaveableEntity>();
             var characters = new GameObject("CharacterManager").Add("CharacterManager");
             characters.Set("characterSprites", Icons<CharacterId>("Characters").ToArray());
             playerCharacter.Set("characterManager", characters);
 
             // ---- statistics (after the currency manager: their Awake reads its containers) ----
             var statistics = Kit.Node("StatisticsManager", gameManager.transform, false);
-            var globalStatistics = statistics.Add<GlobalStatisticsManager>();
+            var globalStatistics = statistics.AddComponent<GlobalStatisticsManager>();
             var prestigeStatistics = statistics.Add("PrestigeStatisticsManager");
             foreach (var manager in new Component[] { globalStatistics, prestigeStatistics })
                 manager.Set("dustManager", dustManager).Set("playerMouseFollow", mouseFollow).Set("currencyManager", currencyManager);
-            statistics.Add<GameStatisticsManager>();
-            statistics.Add<SaveableEntity>();
+            statistics.AddComponent<GameStatisticsManager>();
+            statistics.AddComponent<SaveableEntity>();
 
             // ---- feature managers ----
             var vacuumObject = new GameObject("VacuumManager");
-            var vacuumManager = vacuumObject.Add<VacuumManager>().Set("playerVacuum", playerVacuum)
+            var vacuumManager = vacuumObject.AddComponent<VacuumManager>().Set("playerVacuum", playerVacuum)
                 .Set("Vacuums", Data.Vacuums().ToList());
-            vacuumObject.Add<SaveableEntity>();
+            vacuumObject.AddComponent<SaveableEntity>();
             var managersObject = new GameObject("ManagersManager");
-            var managersManager = managersObject.Add<ManagersManager>().Set("shopManager", shopManager)
+            var managersManager = managersObject.AddComponent<ManagersManager>().Set("shopManager", shopManager)
                 .Set("AllManagers", Data.Managers());
-            managersObject.Add<SaveableEntity>();
+            managersObject.AddComponent<SaveableEntity>();
             var chestObject = new GameObject("ChestManager");
-            var chestManager = chestObject.Add<ChestManager>();
-            var chestRewards = chestObject.Add<ChestRewards>();
-            chestObject.Add<SaveableEntity>();
+            var chestManager = chestObject.AddComponent<ChestManager>();
+            var chestRewards = chestObject.AddComponent<ChestRewards>();
+            chestObject.AddComponent<SaveableEntity>();
             var timeLapseObject = new GameObject("TimeLapseManager");
-            var timeLapseManager = timeLapseObject.Add<TimeLapseManager>();
-            timeLapseObject.Add<SaveableEntity>();
+            var timeLapseManager = timeLapseObject.AddComponent<TimeLapseManager>();
+            timeLapseObject.AddComponent<SaveableEntity>();
             var offlineObject = new GameObject("OfflineRewardsManager");
-            var offlineRewards = offlineObject.Add<OfflineRewardsManager>();
-            var dustTimeCalculator = offlineObject.Add<DustTimeCalculator>();
-            offlineObject.Add<SaveableEntity>();
-            var tutorialManager = new GameObject("TutorialManager").Add<TutorialManager>();
-            var prestigeManager = new GameObject("PrestigeManager").Add<PrestigeManager>();
+            var offlineRewards = offlineObject.AddComponent<OfflineRewardsManager>();
+            var dustTimeCalculator = offlineObject.AddComponent<DustTimeCalculator>();
+            offlineObject.AddComponent<SaveableEntity>();
+            var tutorialManager = new GameObject("TutorialManager").AddComponent<TutorialManager>();
+            var prestigeManager = new GameObject("PrestigeManager").AddComponent<PrestigeManager>();
             var automationObject = new GameObject("ShopAutomationManager");
-            automationObject.Add<ShopAutomationManager>().Set("shopManager", shopManager).Set("currencyManager", currencyManager)
+            automationObject.AddComponent<ShopAutomationManager>().Set("shopManager", shopManager).Set("currencyManager", currencyManager)
                 .Set("gameStats", gameStats).Set("locationManager", locationManager).Set("dustManager", dustManager);
-            automationObject.Add<SaveableEntity>();
+            automationObject.AddComponent<SaveableEntity>();
             var dailyObject = new GameObject("DailyRewardManager");
-            var dailyReward = dailyObject.Add<DailyRewardManager>().Set("tutorialManager", tutorialManager);
-            dailyObject.Add<SaveableEntity>();
+            var dailyReward = dailyObject.AddComponent<DailyRewardManager>().Set("tutorialManager", tutorialManager);
+            dailyObject.AddComponent<SaveableEntity>();
             var menuObject = new GameObject("MenuManager");
-            var menuManager = menuObject.Add<MenuManager>();
-            var quantityManager = menuObject.Add<QuantityManager>().Set("gameplaySettingsManager", settings);
+            var menuManager = menuObject.AddComponent<MenuManager>();
+            var quantityManager = menuObject.AddComponent<QuantityManager>().Set("gameplaySettingsManager", settings);
             var hotkeyObject = new GameObject("HotkeyManager");
-            var hotkeyManager = hotkeyObject.Add<HotkeyManager>().Set("menuManager", menuManager).Set("dustManger", dustManager)
+            var hotkeyManager = hotkeyObject.AddComponent<HotkeyManager>().Set("menuManager", menuManager).Set("dustManger", dustManager)
                 .Set("globalStatisticsManager", globalStatistics);
             hotkeyManager.Set("Hotkeys", InspectorHotkeys(hotkeyManager));
-            hotkeyObject.Add<HotkeyUILabelManager>();
-            hotkeyObject.Add<SaveableEntity>();
+            hotkeyObject.AddComponent<HotkeyUILabelManager>();
+            hotkeyObject.AddComponent<SaveableEntity>();
             var igpObject = new GameObject("IGPShopManager");
-            var igpShopManager = igpObject.Add<IGPShopManager>();
-            var mtx = igpObject.Add<MtxGlobalSaveManager>();
-            igpObject.Add<SaveableEntity>();
+            var igpShopManager = igpObject.AddComponent<IGPShopManager>();
+            var mtx = igpObject.AddComponent<MtxGlobalSaveManager>();
+            igpObject.AddComponent<SaveableEntity>();
             igpShopManager.Set("gameStats", gameStats).Set("currencyManager", currencyManager).Set("shopManager", shopManager)
                 .Set("managersManager", managersManager).Set("saveManager", saveManager).Set("mtxGlobalSaveManager", mtx)
                 .Set("ClientSettings", Data.Http("IGPClientSettings"));
 
             // ---- dust on the GPU, attraction, spawners, robots ----
-            var dustShader = new GameObject("DustShaderManager").Add<DustShaderManager>();
+            var dustShader = new GameObject("DustShaderManager").AddComponent<DustShaderManager>();
             dustShader.mesh = Resources.Load<Mesh>("Dust/ParticleMesh");
             dustShader.worldInfo = worldInfo;
             dustShader.dustManager = dustManager;
             dustShader.dustCompute = Resources.Load<ComputeShader>("Dust/DustCompute");
             dustShader.instancedMaterial = Resources.Load<Material>("Dust/ParticleMaterial");
-            new GameObject("AttractPointManager").Add<AttractPointManager>().Set("playerVacuum", playerVacuum);
-            var particleSpawner = new GameObject("DustParticleSpawner").Add<DustParticleSpawner>().Set("globalStatisticsManager", globalStatistics);
+            new GameObject("AttractPointManager").AddComponent<AttractPointManager>().Set("playerVacuum", playerVacuum);
+            var particleSpawner = new GameObject("DustParticleSpawner").AddComponent<DustParticleSpawner>().Set("globalStatisticsManager", globalStatistics);
             particleSpawner.dustShaderManager = dustShader;
             particleSpawner.dustManager = dustManager;
             particleSpawner.gameStats = gameStats;
-            var lumpSpawner = new GameObject("LumpSpawner").Add<LumpSpawner>().Set("spawnablePrefab", Prefabs.DustLump)
+            var lumpSpawner = new GameObject("LumpSpawner").AddComponent<LumpSpawner>().Set("spawnablePrefab", Prefabs.DustLump)
                 .Set("worldInfo", worldInfo).Set("locationManager", locationManager).Set("dustManager", dustManager)
                 .Set("gameStats", gameStats).Set("vacuumManager", vacuumManager);
             var chestSpawnerObject = new GameObject("ChestSpawner");
-            var chestSpawner = chestSpawnerObject.Add<ChestSpawner>().Set("spawnablePrefab", Prefabs.Chest)
+            var chestSpawner = chestSpawnerObject.AddComponent<ChestSpawner>().Set("spawnablePrefab", Prefabs.Chest)
                 .Set("worldInfo", worldInfo).Set("locationManager", locationManager).Set("tutorialManager", tutorialManager)
                 .Set("chestManager", chestManager).Set("gameStats", gameStats).Set("globalStatisticsManager", globalStatistics)
                 .Set("chestSprites", new List<IdObject<ChestId, Sprite>>
                 {
                     new(ChestId.Common, Resources.Load<Sprite>("Chests/Common")), new(ChestId.Golden, Resources.Load<Sprite>("Chests/Golden"))
                 });
-            chestSpawnerObject.Add<SaveableEntity>();
-            var avaManager = new GameObject("AVAManager").Add<AVAManager>().Set("gameplaySettingsManager", settings);
+            chestSpawnerObject.AddComponent<SaveableEntity>();
+            var avaManager = new GameObject("AVAManager").AddComponent<AVAManager>().Set("gameplaySettingsManager", settings);
             avaManager.avaPrefab = Prefabs.AVA;
             avaManager.worldInfo = worldInfo;
 
             // ---- manager effects ----
             var effects = new GameObject("EffectManagers");
-            effects.Add<EffectManagerManager>().Set("gameStats", gameStats);
-            Kit.Node("AutoVacuum", effects.transform, false).Add<AutoVacuumEffectManager>().Set("managersManager", managersManager)
+            effects.AddComponent<EffectManagerManager>().Set("gameStats", gameStats);
+            Kit.Node("AutoVacuum", effects.transform, false).AddComponent<AutoVacuumEffectManager>().Set("managersManager", managersManager)
                 .Set("locationManager", locationManager).Set("dustTimeCalculator", dustTimeCalculator).Set("dustManager", dustManager);
-            Kit.Node("MoneyMultiplier", effects.transform, false).Add<MoneyMultiplierEffectManager>().Set("managersManager", managersManager)
+            Kit.Node("MoneyMultiplier", effects.transform, false).AddComponent<MoneyMultiplierEffectManager>().Set("managersManager", managersManager)
                 .Set("locationManager", locationManager).Set("gameStats", gameStats);
-            Kit.Node("PrestigeToken", effects.transform, false).Add<PrestigeTokenEffectManager>().Set("managersManager", managersManager)
+            Kit.Node("PrestigeToken", effects.transform, false).AddComponent<PrestigeTokenEffectManager>().Set("managersManager", managersManager)
                 .Set("gameStats", gameStats);
-            Kit.Node("SpawnRate", effects.transform, false).Add<SpawnRateEffectManager>().Set("managersManager", managersManager)
+            Kit.Node("SpawnRate", effects.transform, false).AddComponent<SpawnRateEffectManager>().Set("managersManager", managersManager)
                 .Set("locationManager", locationManager).Set("gameStats", gameStats);
 
             // ---- achievements ----
             var achievementManager = Achievements(dusts, shopManager, managersManager, globalStatistics, chestManager,
                 igpShopManager, menuManager, playerVacuum);
-            new GameObject("SteamAchievementManager").Add<SteamAchievementManager>().Set("achievementManager", achievementManager);
+            new GameObject("SteamAchievementManager").AddComponent<SteamAchievementManager>().Set("achievementManager", achievementManager);
 
             // ---- sound ----
             var sound = new GameObject("Sound");
-            var soundManager = sound.Add<SoundManager>();
-            sound.Add<ThemePlayer>().Set("soundManager", soundManager).Set("audioSource", Kit.Audio(sound, "Theme"));
-            sound.Add<ButtonClickSoundEffectPlayer>().Set("soundManager", soundManager).Set("buttonClickSound", Kit.Audio(sound, "ButtonClick"));
-            sound.Add<CrackleSoundEffectPlayer>().Set("soundManager", soundManager)
+            var soundManager = sound.AddComponent<SoundManager>();
+            sound.AddComponent<ThemePlayer>().Set("soundManager", soundManager).Set("audioSource", Kit.Audio(sound, "Theme"));
+            sound.AddComponent<ButtonClickSoundEffectPlayer>().Set("soundManager", soundManager).Set("buttonClickSound", Kit.Audio(sound, "ButtonClick"));
+            sound.AddComponent<CrackleSoundEffectPlayer>().Set("soundManager", soundManager)
                 .Set("crackleStartSound", Kit.Audio(sound, "CrackleStart")).Set("crackleEndSound", Kit.Audio(sound, "CrackleEnd"))
                 .Set("crackleLoopSound", Kit.Audio(sound, "CrackleLoop")).Set("crackleOffInterval", 0.5f).Set("particleThreshold", 1f);
-            sound.Add<SpawnablePickupSoundEffectPlayer>().Set("soundManager", soundManager).Set("lumpPickupSound", Kit.Audio(sound, "LumpPickup"));
-            sound.Add<TokenPickUpSoundEffectPlayer>().Set("soundManager", soundManager).Set("tokenPickupSound", Kit.Audio(sound, "TokenPickup"));
-            sound.Add<VacuumSoundEffectPlayer>().Set("soundManager", soundManager).Set("vacuumOnSound", Kit.Audio(sound, "VacuumOn"))
+            sound.AddComponent<SpawnablePickupSoundEffectPlayer>().Set("soundManager", soundManager).Set("lumpPickupSound", Kit.Audio(sound, "LumpPickup"));
+            sound.AddComponent<TokenPickUpSoundEffectPlayer>().Set("soundManager", soundManager).Set("tokenPickupSound", Kit.Audio(sound, "TokenPickup"));
+            sound.AddComponent<VacuumSoundEffectPlayer>().Set("soundManager", soundManager).Set("vacuumOnSound", Kit.Audio(sound, "VacuumOn"))
                 .Set("vacuumOffSound", Kit.Audio(sound, "VacuumOff")).Set("vacuumLoopSound", Kit.Audio(sound, "VacuumLoop"));
 
-            new GameObject("ConsoleCommands").Add<_Project.Scripts.ConsoleCommands.ConsoleCommands>();
+            new GameObject("ConsoleCommands").AddComponent<_Project.Scripts.ConsoleCommands.ConsoleCommands>();
 
             // ---- the HUD ----
             var canvas = Common.Canvas();
             var hud = Kit.Node("HUD", canvas);
             var sliderPanel = Kit.Node("SliderPanel", hud);
             var sliderHolder = Kit.Node("DustSliderHolder", sliderPanel);
-            hud.Add<HUDController>().Set("dustManager", dustManager).Set("dustLumpSliderPrefab", Prefabs.DustSlider)
+            hud.AddComponent<HUDController>().Set("dustManager", dustManager).Set("dustLumpSliderPrefab", Prefabs.DustSlider)
                 .Set("DustSliderHolder", sliderHolder);
             foreach (var id in new[] { CurrencyId.Money, CurrencyId.VacuumTokens, CurrencyId.CompressedDustTokens })
             {
                 var slider = Kit.Node(id + "Slider", sliderPanel);
-                slider.Add<CurrencySliderController>().currencyId = id;
+                slider.AddComponent<CurrencySliderController>().currencyId = id;
                 Prefabs.SliderParts(slider);
             }
             var menus = Kit.Node("Menus", canvas);
@@ -244,32 +244,32 @@ namespace IdleGame.Example
             dailyReward.Set("dailyRewardMenuButton", dailyButton.gameObject);
 
             var buildup = Kit.Node("BuildupPanel", hud);
-            buildup.Add<BuildUpPanelController>().Set("rectTransform", buildup.GetComponent<RectTransform>())
-                .Set("layoutElement", buildup.Add<LayoutElement>()).Set("chestManager", chestManager)
+            buildup.AddComponent<BuildUpPanelController>().Set("rectTransform", buildup.GetComponent<RectTransform>())
+                .Set("layoutElement", buildup.AddComponent<LayoutElement>()).Set("chestManager", chestManager)
                 .Set("globalStatisticsManager", globalStatistics).Set("gameStats", gameStats)
                 .Set("dustParticleSpawner", particleSpawner).Set("lumpSpawner", lumpSpawner).Set("chestSpawner", chestSpawner)
                 .Set("particlesText", Kit.Text(buildup, "Particles")).Set("lumpsText", Kit.Text(buildup, "Lumps"))
                 .Set("chestText", Kit.Text(buildup, "Chests"));
-            new GameObject("BuildupPanelManager").Add<BuildupPanelManager>().Set("gameplaySettingsManager", settings).Set("buildupPanel", buildup);
+            new GameObject("BuildupPanelManager").AddComponent<BuildupPanelManager>().Set("gameplaySettingsManager", settings).Set("buildupPanel", buildup);
 
             var disabled = Kit.Node("DisabledControls", hud);
             var movementText = Kit.Text(disabled, "MovementDisabled");
             var vacuumText = Kit.Text(disabled, "VacuumDisabled");
             movementText.gameObject.SetActive(false);
             vacuumText.gameObject.SetActive(false);
-            var disabledControls = disabled.Add<DisabledControlsNotifications>().Set("hotkeyManager", hotkeyManager)
+            var disabledControls = disabled.AddComponent<DisabledControlsNotifications>().Set("hotkeyManager", hotkeyManager)
                 .Set("movementDisabledText", movementText).Set("vacuumDisabledText", vacuumText);
             vacuumManager.Set("disabledControlsNotifications", disabledControls);
 
             var notifications = Kit.Node("Notifications", canvas);
-            notifications.Add<ContentSizeFitter>();
-            notifications.Add<NotificationManager>().Set("notificationPf", Prefabs.Notification);
+            notifications.AddComponent<ContentSizeFitter>();
+            notifications.AddComponent<NotificationManager>().Set("notificationPf", Prefabs.Notification);
             var tutorialHolder = Kit.Node("TutorialHolder", canvas);
             var dropdownHolder = Kit.Node("AchievementDropdownHolder", canvas);
-            new GameObject("AchievementDropdownManager").Add<AchievementDropdownManager>()
+            new GameObject("AchievementDropdownManager").AddComponent<AchievementDropdownManager>()
                 .Set("achievementDropdownPrefab", Prefabs.AchievementDropdown).Set("holder", dropdownHolder.transform);
             var gutter = Kit.Node("Gutter", canvas);
-            gutter.Add<GutterController>().Set("gameStats", gameStats).Set("gutterImage", gutter.GetComponent<Image>());
+            gutter.AddComponent<GutterController>().Set("gameStats", gameStats).Set("gutterImage", gutter.GetComponent<Image>());
             Common.EncounteredIssue(canvas);
 
             // ---- the remaining inspector links ----
@@ -345,14 +345,14 @@ namespace IdleGame.Example
             T Exclamation<T>(GameObject button) where T : ExclamationController
             {
                 var mark = Kit.Text(button, "ExclamationMark", "!").gameObject;
-                return button.Add<T>().Set("exclamationGO", mark);
+                return button.AddComponent<T>().Set("exclamationGO", mark);
             }
 
             void Step(GameObject button, InitialTutorialStepUnlockedChecker.Step step) =>
-                button.Add<InitialTutorialStepUnlockedChecker>().Set("globalStatisticsManager", globalStatistics)
+                button.AddComponent<InitialTutorialStepUnlockedChecker>().Set("globalStatisticsManager", globalStatistics)
                     .Set("shopManager", shopManager).Set("currencyManager", currencyManager).Set("step", step);
 
-            void ShopChecker(GameObject button, string id) => button.Add<ShopUnlockedChecker>().Set("navigatesTo", id);
+            void ShopChecker(GameObject button, string id) => button.AddComponent<ShopUnlockedChecker>().Set("navigatesTo", id);
 
             var dust = Button("DustMenu");
             Step(dust, InitialTutorialStepUnlockedChecker.Step.BuyUpgrade);
@@ -368,12 +368,12 @@ namespace IdleGame.Example
                 Exclamation<ExclamationShopController>(button).Set("shopId", shopId);
             }
             ShopChecker(Button("ManagerShop"), "ManagerShop");
-            Button("GravityWell").Add<GravityWellUnlockedChecker>().Set("navigatesTo", "GravityWell");
+            Button("GravityWell").AddComponent<GravityWellUnlockedChecker>().Set("navigatesTo", "GravityWell");
             var chests = Button("ChestShop");
-            chests.Add<ChestMenuUnlockedChecker>().Set("chestManager", chestManager).Set("globalStatisticsManager", globalStatistics);
+            chests.AddComponent<ChestMenuUnlockedChecker>().Set("chestManager", chestManager).Set("globalStatisticsManager", globalStatistics);
             Exclamation<ExclamationChestShopController>(chests).Set("shopId", ShopId.ChestShop).Set("chestManager", chestManager);
             var premium = Button("PremiumShop");
-            premium.Add<PremiumUnlockedChecker>();
+            premium.AddComponent<PremiumUnlockedChecker>();
             Exclamation<ExclamationShopController>(premium).Set("shopId", ShopId.PremiumShop);
             foreach (var id in new[] { "IGPShop", "Settings", "Statistics", "Skins" }) Button(id);
             var achievements = Button("Achievements");
@@ -387,14 +387,14 @@ namespace IdleGame.Example
             PlayerVacuum playerVacuum)
         {
             var root = new GameObject("AchievementManager");
-            var manager = root.Add<AchievementManager>();
+            var manager = root.AddComponent<AchievementManager>();
 
             T Achievement<T>(string id, string asset = null) where T : AbstractAchievement
             {
                 var go = Kit.Node(id + "Achievement", root.transform, false);
-                var achievement = go.Add<T>();
+                var achievement = go.AddComponent<T>();
                 achievement.AchievementSO = Kit.Load<AchievementSO>("Achievements/" + (asset ?? id));
-                go.Add<SaveableEntity>();
+                go.AddComponent<SaveableEntity>();
                 return achievement;
             }
 

@@ -55,9 +55,9 @@ namespace IdleGame.Example
         static GameObject Root(string id)
         {
             var root = Kit.Prefab(id, Data.MenuPrefabPath(id));
-            root.Add<Image>();
-            root.Add<EscapeClose>();
-            root.Add<CloseOnContextLoss>();
+            root.AddComponent<Image>();
+            root.AddComponent<EscapeClose>();
+            root.AddComponent<CloseOnContextLoss>();
             return root;
         }
 
@@ -73,20 +73,20 @@ namespace IdleGame.Example
         static void DustMenu(GameObject root)
         {
             Kit.Text(root, "Title", "Dust Shop");
-            var menu = root.Add<DustUpgradeMenu>();
+            var menu = root.AddComponent<DustUpgradeMenu>();
             UpgradeMenu(menu, root, Prefabs.UpgradeRow);
             menu.dustTabItemPrefab = DustTab();
             menu.tabs = Kit.Node("Tabs", root).transform;
-            root.Add<BulkBuyMenu>().Set("Percentages", true);
+            root.AddComponent<BulkBuyMenu>().Set("Percentages", true);
         }
 
         /// <summary>One tab of the dust shop per unlocked dust (tinted stack, key label, a click opens that dust).</summary>
         static GameObject DustTab()
         {
             var tab = Kit.Prefab("DustTab");
-            tab.Add<Image>();
-            tab.Add<Button>();
-            Kit.Node("SpriteStack", tab).Add<SpriteStack>().sprites = Kit.Load<_Project.Scripts.ScriptableObjects.SpriteStackSO>(Data.DustLumpStack).sprites;
+            tab.AddComponent<Image>();
+            tab.AddComponent<Button>();
+            Kit.Node("SpriteStack", tab).AddComponent<SpriteStack>().sprites = Kit.Load<_Project.Scripts.ScriptableObjects.SpriteStackSO>(Data.DustLumpStack).sprites;
             Prefabs.HotkeyLabel(tab.transform);
             return tab;
         }
@@ -95,21 +95,21 @@ namespace IdleGame.Example
         {
             Kit.Text(root, "Title", "AVA Shop");
             UpgradeMenu(root.Add("AVAUpgradeMenu"), root, Prefabs.UpgradeRow);
-            root.Add<BulkBuyMenu>().Set("Percentages", true);
+            root.AddComponent<BulkBuyMenu>().Set("Percentages", true);
         }
 
         static void PremiumShop(GameObject root)
         {
             Kit.Text(root, "Title", "Golden Vacuum Shop");
-            UpgradeMenu(root.Add<PremiumShopController>(), root, Prefabs.UpgradeRow);
-            root.Add<BulkBuyMenu>();
+            UpgradeMenu(root.AddComponent<PremiumShopController>(), root, Prefabs.UpgradeRow);
+            root.AddComponent<BulkBuyMenu>();
         }
 
         static void PrestigeShop(GameObject root)
         {
             Kit.Text(root, "Title", "Prestige Shop");
-            UpgradeMenu(root.Add<PrestigeShopController>(), root, Prefabs.UpgradeRow);
-            root.Add<BulkBuyMenu>().Set("Percentages", true);
+            UpgradeMenu(root.AddComponent<PrestigeShopController>(), root, Prefabs.UpgradeRow);
+            root.AddComponent<BulkBuyMenu>().Set("Percentages", true);
         }
 
         static void ChestShop(GameObject root)
@@ -118,8 +118,8 @@ namespace IdleGame.Example
             foreach (var (id, name) in new[] { (ChestId.Common, "CommonChest"), (ChestId.Golden, "GoldenChest") })
             {
                 var go = Kit.Node(name, root);
-                var container = go.Add<ChestContainerController>();
-                var hover = Kit.Node("LootInfo", go).Add<HoverPanelInstantiator>();
+                var container = go.AddComponent<ChestContainerController>();
+                var hover = Kit.Node("LootInfo", go).AddComponent<HoverPanelInstantiator>();
                 hover.panelPrefab = Prefabs.HoverPanel;
                 var buy = Kit.Button(go, "BuyChestButton", "Buy");
                 container.Set("chestId", id).Set("chestSprite", Resources.Load<Sprite>("Chests/" + id))
@@ -130,13 +130,13 @@ namespace IdleGame.Example
                         (id == ChestId.Common ? ChestContainerController.CommonChestPrice : ChestContainerController.GoldenChestPrice).ToString()))
                     .Set("hoverPanelInstantiator", hover);
             }
-            UpgradeMenu(root.Add<ChestUpgradeMenu>(), root, Prefabs.UpgradeRow);
+            UpgradeMenu(root.AddComponent<ChestUpgradeMenu>(), root, Prefabs.UpgradeRow);
         }
 
         static void ShopAutomationShop(GameObject root)
         {
             Kit.Text(root, "Title", "Shop Bots");
-            var menu = root.Add<ShopAutomationShopController>();
+            var menu = root.AddComponent<ShopAutomationShopController>();
             var row = Prefabs.BuildUpgradeRow("ShopBotRow", typeof(UpgradeRow).Assembly.GetType("_Project.Scripts.Features.ShopAutomation.UI.ShopAutomationUpgradeRow"));
             row.GetComponent<UpgradeRow>().Set("shopBotToggle", Kit.Toggle(row.transform, "ShopBotToggle", true));
             UpgradeMenu(menu, root, row);
@@ -149,7 +149,7 @@ namespace IdleGame.Example
             Kit.Text(root, "Title", "Vacuum Shop");
             var future = Kit.Prefab("FutureVacuumCard");
             Kit.Text(future, "Text", "More vacuums are coming!");
-            root.Add<VacuumShopController>().Set("content", Kit.Node("Content", root)).Set("cardPrefab", VacuumCard())
+            root.AddComponent<VacuumShopController>().Set("content", Kit.Node("Content", root)).Set("cardPrefab", VacuumCard())
                 .Set("futureCardPrefab", future);
         }
 
@@ -160,8 +160,8 @@ namespace IdleGame.Example
             var holder = Kit.Node("VacuumPrefabHolder", card);
             Kit.Node("Prefab", holder);
             var required = Kit.Node("RequiredDustContainer", holder);
-            Kit.Node("DustDisplay", required).Add<SpriteStack>();
-            var hover = required.Add<HoverPanelInstantiator>();
+            Kit.Node("DustDisplay", required).AddComponent<SpriteStack>();
+            var hover = required.AddComponent<HoverPanelInstantiator>();
             hover.panelPrefab = Prefabs.HoverPanel;
             var meta = Kit.Node("ShopMeta", card);
             Kit.Text(meta, "Title");
@@ -170,11 +170,11 @@ namespace IdleGame.Example
             foreach (var name in new[] { "Power", "Radius", "Angle", "Width" }) Kit.Text(info, name);
             var buy = Prefabs.BuyButton(card, "BuyVacuumButton");
             var equip = Kit.Node("EquipButton", card);
-            equip.Add<Image>();
-            equip.Add<Button>();
-            equip.Add<MultiClickButton>();
+            equip.AddComponent<Image>();
+            equip.AddComponent<Button>();
+            equip.AddComponent<MultiClickButton>();
             Kit.Text(equip, "Title");
-            var vacuumCard = card.Add<VacuumShopCard>();
+            var vacuumCard = card.AddComponent<VacuumShopCard>();
             vacuumCard.buyButtonGO = buy;
             vacuumCard.equipButtonGO = equip;
             vacuumCard.hoverPanelInstantiator = hover;

@@ -28,7 +28,7 @@ namespace IdleGame.Example
         static void LocationShop(GameObject root)
         {
             Kit.Text(root, "Title", "Locations");
-            var menu = root.Add<LocationsMenuController>();
+            var menu = root.AddComponent<LocationsMenuController>();
             menu.rowPrefab = LocationRow();
             menu.content = Content(root);
         }
@@ -37,21 +37,21 @@ namespace IdleGame.Example
         static GameObject LocationRow()
         {
             var row = Kit.Prefab("LocationRow");
-            Kit.Node("SpriteStack", Kit.Node("ImageContainer", row)).Add<SpriteStack>();
+            Kit.Node("SpriteStack", Kit.Node("ImageContainer", row)).AddComponent<SpriteStack>();
             var info = Kit.Node("InformationVGroup", row);
             Kit.Text(info, "Title");
             Kit.Text(info, "Description");
             Kit.Node("LocationHighlights", row);
             var buy = Kit.Node("BuyButton", row);
-            buy.Add<Image>();
-            buy.Add<Button>();
-            buy.Add<MultiClickButton>();
-            buy.Add<VerticalLayoutGroup>();
+            buy.AddComponent<Image>();
+            buy.AddComponent<Button>();
+            buy.AddComponent<MultiClickButton>();
+            buy.AddComponent<VerticalLayoutGroup>();
             Kit.Text(buy, "AmountText", "Buy");
             var group = Kit.Node("HGroup", buy);
             Kit.Text(group, "PriceText");
-            Kit.Node("SpriteStack", group).Add<SpriteStack>();
-            row.Add<LocationsRowController>()
+            Kit.Node("SpriteStack", group).AddComponent<SpriteStack>();
+            row.AddComponent<LocationsRowController>()
                 .Set("spriteStackPf", Prefabs.SpriteStackItem.GetComponent<SpriteStack>())
                 .Set("singleLineHoverPanelPf", Prefabs.SingleLineHoverPanel)
                 .Set("managerMiniCardController1", MiniCard(row, 1))
@@ -62,15 +62,15 @@ namespace IdleGame.Example
         static ManagerMiniCardController MiniCard(GameObject row, int slot)
         {
             var go = Kit.Node("ManagerSlot" + slot, row);
-            go.Add<Image>();
-            var hover = go.Add<HoverPanelInstantiator>();
+            go.AddComponent<Image>();
+            var hover = go.AddComponent<HoverPanelInstantiator>();
             hover.panelPrefab = Prefabs.HoverPanel;
             var locked = Kit.Node("Locked", go);
             Kit.Text(locked, "Text", "Locked");
-            var card = go.Add<ManagerMiniCardController>().Set("icon", Kit.Image(go.transform, "Icon"))
+            var card = go.AddComponent<ManagerMiniCardController>().Set("icon", Kit.Image(go.transform, "Icon"))
                 .Set("goldStar", GoldStar).Set("whiteStar", WhiteStar).Set("faceSilhouette", Face)
                 .Set("hoverPanelInstantiator", hover).Set("stars", Stars(go)).Set("slot", slot).Set("lockedOverlay", locked);
-            go.Add<Button>().OnClick<MenuSO>(card.OnClick, Data.Menu("ManagerShop"));
+            go.AddComponent<Button>().OnClick<MenuSO>(card.OnClick, Data.Menu("ManagerShop"));
             return card;
         }
 
@@ -80,13 +80,13 @@ namespace IdleGame.Example
         /// </summary>
         static ManagerCard ManagerCardParts(GameObject go, bool delete = true)
         {
-            go.Add<Image>();
-            var card = go.Add<ManagerCard>();
+            go.AddComponent<Image>();
+            var card = go.AddComponent<ManagerCard>();
             var primary = Kit.Text(go, "PrimaryEffect");
             var secondary = Kit.Text(go, "SecondaryEffect");
-            var primaryHover = primary.gameObject.Add<SingleLineHoverPanelInstantiator>();
+            var primaryHover = primary.gameObject.AddComponent<SingleLineHoverPanelInstantiator>();
             primaryHover.panelPrefab = Prefabs.SingleLineHoverPanel;
-            var secondaryHover = secondary.gameObject.Add<SingleLineHoverPanelInstantiator>();
+            var secondaryHover = secondary.gameObject.AddComponent<SingleLineHoverPanelInstantiator>();
             secondaryHover.panelPrefab = Prefabs.SingleLineHoverPanel;
             var upgrade = Kit.Button(go, "UpgradeManagerButton", "Merge");
             upgrade.OnClick<MenuSO>(card.OnUpgradeButtonClicked, Data.Menu("ManagerMergeMenu"));
@@ -99,7 +99,7 @@ namespace IdleGame.Example
                 .Set("primaryEffect", primary).Set("primaryEffectHoverPanel", primaryHover)
                 .Set("secondaryEffect", secondary).Set("secondaryEffectHoverPanel", secondaryHover)
                 .Set("selectedOverlay", selected);
-            go.Add<Button>().OnClick(card.OnCardClicked);
+            go.AddComponent<Button>().OnClick(card.OnCardClicked);
             return card;
         }
 
@@ -111,7 +111,7 @@ namespace IdleGame.Example
             Kit.Text(root, "Title", "Managers");
             cardPrefab = ManagerCardParts(Kit.Prefab("ManagerCard"));
             cardRowPrefab = Kit.Prefab("ManagerCardRow");
-            var menu = root.Add<ManagerMenuController>();
+            var menu = root.AddComponent<ManagerMenuController>();
             var location = Kit.Node("Location", root);
             var slot2Locked = Kit.Node("Slot2Locked", root);
             Kit.Text(slot2Locked, "Text", "Buy the Extra Manager Slot in the Golden Vacuum Shop");
@@ -134,7 +134,7 @@ namespace IdleGame.Example
         static void ManagerMergeMenu(GameObject root)
         {
             Kit.Text(root, "Title", "Merge three managers of the same stars");
-            var menu = root.Add<ManagerMergeMenuController>();
+            var menu = root.AddComponent<ManagerMergeMenuController>();
             var merge = Kit.Button(root, "MergeButton", "Merge");
             merge.OnClick<MenuSO>(menu.OnMergeButtonClicked, Data.Menu("ManagerShop"));
             Kit.Button(root, "BackButton", "Back").OnClick<MenuSO>(menu.OnBackButtonClicked, Data.Menu("ManagerShop"));

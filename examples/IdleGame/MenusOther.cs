@@ -24,7 +24,7 @@ namespace IdleGame.Example
         static GameObject WellEntity(string name, string sprite)
         {
             var entity = Kit.Prefab(name);
-            entity.Add<AnimatedWellEntity>().Set("image", Kit.Image(entity.transform, "Image", sprite));
+            entity.AddComponent<AnimatedWellEntity>().Set("image", Kit.Image(entity.transform, "Image", sprite));
             return entity;
         }
 
@@ -37,7 +37,7 @@ namespace IdleGame.Example
             Kit.Image(overlay.transform, "Shade");
             var animator = overlay.AddComponent<Animator>();
             overlay.SetActive(false);
-            var menu = root.Add<PrestigeMenuController>();
+            var menu = root.AddComponent<PrestigeMenuController>();
             menu.Set("prestigeText", Kit.Text(root, "PrestigeText")).Set("prestigeNextTokenText", Kit.Text(root, "NextTokenText"))
                 .Set("gravityWellImage", Kit.Image(root.transform, "GravityWellImage", "GravityWell/Well"))
                 .Set("gravityWellAnimationImage", Kit.Image(root.transform, "GravityWellAnimation", "GravityWell/Animation"))
@@ -45,7 +45,7 @@ namespace IdleGame.Example
                 .Set("dustLumpPrefab", WellEntity("WellLump", "GravityWell/Lump"))
                 .Set("tokenPrefab", WellEntity("WellToken", "Currencies/CompressedDustTokens"))
                 .Set("prefabHolder", Kit.Node("WellEntities", root).transform).Set("moneySprite", money);
-            root.Add<GravityWellUIAnimationController>().Set("moneySprite", money)
+            root.AddComponent<GravityWellUIAnimationController>().Set("moneySprite", money)
                 .animationHolder = Kit.Node("WellAnimation", root).transform;
             Kit.Button(root, "PrestigeButton", "Prestige", menu.OnPrestigeButtonPressed);
         }
@@ -54,8 +54,8 @@ namespace IdleGame.Example
         {
             Kit.Text(root, "Title", "Statistics");
             var spacer = Kit.Prefab("Spacer");
-            spacer.Add<LayoutElement>();
-            var menu = root.Add<StatisticsMenuController>();
+            spacer.AddComponent<LayoutElement>();
+            var menu = root.AddComponent<StatisticsMenuController>();
             menu.statisticsContainer = Content(root);
             menu.spacer = spacer;
         }
@@ -65,9 +65,9 @@ namespace IdleGame.Example
             Kit.Text(root, "Title", "Characters");
             var row = Kit.Prefab("CharacterRow");
             var character = row.Add("CharacterRow");
-            character.Set("spriteStack", Kit.Node("SpriteStack", row).Add<SpriteStack>()).Set("title", Kit.Text(row, "Title"))
+            character.Set("spriteStack", Kit.Node("SpriteStack", row).AddComponent<SpriteStack>()).Set("title", Kit.Text(row, "Title"))
                 .Set("useButton", Kit.Button(row, "UseButton", "Use", Kit.Call(character, "OnClick")));
-            var menu = root.Add<CharacterMenuController>();
+            var menu = root.AddComponent<CharacterMenuController>();
             menu.content = Content(root);
             menu.rowPrefab = row;
         }
@@ -78,25 +78,25 @@ namespace IdleGame.Example
             Kit.Text(root, "Title", "Achievements");
             var hover = Kit.Prefab("AchievementHoverPanel");
             hover.AddComponent<Canvas>();
-            var panel = hover.Add<AchievementHoverPanelController>();
+            var panel = hover.AddComponent<AchievementHoverPanelController>();
             var claim = Kit.Button(hover, "ClaimButton", null, panel.OnClaimButtonClicked);
             panel.Set("title", Kit.Text(hover, "Title")).Set("description", Kit.Text(hover, "Description"))
                 .Set("levelInfo", Kit.Text(hover, "LevelInfo")).Set("slider", Kit.Slider(hover.transform, "Progress"))
                 .Set("claimText", Kit.Text(claim.transform, "ClaimText")).Set("claimButton", claim);
 
             var entry = Kit.Prefab("AchievementEntry");
-            var background = entry.Add<Image>();
-            var entryHover = entry.Add<HoverPanelInstantiator>();
+            var background = entry.AddComponent<Image>();
+            var entryHover = entry.AddComponent<HoverPanelInstantiator>();
             entryHover.panelPrefab = hover;
-            var controller = entry.Add<AchievementMenuEntryController>();
+            var controller = entry.AddComponent<AchievementMenuEntryController>();
             controller.Set("icon", Kit.Image(entry.transform, "Icon")).Set("slider", Kit.Slider(entry.transform, "Progress"))
                 .Set("hoverPanelInstantiator", entryHover).Set("background", background)
                 .Set("goldenBackground", Resources.Load<Sprite>("Achievements/GoldenBackground"))
                 .Set("normalBackground", Resources.Load<Sprite>("Achievements/Background"))
                 .Set("tokenIcon", Kit.Image(entry.transform, "TokenIcon", "Currencies/VacuumTokens").gameObject);
-            entry.Add<Button>().OnClick(controller.OnClicked);
+            entry.AddComponent<Button>().OnClick(controller.OnClicked);
 
-            var menu = root.Add<AchievementMenuController>();
+            var menu = root.AddComponent<AchievementMenuController>();
             menu.content = Content(root);
             menu.rowPrefab = Kit.Prefab("AchievementRow");
             menu.entryPrefab = entry;
@@ -106,11 +106,11 @@ namespace IdleGame.Example
         static void IGPShop(GameObject root)
         {
             Kit.Text(root, "Title", "Supporter Shop");
-            var shop = root.Add<IGPShopController>();
+            var shop = root.AddComponent<IGPShopController>();
             foreach (var (id, name) in new[] { (IGPShopItemId.VacuumEnthusiast, "EnthusiastPack"), (IGPShopItemId.VacuumExpert, "ExpertPack") })
             {
                 var card = Kit.Node(name, root);
-                var pack = card.Add<IGPPackCardController>();
+                var pack = card.AddComponent<IGPPackCardController>();
                 pack.Set("packId", id)
                     .Set("buyButton", Kit.Button(card, "BuyPackButton", "Buy", pack.OnBuyButtonClicked))
                     .Set("checkButton", Kit.Button(card, "CheckPackButton", "Check", pack.OnCheckButtonClicked));
@@ -119,7 +119,7 @@ namespace IdleGame.Example
             {
                 var card = Kit.Node("TokenPack" + i, root);
                 Kit.Text(card, "Title");
-                var tokens = card.Add<VacuumTokenCard>().Set("shopItemId", (IGPShopItemId)System.Enum.Parse(typeof(IGPShopItemId), "VacuumTokens" + i));
+                var tokens = card.AddComponent<VacuumTokenCard>().Set("shopItemId", (IGPShopItemId)System.Enum.Parse(typeof(IGPShopItemId), "VacuumTokens" + i));
                 Kit.Button(card, "BuyTokensButton", "Buy", tokens.OnButtonClickedHandler);
             }
             Kit.Button(root, "BenefitsButton", "Benefits").OnClick<MenuSO>(shop.OnBenefitsButtonClicked, Data.Menu("IGPBenefits"));
@@ -129,20 +129,20 @@ namespace IdleGame.Example
         {
             Kit.Text(root, "Title", "Supporter Benefits");
             var row = Kit.Prefab("BenefitRow");
-            Kit.Node("SpriteStack", Kit.Node("IconContainer", row)).Add<SpriteStack>();
+            Kit.Node("SpriteStack", Kit.Node("IconContainer", row)).AddComponent<SpriteStack>();
             Kit.Text(row, "Title");
             Kit.Text(row, "Description");
             var pack = Kit.Node("PackTypeContainer", row);
-            Kit.Node("SpriteStack", pack).Add<SpriteStack>();
-            var packHover = Kit.Node("PackHover", pack).Add<HoverPanelInstantiator>();
+            Kit.Node("SpriteStack", pack).AddComponent<SpriteStack>();
+            var packHover = Kit.Node("PackHover", pack).AddComponent<HoverPanelInstantiator>();
             packHover.panelPrefab = Prefabs.HoverPanel;
             Kit.Text(row, "UnlockedIndicator");
-            var benefitRow = row.Add<IGPBenefitRowController>();
+            var benefitRow = row.AddComponent<IGPBenefitRowController>();
             benefitRow.hoverPanelPrefabs = new List<IdObject<IGPShopItemId, GameObject>>
             {
                 new(IGPShopItemId.VacuumEnthusiast, Prefabs.HoverPanel), new(IGPShopItemId.VacuumExpert, Prefabs.HoverPanel)
             };
-            var menu = root.Add<IGPBenefitMenuController>();
+            var menu = root.AddComponent<IGPBenefitMenuController>();
             menu.rowPf = row;
             menu.contentContainer = Content(root);
             Kit.Button(root, "PacksButton", "Packs").OnClick<MenuSO>(menu.OnPacksButtonClicked, Data.Menu("IGPShop"));
@@ -151,7 +151,7 @@ namespace IdleGame.Example
         static void OfflineRewards(GameObject root)
         {
             Kit.Text(root, "Title", "Welcome back!");
-            root.Add<OfflineRewardsMenuController>().Set("timeAwayText", Kit.Text(root, "TimeAway"))
+            root.AddComponent<OfflineRewardsMenuController>().Set("timeAwayText", Kit.Text(root, "TimeAway"))
                 .Set("rewardsText", Kit.Text(root, "Rewards"));
         }
     }

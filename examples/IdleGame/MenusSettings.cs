@@ -24,9 +24,9 @@ namespace IdleGame.Example
             Kit.Node("HTabContainer", root);
             Kit.Node("ContentContainer", root);
             var tabButton = Kit.Prefab("TabButton");
-            tabButton.Add<Image>();
-            tabButton.Add<Button>();
-            var menu = root.Add<SettingsMenuController>();
+            tabButton.AddComponent<Image>();
+            tabButton.AddComponent<Button>();
+            var menu = root.AddComponent<SettingsMenuController>();
             menu.brownButton = tabButton;
             menu.fontAsset = Resources.Load<TMP_FontAsset>("Fonts/Default");
             menu.tabList = new List<SettingsMenuController.HTabElement>
@@ -47,10 +47,10 @@ namespace IdleGame.Example
         static GameObject GeneralTab()
         {
             var tab = Kit.Prefab("GeneralSettings");
-            tab.Add<GeneralSettings>().Set("saveButton", Kit.Button(tab, "SaveButton", "Save"))
+            tab.AddComponent<GeneralSettings>().Set("saveButton", Kit.Button(tab, "SaveButton", "Save"))
                 .Set("saveAndExitButton", Kit.Button(tab, "SaveAndExitButton", "Save & Exit"))
                 .Set("mainMenuButton", Kit.Button(tab, "MainMenuButton", "Main Menu"));
-            var socials = tab.Add<SocialsButtonManager>();
+            var socials = tab.AddComponent<SocialsButtonManager>();
             Kit.Button(tab, "DiscordButton", "Discord", socials.OnDiscordButtonClicked);
             Kit.Button(tab, "RedditButton", "Reddit", socials.OnRedditButtonClicked);
             return tab;
@@ -59,8 +59,8 @@ namespace IdleGame.Example
         static TMP_Dropdown Dropdown(Transform parent, string name)
         {
             var go = Kit.Node(name, parent);
-            go.Add<Image>();
-            var dropdown = go.Add<TMP_Dropdown>();
+            go.AddComponent<Image>();
+            var dropdown = go.AddComponent<TMP_Dropdown>();
             dropdown.captionText = Kit.Text(go, "Label");
             return dropdown;
         }
@@ -68,15 +68,15 @@ namespace IdleGame.Example
         static GameObject GraphicsTab()
         {
             var tab = Kit.Prefab("GraphicsSettings");
-            var controller = tab.Add<GraphicsSettingsMenuController>();
+            var controller = tab.AddComponent<GraphicsSettingsMenuController>();
             var vsync = Dropdown(tab.transform, "VSyncDropdown");
             vsync.options = new List<TMP_Dropdown.OptionData>
             {
                 new("Off"), new("Every V Blank"), new("Every Second V Blank"), new("Every Third V Blank"), new("Every Fourth V Blank")
             };
-            vsync.gameObject.Add<Button>().OnClick(controller.OnDropdownClicked);
+            vsync.gameObject.AddComponent<Button>().OnClick(controller.OnDropdownClicked);
             var frameRate = Kit.Button(tab, "TargetFrameRateButton", "Unlimited");
-            frameRate.gameObject.Add<MultiClickButton>();
+            frameRate.gameObject.AddComponent<MultiClickButton>();
             controller.Set("fullscreenToggle", Kit.Toggle(tab.transform, "FullscreenToggle", true))
                 .Set("fpsToggle", Kit.Toggle(tab.transform, "FpsToggle", false))
                 .Set("vsyncDropDown", vsync)
@@ -97,7 +97,7 @@ namespace IdleGame.Example
             };
             var toggles = new List<IdObject<SettingId, Toggle>>();
             foreach (var id in ids) toggles.Add(new IdObject<SettingId, Toggle>(id, Kit.Toggle(tab.transform, id + "Toggle", true)));
-            tab.Add<GameplaySettingsMenuController>().Set("toggles", toggles)
+            tab.AddComponent<GameplaySettingsMenuController>().Set("toggles", toggles)
                 .Set("numberNotationDropdown", Dropdown(tab.transform, "NumberNotationDropdown"));
             return tab;
         }
@@ -108,7 +108,7 @@ namespace IdleGame.Example
             foreach (var (id, title) in new[] { (SettingId.MasterVolume, "Master Volume"), (SettingId.MusicVolume, "Music Volume"), (SettingId.SoundEffectsVolume, "Sound Effects Volume") })
             {
                 var go = Kit.Node(id.ToString(), tab);
-                var setting = go.Add<SettingSliderTitleController>();
+                var setting = go.AddComponent<SettingSliderTitleController>();
                 setting.settingId = id;
                 Kit.Text(go, "Title", title);
                 Kit.Slider(go.transform, "Slider", setting.OnValueChanged);
@@ -125,14 +125,14 @@ namespace IdleGame.Example
                     (UnityEngine.Events.UnityAction<bool>)System.Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction<bool>), controller, "OnToggleValueChanged")))
                 .Set("resetButton", Kit.Button(row, "SoundEffectResetButton", "Reset", Kit.Call(controller, "OnResetPressed")));
             var tab = Kit.Prefab("SoundEffectsSettings");
-            tab.Add<SoundEffectsMenuController>().Set("content", Kit.Node("Content", tab)).Set("rowPf", row);
+            tab.AddComponent<SoundEffectsMenuController>().Set("content", Kit.Node("Content", tab)).Set("rowPf", row);
             return tab;
         }
 
         static GameObject HotkeyRow(string name, bool reset)
         {
             var row = Kit.Prefab(name);
-            var controller = row.Add<HotkeyRowController>();
+            var controller = row.AddComponent<HotkeyRowController>();
             var key = Kit.Button(row, reset ? "ResetAllHotkeysButton" : "HotkeyButton", null, controller.OnHotkeyButtonClick);
             controller.Set("title", Kit.Text(row, "Title", reset ? "Reset all hotkeys" : ""))
                 .Set("hotkeyResetButton", Kit.Button(row, "HotkeyResetButton", "Reset", controller.OnRowResetButton))
@@ -145,7 +145,7 @@ namespace IdleGame.Example
         static GameObject HotkeysTab()
         {
             var tab = Kit.Prefab("HotkeySettings");
-            tab.Add<HotkeyMenuController>().Set("content", Kit.Node("Content", tab))
+            tab.AddComponent<HotkeyMenuController>().Set("content", Kit.Node("Content", tab))
                 .Set("rowPf", HotkeyRow("HotkeyRow", false)).Set("rowResetPf", HotkeyRow("HotkeyResetRow", true));
             return tab;
         }
@@ -155,7 +155,7 @@ namespace IdleGame.Example
             var entry = Kit.Prefab("ConsoleEntry");
             Kit.Text(entry, "Text");
             var tab = Kit.Prefab("ConsoleSettings");
-            tab.Add<ConsoleSettingsMenuController>().Set("consoleEntryPf", entry).Set("content", Kit.Node("Content", tab).transform);
+            tab.AddComponent<ConsoleSettingsMenuController>().Set("consoleEntryPf", entry).Set("content", Kit.Node("Content", tab).transform);
             return tab;
         }
     }

@@ -30,7 +30,7 @@ namespace IdleGame.Example
         static GameObject built;   // the first prefab: gone after Host.Reset, then everything is built again
 
         public static GameObject ConfirmationDialog, SaveMenuEntry, WelcomeLump, WelcomeAVA;
-        public static GameObject DustLump, FloatingText, Chest, AVA, VacuumGame, VacuumCanvas;
+        public static GameObject DustLump, FloatingText, Chest, AVA;
         public static GameObject DustSlider, Notification, TutorialPopup, AchievementDropdown;
         public static GameObject HoverPanel, SingleLineHoverPanel, UpgradeRow, SpriteStackItem;
 
@@ -48,9 +48,8 @@ namespace IdleGame.Example
             DustLump = BuildDustLump();
             Chest = BuildChest();
             AVA = BuildAVA("AVA", welcome: false);
-            VacuumGame = BuildVacuumGame();
-            VacuumCanvas = Kit.Prefab("VacuumCanvas", "Vacuums/VacuumCanvas");
-            Kit.Image(VacuumCanvas.transform, "Image", "Vacuums/Canvas");
+            BuildVacuumGame();
+            Kit.Image(Kit.Prefab("VacuumCanvas", "Vacuums/VacuumCanvas").transform, "Image", "Vacuums/Canvas");
             Notification = BuildNotification();
             TutorialPopup = BuildTutorialPopup();
             UpgradeRow = BuildUpgradeRow("UpgradeRow", typeof(UpgradeRow));
@@ -62,7 +61,7 @@ namespace IdleGame.Example
         static GameObject BuildConfirmationDialog()
         {
             var root = Kit.Prefab("ConfirmationDialog");
-            var dialog = root.Add<ConfirmationDialog>();
+            var dialog = root.AddComponent<ConfirmationDialog>();
             dialog.Set("descriptionText", Kit.Text(root, "Description"));
             Kit.Button(root, "ConfirmButton", "Yes", Kit.Call(dialog, "OnConfirmPressed"));
             Kit.Button(root, "CancelButton", "No", Kit.Call(dialog, "OnCancelPressed"));
@@ -72,11 +71,11 @@ namespace IdleGame.Example
         static GameObject BuildSaveMenuEntry()
         {
             var root = Kit.Prefab("SaveMenuEntry");
-            root.Add<Image>();
+            root.AddComponent<Image>();
             var entry = root.Add("SaveMenuEntry");
             Kit.Button(root, "PlayButton", "Play", Kit.Call(entry, "OnClick"));
             var texts = Kit.Node("Texts", root);
-            var layout = texts.Add<HorizontalLayoutGroup>();
+            var layout = texts.AddComponent<HorizontalLayoutGroup>();
             entry.Set("textLayoutGroup", layout)
                 .Set("titleText", Kit.Text(texts, "Title"))
                 .Set("dateText", Kit.Text(texts, "Date"))
@@ -97,7 +96,7 @@ namespace IdleGame.Example
             var root = Kit.Prefab("WelcomeLump", ui: false);
             root.AddComponent<SpriteRenderer>();
             Body(root, 0.5f);
-            root.Add<WelcomeDustLumpComponent>();
+            root.AddComponent<WelcomeDustLumpComponent>();
             return root;
         }
 
@@ -106,8 +105,8 @@ namespace IdleGame.Example
         {
             var root = Kit.Prefab(name, ui: false);
             root.AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("AVA/AVA");
-            if (welcome) root.Add<AVAWelcomeScript>();
-            else root.Add<AVAScript>();
+            if (welcome) root.AddComponent<AVAWelcomeScript>();
+            else root.AddComponent<AVAScript>();
             var collider = Kit.Node("VacuumCollider", root.transform, false);
             collider.tag = "AVAVacuumCollider";
             collider.AddComponent<CircleCollider2D>().radius = 0.3f;
@@ -118,7 +117,7 @@ namespace IdleGame.Example
         {
             var root = Kit.Prefab("FloatingLumpText", ui: false);
             var text = Kit.Node("Text", root.transform, false).AddComponent<TextMeshPro>();
-            root.Add<FloatingLumpTextComponent>().Set("text", text).Set("animator", root.AddComponent<Animator>());
+            root.AddComponent<FloatingLumpTextComponent>().Set("text", text).Set("animator", root.AddComponent<Animator>());
             return root;
         }
 
@@ -126,7 +125,7 @@ namespace IdleGame.Example
         {
             var root = Kit.Prefab("DustLump", ui: false);
             var sprite = root.AddComponent<SpriteRenderer>();
-            root.Add<DustLumpComponent>().Set("spriteRenderer", sprite).Set("lumpRigidbody", Body(root, 0.5f))
+            root.AddComponent<DustLumpComponent>().Set("spriteRenderer", sprite).Set("lumpRigidbody", Body(root, 0.5f))
                 .Set("floatingTextPrefab", FloatingText);
             return root;
         }
@@ -135,7 +134,7 @@ namespace IdleGame.Example
         {
             var root = Kit.Prefab("Chest", ui: false);
             var sprite = root.AddComponent<SpriteRenderer>();
-            root.Add<ChestSpawnable>().Set("spriteRenderer", sprite).Set("lumpRigidbody", Body(root, 0.3f))
+            root.AddComponent<ChestSpawnable>().Set("spriteRenderer", sprite).Set("lumpRigidbody", Body(root, 0.3f))
                 .Set("velocityMultiplier", 0.5f);
             return root;
         }
@@ -148,7 +147,7 @@ namespace IdleGame.Example
         {
             var root = Kit.Prefab("VacuumGame", "Vacuums/VacuumGame", ui: false);
             root.AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("Vacuums/Game");
-            var controller = root.Add<AttractPointController>();
+            var controller = root.AddComponent<AttractPointController>();
             var infoType = typeof(AttractPointController).GetNestedType("AttractPointInfo", System.Reflection.BindingFlags.NonPublic);
             var directionType = typeof(AttractPointController).GetNestedType("Direction", System.Reflection.BindingFlags.NonPublic);
             object point = Activator.CreateInstance(infoType);
@@ -159,7 +158,7 @@ namespace IdleGame.Example
             head.transform.localPosition = new Vector3(0.5f, 0f, 0f);
             var collider = head.AddComponent<CircleCollider2D>();
             collider.radius = 0.2f;
-            root.Add<VacuumComponentController>().behaviours = new List<Behaviour> { collider };
+            root.AddComponent<VacuumComponentController>().behaviours = new List<Behaviour> { collider };
             return root;
         }
 
@@ -167,7 +166,7 @@ namespace IdleGame.Example
         {
             var root = Kit.Prefab(name);
             root.AddComponent<Canvas>();
-            root.Add<Image>();
+            root.AddComponent<Image>();
             Kit.Text(root, "Text");
             return root;
         }
@@ -176,16 +175,16 @@ namespace IdleGame.Example
         static GameObject BuildSpriteStackItem()
         {
             var root = Kit.Prefab("DustHighlight");
-            root.Add<SpriteStack>();
+            root.AddComponent<SpriteStack>();
             return root;
         }
 
         static GameObject BuildNotification()
         {
             var root = Kit.Prefab("Notification");
-            var background = root.Add<Image>();
+            var background = root.AddComponent<Image>();
             var text = Kit.Text(root, "Text");
-            root.Add<NotificationController>().Set("notification", text)
+            root.AddComponent<NotificationController>().Set("notification", text)
                 .Set("timeToDestroySlider", Kit.Slider(root.transform, "TimeSlider"))
                 .Set("graphicsToFade", new List<Graphic> { background, text });
             return root;
@@ -194,8 +193,8 @@ namespace IdleGame.Example
         static GameObject BuildTutorialPopup()
         {
             var root = Kit.Prefab("TutorialPopup");
-            var popup = root.Add<TutorialNotificationController>();
-            popup.Set("background", root.Add<Image>()).Set("goldBackground", Resources.Load<Sprite>("UI/GoldBackground"))
+            var popup = root.AddComponent<TutorialNotificationController>();
+            popup.Set("background", root.AddComponent<Image>()).Set("goldBackground", Resources.Load<Sprite>("UI/GoldBackground"))
                 .Set("title", Kit.Text(root, "Title")).Set("description", Kit.Text(root, "Description"))
                 .Set("timeToDestroySlider", Kit.Slider(root.transform, "TimeSlider"));
             Kit.Button(root, "CloseTutorialButton", "X", popup.OnCloseButtonClicked);
@@ -206,7 +205,7 @@ namespace IdleGame.Example
         {
             var root = Kit.Prefab("AchievementDropdown");
             root.AddComponent<Animator>();
-            var dropdown = root.Add<AchievementDropdownController>();
+            var dropdown = root.AddComponent<AchievementDropdownController>();
             dropdown.Set("icon", Kit.Image(root.transform, "Icon")).Set("title", Kit.Text(root, "Title", "Achievement unlocked!"))
                 .Set("description", Kit.Text(root, "Description"))
                 .Set("timeToDestroySlider", Kit.Slider(root.transform, "TimeSlider"))
@@ -219,8 +218,8 @@ namespace IdleGame.Example
         static void RequiredOverlay(Transform button, BuyButton buyButton)
         {
             var overlay = Kit.Node("RequiredOverlay", button);
-            var stack = Kit.Node("SpriteStack", overlay).Add<SpriteStack>();
-            var hover = overlay.Add<SingleLineHoverPanelInstantiator>();
+            var stack = Kit.Node("SpriteStack", overlay).AddComponent<SpriteStack>();
+            var hover = overlay.AddComponent<SingleLineHoverPanelInstantiator>();
             hover.panelPrefab = SingleLineHoverPanel;
             buyButton.Set("requiredOverlay", overlay).Set("requiredOverlaySpriteStack", stack).Set("requiredOverlayHover", hover);
             overlay.SetActive(false);
@@ -233,7 +232,7 @@ namespace IdleGame.Example
         public static GameObject BuildUpgradeRow(string name, Type rowType)
         {
             var root = Kit.Prefab(name);
-            Kit.Node("SpriteStack", Kit.Node("ImageContainer", root)).Add<SpriteStack>();
+            Kit.Node("SpriteStack", Kit.Node("ImageContainer", root)).AddComponent<SpriteStack>();
             var info = Kit.Node("InformationVGroup", root);
             Kit.Text(info, "Title");
             Kit.Text(info, "Description");
@@ -250,15 +249,15 @@ namespace IdleGame.Example
         public static GameObject BuyButton(GameObject parent, string name)
         {
             var buy = Kit.Node(name, parent);
-            buy.Add<Image>();
-            buy.Add<Button>();
-            buy.Add<MultiClickButton>();
-            RequiredOverlay(buy.transform, buy.Add<BuyButton>());
+            buy.AddComponent<Image>();
+            buy.AddComponent<Button>();
+            buy.AddComponent<MultiClickButton>();
+            RequiredOverlay(buy.transform, buy.AddComponent<BuyButton>());
             var content = Kit.Node("Content", buy);
             Kit.Text(content, "AmountText");
             var group = Kit.Node("HGroup", content);
             Kit.Text(group, "PriceText");
-            Kit.Node("SpriteStack", group).Add<SpriteStack>();
+            Kit.Node("SpriteStack", group).AddComponent<SpriteStack>();
             return buy;
         }
 
@@ -266,26 +265,26 @@ namespace IdleGame.Example
         static GameObject BuildDustSlider()
         {
             var root = Kit.Prefab("DustSlider");
-            var slider = root.Add<DustSliderController>();
+            var slider = root.AddComponent<DustSliderController>();
             SliderParts(root);
             var exclamation = Kit.Node("Exclamation", root);
             var mark = Kit.Text(exclamation, "ExclamationMark", "!").gameObject;
-            var controller = exclamation.Add<ExclamationDustSliderController>().Set("exclamationGO", mark);
+            var controller = exclamation.AddComponent<ExclamationDustSliderController>().Set("exclamationGO", mark);
             slider.Set("exclamationController", controller);
             HotkeyLabel(root.transform);
-            root.Add<Button>().OnClick(slider.OnClick);
+            root.AddComponent<Button>().OnClick(slider.OnClick);
             return root;
         }
 
         /// <summary>What SliderController looks up: SpriteStack, SliderStack/Text, SliderStack/SliderCanvas/Slider (Fill Area/Fill, Particle System).</summary>
         public static void SliderParts(GameObject root)
         {
-            Kit.Node("SpriteStack", root).Add<SpriteStack>();
+            Kit.Node("SpriteStack", root).AddComponent<SpriteStack>();
             var stack = Kit.Node("SliderStack", root);
             Kit.Text(stack, "Text", "0");
             var slider = Kit.Node("Slider", Kit.Node("SliderCanvas", stack));
-            slider.Add<Slider>();
-            slider.Add<ProgressBarScript>();
+            slider.AddComponent<Slider>();
+            slider.AddComponent<ProgressBarScript>();
             var fill = Kit.Node("Fill Area", slider);
             Kit.Image(fill.transform, "Fill");
             Kit.Node("Particle System", fill).AddComponent<ParticleSystem>();
@@ -296,7 +295,7 @@ namespace IdleGame.Example
         {
             var go = Kit.Node("HotkeyLabel", parent);
             var label = Kit.Node("Label", go);
-            var ui = go.Add<HotkeyUILabel>().Set("label", label).Set("labelText", Kit.Text(label, "KeyText"));
+            var ui = go.AddComponent<HotkeyUILabel>().Set("label", label).Set("labelText", Kit.Text(label, "KeyText"));
             if (hotkeyId != null) ui.HotkeyId = hotkeyId;
             return ui;
         }

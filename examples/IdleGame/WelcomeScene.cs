@@ -28,34 +28,34 @@ namespace IdleGame.Example
             Common.EventSystem();
             Common.Persistent();
 
-            var worldInfo = new GameObject("WorldInfo").Add<WorldInfo>()
+            var worldInfo = new GameObject("WorldInfo").AddComponent<WorldInfo>()
                 .Set("worldDimension", Kit.Load<Dimension2D>(Data.WorldDimension));
 
             var sound = new GameObject("SoundManager");
-            var soundManager = sound.Add<SoundManager>();
-            sound.Add<ThemePlayer>().Set("soundManager", soundManager).Set("audioSource", Kit.Audio(sound, "Theme"));
-            sound.Add<WelcomeLumpPickupSoundEffectPlayer>().Set("soundManager", soundManager)
+            var soundManager = sound.AddComponent<SoundManager>();
+            sound.AddComponent<ThemePlayer>().Set("soundManager", soundManager).Set("audioSource", Kit.Audio(sound, "Theme"));
+            sound.AddComponent<WelcomeLumpPickupSoundEffectPlayer>().Set("soundManager", soundManager)
                 .Set("lumpPickupSound", Kit.Audio(sound, "LumpPickup"));
 
             var canvas = Common.Canvas();
-            var menu = Kit.Node("WelcomeMenu", canvas).Add<WelcomeMenuManager>();
+            var menu = Kit.Node("WelcomeMenu", canvas).AddComponent<WelcomeMenuManager>();
             var saves = Kit.Node("SaveMenu", canvas);
-            saves.Add<WelcomeSaveManager>().Set("saveMenuEntryPf", Prefabs.SaveMenuEntry);
+            saves.AddComponent<WelcomeSaveManager>().Set("saveMenuEntryPf", Prefabs.SaveMenuEntry);
             var overlay = Kit.Node("GpuUnsupportedOverlay", canvas);
             Kit.Text(overlay, "Text", "Your graphics card does not support compute shaders (shader model 5.0).");
-            var checker = Kit.Node("ShaderChecker", canvas).Add<ShaderChecker>()
+            var checker = Kit.Node("ShaderChecker", canvas).AddComponent<ShaderChecker>()
                 .Set("saveButtonParent", saves).Set("gpuUnsupportedOverlay", overlay);
             Kit.Button(overlay, "BypassButton", "Bypass", checker.OnBypass);
             Kit.Button(canvas, "ExitButton", "Exit", menu.OnExitButtonClicked);
-            Kit.Node("Version", canvas).Add<VersionWelcomeScript>().Set("versionText", Kit.Text(canvas, "VersionText"));
-            Kit.Node("DustFacts", canvas).Add<DustFactMarquee>().Set("dustFactText", Kit.Text(canvas, "DustFactText"));
+            Kit.Node("Version", canvas).AddComponent<VersionWelcomeScript>().Set("versionText", Kit.Text(canvas, "VersionText"));
+            Kit.Node("DustFacts", canvas).AddComponent<DustFactMarquee>().Set("dustFactText", Kit.Text(canvas, "DustFactText"));
             Common.EncounteredIssue(canvas);
 
-            var avas = new GameObject("AVAWelcomeManager").Add<AVAWelcomeManager>();
+            var avas = new GameObject("AVAWelcomeManager").AddComponent<AVAWelcomeManager>();
             avas.avaPrefab = Prefabs.WelcomeAVA;
             avas.worldInfo = worldInfo;
             avas.Set("avaCount", 3);
-            new GameObject("WelcomeLumpSpawner").Add<WelcomeLumpSpawner>()
+            new GameObject("WelcomeLumpSpawner").AddComponent<WelcomeLumpSpawner>()
                 .Set("lumpPrefab", Prefabs.WelcomeLump).Set("worldInfo", worldInfo)
                 .Set("dusts", Data.DustsInGame().ToList());
         }
