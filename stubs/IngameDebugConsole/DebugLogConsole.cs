@@ -18,13 +18,11 @@ namespace IngameDebugConsole
     {
         public string Command { get; }
         public string Description { get; }
-        public string[] ParameterNames { get; }
 
         public ConsoleMethodAttribute(string command, string description, params string[] parameterNames)
         {
             Command = command;
             Description = description;
-            ParameterNames = parameterNames;
         }
     }
 

@@ -1,7 +1,6 @@
 // Stand-in for Steamworks.NET (namespace Steamworks): a signed-in Steam user who owns no DLC, has the overlay on and
 // authorises no micro-transaction. Achievements and stats are kept in memory; RequestCurrentStats answers with
-// UserStatsReceived_t on the next frame. Only a test's own calls on SteamStandIn install a DLC, disable the overlay
-// or raise a callback (e.g. an authorised MicroTxnAuthorizationResponse_t).
+// UserStatsReceived_t on the next frame; no other callback is ever raised.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Networking;
@@ -40,7 +39,6 @@ namespace Steamworks
 
     public enum EOverlayToStoreFlag
     {
-        k_EOverlayToStoreFlag_None = 0,
         k_EOverlayToStoreFlag_AddToCartAndShow = 2
     }
 
@@ -108,7 +106,7 @@ namespace Steamworks
 
         public static bool IsOverlayEnabled()
         {
-            return SteamStandIn.overlayEnabled;
+            return true;
         }
     }
 
@@ -124,7 +122,7 @@ namespace Steamworks
     {
         public static bool BIsDlcInstalled(AppId_t appID)
         {
-            return SteamStandIn.installedDlc.Contains(appID.m_AppId);
+            return false;
         }
     }
 
@@ -169,7 +167,7 @@ namespace Steamworks
         }
     }
 
-    /// <summary>The state behind the Steam stand-in; its methods are for tests only.</summary>
+    /// <summary>The state behind the Steam stand-in; Reset is for Host.Reset.</summary>
     public static class SteamStandIn
     {
         /// <summary>The app id the game runs as (the game's own Steam ids are placeholders 0).</summary>
@@ -178,44 +176,15 @@ namespace Steamworks
         /// <summary>The signed-in user's Steam id (an individual account).</summary>
         public const ulong SteamId = 76561197960265729UL;
 
-        internal static readonly HashSet<uint> installedDlc = new HashSet<uint>();
         internal static readonly HashSet<string> achievements = new HashSet<string>();
         internal static readonly Dictionary<string, float> stats = new Dictionary<string, float>();
-        internal static bool overlayEnabled = true;
         internal static readonly List<Action> resets = new List<Action>();
 
-        /// <summary>Test only: calls every registered Callback&lt;T&gt; handler with this data, as Steam would.</summary>
-        public static void RaiseForTest<T>(T data) where T : struct
-        {
-            Callback<T>.Raise(data);
-        }
-
-        /// <summary>Test only: whether SteamApps.BIsDlcInstalled answers true for this DLC.</summary>
-        public static void SetDlcInstalledForTest(AppId_t appId, bool installed)
-        {
-            if (installed)
-            {
-                installedDlc.Add(appId.m_AppId);
-            }
-            else
-            {
-                installedDlc.Remove(appId.m_AppId);
-            }
-        }
-
-        /// <summary>Test only: whether SteamUtils.IsOverlayEnabled answers true.</summary>
-        public static void SetOverlayEnabledForTest(bool enabled)
-        {
-            overlayEnabled = enabled;
-        }
-
-        /// <summary>Test only: no DLC, the overlay on, no achievements or stats, no registered callbacks.</summary>
+        /// <summary>No achievements or stats, no registered callbacks.</summary>
         public static void Reset()
         {
-            installedDlc.Clear();
             achievements.Clear();
             stats.Clear();
-            overlayEnabled = true;
             foreach (var reset in resets)
             {
                 reset();

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Analytics (Unity Analytics: Analytics.enabled and the AnalyticsEvent standard and
-// custom events): nothing is sent anywhere; every event is kept in AnalyticsEvent.Sent and printed to Host.Out as
+// custom events): nothing is sent anywhere; every event is printed to Host.Out as
 // "[analytics] name {k=v,...}" so a run shows them. Standard events carry their standard names and parameters
 // (screen_visit/screen_name, level_start/level_name, ...).
 using System.Collections.Generic;
@@ -26,10 +26,6 @@ namespace UnityEngine.Analytics
 
     public static class AnalyticsEvent
     {
-        /// <summary>Every event sent so far, in order (name and parameters).</summary>
-        public static readonly List<KeyValuePair<string, Dictionary<string, object>>> Sent =
-            new List<KeyValuePair<string, Dictionary<string, object>>>();
-
         public static AnalyticsResult Custom(string customEventName, IDictionary<string, object> eventData = null)
         {
             return Send(customEventName, null, null, eventData);
@@ -78,7 +74,6 @@ namespace UnityEngine.Analytics
                     data[pair.Key] = pair.Value;
                 }
             }
-            Sent.Add(new KeyValuePair<string, Dictionary<string, object>>(name, data));
             Host.Out.WriteLine("[analytics] " + name + " {" + string.Join(",", data.Select(p => p.Key + "=" + p.Value)) + "}");
             return AnalyticsResult.Ok;
         }

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's Input and KeyCode: keyboard and mouse state set by the host
-// (Host.KeyDown/KeyUp/MousePosition). "Down" and "Up" are true for the one frame after the change.
+// (Host.KeyDown/KeyUp/MousePosition). "Down" is true for the one frame after the press.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -8,19 +8,14 @@ namespace UnityEngine
     {
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
 
         public static Vector3 mousePosition { get; internal set; }
 
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
 
-        public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 
-        public static bool anyKey { get { return held.Count > 0; } }
         public static bool anyKeyDown { get { return down.Count > 0; } }
 
         internal static void Press(KeyCode key)
@@ -30,14 +25,13 @@ namespace UnityEngine
 
         internal static void Release(KeyCode key)
         {
-            if (held.Remove(key)) up.Add(key);
+            held.Remove(key);
         }
 
-        // Down/Up last one frame.
+        // Down lasts one frame.
         internal static void EndFrame()
         {
             down.Clear();
-            up.Clear();
         }
 
         internal static void Clear()

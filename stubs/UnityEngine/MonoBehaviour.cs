@@ -72,19 +72,7 @@ namespace UnityEngine
 
         // ---- Invoke ----
 
-        public void Invoke(string methodName, float time) { Invokes.Add(this, methodName, time, -1f); }
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Invokes.Add(this, methodName, time, repeatRate); }
-
-        public void CancelInvoke() { Invokes.Cancel(this, null); }
-
-        public void CancelInvoke(string methodName) { Invokes.Cancel(this, methodName); }
-
-        public bool IsInvoking() { return Invokes.IsInvoking(this, null); }
-
-        public bool IsInvoking(string methodName) { return Invokes.IsInvoking(this, methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
+        public void Invoke(string methodName, float time) { Invokes.Add(this, methodName, time); }
     }
 
     // ---- yield instructions ----
@@ -271,7 +259,7 @@ namespace UnityEngine
         }
     }
 
-    // Invoke / InvokeRepeating calls waiting for their time (scaled).
+    // Invoke calls waiting for their time (scaled).
     internal static class Invokes
     {
         class Entry
@@ -279,24 +267,18 @@ namespace UnityEngine
             public MonoBehaviour owner;
             public string method;
             public double at;
-            public float repeat;
         }
 
         static readonly List<Entry> entries = new List<Entry>();
 
-        internal static void Add(MonoBehaviour owner, string method, float time, float repeat)
+        internal static void Add(MonoBehaviour owner, string method, float time)
         {
-            entries.Add(new Entry { owner = owner, method = method, at = Time.timeAsDouble + time, repeat = repeat });
+            entries.Add(new Entry { owner = owner, method = method, at = Time.timeAsDouble + time });
         }
 
-        internal static void Cancel(MonoBehaviour owner, string method)
+        internal static void Cancel(MonoBehaviour owner)
         {
-            entries.RemoveAll(e => e.owner == (object)owner && (method == null || e.method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return entries.Exists(e => e.owner == (object)owner && (method == null || e.method == method));
+            entries.RemoveAll(e => e.owner == (object)owner);
         }
 
         internal static void Clear() { entries.Clear(); }
@@ -308,7 +290,7 @@ namespace UnityEngine
                 if (!entries.Contains(e)) continue;
                 if (!Object.IsAlive(e.owner)) { entries.Remove(e); continue; }
                 if (Time.timeAsDouble < e.at - Coroutines.TimeEpsilon) continue;
-                if (e.repeat > 0f) e.at += e.repeat; else entries.Remove(e);
+                entries.Remove(e);
                 Messages.Call(e.owner, e.method);
             }
         }

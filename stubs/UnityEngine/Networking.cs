@@ -22,8 +22,7 @@ namespace UnityEngine.Networking
             InProgress,
             Success,
             ConnectionError,
-            ProtocolError,
-            DataProcessingError
+            ProtocolError
         }
 
         private readonly string method;
@@ -121,15 +120,13 @@ namespace UnityEngine.Networking
         }
     }
 
-    /// <summary>For Host.Reset: every service stand-in back to a fresh start (nothing bought, installed or sent).</summary>
+    /// <summary>For Host.Reset: every service stand-in back to a fresh start.</summary>
     internal static class ServiceStandIns
     {
         internal static void Reset()
         {
             UnityEngine.Monetization.Monetization.Reset();
-            UnityEngine.Purchasing.StoreStandIn.Reset();
             UnityEngine.Analytics.Analytics.enabled = true;
-            UnityEngine.Analytics.AnalyticsEvent.Sent.Clear();
             RemoteSettings.Reset();
             Steamworks.SteamStandIn.Reset();
             IngameDebugConsole.DebugLogConsole.Reset();

@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine's ParticleSystem: nothing is simulated or drawn; it keeps whether it is playing, how many
-// particles were emitted since the last Clear, and its main module's settings.
+// Stand-in for UnityEngine's ParticleSystem: nothing is simulated or drawn; it keeps whether it is playing and its
+// main module's settings.
 namespace UnityEngine
 {
     public class ParticleSystem : Component
@@ -43,18 +43,10 @@ namespace UnityEngine
 
         public bool isPlaying { get { return playing; } }
 
-        /// <summary>Particles emitted since the last Clear (none die here).</summary>
-        public int particleCount { get; private set; }
-
         public void Play() { playing = true; }
 
         public void Stop() { playing = false; }
 
-        public void Clear() { particleCount = 0; }
-
-        public void Emit(int count)
-        {
-            if (count > 0) particleCount += count;
-        }
+        public void Emit(int count) { }
     }
 }

@@ -214,7 +214,7 @@ namespace UnityEngine
             {
                 foreach (Component c in g.components)
                 {
-                    if (c is MonoBehaviour mb) { Coroutines.StopAll(mb); Invokes.Cancel(mb, null); }
+                    if (c is MonoBehaviour mb) { Coroutines.StopAll(mb); Invokes.Cancel(mb); }
                     c.destroyed = true;
                 }
                 g.destroyed = true;
@@ -233,7 +233,7 @@ namespace UnityEngine
             if (c.destroyed) return;
             Sleep(c);
             if (c.awoken) Messages.Call(c, "OnDestroy");
-            if (c is MonoBehaviour mb) Invokes.Cancel(mb, null);
+            if (c is MonoBehaviour mb) Invokes.Cancel(mb);
             c.gameObject?.components.Remove(c);
             c.destroyed = true;
             anyDestroyed = true;

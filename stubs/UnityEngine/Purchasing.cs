@@ -1,8 +1,6 @@
 // Stand-in for UnityEngine.Purchasing (Unity IAP): a store that knows the products the game registers and sells
 // nothing. Initialize answers OnInitialized at once; every product is available but has no receipt; a purchase
-// is never paid and ends in OnPurchaseFailed(product, UserCancelled). Only a test's own call,
-// StoreStandIn.CompleteNextPurchaseForTest(productId), makes the next purchase of that product end in
-// ProcessPurchase; such a product then has a receipt for the rest of the process (StoreStandIn.Reset forgets it).
+// is never paid and ends in OnPurchaseFailed(product, UserCancelled).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,34 +9,21 @@ namespace UnityEngine.Purchasing
 {
     public enum ProductType
     {
-        Consumable,
-        NonConsumable,
-        Subscription
+        NonConsumable
     }
 
     public enum PurchaseProcessingResult
     {
-        Complete,
-        Pending
+        Complete
     }
 
     public enum PurchaseFailureReason
     {
-        PurchasingUnavailable,
-        ExistingPurchasePending,
-        ProductUnavailable,
-        SignatureInvalid,
-        UserCancelled,
-        PaymentDeclined,
-        DuplicateTransaction,
-        Unknown
+        UserCancelled
     }
 
     public enum InitializationFailureReason
     {
-        PurchasingUnavailable,
-        NoProductsAvailable,
-        AppNotKnown
     }
 
     public interface IPurchasingModule
@@ -75,7 +60,7 @@ namespace UnityEngine.Purchasing
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
             products.RemoveAll(p => p.id == id);
-            products.Add(new ProductDefinition(id, type));
+            products.Add(new ProductDefinition(id));
             return this;
         }
     }
@@ -83,12 +68,10 @@ namespace UnityEngine.Purchasing
     public class ProductDefinition
     {
         public string id { get; }
-        internal readonly ProductType type;
 
-        internal ProductDefinition(string id, ProductType type)
+        internal ProductDefinition(string id)
         {
             this.id = id;
-            this.type = type;
         }
     }
 
@@ -109,7 +92,7 @@ namespace UnityEngine.Purchasing
         public ProductDefinition definition { get; }
         public ProductMetadata metadata { get; }
         public bool availableToPurchase => true;
-        public bool hasReceipt => StoreStandIn.owned.Contains(definition.id);
+        public bool hasReceipt => false;
 
         internal Product(ProductDefinition definition)
         {
@@ -181,12 +164,9 @@ namespace UnityEngine.Purchasing
         }
     }
 
-    /// <summary>The store behind UnityPurchasing; its static methods are for tests only.</summary>
+    /// <summary>The store behind UnityPurchasing.</summary>
     public sealed class StoreStandIn : IStoreController, IExtensionProvider, IAppleExtensions
     {
-        internal static readonly HashSet<string> owned = new HashSet<string>();
-        private static readonly HashSet<string> toComplete = new HashSet<string>();
-
         private readonly IStoreListener listener;
 
         public ProductCollection products { get; }
@@ -197,31 +177,9 @@ namespace UnityEngine.Purchasing
             this.products = new ProductCollection(products);
         }
 
-        /// <summary>Test only: the next purchase of this product is paid and reaches ProcessPurchase.</summary>
-        public static void CompleteNextPurchaseForTest(string productId)
-        {
-            toComplete.Add(productId);
-        }
-
-        /// <summary>Test only: forget every product bought through CompleteNextPurchaseForTest and every pending one.</summary>
-        public static void Reset()
-        {
-            owned.Clear();
-            toComplete.Clear();
-        }
-
         public void InitiatePurchase(Product product)
         {
-            if (!toComplete.Remove(product.definition.id))
-            {
-                listener.OnPurchaseFailed(product, PurchaseFailureReason.UserCancelled);
-                return;
-            }
-            if (product.definition.type != ProductType.Consumable)
-            {
-                owned.Add(product.definition.id);
-            }
-            listener.ProcessPurchase(new PurchaseEventArgs(product));
+            listener.OnPurchaseFailed(product, PurchaseFailureReason.UserCancelled);
         }
 
         public T GetExtension<T>() where T : IStoreExtension

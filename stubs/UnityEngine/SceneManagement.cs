@@ -28,15 +28,12 @@ namespace UnityEngine.SceneManagement
         internal readonly int id = nextHandle++;
         internal string path;        // the string the scene was loaded with, e.g. "Scenes/Main"
         internal string name;        // the last part of the path, e.g. "Main"
-        internal int buildIndex;
-        internal bool isLoaded;
         internal readonly List<Transform> roots = new List<Transform>();
 
-        internal SceneData(string path, int buildIndex)
+        internal SceneData(string path)
         {
             this.path = path;
             name = path.Substring(path.LastIndexOf('/') + 1);
-            this.buildIndex = buildIndex;
         }
 
         internal Scene handle { get { return new Scene(this); } }
@@ -52,8 +49,6 @@ namespace UnityEngine.SceneManagement
 
         public string name { get { return data?.name; } }
         public string path { get { return data?.path; } }
-        public int buildIndex { get { return data != null ? data.buildIndex : -1; } }
-        public bool isLoaded { get { return data != null && data.isLoaded; } }
         public bool IsValid() { return data != null; }
 
         public static bool operator ==(Scene a, Scene b) { return a.data == b.data; }
@@ -71,7 +66,7 @@ namespace UnityEngine.SceneManagement
         internal static SceneData DontDestroy = NewDontDestroy();
         static SceneData active;
 
-        static SceneData NewDontDestroy() { return new SceneData("DontDestroyOnLoad", -1) { isLoaded = true }; }
+        static SceneData NewDontDestroy() { return new SceneData("DontDestroyOnLoad"); }
 
         // The active scene; before any load, an empty untitled one.
         internal static SceneData Active
@@ -80,7 +75,7 @@ namespace UnityEngine.SceneManagement
             {
                 if (active == null)
                 {
-                    active = new SceneData("", -1) { isLoaded = true };
+                    active = new SceneData("");
                     Loaded.Add(active);
                 }
                 return active;
@@ -119,7 +114,7 @@ namespace UnityEngine.SceneManagement
         static void LoadNow(int builder, LoadSceneMode mode)
         {
             string path = Builders[builder].Key;
-            var scene = new SceneData(path, builder);
+            var scene = new SceneData(path);
             if (mode == LoadSceneMode.Single)
             {
                 foreach (SceneData old in Loaded.ToArray()) Unload(old);
@@ -136,8 +131,6 @@ namespace UnityEngine.SceneManagement
             // As after deserialising a scene: Awake then OnEnable for its active components, in creation order.
             foreach (Component c in Engine.Components.ToArray())
                 if (!c.destroyed && c.gameObject.transform.root.gameObject.ownScene == scene) Engine.Wake(c);
-            scene.isLoaded = true;
-            SceneManager.RaiseLoaded(scene.handle, mode);
         }
 
         internal static void Unload(SceneData scene)
@@ -145,7 +138,6 @@ namespace UnityEngine.SceneManagement
             foreach (Transform root in scene.roots.ToArray())
                 if (root != null && !root.destroyed) Engine.DestroyNow(root.gameObject);
             scene.roots.Clear();
-            scene.isLoaded = false;
             Loaded.Remove(scene);
             if (active == scene) active = Loaded.FirstOrDefault();
             SceneManager.RaiseUnloaded(scene.handle);
@@ -162,15 +154,12 @@ namespace UnityEngine.SceneManagement
 
     public static class SceneManager
     {
-        public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static event UnityAction<Scene> sceneUnloaded;
 
-        internal static void RaiseLoaded(Scene s, LoadSceneMode mode) { sceneLoaded?.Invoke(s, mode); }
         internal static void RaiseUnloaded(Scene s) { sceneUnloaded?.Invoke(s); }
 
         internal static void ClearEvents()
         {
-            sceneLoaded = null;
             sceneUnloaded = null;
         }
 
