@@ -34,7 +34,7 @@ namespace _Project.Scripts.UIScripts.SpriteUtil
                  i < sprites?.Length;
                  i++)
             {
-                // Parts marked Default keep whatever colour they already have.
+                // Parts marked None keep whatever colour they already have.
                 if (sprites[i].colorPart != DustSO.ColorPart.None)
                 {
                     sprites[i].color = dustSO.GetColor(sprites[i].colorPart);
