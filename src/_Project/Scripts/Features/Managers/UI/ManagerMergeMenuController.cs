@@ -174,6 +174,7 @@ namespace _Project.Scripts.Features.Managers.UI
                 // Both the primary and selectedManagers are passed to the merge. Returning to the
                 // main menu refreshes its lists.
                 var hiredManager = managersManager.MergeManagers(primaryManager.ManagerModel, selectedManagers);
+                DeselectAll();
                 menuManager.OpenMenu(managerMenuSO, true);
                 NotificationManager.PublishNotification(
                     "Managers merged! " + hiredManager.Manager.ManagerName + " " +

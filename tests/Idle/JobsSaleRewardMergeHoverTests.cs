@@ -1,0 +1,41 @@
+using System.Linq;
+using _Project.Scripts.Features.Managers;
+using _Project.Scripts.Features.Managers.UI;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static Tests.Idle.IdlePlay;
+
+namespace Tests.Idle
+{
+    /// <summary>
+    /// Issue 13 jobs through the example's scenes, as typed runs play them: selling dust for Money, the daily reward,
+    /// the merge menu after a merge, hover panels.
+    /// </summary>
+    public class JobsSaleRewardMergeHoverTests
+    {
+        [Fact]
+        public void AfterAMergeTheMergeMenuOpensWithNothingPicked()
+        {
+            NewGame(welcomeWait: 0.3f);
+            Host.Console("freeManagers School 9");
+            Key(KeyCode.M);
+            for (var i = 0; i < 9; i++) Click("HireSchoolButton");   // 9 managers of 1-3 stars: three share their stars
+            var stars = Find<ManagersManager>().OwnedManagers.Values.GroupBy(m => m.Manager.Stars).First(g => g.Count() >= 3).Key;
+            Click("MergeManagersButton");
+            ManagerCard[] Cards() => GameObject.Find("ManagerMergeMenu(Clone)/Cards").GetComponentsInChildren<ManagerCard>();
+            var first = Cards().ToList().FindIndex(c => c.ManagerModel.Manager.Stars == stars);
+            var primary = Cards()[first].ManagerModel.Guid;
+            Click($"ManagerCard(Clone)#{first + 1}");   // the list then holds the primary's stars only
+            foreach (var i in Enumerable.Range(0, 3).Where(i => Cards()[i].ManagerModel.Guid != primary).Take(2).ToList())
+                Click($"ManagerCard(Clone)#{i + 1}");
+            Click("MergeButton");
+            Click("ConfirmButton");
+            Assert.Equal(7, Find<ManagersManager>().OwnedManagers.Count);
+
+            Click("MergeManagersButton");
+            Assert.False(GameObject.Find("MergeButton").GetComponent<Button>().interactable);
+            Assert.Equal(7, Cards().Length);
+        }
+    }
+}
