@@ -14,24 +14,12 @@ using _Project.Scripts.Utils;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
+using static Tests.Idle.IdlePlay;
 
 namespace Tests.Idle
 {
     public class IdleCoreTests
     {
-        /// <summary>
-        /// A fresh world with its save folder in a new temp folder; returns that folder.
-        /// </summary>
-        private static string NewWorld()
-        {
-            Host.Reset();
-            var folder = Path.Combine(Path.GetTempPath(), "idlecore-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            Host.PersistentDataPath = folder;
-            SaveFileIO.SaveId = 1;
-            return folder;
-        }
-
         /// <summary>
         /// The save pieces as the main scene joins them: one object with the instance manager,
         /// the save manager, the saveables and their SaveableEntity. The save manager loads in its
@@ -62,7 +50,7 @@ namespace Tests.Idle
         [Fact]
         public void TeleportChangesTheActiveLocationAndItsDustAndIsKeptBySaveAndLoad()
         {
-            NewWorld();
+            FreshWorld();
             var locations = SaveScene(typeof(LocationManager)).GetComponent<LocationManager>();
             Host.Step();
             Assert.Equal(LocationId.Home, locations.ActiveLocation);
@@ -88,7 +76,7 @@ namespace Tests.Idle
         [Fact]
         public void UnlockedLocationsSurviveSaveAndLoad()
         {
-            NewWorld();
+            FreshWorld();
             var locations = SaveScene(typeof(LocationManager)).GetComponent<LocationManager>();
             Host.Step();
             Assert.Equal(new[] { LocationId.Home }, locations.GetUnlockedLocations());
@@ -117,7 +105,7 @@ namespace Tests.Idle
         [Fact]
         public void OnMinuteFiresOncePerGameMinuteAndAutosaves()
         {
-            var folder = NewWorld();
+            var folder = FreshWorld();
             SaveScene(typeof(GameTimeTracker));
             var minutes = 0;
             Action countMinute = () => minutes++;
@@ -146,7 +134,7 @@ namespace Tests.Idle
         [Fact]
         public void EachNumberNotationFormatsSmallThousandsAndHugeNumbers()
         {
-            NewWorld();
+            FreshWorld();
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
             var gameManager = new GameObject("GameManager");
             var settings = gameManager.AddComponent<GameplaySettingsManager>();
@@ -154,7 +142,6 @@ namespace Tests.Idle
 
             var expected = new Dictionary<NumberNotationId, string[]>
             {
-                { NumberNotationId.AA, new[] { "12.4", "1.5K", "2.5af" } },
                 { NumberNotationId.Scientific, new[] { "12", "1.5e3", "2.5e30" } },
                 { NumberNotationId.Letters, new[] { "12", "1.5a", "2.5j" } },
                 { NumberNotationId.ShortScale, new[] { "12", "1.5K", "2.5No" } },

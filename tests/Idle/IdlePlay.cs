@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using _Project.Scripts.Dust;
+using _Project.Scripts.Persistence;
 using _Project.Scripts.Persistence.Id;
 using _Project.Scripts.ScriptableObjects.Dust;
 using _Project.Scripts.Shops.Currencies;
@@ -21,15 +22,23 @@ namespace Tests.Idle
     internal static class IdlePlay
     {
         /// <summary>
-        /// A fresh world with its data folder (a new temp folder unless one is given), on the welcome screen after
-        /// <paramref name="wait"/> seconds.
+        /// A fresh world with its data folder (a new temp folder unless one is given) and the first save slot;
+        /// returns that folder.
         /// </summary>
-        public static string Welcome(string folder = null, float wait = 0.2f)
+        public static string FreshWorld(string folder = null)
         {
             Host.Reset();
-            folder ??= Path.Combine(Path.GetTempPath(), "idleplay-" + Guid.NewGuid().ToString("N"));
+            folder ??= Path.Combine(Path.GetTempPath(), "idle-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             Host.PersistentDataPath = folder;
+            SaveFileIO.SaveId = 1;
+            return folder;
+        }
+
+        /// <summary>A fresh world (see <see cref="FreshWorld"/>) on the welcome screen after <paramref name="wait"/> seconds.</summary>
+        public static string Welcome(string folder = null, float wait = 0.2f)
+        {
+            folder = FreshWorld(folder);
             IdleScenes.Register();
             SceneManager.LoadScene("WelcomeScene");
             Host.Run(wait);

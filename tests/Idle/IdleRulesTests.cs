@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Linq;
 using System.Text;
 using _Project.Scripts.Dust;
 using _Project.Scripts.Features.Managers;
-using _Project.Scripts.Features.Managers.Models;
 using _Project.Scripts.Features.Prestige;
 using _Project.Scripts.Logic;
 using _Project.Scripts.Persistence;
@@ -22,6 +20,7 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static Tests.Idle.IdlePlay;
 
 namespace Tests.Idle
 {
@@ -37,10 +36,7 @@ namespace Tests.Idle
         /// </summary>
         private static string Scene(Action build)
         {
-            Host.Reset();
-            var folder = Path.Combine(Path.GetTempPath(), "idlerules-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            Host.PersistentDataPath = folder;
+            var folder = FreshWorld();
             Host.RegisterScene("IdleRules", build);
             SceneManager.LoadScene("IdleRules");
             return folder;
@@ -158,42 +154,6 @@ namespace Tests.Idle
             Assert.Equal(0.03f, ManagerEffectRateLookup.GetSecondaryEffectRate(ManagerSecondaryEffectType.AllAutoVacuum, 5));
             Assert.Equal(0.50f, ManagerEffectRateLookup.GetSecondaryEffectRate(ManagerSecondaryEffectType.PrestigeTokenMultiplier, 6));
             Assert.Equal(0f, ManagerEffectRateLookup.GetSecondaryEffectRate(ManagerSecondaryEffectType.None, 6));
-        }
-
-        [Fact]
-        public void MergingManagersMakesOneOfAStarMoreInThePrimarysPlace()
-        {
-            ManagerSO Asset(string id, int stars) => ScriptableObject.CreateInstance<ManagerSO>()
-                .Set("ManagerId", id).Set("Stars", stars).Set("ManagerType", ManagerType.School);
-            ManagerModel Owned(ManagerSO asset, LocationId location, int slot, ManagerSecondaryEffectType secondary) => new()
-            {
-                Guid = Guid.NewGuid().ToString(), ManagerId = asset.ManagerId, Manager = asset, LocationId = location, Slot = slot,
-                PrimaryEffect = ManagerPrimaryEffectType.AutoVacuum, SecondaryEffect = secondary,
-            };
-            ManagersManager managers = null;
-            var one = Asset("one", 1);
-            var two = Asset("two", 2);
-            var three = Asset("three", 3);
-            var four = Asset("four", 4);
-            Scene(() => managers = new GameObject("Managers").AddComponent<ManagersManager>()
-                .Set("AllManagers", new List<ManagerSO> { one, two, three, four }));
-
-            var primary = Owned(three, LocationId.Lawn, 2, ManagerSecondaryEffectType.AllMoneyMultiplier);
-            var consumed = new List<ManagerModel> { Owned(three, LocationId.Undefined, 0, 0), Owned(one, LocationId.Home, 1, 0) };
-            var kept = Owned(two, LocationId.Road, 1, 0);
-            foreach (var model in consumed.Append(primary).Append(kept)) managers.OwnedManagers.Add(model.Guid, model);
-
-            var merged = managers.MergeManagers(primary, consumed);
-
-            Assert.Equal(new[] { kept, merged }.ToHashSet(), managers.OwnedManagers.Values.ToHashSet());
-            Assert.Same(four, merged.Manager);
-            Assert.Equal((LocationId.Lawn, 2, ManagerPrimaryEffectType.AutoVacuum, ManagerSecondaryEffectType.AllMoneyMultiplier),
-                (merged.LocationId, merged.Slot, merged.PrimaryEffect, merged.SecondaryEffect));
-
-            // Under three stars a manager has no secondary effect.
-            var low = managers.MergeManagers(Owned(one, LocationId.Home, 1, 0), new List<ManagerModel>());
-            Assert.Same(two, low.Manager);
-            Assert.Equal(ManagerSecondaryEffectType.None, low.SecondaryEffect);
         }
 
         [Fact]

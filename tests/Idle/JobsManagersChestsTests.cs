@@ -3,6 +3,7 @@ using System.Linq;
 using _Project.Scripts.Dust;
 using _Project.Scripts.Features.Chests;
 using _Project.Scripts.Features.Managers;
+using _Project.Scripts.Features.Managers.Models;
 using _Project.Scripts.Features.Managers.UI;
 using _Project.Scripts.Persistence;
 using _Project.Scripts.Persistence.Id;
@@ -101,12 +102,18 @@ namespace Tests.Idle
             var others = listed.Select((c, i) => (c, i)).Where(p => p.c.ManagerModel.Guid != primary).Take(2).ToList();
             foreach (var (_, i) in others) Click($"ManagerCard(Clone)#{i + 1}");
             Assert.True(GameObject.Find("MergeButton").GetComponent<Button>().interactable);
+            var before = Managers.OwnedManagers.ToDictionary(p => p.Key, p => p.Value);
             Click("MergeButton");
             Click("ConfirmButton");
 
             Assert.Equal(7, Managers.OwnedManagers.Count);
             Assert.DoesNotContain(primary, Managers.OwnedManagers.Keys);
-            Assert.Contains(Managers.OwnedManagers.Values, m => m.Manager.Stars == stars + 1);
+            // The new manager, a star more, takes the primary's place and effect; a secondary effect from three stars.
+            var merged = Managers.OwnedManagers.Values.Single(m => !before.ContainsKey(m.Guid));
+            Assert.Equal(stars + 1, merged.Manager.Stars);
+            Assert.Equal((before[primary].LocationId, before[primary].Slot, before[primary].PrimaryEffect),
+                (merged.LocationId, merged.Slot, merged.PrimaryEffect));
+            Assert.Equal(merged.Manager.Stars < 3, merged.SecondaryEffect == ManagerSecondaryEffectType.None);
             Assert.NotNull(GameObject.Find("ManagerShop(Clone)"));
 
             Click("ManagerCard(Clone)#1/DeleteManagerButton");
