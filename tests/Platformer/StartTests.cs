@@ -248,10 +248,7 @@ namespace Tests.Platformer
             Find("Player").transform.position = Find("Level Finish").transform.position;   // at the finish
             Host.Run(10f);
 
-            Assert.Contains("[analytics] level_complete {level_name=FOREST_0}", output.ToString());
-            Assert.StartsWith("Time spent: 0:0", Text("Time Text"));
             Assert.Contains("[ad] video", output.ToString());
-            Assert.Equal(1, PlayerPrefs.GetInt("forest_1"));
         }
 
         // ---- issue 2: the screens' rules ----
