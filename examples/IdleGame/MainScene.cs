@@ -357,6 +357,7 @@ namespace IdleGame.Example
             var dust = Button("DustMenu");
             Step(dust, InitialTutorialStepUnlockedChecker.Step.BuyUpgrade);
             Exclamation<ExclamationAllDustController>(dust);
+            Step(Button("DustDepositShop"), InitialTutorialStepUnlockedChecker.Step.SellDust);
             var vacuums = Button("VacuumShop");
             Step(vacuums, InitialTutorialStepUnlockedChecker.Step.BuyVacuum);
             Exclamation<ExclamationShopController>(vacuums).Set("shopId", ShopId.VacuumShop);

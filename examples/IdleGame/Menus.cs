@@ -8,6 +8,7 @@ using _Project.Scripts.Persistence.Id;
 using _Project.Scripts.UIScripts;
 using _Project.Scripts.UIScripts.HUD;
 using _Project.Scripts.UIScripts.Menus;
+using _Project.Scripts.UIScripts.Menus.DustDepositShop;
 using _Project.Scripts.UIScripts.Menus.UpgradeMenus;
 using _Project.Scripts.UIScripts.Menus.VacuumShop;
 using _Project.Scripts.UIScripts.SpriteUtil;
@@ -22,7 +23,7 @@ namespace IdleGame.Example
         {
             "DustMenu", "VacuumShop", "AVAShop", "GravityWell", "PrestigeShop", "LocationShop", "ManagerShop",
             "ManagerMergeMenu", "ChestShop", "ShopAutomationShop", "PremiumShop", "IGPShop", "IGPBenefits",
-            "Settings", "Statistics", "Skins", "Achievements", "OfflineRewards"
+            "Settings", "Statistics", "Skins", "Achievements", "OfflineRewards", "DustDepositShop"
         };
 
         static readonly Dictionary<string, GameObject> roots = new();
@@ -48,6 +49,7 @@ namespace IdleGame.Example
             IGPShop(roots["IGPShop"]);
             IGPBenefits(roots["IGPBenefits"]);
             OfflineRewards(roots["OfflineRewards"]);
+            DustDepositShop(roots["DustDepositShop"]);
             Settings(roots["Settings"]);
         }
 
@@ -142,6 +144,18 @@ namespace IdleGame.Example
             UpgradeMenu(menu, root, row);
             Kit.Button(root, "EnableAllBotsButton", "Enable all").OnClick(menu.SetAllShopBotEnabledState, true);
             Kit.Button(root, "DisableAllBotsButton", "Disable all").OnClick(menu.SetAllShopBotEnabledState, false);
+        }
+
+        /// <summary>The red truck: a row per unlocked dust (its lumps and their worth, a Sell button).</summary>
+        static void DustDepositShop(GameObject root)
+        {
+            Kit.Text(root, "Title", "Dust Deposit");
+            var row = Kit.Prefab("DustDepositRow");
+            Kit.Text(row, "Text");
+            Kit.Button(row, "SellButton", "Sell");
+            var menu = root.AddComponent<DustDepositShopController>();
+            menu.content = Content(root);
+            menu.rowPrefab = row;
         }
 
         static void VacuumShop(GameObject root)

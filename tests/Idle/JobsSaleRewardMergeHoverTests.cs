@@ -1,6 +1,8 @@
 using System.Linq;
 using _Project.Scripts.Features.Managers;
 using _Project.Scripts.Features.Managers.UI;
+using _Project.Scripts.Persistence.Id;
+using _Project.Scripts.Statistics;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -14,6 +16,29 @@ namespace Tests.Idle
     /// </summary>
     public class JobsSaleRewardMergeHoverTests
     {
+        [Fact]
+        public void ThreeDustUpgradesBringTheTruckWhoseSellButtonTurnsLumpsIntoMoney()
+        {
+            NewGame();
+            var dust = Dust(DustTypeId.CommonDust);
+            dust.StoredLumps += 20;
+            Click("DustMenuButton");
+            Click("UpgradeRow(Clone)#2/BuyButton");
+            Click("UpgradeRow(Clone)#3/BuyButton");
+            Assert.Null(GameObject.Find("DustDepositShopButton"));
+            Click("UpgradeRow(Clone)#4/BuyButton");
+            dust.StoredLumps = 7;
+
+            Click("DustDepositShopButton");
+            Assert.Equal("Common Dust: 7 lumps, worth 7 <sprite name=\"MoneySimple\">", Text("DustDepositRow(Clone)/Text"));
+            Click("DustDepositRow(Clone)/SellButton");
+            Click("DustDepositRow(Clone)/SellButton");   // no lumps left: nothing more
+            Assert.Equal(0, dust.StoredLumps);
+            Assert.Equal(7, Currency(CurrencyId.Money));
+            Assert.Equal(7, Find<GlobalStatisticsManager>().MoneyEarned);
+            Assert.NotNull(GameObject.Find("VacuumShopButton"));
+        }
+
         [Fact]
         public void AfterAMergeTheMergeMenuOpensWithNothingPicked()
         {
