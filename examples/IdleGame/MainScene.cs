@@ -241,6 +241,7 @@ namespace IdleGame.Example
             MenuButtons(hud.transform, menuManager, shopManager, globalStatistics, currencyManager, chestManager, tutorialManager,
                 achievementManager);
             var dailyButton = Kit.Button(hud, "DailyRewardButton", "Daily Reward");
+            dailyButton.OnClick<MenuSO>(menuManager.OpenMenuVoid, Data.Menu("DailyReward"));
             dailyReward.Set("dailyRewardMenuButton", dailyButton.gameObject);
 
             var buildup = Kit.Node("BuildupPanel", hud);

@@ -23,7 +23,7 @@ namespace IdleGame.Example
         {
             "DustMenu", "VacuumShop", "AVAShop", "GravityWell", "PrestigeShop", "LocationShop", "ManagerShop",
             "ManagerMergeMenu", "ChestShop", "ShopAutomationShop", "PremiumShop", "IGPShop", "IGPBenefits",
-            "Settings", "Statistics", "Skins", "Achievements", "OfflineRewards", "DustDepositShop"
+            "Settings", "Statistics", "Skins", "Achievements", "OfflineRewards", "DustDepositShop", "DailyReward"
         };
 
         static readonly Dictionary<string, GameObject> roots = new();
@@ -50,6 +50,7 @@ namespace IdleGame.Example
             IGPBenefits(roots["IGPBenefits"]);
             OfflineRewards(roots["OfflineRewards"]);
             DustDepositShop(roots["DustDepositShop"]);
+            DailyReward(roots["DailyReward"]);
             Settings(roots["Settings"]);
         }
 

@@ -1,7 +1,8 @@
 // Menu prefabs of the gravity well (prestige), statistics, characters, achievements, the supporter shop and
-// its benefits, and the offline rewards.
+// its benefits, the offline rewards and the daily reward.
 using System.Collections.Generic;
 using _Project.Scripts.Features.Achievements.UI;
+using _Project.Scripts.Features.DailyReward;
 using _Project.Scripts.Features.OfflineRewards;
 using _Project.Scripts.Persistence.Id;
 using _Project.Scripts.ScriptableObjects.Resources.Menus;
@@ -153,6 +154,13 @@ namespace IdleGame.Example
             Kit.Text(root, "Title", "Welcome back!");
             root.AddComponent<OfflineRewardsMenuController>().Set("timeAwayText", Kit.Text(root, "TimeAway"))
                 .Set("rewardsText", Kit.Text(root, "Rewards"));
+        }
+
+        static void DailyReward(GameObject root)
+        {
+            Kit.Text(root, "Title", "Daily Reward");
+            var menu = root.AddComponent<DailyRewardMenuController>().Set("tokenAmountText", Kit.Text(root, "TokenAmount"));
+            Kit.Button(root, "ClaimRewardButton", "Claim", menu.OnClaimButtonClicked);
         }
     }
 }

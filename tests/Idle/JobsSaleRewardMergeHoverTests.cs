@@ -40,6 +40,29 @@ namespace Tests.Idle
         }
 
         [Fact]
+        public void TheDailyRewardIsClaimedOnceAndStaysClaimedAfterARestart()
+        {
+            var folder = NewGame();
+            CurrencyContainer(CurrencyId.Money).CurrencyAmount += 10;
+            Click("VacuumShopButton");
+            Click("VacuumCard(Clone)#2/BuyVacuumButton");   // a second vacuum ends the initial tutorial
+            Key(KeyCode.Escape);
+            Host.Run(60f);
+            Click("DailyRewardButton");
+            Assert.Equal("10 <sprite name=\"VacuumToken\">", Text("TokenAmount"));
+            Click("ClaimRewardButton");
+            Assert.Equal(10, Currency(CurrencyId.VacuumTokens));
+            Assert.Null(GameObject.Find("DailyRewardButton"));
+
+            Key(KeyCode.O);
+            Click("SaveAndExitButton");
+            Click("ConfirmButton");
+            NewGame(folder);
+            Assert.Equal(10, Currency(CurrencyId.VacuumTokens));
+            Assert.Null(GameObject.Find("DailyRewardButton"));
+        }
+
+        [Fact]
         public void AfterAMergeTheMergeMenuOpensWithNothingPicked()
         {
             NewGame(welcomeWait: 0.3f);

@@ -6,6 +6,7 @@ using _Project.Scripts.GameInfo;
 using _Project.Scripts.Logic;
 using _Project.Scripts.Persistence;
 using _Project.Scripts.Persistence.Id;
+using _Project.Scripts.Shops.Currencies;
 using _Project.Scripts.UIScripts.HUD.Notifications;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -70,6 +71,18 @@ namespace _Project.Scripts.Features.DailyReward
         }
 
         public int GetTokenAmount() => Object.FindObjectOfType<GameStats>().DailyTokenBonus;
+
+        /// <summary>
+        /// Pays the day's Vacuum Tokens once and hides the button until the next reward is due.
+        /// </summary>
+        public void ClaimReward()
+        {
+            if (!CanClaimReward) return;
+            Object.FindObjectOfType<CurrencyManager>().GetCurrencyContainer(CurrencyId.VacuumTokens).CurrencyAmount += GetTokenAmount();
+            LastRewardDate = DateTime.Now;
+            NextRewardDate = LastRewardDate.Date.AddDays(1).ToUniversalTime();
+            dailyRewardMenuButton.SetActive(false);
+        }
 
         private void OnDisable()
         {
