@@ -143,7 +143,29 @@ namespace UnityEngine
         static PointerResult Pointer<T>(string name, ExecuteEvents.EventFunction<T> handler) where T : IEventSystemHandler
         {
             GameObject go = FindTarget(name);
+            return go == null ? PointerResult.NoObject : Pointer(go, handler);
+        }
+
+        // Pointer exit to what the last hover entered (if it is still there), then pointer enter to the active object
+        // named so (see Click): tooltips and hover panels.
+        public static bool Hover(string name) { return HoverOn(name) == PointerResult.Done; }
+
+        static GameObject hovered;
+        static readonly ExecuteEvents.EventFunction<IPointerEnterHandler> pointerEnter = (h, d) => h.OnPointerEnter((PointerEventData)d);
+        static readonly ExecuteEvents.EventFunction<IPointerExitHandler> pointerExit = (h, d) => h.OnPointerExit((PointerEventData)d);
+
+        static PointerResult HoverOn(string name)
+        {
+            GameObject go = FindTarget(name);
             if (go == null) return PointerResult.NoObject;
+            string before = hovered != null ? hovered.name : null;
+            if (before != null && Pointer(hovered, pointerExit) == PointerResult.Done) Out.WriteLine("pointer exit from " + before);
+            hovered = go;
+            return Pointer(go, pointerEnter);
+        }
+
+        static PointerResult Pointer<T>(GameObject go, ExecuteEvents.EventFunction<T> handler) where T : IEventSystemHandler
+        {
             var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
             GameObject handled;
             Engine.inFrame = true;
@@ -211,6 +233,7 @@ namespace UnityEngine
                 case "click": PointerCommand(arg, ExecuteEvents.pointerClickHandler, "clicked"); break;
                 case "down": PointerCommand(arg, ExecuteEvents.pointerDownHandler, "pointer down on"); break;
                 case "up": PointerCommand(arg, ExecuteEvents.pointerUpHandler, "pointer up on"); break;
+                case "hover": Report(HoverOn(arg), arg, "pointer enter on"); break;
                 case "key":
                     if (ParseKey(arg, out KeyCode key))
                     {
@@ -276,7 +299,11 @@ namespace UnityEngine
 
         static void PointerCommand<T>(string name, ExecuteEvents.EventFunction<T> handler, string done) where T : IEventSystemHandler
         {
-            PointerResult result = Pointer(name, handler);
+            Report(Pointer(name, handler), name, done);
+        }
+
+        static void Report(PointerResult result, string name, string done)
+        {
             if (result == PointerResult.Done) Out.WriteLine(done + " " + name);
             else if (result == PointerResult.NoObject) Out.WriteLine("no active object named " + name);
             else Out.WriteLine(name + " does not take that pointer event");

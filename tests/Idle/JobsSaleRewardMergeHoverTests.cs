@@ -85,5 +85,24 @@ namespace Tests.Idle
             Assert.False(GameObject.Find("MergeButton").GetComponent<Button>().interactable);
             Assert.Equal(7, Cards().Length);
         }
+
+        [Fact]
+        public void HoveringAnAchievementThenAChestShowsTheirPanelsAndTheNextHoverClosesThePrevious()
+        {
+            NewGame();
+            Key(KeyCode.H);
+            Assert.True(Host.Hover("AchievementEntry(Clone)#1"));
+            Host.Step();
+            Assert.Equal("Unlock Dust!", Text("AchievementHoverPanel(Clone)/Title"));
+            Key(KeyCode.Escape);
+            Key(KeyCode.C);
+            Assert.True(Host.Hover("CommonChest/LootInfo"));
+            Host.Step();
+            Assert.StartsWith("<sprite name=\"CommonDustFontIcon\"> Dust: ", Text("CommonChest/LootInfo/HoverPanel(Clone)/Text"));
+            Assert.True(Host.Hover("GoldenChest/LootInfo"));
+            Host.Step();
+            Assert.Null(GameObject.Find("CommonChest/LootInfo/HoverPanel(Clone)"));
+            Assert.NotNull(GameObject.Find("GoldenChest/LootInfo/HoverPanel(Clone)"));
+        }
     }
 }
