@@ -19,7 +19,18 @@
 //                    gets fed up when you come within 4 units below it, then turns into a LollyBig
 //   x = 130          Rover, facing left (5 laser hits)
 //   x = 145          turret, facing left: fires while on screen (3 laser hits)
-//   x = 160          "Level Finish" (LevelScene.cs)
+//   x = 152          power button feeding the magnetic field and the connector's wire in
+//   x = 157.5..162.5 magnetic field (top y = 7.5) over a LollyBig standing at x = 160.5: powered, it lifts the
+//                    LollyBig to hang with its feet at y 5 (walk on under it); its right arm then enters the
+//                    connector at x = 161.3, y = 6.6, which passes the power on to the bridge's wire
+//   x = 166..178     a gap in the floor ("Dead Hurt" at its bottom); the metal bridge's wheel at x = 166, its platform
+//                    drawn back to the left under the floor's top: powered, it slides out over the gap in about 4 s
+//   x = 182 / 186    box factories at y = 8 fed by the spring button at x = 190: the first (fed through the button's
+//                    wire) drops a TNT box into the trash area under it (x 180..182.5, y 3..5), the second a wooden box
+//   x = 205          Rover gate (looking left): a Rover at the start and again 1..3 s after the player destroys it
+//   x = 222          sign: walking under it frees its board (hung at y 3.5..4.5), which drops to the floor
+//   x = 230..234     camera zoom area (zoom out)
+//   x = 245          "Level Finish" (LevelScene.cs)
 using UnityEngine;
 
 namespace PlatformerExample
@@ -65,29 +76,10 @@ namespace PlatformerExample
 
             Area("Hot Plate", new Vector2(61f, 0.25f), new Vector2(1f, 0.5f), "Single Hurt");
 
-            GameObject button = Object("Power Button", null, new Vector2(66f, 0.15f), new Vector2(1f, 0.3f));
-            Sprite(button, "power_button_off");
-            Collider(button, Vector2.one, true);
-            button.AddComponent<ElectricSource>();
-            var power = button.AddComponent<TouchablePowerButton>();
-            power.statePowerOffSprite = Sprite("power_button_off");
-            power.statePowerOnSprite = Sprite("power_button_on");
-            GameObject wireObject = Part("Wire", button, new Vector2(2f, 10f), 1f);
-            Sprite(wireObject, "wire_off");
-            var wire = wireObject.AddComponent<Wire>();
-            wire.powerOffStateSprite = Sprite("wire_off");
-            wire.powerOnStateSprite = Sprite("wire_on");
-            Door("Electric Door", 70f).AddComponent<ElectricDoor>().wire = wire;
+            GameObject button = PowerButton(66f);
+            Door("Electric Door", 70f).AddComponent<ElectricDoor>().wire = PowerWire("Wire", button, new Vector2(2f, 10f));
 
-            GameObject tnt = Crate("TNT Box", new Vector2(76f, 0.75f), "tnt_box");
-            tnt.tag = "TNT Box";
-            tnt.layer = explodable;
-            var dynamite = tnt.AddComponent<BreakableEntity>();
-            dynamite.explosion = explosion;
-            dynamite.explosionAffectsPlayer = true;
-            dynamite.explosionAffectsBoxes = true;
-            dynamite.dynamiteBox = true;
-            tnt.AddComponent<DynamiteBox>();
+            TntBox(new Vector2(76f, 0.75f), explosion);
             WoodenBox(new Vector2(77.6f, 0.75f));
 
             GameObject hanging = WoodenBox(new Vector2(85.5f, 6.75f));
@@ -100,10 +92,60 @@ namespace PlatformerExample
             wallEntity.explosion = explosion;
             wallEntity.explosionAffectsBoxes = true;
 
+            GameObject smoke = Host.Prefab("Lolly Smoke Cloud");
+            Sprite(smoke, "lolly_smoke");
+            smoke.AddComponent<LollySmokeCloud>();
             Solid("Shelf", null, new Vector2(106f, 2.75f), new Vector2(3.2f, 0.5f), "shelf");
-            LollySmall(new Vector2(105f, 3f), LollyBigPrefab());
+            LollySmall(new Vector2(105f, 3f), LollyBig(Vector2.zero, smoke, true));
             Rover(new Vector2(130f, 0f), explosion);
             Turret(new Vector2(145f, 0.75f), explosion);
+
+            GameObject magnetButton = PowerButton(152f);
+            MagneticField(new Vector2(160f, 7.5f), new Vector2(5f, 7.5f), PowerWire("Wire", magnetButton, new Vector2(4f, 20f)));
+            LollyBig(new Vector2(160.5f, 0f), smoke, false);
+            var connector = Object("Connector", null, new Vector2(161.3f, 6.6f), Vector2.one).AddComponent<Connector>();
+            connector.wireIn = PowerWire("Connector Wire", magnetButton, new Vector2(8f, 20f));
+            connector.wireOut = MetalBridge(166f);
+            Sprite(connector.gameObject, "connector");
+            Collider(connector.gameObject, Vector2.one, true);
+            Sprite(Part("Button", connector.gameObject, new Vector2(0f, 1.1f), 0.4f), "connector_button");
+            Sprite(Part("Green Bulb Left", connector.gameObject, new Vector2(-0.3f, 0.6f), 0.2f), "bulb_green");
+            Sprite(Part("Green Bulb Right", connector.gameObject, new Vector2(0.3f, 0.6f), 0.2f), "bulb_green");
+            Area("Bridge Pit", new Vector2(172f, -4f), new Vector2(12f, 2f), "Dead Hurt");
+
+            SpringPowerButton spring = SpringButton(190f);
+            BoxFactory(new Vector2(182f, 8f), smoke, null, PowerWire("Wire", spring.gameObject, new Vector2(-4f, 20f))).box = TntBox(Vector2.zero, explosion, true);
+            GameObject trash = Object("TNT Box Trash Area", null, new Vector2(181.2f, 4f), Vector2.one);
+            Sized(trash, "tnt_box_trash_area", new Vector2(2.5f, 2f));
+            trash.AddComponent<TntBoxTrashArea>();
+            BoxFactory(new Vector2(186f, 8f), smoke, spring, null).box = WoodenBox(Vector2.zero, true);
+
+            GameObject gate = Object("Rover Respawn", null, new Vector2(205f, 0.822f), Vector2.one);
+            Sprite(gate, "rover_respawn_gate");
+            GameObject flash = Part("Flash", gate, new Vector2(0f, 0.7f), 1f);
+            Sized(flash, "rover_respawn_flash", new Vector2(3f, 3f));
+            flash.AddComponent<Animator>()
+                .AddEvent("Entry", 0.1f, "PlayTransformSound", 1f)
+                .AddEvent("Entry", 0.5f, "PlayBangSound", 1f)
+                .AddEvent("Entry", 0.5f, "Respawn", 1f)
+                .AddEvent("Entry", 0.6f, "StopAnimationOnRespawn", 1f);
+            var respawn = flash.AddComponent<RoverRespawn>();
+            respawn.rover = Rover(Vector2.zero, explosion, true);
+            respawn.lookLeft = true;
+
+            GameObject sign = Object("Surprize Sign", null, new Vector2(222f, 1.5f), Vector2.one);
+            Sprite(sign, "surprize_sign");
+            Collider(sign, new Vector2(2f, 3f), true);
+            GameObject board = Object("Board Front", sign, new Vector2(0f, 2.5f), new Vector2(2f, 1f));
+            Sprite(board, "surprize_sign_board");
+            Collider(board, Vector2.one, false);
+            board.AddComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezeAll;
+            board.AddComponent<HingeJoint2D>().enabled = false;
+            sign.AddComponent<SurprizeSign>();
+
+            GameObject zoomArea = Object("Camera Zoom Area", null, new Vector2(232f, 4f), Vector2.one);
+            Sized(zoomArea, "camera_zoom_area", new Vector2(4f, 8f));
+            zoomArea.AddComponent<CameraZoomArea>().zoom = Zoom.MAX;
         }
 
         // ---- pickups and hazards ----
@@ -150,21 +192,65 @@ namespace PlatformerExample
             return door;
         }
 
+        /// <summary>A button on the floor powering the wires among its children.</summary>
+        static GameObject PowerSource(string name, float x, string sprite)
+        {
+            GameObject button = Object(name, null, new Vector2(x, 0.15f), new Vector2(1f, 0.3f));
+            Sprite(button, sprite);
+            Collider(button, Vector2.one, true);
+            button.AddComponent<ElectricSource>();
+            return button;
+        }
+
+        /// <summary>A power button: walk onto it to switch it on, again to switch it off.</summary>
+        static GameObject PowerButton(float x)
+        {
+            GameObject button = PowerSource("Power Button", x, "power_button_off");
+            var power = button.AddComponent<TouchablePowerButton>();
+            power.statePowerOffSprite = Sprite("power_button_off");
+            power.statePowerOnSprite = Sprite("power_button_on");
+            return button;
+        }
+
+        static Wire PowerWire(string name, GameObject parent, Vector2 local)
+        {
+            GameObject wireObject = Part(name, parent, local, 1f);
+            Sprite(wireObject, "wire_off");
+            var wire = wireObject.AddComponent<Wire>();
+            wire.powerOffStateSprite = Sprite("wire_off");
+            wire.powerOnStateSprite = Sprite("wire_on");
+            return wire;
+        }
+
         // ---- boxes ----
 
         /// <summary>A 1.5-unit box with a dynamic body (sprite 1x1 scaled).</summary>
-        static GameObject Crate(string name, Vector2 center, string sprite)
+        static GameObject Crate(string name, Vector2 center, string sprite, bool asset)
         {
-            GameObject box = Object(name, null, center, new Vector2(1.5f, 1.5f));
+            GameObject box = Object(name, null, center, new Vector2(1.5f, 1.5f), asset);
             Sprite(box, sprite);
             Collider(box, Vector2.one, false);
             box.AddComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezeRotation;
             return box;
         }
 
-        static GameObject WoodenBox(Vector2 center)
+        static GameObject TntBox(Vector2 center, GameObject explosion, bool asset = false)
         {
-            GameObject box = Crate("Wooden Box", center, "wooden_box");
+            GameObject tnt = Crate("TNT Box", center, "tnt_box", asset);
+            tnt.tag = "TNT Box";
+            tnt.layer = explodable;
+            var dynamite = tnt.AddComponent<BreakableEntity>();
+            dynamite.explosion = explosion;
+            dynamite.explosionAffectsPlayer = true;
+            dynamite.explosionAffectsBoxes = true;
+            dynamite.dynamiteBox = true;
+            tnt.AddComponent<DynamiteBox>();
+            return tnt;
+        }
+
+        static GameObject WoodenBox(Vector2 center, bool asset = false)
+        {
+            GameObject box = Crate("Wooden Box", center, "wooden_box", asset);
             box.tag = "Box";
             box.layer = colliders;
             box.AddComponent<Box>();
@@ -187,6 +273,64 @@ namespace PlatformerExample
             blast.radius = 2f;
             explosion.AddComponent<Explosion>();
             return explosion;
+        }
+
+        /// <summary>A field reaching `size.y` down from its top centre, powered by the wire; its waves are a 1-unit high sprite.</summary>
+        static void MagneticField(Vector2 top, Vector2 size, Wire wire)
+        {
+            GameObject field = Object(Objects.MagneticField.Name, null, top, Vector2.one);
+            field.layer = LayerMask.NameToLayer("Magnetic Field");
+            Collider(field, size, true).offset = new Vector2(0f, -size.y / 2f);
+            var magnet = field.AddComponent<MagneticField>();
+            magnet.wire = wire;
+            GameObject wave = Object("Wave", null, Vector2.zero, Vector2.one, true);
+            Sized(wave, "magnetic_field_wave", new Vector2(size.x, 1f));
+            magnet.wave = wave.GetComponent<SpriteRenderer>();
+        }
+
+        /// <summary>A bridge over the gap right of x: its wheel at the edge, its platform drawn back to the left; returns its wire.</summary>
+        static Wire MetalBridge(float x)
+        {
+            GameObject bridge = Object("Metal Bridge", null, new Vector2(x, 0f), Vector2.one);
+            Sprite(Part(Objects.MetalBridge.Wheel, bridge, new Vector2(0f, -0.5f), 1f), "bridge_wheel");
+            Solid(Objects.MetalBridge.Platform, bridge, new Vector2(-6.5f, -0.25f), new Vector2(13f, 0.5f), "bridge_platform");
+            return bridge.AddComponent<MetalBridge>().wire = PowerWire("Wire", bridge, new Vector2(-2f, 3f));
+        }
+
+        /// <summary>A spring power button: on while the player stands on it.</summary>
+        static SpringPowerButton SpringButton(float x)
+        {
+            var spring = PowerSource("Spring Power Button", x, "spring_button_0").AddComponent<SpringPowerButton>();
+            spring.sprite0 = Sprite("spring_button_0");
+            spring.sprite1 = Sprite("spring_button_1");
+            spring.sprite2 = Sprite("spring_button_2");
+            spring.sprite3 = Sprite("spring_button_3");
+            return spring;
+        }
+
+        /// <summary>
+        /// A box factory up in the air: its box is made resting on the two ladles (the left one holds the box's
+        /// left edge, the right one its right edge) and falls between them when they open.
+        /// </summary>
+        static BoxFactory BoxFactory(Vector2 position, GameObject smoke, SpringPowerButton button, Wire wire)
+        {
+            GameObject factory = Object("Box Factory", null, position, Vector2.one);
+            Sprite(factory, "box_factory");
+            foreach (var ladle in new[] { ("Left Ladle", -0.77f, -0.68f), ("Right Ladle", 0.826f, -0.996f) })
+            {
+                GameObject part = Part(ladle.Item1, factory, new Vector2(ladle.Item2, -1.764f), 1f);
+                part.layer = colliders;
+                Sprite(part, "box_factory_ladle");
+                Collider(part, new Vector2(0.6f, 0.2f), false).offset = new Vector2(ladle.Item3, 0f);
+            }
+            foreach (var side in new[] { ("Left", -1f), ("Right", 1f) })   // a mirrored generator blows to the left
+                Object(side.Item1 + " Smoke Generator", factory, new Vector2(side.Item2 * 1.5f, -1f), new Vector2(side.Item2, 1f))
+                    .AddComponent<LollySmokeGenerator>().smokeCloud = smoke;
+            Sprite(Part("Bulb", factory, new Vector2(0f, 0.8f), 0.3f), "box_factory_bulb");
+            var script = factory.AddComponent<BoxFactory>();
+            script.button = button;
+            script.wire = wire;
+            return script;
         }
 
         // ---- rope ----
@@ -246,9 +390,9 @@ namespace PlatformerExample
             flash.SetActive(false);
         }
 
-        static GameObject LollyBigPrefab()
+        static GameObject LollyBig(Vector2 feet, GameObject smoke, bool asset)
         {
-            GameObject lolly = Host.Prefab("Lolly Big");
+            GameObject lolly = Object("Lolly Big", null, feet, Vector2.one, asset);
             lolly.layer = mob;
             lolly.tag = "Mob";
             Sized(lolly, "lolly_big", new Vector2(2f, 3f));
@@ -268,13 +412,18 @@ namespace PlatformerExample
                 Check(side.Item1 + "GroundCheck", lolly, new Vector2(side.Item2 * 1.2f, -0.1f), new Vector2(0.3f, 0.3f), true, false, false);
                 Check(side.Item1 + "WallCheck", lolly, new Vector2(side.Item2 * 1.2f, 1.5f), new Vector2(0.3f, 2.4f), true, true, true);
                 Check(side.Item1 + "PlayerCheck", lolly, new Vector2(side.Item2 * 2f, 1.5f), new Vector2(1.6f, 3f), false, false, true);
+                GameObject arm = Object(side.Item1 + "ArmHurt", lolly, new Vector2(side.Item2 * 1.3f, 1.6f), Vector2.one);
+                arm.tag = "Single Hurt";
+                Collider(arm, new Vector2(0.6f, 0.8f), true);
+                arm.AddComponent<LollyHurt>();
             }
+            Part("Smoke Generator", lolly, new Vector2(0f, 3f), 1f).AddComponent<LollySmokeGenerator>().smokeCloud = smoke;
             return lolly;
         }
 
-        static void Rover(Vector2 feet, GameObject explosion)
+        static GameObject Rover(Vector2 feet, GameObject explosion, bool asset = false)
         {
-            GameObject root = Object("Rover", null, feet, new Vector2(-1f, 1f));   // facing left
+            GameObject root = Object("Rover", null, feet, new Vector2(-1f, 1f), asset);   // facing left
             Sprite(root, "rover_turn").enabled = false;
             root.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
             root.AddComponent<RoverDestroyer>();
@@ -327,6 +476,7 @@ namespace PlatformerExample
             prepare.AddComponent<Animator>().AddEvent("Entry", 0.8f, "OnComplete");
             prepare.AddComponent<LaserPrepare>().ray = ray;
             prepare.SetActive(false);
+            return root;
         }
 
         static GameObject PlasmaPrefab()
@@ -375,11 +525,11 @@ namespace PlatformerExample
 
         // ---- helpers ----
 
-        /// <summary>An object at a local position and scale; a child of a prefab is part of that prefab.</summary>
-        static GameObject Object(string name, GameObject parent, Vector2 local, Vector2 scale)
+        /// <summary>An object at a local position and scale; a child of a prefab is part of that prefab (asset: a prefab itself).</summary>
+        static GameObject Object(string name, GameObject parent, Vector2 local, Vector2 scale, bool asset = false)
         {
-            bool asset = parent != null && !parent.scene.IsValid();
-            GameObject go = asset ? Host.Prefab(name, parent.transform) : new GameObject(name);
+            asset |= parent != null && !parent.scene.IsValid();
+            GameObject go = asset ? Host.Prefab(name, parent?.transform) : new GameObject(name);
             if (parent != null && !asset) go.transform.SetParent(parent.transform, false);
             go.transform.localPosition = local;
             go.transform.localScale = new Vector3(scale.x, scale.y, 1f);

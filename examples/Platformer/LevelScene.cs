@@ -76,16 +76,17 @@ namespace PlatformerExample
             camera.AddComponent<Camera>().orthographicSize = Objects.MainCamera.MinZoom;
             camera.AddComponent<CameraFollow>();
             Bound("Camera Bound Left", -12f, 4f);
-            Bound("Camera Bound Right", 172f, 4f);
+            Bound("Camera Bound Right", 258f, 4f);
             Bound("Camera Bound Bottom", 80f, -3f);
             Bound("Camera Bound Top", 80f, 30f);
             var background = new GameObject("Background").AddComponent<Parallaxing>();
             background.sprite = Sprite("background");
             background.speedFactor = 0.5f;
 
-            Static("Floor", new Vector2(80f, -5f), new Vector2(192f, 10f));   // top at y = 0, x -16..176
+            Static("Floor", new Vector2(75f, -5f), new Vector2(182f, 10f));   // top at y = 0, x -16..166
+            Static("Floor", new Vector2(220f, -5f), new Vector2(84f, 10f));   // x 178..262, past the bridge's gap
             BuildGameplay();
-            GameObject finish = Static("Level Finish", new Vector2(160f, 1.5f), new Vector2(1f, 3f));
+            GameObject finish = Static("Level Finish", new Vector2(245f, 1.5f), new Vector2(1f, 3f));
             finish.tag = "Level Finish";
             finish.GetComponent<BoxCollider2D>().isTrigger = true;
 
@@ -126,7 +127,9 @@ namespace PlatformerExample
             laser.laser.tag = "Player Laser";
             GameObject bang = Host.Prefab("Laser Bang");
             Sprite(bang, "laser_bang");
-            bang.AddComponent<LaserBang>();
+            GameObject smoke = Host.Prefab("Laser Shot Smoke");
+            Sprite(smoke, "laser_smoke");
+            bang.AddComponent<LaserBang>().smokeCloud = smoke.AddComponent<LaserShotSmoke>();
             laser.laser.AddComponent<LaserBeam>().laserBang = bang;
             return player;
         }

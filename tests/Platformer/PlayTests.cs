@@ -258,8 +258,8 @@ namespace Tests.Platformer
         [Fact]
         public void ReachingTheFinishCompletesTheLevelAndNextLoadsTheNextOne()
         {
-            StartLevel(150f);
-            WalkTo(158f, false);
+            StartLevel(235f);
+            WalkTo(243f, false);
             Host.Run(4f);
 
             Assert.Equal("Total score: 0", Text("Score Text"));
@@ -276,8 +276,8 @@ namespace Tests.Platformer
         [Fact]
         public void NextOnTheWorldsLastLevelGoesBackToTheLevelChooser()
         {
-            StartLevel(150f, 4);
-            WalkTo(158f, false);
+            StartLevel(235f, 4);
+            WalkTo(243f, false);
             Host.Run(4f);
 
             Assert.True(Host.Click("Next Button"));
