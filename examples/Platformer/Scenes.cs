@@ -42,8 +42,13 @@ namespace PlatformerExample
             main.playerReleaseSprite2 = Sprite("player_release_2");
             OnEscape(transition, main.OnEscapeClicked);
 
-            Ui("Title", canvas, typeof(Image));
+            Ui("Title", canvas, typeof(Image), typeof(Bounce));
             Ui("Author", canvas, typeof(Image));
+            var eyes = Ui("Bird Eyes", canvas, typeof(Image)).AddComponent<BirdEyes>();
+            eyes.open1 = Sprite("bird_eyes_open_1");
+            eyes.open2 = Sprite("bird_eyes_open_2");
+            eyes.closed = Sprite("bird_eyes_closed");
+            Ui("Wire", canvas, typeof(Image), typeof(UIWire));
             MenuButton("Settings Button", canvas, "SETTINGS", transition, transition.GoToSettings);
             MenuButton("Credits Button", canvas, "CREDITS", transition, transition.GoToCredits);
             MenuButton("Stats Button", canvas, "STATS", transition, transition.GoToStats);
@@ -138,6 +143,12 @@ namespace PlatformerExample
             grid.transitionManager = transition;
             grid.purchaser = purchaser;
             new GameObject("PurchaseListener").AddComponent<PurchaseListener>().worldsGrid = grid;
+
+            Button thunder = Button("Thunder Hint", canvas, null);
+            var hint = thunder.gameObject.AddComponent<ThunderHint>();
+            UnityEventTools.AddPersistentListener(thunder.onClick, hint.ToggleHint);
+            Label("Value", thunder.gameObject, "");
+            Label("Text", Ui("Hint", thunder.gameObject, typeof(Image)), "Thunder items collected in all levels");
             MenuButton("Back Button", canvas, "BACK", transition, transition.GoToMain);
         }
 
