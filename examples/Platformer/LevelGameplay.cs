@@ -25,8 +25,9 @@
 //                    connector at x = 161.3, y = 6.6, which passes the power on to the bridge's wire
 //   x = 166..178     a gap in the floor ("Dead Hurt" at its bottom); the metal bridge's wheel at x = 166, its platform
 //                    drawn back to the left under the floor's top: powered, it slides out over the gap in about 4 s
-//   x = 182 / 186    box factories at y = 8 fed by the spring button at x = 190: the first (fed through the button's
+//   x = 182 / 186.8  box factories at y = 8 fed by the spring button at x = 186: the first (fed through the button's
 //                    wire) drops a TNT box into the trash area under it (x 180..182.5, y 3..5), the second a wooden box
+//                    onto the button (walk on, or it breaks on the player's head)
 //   x = 205          Rover gate (looking left): a Rover at the start and again 1..3 s after the player destroys it
 //   x = 222          sign: walking under it frees its board (hung at y 3.5..4.5), which drops to the floor
 //   x = 230..234     camera zoom area (zoom out)
@@ -113,12 +114,12 @@ namespace PlatformerExample
             Sprite(Part("Green Bulb Right", connector.gameObject, new Vector2(0.3f, 0.6f), 0.2f), "bulb_green");
             Area("Bridge Pit", new Vector2(172f, -4f), new Vector2(12f, 2f), "Dead Hurt");
 
-            SpringPowerButton spring = SpringButton(190f);
+            SpringPowerButton spring = SpringButton(186f);
             BoxFactory(new Vector2(182f, 8f), smoke, null, PowerWire("Wire", spring.gameObject, new Vector2(-4f, 20f))).box = TntBox(Vector2.zero, explosion, true);
             GameObject trash = Object("TNT Box Trash Area", null, new Vector2(181.2f, 4f), Vector2.one);
             Sized(trash, "tnt_box_trash_area", new Vector2(2.5f, 2f));
             trash.AddComponent<TntBoxTrashArea>();
-            BoxFactory(new Vector2(186f, 8f), smoke, spring, null).box = WoodenBox(Vector2.zero, true);
+            BoxFactory(new Vector2(186.837f, 8f), smoke, spring, null).box = WoodenBox(Vector2.zero, true);   // its box drops onto the button
 
             GameObject gate = Object("Rover Respawn", null, new Vector2(205f, 0.822f), Vector2.one);
             Sprite(gate, "rover_respawn_gate");

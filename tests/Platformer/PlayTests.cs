@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -283,6 +284,124 @@ namespace Tests.Platformer
             Assert.True(Host.Click("Next Button"));
             Host.Run(2f);
             Assert.Equal("Scenes/ChooseLevel", SceneManager.GetActiveScene().path);
+        }
+
+        // ---- issue 12: the parts after the turret, the player's shot smoke, the screens' thunder hint and title images ----
+
+        [Fact]
+        public void ThePoweredMagneticFieldLiftsTheLollyBigAndThePlayerWalksUnderIt()
+        {
+            StartLevel(148f);
+            WalkTo(153f);   // over the power button
+            Host.Run(1.5f);
+            Assert.True(GameObject.Find("Lolly Big").transform.position.y > 4.5f);
+            WalkTo(163f);
+            Assert.True(PlayerX > 162f);
+            Assert.Equal(3, HealthIcons);
+        }
+
+        [Fact]
+        public void TheLollyBigsArmHurtsThePlayerAndItSmokes()
+        {
+            StartLevel(155f);
+            Hold("Right Button", 0.5f);
+            Assert.Equal(2, HealthIcons);
+            Assert.True(Exists("Lolly Smoke Cloud(Clone)"));
+        }
+
+        [Fact]
+        public void TheLiftedLollyBigsArmConnectsThePowerToTheBridgeOverTheGap()
+        {
+            StartLevel(148f);
+            Transform platform = GameObject.Find("Platform").transform;
+            WalkTo(153f);
+            Host.Run(5.5f);   // the Lolly rises, its arm enters the connector, the bridge slides out
+            Assert.Equal(172f, platform.position.x, 2);
+            WalkTo(181f);
+            Assert.True(PlayerX > 180f);
+            Assert.Equal(0, Pref("stat_deaths"));
+        }
+
+        [Fact]
+        public void TheSpringButtonDropsAWoodenBoxAndATntBoxIntoTheTrashArea()
+        {
+            StartLevel(183f);
+            GameObject wooden = GameObject.Find("Wooden Box(Clone)"), tnt = GameObject.Find("TNT Box(Clone)");
+            Assert.True(wooden.transform.position.y > 6f);
+            WalkTo(189f);   // over the spring button
+            Host.Run(1.5f);
+            Assert.True(wooden.transform.position.y < 1f);
+            Assert.True(tnt == null);
+        }
+
+        [Fact]
+        public void TheRoverGateSpawnsANewRoverAfterThePlayerDestroysIts()
+        {
+            StartLevel(195f);
+            GameObject first = GameObject.Find("Rover(Clone)");
+            Fire(1.6f);
+            Host.Run(2.5f);
+            Assert.True(first == null);
+            Host.Run(4.5f);
+            Assert.True(Exists("Rover(Clone)"));
+        }
+
+        [Fact]
+        public void WalkingUnderTheSignFreesItsBoard()
+        {
+            StartLevel(218f);
+            WalkTo(226f);
+            Host.Run(1f);
+            Assert.True(GameObject.Find("Board Front").transform.position.y < 1f);   // hung at y 4, down on the floor
+        }
+
+        [Fact]
+        public void TheZoomAreaZoomsTheCameraOut()
+        {
+            StartLevel(226f);
+            WalkTo(233f);
+            Host.Run(1.5f);
+            Assert.True(Camera.main.orthographicSize > 9.5f);
+        }
+
+        [Fact]
+        public void APlayerShotLeavesASmokePuff()
+        {
+            StartLevel(90f);
+            Fire();
+            Host.Run(0.5f);
+            Assert.True(Exists("Laser Shot Smoke(Clone)"));
+        }
+
+        [Fact]
+        public void TheWorldChooserShowsTheThunderCountAndItsHintOnceByItselfThenOnClick()
+        {
+            Fresh();
+            PlayerPrefs.SetInt("stat_items", 7);
+            SceneManager.LoadScene("Scenes/ChooseWorld");
+            Host.Run(0.1f);
+            Assert.Equal("7", Text("Value"));
+            Assert.False(Exists("Hint"));
+            Host.Run(3.5f);
+            Assert.True(Exists("Hint"));
+            Assert.True(Host.Click("Thunder Hint"));
+            Host.Run(0.5f);
+            Assert.False(Exists("Hint"));
+            Assert.True(Host.Click("Thunder Hint"));
+            Host.Run(0.5f);
+            Assert.True(Exists("Hint"));
+        }
+
+        [Fact]
+        public void TheTitleScreensBirdLooksItsTitleBouncesAndItsWireFlickers()
+        {
+            Fresh();
+            SceneManager.LoadScene("Scenes/Main");
+            Host.Run(0.5f);
+            Sprite eyes = GameObject.Find("Bird Eyes").GetComponent<Image>().sprite;
+            Assert.Contains(eyes, new[] { "open_1", "open_2", "closed" }.Select(n => Resources.Load<Sprite>("Sprites/bird_eyes_" + n)));
+            Assert.NotEqual(1f, GameObject.Find("Title").transform.localScale.x);
+            Assert.Equal(0.75f, GameObject.Find("Wire").GetComponent<Image>().color.a);
         }
     }
 }
