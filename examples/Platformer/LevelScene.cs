@@ -1,6 +1,7 @@
 // The level scenes (Scenes/forest/0..4, Scenes/city/0..3): their layouts were scene data that is not here,
 // so every level gets this one plain layout: the HUD on the "GameManager" canvas, the pause and complete-level
-// panels, the camera with its bounds, the player, a floor and the finish; the gameplay objects are in LevelGameplay.cs.
+// panels, the camera with its bounds, the player, the floor (two pieces around the bridge's gap) and the finish; the
+// gameplay objects are in LevelGameplay.cs.
 using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.EventSystems;

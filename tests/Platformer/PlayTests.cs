@@ -314,6 +314,7 @@ namespace Tests.Platformer
         {
             StartLevel(148f);
             Transform platform = GameObject.Find("Platform").transform;
+            Assert.True(platform.position.x < 160f);   // drawn back while unpowered
             WalkTo(153f);
             Host.Run(5.5f);   // the Lolly rises, its arm enters the connector, the bridge slides out
             Assert.Equal(172f, platform.position.x, 2);
@@ -339,6 +340,7 @@ namespace Tests.Platformer
         {
             StartLevel(195f);
             GameObject first = GameObject.Find("Rover(Clone)");
+            Assert.True(first != null);
             Fire(1.6f);
             Host.Run(2.5f);
             Assert.True(first == null);
