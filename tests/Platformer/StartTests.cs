@@ -241,14 +241,20 @@ namespace Tests.Platformer
             Assert.Contains("[ad] menuBanner", output.ToString());
             Click("Resume Button");
 
-            // The game rolls Random.value against the remote probability (0.5 by default): a seed that shows it.
-            int seed = 0;
-            do Random.InitState(++seed); while (Random.value >= 0.5f);
-            Random.InitState(seed);
-            Find("Player").transform.position = Find("Level Finish").transform.position;   // at the finish
-            Host.Run(10f);
-
-            Assert.Contains("[ad] video", output.ToString());
+            // After the summary the game rolls Random.value against the remote probability (0.5 by default): the
+            // level is played again with one seed after another until one roll has shown the video and one has not.
+            bool shown = false, missed = false;
+            for (int seed = 1; seed <= 8 && !(shown && missed); seed++)
+            {
+                SceneManager.LoadScene(ActiveScene);
+                Host.Step();
+                output.GetStringBuilder().Clear();
+                Random.InitState(seed);
+                Find("Player").transform.position = Find("Level Finish").transform.position;   // at the finish
+                Host.Run(10f);
+                if (output.ToString().Contains("[ad] video")) shown = true; else missed = true;
+            }
+            Assert.True(shown && missed);
         }
 
         // ---- issue 2: the screens' rules ----
