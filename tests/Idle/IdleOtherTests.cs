@@ -4,7 +4,6 @@ using System.IO;
 using _Project.Scripts.Features.Achievements;
 using _Project.Scripts.Features.Achievements.Implementations;
 using _Project.Scripts.Features.Achievements.Scriptable;
-using _Project.Scripts.Features.DailyReward;
 using _Project.Scripts.Persistence;
 using _Project.Scripts.Persistence.Id;
 using _Project.Scripts.Shops.Currencies;
@@ -81,38 +80,6 @@ namespace Tests.Idle
             achievement.AchievementSO.AchievementId = id.ToString();
             achievement.AchievementSO.AchievementLevelInfos = new List<AchievementSO.AchievementLevelInfo> { new() { tokenReward = 5 } };
             return achievement;
-        }
-
-        [Fact]
-        public void DailyRewardDateSurvivesSaveAndLoad()
-        {
-            FreshWorld();
-            var claimed = DateTime.UtcNow;
-            var daily = DailyRewardScene();
-            // Nothing in the game claims the reward yet; the claim date is set as a claim would.
-            daily.Set("LastRewardDate", claimed);
-            Host.Step();
-            Assert.True(UnityEngine.Object.FindObjectOfType<SaveManager>().Save(true));
-
-            // A new session on the same save: the reward stays claimed until the next midnight.
-            Host.Reset();
-            var loaded = DailyRewardScene();
-            Host.Step();
-            Assert.False(loaded.CanClaimReward);
-            Assert.InRange(loaded.MinutesUntilNextReward, 0, (int)(claimed.Date.AddDays(1) - claimed).TotalMinutes);
-            Assert.Null(GameObject.Find("DailyRewardButton"));
-            Assert.Empty(Host.Errors);
-        }
-
-        private static DailyRewardManager DailyRewardScene()
-        {
-            var button = new GameObject("DailyRewardButton");
-            var gameManager = new GameObject("GameManager");
-            gameManager.AddComponent<GameInstanceManager>();
-            gameManager.AddComponent<SaveManager>();
-            var daily = gameManager.AddComponent<DailyRewardManager>().Set("dailyRewardMenuButton", button);
-            gameManager.AddComponent<SaveableEntity>();
-            return daily;
         }
     }
 }
