@@ -172,6 +172,10 @@ namespace UnityEngine.EventSystems
             (handler, data) => handler.OnPointerUp(ValidateEventData<PointerEventData>(data));
         public static EventFunction<IPointerClickHandler> pointerClickHandler { get; } =
             (handler, data) => handler.OnPointerClick(ValidateEventData<PointerEventData>(data));
+        public static EventFunction<IPointerEnterHandler> pointerEnterHandler { get; } =
+            (handler, data) => handler.OnPointerEnter(ValidateEventData<PointerEventData>(data));
+        public static EventFunction<IPointerExitHandler> pointerExitHandler { get; } =
+            (handler, data) => handler.OnPointerExit(ValidateEventData<PointerEventData>(data));
 
         public static T ValidateEventData<T>(BaseEventData data) where T : class
         {

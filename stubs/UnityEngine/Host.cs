@@ -151,17 +151,15 @@ namespace UnityEngine
         public static bool Hover(string name) { return HoverOn(name) == PointerResult.Done; }
 
         static GameObject hovered;
-        static readonly ExecuteEvents.EventFunction<IPointerEnterHandler> pointerEnter = (h, d) => h.OnPointerEnter((PointerEventData)d);
-        static readonly ExecuteEvents.EventFunction<IPointerExitHandler> pointerExit = (h, d) => h.OnPointerExit((PointerEventData)d);
 
         static PointerResult HoverOn(string name)
         {
             GameObject go = FindTarget(name);
             if (go == null) return PointerResult.NoObject;
             string before = hovered != null ? hovered.name : null;
-            if (before != null && Pointer(hovered, pointerExit) == PointerResult.Done) Out.WriteLine("pointer exit from " + before);
+            if (before != null && Pointer(hovered, ExecuteEvents.pointerExitHandler) == PointerResult.Done) Out.WriteLine("pointer exit from " + before);
             hovered = go;
-            return Pointer(go, pointerEnter);
+            return Pointer(go, ExecuteEvents.pointerEnterHandler);
         }
 
         static PointerResult Pointer<T>(GameObject go, ExecuteEvents.EventFunction<T> handler) where T : IEventSystemHandler
