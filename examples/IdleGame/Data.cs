@@ -40,8 +40,8 @@ namespace IdleGame.Example
         public static string MenuPrefabPath(string id) => "Menus/Prefabs/" + id;
 
         /// <summary>
-        /// An HTTP settings asset, its URLs pointed at this machine: $IDLE_API_URL when set (it must end with a
-        /// slash), else the address the asset names (http://localhost:8080/).
+        /// An HTTP settings asset, its URLs pointed at this machine: $IDLE_API_URL when set (a trailing slash is
+        /// added if missing), else the address the asset names (http://localhost:8080/).
         /// </summary>
         public static HttpSettingsEditor Http(string name)
         {
