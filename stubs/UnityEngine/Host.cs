@@ -269,7 +269,7 @@ namespace UnityEngine
                     else
                     {
                         string text = TextOf(named);
-                        Out.WriteLine(text == null ? arg + " has no text" : arg + ": \"" + text + "\"");
+                        Out.WriteLine(text == null ? arg + " has no text; at " + Where(named) : arg + ": \"" + text + "\"");
                     }
                     break;
                 case "tree": PrintTree(); break;
@@ -323,6 +323,15 @@ namespace UnityEngine
                 if (p != null && p.PropertyType == typeof(string) && p.CanRead) return (string)p.GetValue(c);
             }
             return null;
+        }
+
+        // Where an object stands, and a camera's size: what a run reads of a part without text that moves or zooms.
+        static string Where(GameObject go)
+        {
+            Vector3 p = go.transform.position;
+            Camera camera = go.GetComponent<Camera>();
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:0.##}, {1:0.##})", p.x, p.y)
+                   + (camera != null ? string.Format(System.Globalization.CultureInfo.InvariantCulture, ", size {0:0.##}", camera.orthographicSize) : "");
         }
 
         static void PrintTree()
