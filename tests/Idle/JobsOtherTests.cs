@@ -173,6 +173,20 @@ namespace Tests.Idle.JobsOther
         }
 
         [Fact]
+        public void DecliningTheReportPromptHidesItAndALaterErrorStillReachesIt()
+        {
+            NewGame();
+            Host.Console("forceError");
+            Click("CloseIssueButton");
+            Click("ConfirmButton");
+            Assert.Null(GameObject.Find("EncounteredIssue"));
+
+            Host.Console("forceError");   // within the cooldown: the prompt stays hidden
+            Assert.Null(GameObject.Find("EncounteredIssue"));
+            Assert.DoesNotContain(Host.Errors, e => e.Contains("NullReferenceException"));
+        }
+
+        [Fact]
         public void EveryConsoleCommandDoesItsWork()
         {
             NewGame();

@@ -38,9 +38,9 @@ namespace _Project.Scripts.UIScripts.HUD
         {
             ConfirmationDialogCreator.CreateDialog("Are you sure you would not like to report this issue?").OnConfirm += () =>
             {
-                // Declining also starts the cooldown.
+                // Declining hides the prompt and starts the cooldown, as a send does.
                 lastReportTime = DateTime.UtcNow;
-                Destroy(gameObject);
+                gameObject.SetActive(false);
             };
         }
         
@@ -58,8 +58,8 @@ namespace _Project.Scripts.UIScripts.HUD
                 sendButton.interactable = true;
                 return;
             }
-            // Once the limit is reached, the prompt is destroyed instead of sending.
-            if (reportsSent >= MaxReports)
+            // The count includes this opening: past the limit the prompt is destroyed instead.
+            if (reportsSent > MaxReports)
             {
                 NotificationManager.PublishNotification("You have already sent the maximum number of reports for this game session. Thank you for providing valuable information! <sprite name=\"HeartIcon\">", 10);
                 Destroy(gameObject);
