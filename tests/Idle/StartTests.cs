@@ -258,6 +258,10 @@ namespace Tests.Idle.Start
             Click("TargetFrameRateButton");
             Assert.Equal(0, PlayerPrefs.GetInt("FullScreen"));
             Assert.Equal(30, PlayerPrefs.GetInt("TargetFrameRate"));
+            Click("VSyncDropdown");
+            Click("Every Second V Blank");   // a vsync choice clears the cap and is what the dropdown shows
+            Assert.Equal((2, -1), (PlayerPrefs.GetInt("VSyncCount"), PlayerPrefs.GetInt("TargetFrameRate")));
+            Assert.Equal("Every Second V Blank", Text("VSyncDropdown/Label"));
 
             Click("Gameplay");
             Click("AVAsEnabledToggle");

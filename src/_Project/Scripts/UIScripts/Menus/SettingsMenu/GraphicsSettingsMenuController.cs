@@ -80,8 +80,9 @@ namespace _Project.Scripts.UIScripts.Menus.SettingsMenu
                     // vsync off with no limit at all.
                     DisableTargetFrameRate();
                     // This runs after DisableTargetFrameRate, so the chosen value overrides the
-                    // VSyncCount of 1 that the call may set.
+                    // VSyncCount of 1 (and the dropdown's 1) that the call may set.
                     GraphicsSettingsManager.VSyncCount = val;
+                    vsyncDropDown.SetValueWithoutNotify(val);
                 }
             );
 
