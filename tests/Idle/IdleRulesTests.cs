@@ -79,6 +79,12 @@ namespace Tests.Idle
             Assert.Equal(0, item.GetAmountPurchasable(9));
             Assert.False(quantities.GetPriceInfo(item, 9).canBuy);
             Assert.True(quantities.GetPriceInfo(item, 10).canBuy);
+
+            // A percentage is of the units the balance affords: 250 at 10 each affords 25.
+            quantities.ActiveMenuId = "Menu";
+            quantities.SetQuantity(quantities.IndexFromName("MAX"));
+            var max = quantities.GetPriceInfo(10, 250);
+            Assert.Equal((25d, 250d), (max.quantity, max.price));
         }
 
         [Fact]

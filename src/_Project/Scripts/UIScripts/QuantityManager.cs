@@ -179,20 +179,22 @@ namespace _Project.Scripts.UIScripts
         {
             // Currency is rounded before comparing, so 9.6 on hand counts as 10.
             var canBuy = pricePerUnit <= Math.Round(currencyOnHand);
+            var affordableUnits = Math.Floor(Math.Round(currencyOnHand) / pricePerUnit);
 
-            // Percentage example: 250 on hand at 10% buys 25; a result of 0 becomes 1 when at
-            // least one unit is affordable.
+            // Percentage example: 250 on hand at 10 per unit affords 25, so 40% buys 10; a result
+            // of 0 becomes 1 when at least one unit is affordable.
             var amount = CurrentQuantity.isPercentage
-                ? Math.Max(Math.Round(currencyOnHand * CurrentQuantity.quantity / 100d), canBuy ? 1 : 0)
+                ? Math.Max(Math.Round(affordableUnits * CurrentQuantity.quantity / 100d), canBuy ? 1 : 0)
                 : gameplaySettingsManager.GetSettingState(SettingId.PartialQuantities) &&
-                  CurrentQuantity.quantity > currencyOnHand
-                    ? Math.Max(Math.Round(currencyOnHand), canBuy ? 1 : 0)
+                  CurrentQuantity.quantity > affordableUnits
+                    ? Math.Max(affordableUnits, canBuy ? 1 : 0)
                     : CurrentQuantity.quantity;
 
             return new PriceInfo
             {
                 price = amount * pricePerUnit,
                 quantity = amount,
+                canBuy = canBuy,
             };
         }
 
@@ -217,7 +219,7 @@ namespace _Project.Scripts.UIScripts
 
             var price = shopItem.GetItemPrice(quantity);
 
-            // canBuy is set only in this overload; the per-unit overload leaves it false.
+            // As in the per-unit overload, the balance is rounded before comparing.
             var canBuy = price <= Math.Round(currencyOnHand);
 
             return new PriceInfo
