@@ -125,9 +125,9 @@ namespace _Project.Scripts.UIScripts.Menus.PrestigeMenu
             var currencies = dustTypes.Select(so => so.dustTypeId).Cast<Enum>().Concat(new Enum[] { CurrencyId.Money }).ToList();
             // copy needed as stored currency is modified during the animation
             var storedCurrencyCopy = currencies.ToDictionary(id => id, id => currencyManager.GetCurrencyContainer(id).CurrencyAmount);
-            // Scale reference for every currency, money included. First() throws if no dust type
-            // is unlocked.
-            var maxStoredLumps = dustTypes.OrderByDescending(so => so.StoredLumps).First().StoredLumps;
+            // Scale reference for every currency, money included, at least 1 so empty dust does not
+            // divide 0 by 0. First() throws if no dust type is unlocked.
+            var maxStoredLumps = Math.Max(1, dustTypes.OrderByDescending(so => so.StoredLumps).First().StoredLumps);
             // Number of flying icons per currency, from 5 to 30, proportional to its stored amount
             // against the largest lump count. For a currency holding half of maxStoredLumps:
             // 30*0.5 = 15 icons.
@@ -176,7 +176,7 @@ namespace _Project.Scripts.UIScripts.Menus.PrestigeMenu
         {
             var amountOfTokens = Math.Floor(prestigeManager.CalculatePrestigeTokens());
             // Between 10 and 40 flying tokens, one per 100 tokens earned. For 2500 tokens: 25.
-            var tokensToSpawn = Math.Clamp(amountOfTokens / 100, 10, 40);
+            var tokensToSpawn = Math.Floor(Math.Clamp(amountOfTokens / 100, 10, 40));
             var startPosition = gravityWellAnimationImage.transform.position + new Vector3(0, 1);
             var targetSlider = hudController.DustSliderHolder.transform.parent.Cast<Transform>().FirstOrDefault(
                 t => t.TryGetComponent<CurrencySliderController>(out var controller) && controller.currencyId == CurrencyId.CompressedDustTokens);
