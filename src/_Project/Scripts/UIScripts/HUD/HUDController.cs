@@ -61,8 +61,9 @@ namespace _Project.Scripts.UIScripts.HUD
 
         private void CreateDustSliders()
         {
-            // Existing slider objects are removed before rebuilding.
+            // Existing slider objects and their entries are removed before rebuilding.
             DustSliderHolder.transform.DestroyAllChildren();
+            Sliders.Clear();
             
             foreach (DustSO dustSo in dustManager.DustTypesInGame)
             {

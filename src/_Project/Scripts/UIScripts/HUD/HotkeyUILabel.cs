@@ -80,6 +80,8 @@ namespace _Project.Scripts.UIScripts.HUD
             }
             hotkeyManager = FindObjectOfType<HotkeyManager>();
             SetHotkey();
+            // OnLoad can run from both OnEnable and Start, so the handler is added once only.
+            HotkeyManager.OnHotkeyChanged -= OnHotkeyChanged;
             HotkeyManager.OnHotkeyChanged += OnHotkeyChanged;
         }
 

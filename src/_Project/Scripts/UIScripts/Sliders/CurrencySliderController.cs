@@ -25,6 +25,14 @@ namespace _Project.Scripts.UIScripts.Sliders
             OnCurrencyAmountChanged(CurrencyContainer.CurrencyAmount, CurrencyContainer.CurrencyAmount);
         }
 
+        private void OnEnable()
+        {
+            // The first enable comes before Start has found the manager; Start subscribes then.
+            if (currencyManager == null) return;
+            CurrencyContainer.OnCurrencyAmountChanged += OnCurrencyAmountChanged;
+            RefreshText();
+        }
+
         private void OnDisable()
         {
             CurrencyContainer.OnCurrencyAmountChanged -= OnCurrencyAmountChanged;

@@ -43,8 +43,9 @@ namespace _Project.Scripts.UIScripts.HUD.ExclamationController
             currencyManager = FindObjectOfType<CurrencyManager>();
             shopManager = FindObjectOfType<ShopManager>();
             dustTypeIds = DustManager.AllDustTypesOrdered;
-            // Containers are kept in a field so OnDestroy can unsubscribe exactly the ones
-            // subscribed.
+            // Containers are kept in a field so OnDestroy, or the next load, can unsubscribe
+            // exactly the ones subscribed.
+            dustCurrencyContainers.ForEach(currencyContainer => currencyContainer.OnCurrencyAmountChanged -= OnCurrencyAmountChanged);
             dustCurrencyContainers = dustTypeIds
                 .Select(id => currencyManager.GetCurrencyContainer(id))
                 .Where(container => container != null).ToList();

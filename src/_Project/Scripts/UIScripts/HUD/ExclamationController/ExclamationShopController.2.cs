@@ -63,7 +63,8 @@ namespace _Project.Scripts.UIScripts.HUD.ExclamationController
         private void OnLoadEvent()
         {
             // Rebuilt on every load: the set of currencies the shop uses, each container listed
-            // once so each handler is added once.
+            // once so each handler is added once. The earlier load's handlers are removed first.
+            currenciesInShop.ForEach(currencyContainer => currencyContainer.OnCurrencyAmountChanged -= OnCurrencyAmountChanged);
             currenciesInShop = shopManager.GetShop(shopId).ShopItems.Values
                 .Select(item => item.CurrencyId)
                 .OfType<CurrencyId>()
@@ -71,8 +72,7 @@ namespace _Project.Scripts.UIScripts.HUD.ExclamationController
                 .Select(id => currencyManager.GetCurrencyContainer(id))
                 .ToList();
 
-            // Containers from an earlier load are not unsubscribed here, so a repeat load adds
-            // handlers again.
+            // OnDestroy unsubscribes exactly the containers of the last load.
             foreach (var currencyContainer in currenciesInShop)
             {
                 currencyContainer.OnCurrencyAmountChanged += OnCurrencyAmountChanged;

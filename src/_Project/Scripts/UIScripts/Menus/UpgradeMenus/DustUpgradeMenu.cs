@@ -40,8 +40,9 @@ namespace _Project.Scripts.UIScripts.Menus.UpgradeMenus
             DustManager.OnDustUnlocked += OnDustUnlocked;
         }
 
-        private void OnDisable()
+        protected override void OnDisable()
         {
+            base.OnDisable();
             DustManager.OnDustUnlocked -= OnDustUnlocked;
         }
 

@@ -42,7 +42,7 @@ namespace _Project.Scripts.UIScripts.Menus.UpgradeMenus
             ShopItem.OnItemPurchased += OnItemPurchased;
         }
 
-        private void OnDisable()
+        protected virtual void OnDisable()
         {
             ShopItem.OnItemPurchased -= OnItemPurchased;
         }

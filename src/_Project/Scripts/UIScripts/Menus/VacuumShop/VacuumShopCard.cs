@@ -118,6 +118,7 @@ namespace _Project.Scripts.UIScripts.Menus.VacuumShop
         private void OnDisable()
         {
             vacuumManager.OnVacuumEquipped -= OnVacuumEquipped;
+            hoverPanelInstantiator.OnHoverPanelInstantiated -= OnHoverPanelInstantiated;
             currencyContainer.OnCurrencyAmountChanged -= OnCurrencyAmountChanged;
         }
 
