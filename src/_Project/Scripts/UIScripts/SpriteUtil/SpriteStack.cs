@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using _Project.Scripts.ScriptableObjects;
 using _Project.Scripts.ScriptableObjects.Dust;
 using UnityEngine;
@@ -80,7 +81,8 @@ namespace _Project.Scripts.UIScripts.SpriteUtil
         private void ClearStack()
         {
             //destroy all children except the ones with tag "SpriteStackPersistent"
-            foreach (Transform child in transform)
+            // A copy of the children, so DestroyImmediate does not shift the ones still to visit.
+            foreach (Transform child in transform.Cast<Transform>().ToList())
             {
                 if (child.CompareTag("SpriteStackPersistent"))
                 {

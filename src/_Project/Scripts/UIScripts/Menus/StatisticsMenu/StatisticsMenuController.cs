@@ -48,11 +48,12 @@ namespace _Project.Scripts.UIScripts.Menus.StatisticsMenu
 
         private void UpdateEntries()
         {
-            // Resetting this makes each entry created afterwards go in just after the entry before
-            // it in provider order.
+            // Resetting this makes each entry created afterwards go in just after the entry (or
+            // the provider's title) before it in provider order.
             previous = null;
 
-            foreach (var value in statisticsManagers.SelectMany(provider => provider.GetStatistics()))
+            foreach (var value in statisticsManagers.SelectMany(provider => provider.GetStatistics()
+                         .Prepend(new IdObject<string, string>(provider.GetTitle(), provider.GetTitle()))))
             {
                 // Existing ids only get new text. A new id is placed after the previous entry
                 // rather than at the end.
