@@ -14,6 +14,9 @@ namespace UnityEngine.Rendering
 
         internal AsyncGPUReadbackRequest(byte[] data) => this.data = data;
 
+        /// <summary>A request here always copies its buffer, so only an empty (default) request has failed.</summary>
+        public bool hasError => data == null;
+
         public NativeArray<T> GetData<T>(int layer = 0) where T : struct =>
             new NativeArray<T>(MemoryMarshal.Cast<byte, T>(data).ToArray());
     }

@@ -233,13 +233,14 @@ namespace _Project.Scripts.Dust
                     yield return waitForSeconds;
                     continue;
                 }
-                // Cleared before the request; if the callback returns early this stays false and
-                // collection stops.
+                // Cleared before the request; every way out of the callback sets it again, so a
+                // failed or empty readback is simply asked for again next round.
                 asyncGPURequestCompleted = false;
                 AsyncGPUReadback.Request(particlesVacuumedBuffer, request =>
                 {
+                    if (request.hasError) { asyncGPURequestCompleted = true; return; }
                     var valArray = request.GetData<int>(); //alloc
-                    if (valArray.Length == 0 || particlesVacuumedProcessedBuffer == null) return;
+                    if (valArray.Length == 0 || particlesVacuumedProcessedBuffer == null) { asyncGPURequestCompleted = true; return; }
                     // Readback slot i maps to AllDustTypesOrdered[i], so both orders must agree;
                     // zero counts are dropped.
                     List<(DustSO dustType, int amount)> particlesFromDust = valArray
