@@ -111,6 +111,22 @@ namespace Tests.Idle
         }
 
         [Fact]
+        public void ALinearUpgradeCountsWholeLevelsWithinItsCapEvenForHugeSums()
+        {
+            var item = Upgrade();
+            item.PriceType = FunctionCalculator.PriceType.Linear;
+            Assert.Equal(2, item.GetAmountPurchasable(25));
+            Assert.Equal(1e9, item.GetAmountPurchasable(1e10));
+            Assert.Equal(1e11, new ConsumableItem(AVAShopItemId.Speed) { BasePrice = 10 }.GetAmountPurchasable(1e12));
+
+            item.MaxLevel = 5;
+            item.Level = 4;
+            Assert.Equal(1, item.GetAmountPurchasable(1000));
+            item.Level = 5;
+            Assert.Equal(0, item.GetAmountPurchasable(1000));
+        }
+
+        [Fact]
         public void PrestigeTokensAreTheRootOfTheCollectedLumpsWorthTimesTheMultiplier()
         {
             var common = ScriptableObject.CreateInstance<DustSO>().Set("dustTypeId", DustTypeId.CommonDust).Set("lumpBaseWorth", 4);

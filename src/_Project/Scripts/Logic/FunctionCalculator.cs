@@ -78,9 +78,9 @@ namespace _Project.Scripts.Logic
 
         private static double LinearAmountCalculator(UpgradeItem upgradeItem, double currencyOnHand)
         {
-            // The cast truncates only the currency, so the result is not floored and can be
-            // fractional.
-            return (int)currencyOnHand / (upgradeItem.BasePrice * upgradeItem.DiscountMultiplier);
+            // Whole levels only, capped by the remaining levels (0 once maxed), as in the
+            // exponential variant. Example: price 10, money 25 and 1 level left gives 1.
+            return Math.Floor(Math.Min((double)upgradeItem.RemainingLevels, currencyOnHand / (upgradeItem.BasePrice * upgradeItem.DiscountMultiplier)));
         }
     }
 }

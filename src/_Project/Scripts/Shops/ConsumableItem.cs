@@ -21,7 +21,7 @@ namespace _Project.Scripts.Shops
         public override double GetAmountPurchasable(double currencyOnHand)
         {
             // Rounds down to whole items; e.g. 250 currency at price 100 and discount 0.5 gives 5.
-            return (int)(currencyOnHand / (BasePrice * DiscountMultiplier));
+            return Math.Floor(currencyOnHand / (BasePrice * DiscountMultiplier));
         }
 
         /// <summary>
