@@ -277,6 +277,13 @@ namespace Tests.Idle.Start
             Click("Sound Effects");
             Click("SoundEffectRow(Clone)#1/SoundEffectToggle");
             Assert.False(SoundEffectsSettingsManager.GetSoundEffectState(SoundEffectId.VacuumOn));
+            var sound = GameObject.Find("Sound");   // hidden and shown again, it still follows the click sound's toggle
+            sound.SetActive(false);
+            sound.SetActive(true);
+            Host.Run(1.5f);
+            Click("SoundEffectRow(Clone)#7/SoundEffectToggle");
+            Find<_Project.Scripts.SoundScripts.Effects.ButtonClickSoundEffectPlayer>().Play();
+            Assert.DoesNotContain(sound.GetComponents<AudioSource>(), source => source.clip.name.EndsWith("ButtonClick") && source.isPlaying);
 
             Click("Hotkeys");
             Click("HotkeyRow(Clone)#1/HotkeyButton");

@@ -9,15 +9,15 @@ namespace _Project.Scripts.SoundScripts.Effects
         [SerializeField] private AudioSource buttonClickSound;
         
         /// <summary>
-        /// Stays false until Start reads the saved setting, so Play is silent before then.
+        /// Stays false until OnEnable reads the saved setting, so Play is silent before then.
         /// </summary>
         private bool soundEffectEnabled;
 
-        private void Start()
+        private void OnEnable()
         {
             soundEffectEnabled = SoundEffectsSettingsManager.GetSoundEffectState(SoundEffectId.ButtonClick);
-            // Subscribed in Start but removed in OnDisable, so after a disable and re-enable this
-            // object no longer hears state changes.
+            // Subscribed in OnEnable and removed in OnDisable, so after a disable and re-enable
+            // this object hears state changes again.
             SoundEffectsSettingsManager.OnSoundEffectStateChanged += OnSoundEffectStateChanged;
         }
 
