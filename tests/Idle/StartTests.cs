@@ -80,6 +80,19 @@ namespace Tests.Idle.Start
         }
 
         [Fact]
+        public void OnTheWelcomeScreenTheMousePushesALumpAway()
+        {
+            Welcome(wait: 1f);
+            var lump = GameObject.Find("LumpHolder").transform.GetChild(0);
+            var start = lump.position;
+            var side = start.x > 0 ? 0.3f : -0.3f;   // the mouse on the lump's outer side pushes it toward the middle
+            Host.MousePosition = (Vector2)Camera.main.WorldToScreenPoint(start + new Vector3(side, 0));   // as `mouse X Y`
+            Host.Run(0.1f);
+
+            Assert.True(Mathf.Abs(lump.position.x - start.x) > 1f, $"{start} -> {lump.position}");
+        }
+
+        [Fact]
         public void TheVacuumFollowsTheMouseAndVacuumedDustRisesOnTheHud()
         {
             NewGame();

@@ -65,11 +65,11 @@ namespace _Project.Scripts.WelcomeScreenScripts.Lumps
             var mousePos = cam.ScreenToWorldPoint(Input.mousePosition);
             foreach (Transform child in lumpHolder)
             {
-                // The Vector3 positions convert to Vector2, so depth is ignored.
+                // The Vector3 positions convert to Vector2, so depth is ignored here and in the push.
                 var dist = Vector2.Distance(child.position, mousePos);
                 if (dist < 1f)
                 {
-                    var dir = (child.position - mousePos).normalized;
+                    var dir = ((Vector2)(child.position - mousePos)).normalized;
                     // Velocity is replaced, not added, and grows as 1 / dist. With force 20, a
                     // lump at 0.5 units moves at 40, and one at 0.1 units at 200.
                     child.GetComponent<Rigidbody2D>().velocity = dir * force * (1f / dist);
