@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using _Project.Scripts.Dust;
 using _Project.Scripts.Features.Achievements;
 using _Project.Scripts.Features.Achievements.UI;
@@ -17,6 +19,7 @@ using _Project.Scripts.Player;
 using _Project.Scripts.Shops.Manager.IGP;
 using _Project.Scripts.Statistics;
 using _Project.Scripts.UIScripts.Menus.UpgradeMenus;
+using Steamworks;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -148,6 +151,31 @@ namespace Tests.Idle.JobsOther
             Assert.False(Find<IGPShopManager>().HasExpertPack);
             Assert.Equal("Buy", Text("ExpertPack/BuyPackButton/Text"));
             Assert.True(GameObject.Find("ExpertPack/CheckPackButton").GetComponent<Button>().interactable);
+            Assert.Equal(0, Currency(CurrencyId.VacuumTokens));
+        }
+
+        [Fact]
+        public void APaymentTheTokenServerDoesNotFinalizeIsReportedAndGrantsNothing()
+        {
+            using var server = new Server("{\"success\":false,\"transid\":\"4711\"}");
+            using var api = ApiAt(server);
+            NewGame();
+            Click("IGPShopButton");
+            Click("TokenPack1/BuyTokensButton");
+            Assert.True(server.Received.Wait(TimeSpan.FromSeconds(10)));
+            Host.Run(0.5f);
+            server.Received.Reset();
+            var orderId = ulong.Parse(Regex.Match(server.Requests[0].Body, "orderId=([0-9]+)").Groups[1].Value);
+
+            // Steam's answer once the player authorises the payment.
+            typeof(Callback<MicroTxnAuthorizationResponse_t>).GetMethod("Raise", BindingFlags.NonPublic | BindingFlags.Static)
+                .Invoke(null, new object[] { new MicroTxnAuthorizationResponse_t { m_ulOrderID = orderId, m_bAuthorized = 1 } });
+            Assert.True(server.Received.Wait(TimeSpan.FromSeconds(10)));
+            var clock = System.Diagnostics.Stopwatch.StartNew();   // the answer is handled in the frame after it arrives
+            while (Notifications() == "" && clock.Elapsed < TimeSpan.FromSeconds(5)) Host.Step();
+
+            Assert.Equal("/FinalizePurchase", server.Requests[1].Path);
+            Assert.StartsWith("Something went wrong with your purchase.", Notifications());
             Assert.Equal(0, Currency(CurrencyId.VacuumTokens));
         }
 

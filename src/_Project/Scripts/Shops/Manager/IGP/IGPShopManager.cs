@@ -466,6 +466,8 @@ namespace _Project.Scripts.Shops.Manager.IGP
                     if (string.IsNullOrEmpty(result.transid))
                     {
                         // Cannot MTX, no transaction Id.
+                        NotificationManager.PublishNotification("Something went wrong with your purchase. Please try again later.", 3.0f);
+                        Debug.Log("Purchase not initiated: " + result.error);
                         return;
                     }
 
@@ -534,6 +536,8 @@ namespace _Project.Scripts.Shops.Manager.IGP
                     if (!result.success)
                     {
                         // Cannot confirm MTX :(
+                        NotificationManager.PublishNotification("Something went wrong with your purchase. Please try again later.", 3.0f);
+                        Debug.Log("Purchase not finalized: " + result.error);
                         return;
                     }
 
