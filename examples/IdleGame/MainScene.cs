@@ -216,7 +216,7 @@ namespace IdleGame.Example
                 .Set("crackleStartSound", Kit.Audio(sound, "CrackleStart")).Set("crackleEndSound", Kit.Audio(sound, "CrackleEnd"))
                 .Set("crackleLoopSound", Kit.Audio(sound, "CrackleLoop")).Set("crackleOffInterval", 0.5f).Set("particleThreshold", 1f);
             sound.AddComponent<SpawnablePickupSoundEffectPlayer>().Set("soundManager", soundManager).Set("lumpPickupSound", Kit.Audio(sound, "LumpPickup"));
-            sound.AddComponent<TokenPickUpSoundEffectPlayer>().Set("soundManager", soundManager).Set("tokenPickupSound", Kit.Audio(sound, "TokenPickup"));
+            sound.AddComponent<TokenPickupSoundEffectPlayer>().Set("soundManager", soundManager).Set("tokenPickupSound", Kit.Audio(sound, "TokenPickup"));
             sound.AddComponent<VacuumSoundEffectPlayer>().Set("soundManager", soundManager).Set("vacuumOnSound", Kit.Audio(sound, "VacuumOn"))
                 .Set("vacuumOffSound", Kit.Audio(sound, "VacuumOff")).Set("vacuumLoopSound", Kit.Audio(sound, "VacuumLoop"));
 

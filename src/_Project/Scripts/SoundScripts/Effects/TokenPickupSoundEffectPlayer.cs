@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace _Project.Scripts.SoundScripts.Effects
 {
-    public class TokenPickUpSoundEffectPlayer : AbstractSoundEffectPlayer
+    public class TokenPickupSoundEffectPlayer : AbstractSoundEffectPlayer
     {
         [SerializeField] private AudioSource tokenPickupSound;
 

@@ -189,7 +189,7 @@ namespace _Project.Scripts.UIScripts.Menus.PrestigeMenu
             
             var sliderController = targetSlider.GetComponent<CurrencySliderController>();
             var endPosition = targetSlider.position + new Vector3(sliderOffset.x, sliderOffset.y);
-            var soundEffect = FindObjectOfType<TokenPickUpSoundEffectPlayer>();
+            var soundEffect = FindObjectOfType<TokenPickupSoundEffectPlayer>();
             // Each arriving token adds an equal share, so the slider text ends at its previous
             // amount plus the floored total.
             var tokenIncrement = amountOfTokens / tokensToSpawn;
