@@ -8,6 +8,7 @@ using _Project.Scripts.Persistence;
 using _Project.Scripts.Persistence.Id;
 using _Project.Scripts.Shops.Currencies;
 using _Project.Scripts.UIScripts.Menus;
+using _Project.Scripts.Utils;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -68,6 +69,29 @@ namespace Tests.Idle
             Assert.True(discord.HasUnclaimedRewards());
             Assert.Equal(0, reddit.Level);
             Assert.Contains("[open url] https://example.com/discord", output.ToString());
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void AScreenCaptureIsWrittenAndTheCameraDrawsToTheScreenAgain()
+        {
+            FreshWorld();
+            Camera camera = null;
+            ScreenCaptureScript capture = null;
+            var name = "capture-" + Guid.NewGuid().ToString("N") + ".png";
+            LoadScene(() =>
+            {
+                camera = new GameObject("Main Camera").AddComponent<Camera>();
+                capture = new GameObject("Capture").AddComponent<ScreenCaptureScript>().Set("camera", camera).Set("fileName", name);
+            });
+            var file = Path.Combine(Directory.CreateDirectory(Path.Combine(Application.dataPath, "_Project", "Textures")).FullName, name);
+
+            capture.Capture();
+            Host.Run(3.5f);
+
+            Assert.True(File.Exists(file));
+            File.Delete(file);
+            Assert.Null(camera.targetTexture);
             Assert.Empty(Host.Errors);
         }
 

@@ -41,8 +41,12 @@ namespace _Project.Scripts.Utils
             screenShot.ReadPixels(new Rect(0, 0, 4096, 2304), 0, 0);
 
             RenderTexture.active = null;
+            // The camera draws to the screen again, and the large textures are freed.
+            camera.targetTexture = null;
+            Destroy(renderTexture);
 
             byte[] bytes = screenShot.EncodeToPNG();
+            Destroy(screenShot);
             // The file goes under Assets/_Project/Textures. An existing file with the same name is
             // overwritten.
             File.WriteAllBytes(Application.dataPath + "/_Project/Textures/" + fileName, bytes);
