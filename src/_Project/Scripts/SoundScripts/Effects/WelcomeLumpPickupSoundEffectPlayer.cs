@@ -12,10 +12,10 @@ namespace _Project.Scripts.SoundScripts.Effects
         
         private bool soundEffectEnabled;
         
-        private void Start()
+        private void OnEnable()
         {
             soundEffectEnabled = SoundEffectsSettingsManager.GetSoundEffectState(SoundEffectId.LumpVacuumed);
-            // Subscribed in Start but removed in OnDisable, so re-enabling leaves it unsubscribed.
+            // Subscribed in OnEnable and removed in OnDisable, so re-enabling subscribes it again.
             SoundEffectsSettingsManager.OnSoundEffectStateChanged += OnSoundEffectStateChanged;
 
             WelcomeDustLumpComponent.OnDustLumpCollected += OnDustLumpCollected;
