@@ -38,8 +38,9 @@ namespace _Project.Scripts.SoundScripts.Effects
                 vacuumOffSound.Stop();
                 vacuumLoopSound.Stop();
                 
-                // Off and loop clips are stopped first so switching quickly doesn't leave the two
-                // layered.
+                // Off and loop clips, and an earlier switch-on still waiting for its on clip, are
+                // stopped first so switching quickly doesn't leave them layered.
+                StopAllCoroutines();
                 StartCoroutine(ToggleOn());
             }
             else
