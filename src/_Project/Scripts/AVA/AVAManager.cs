@@ -24,7 +24,7 @@ namespace _Project.Scripts.AVA
 
         private GameStats GameStats
         {
-            // Looked up lazily and cached, because Awake subscribes to the static event on the
+            // Looked up lazily and cached, because OnEnable subscribes to the static event on the
             // type and reads no instance.
             get => gameStats ??= FindObjectOfType<GameStats>();
         }
@@ -39,7 +39,7 @@ namespace _Project.Scripts.AVA
             }
         }
 
-        private void Awake()
+        private void OnEnable()
         {
             // These are static events, so they are unsubscribed in OnDisable; otherwise a
             // destroyed manager would still receive calls.
