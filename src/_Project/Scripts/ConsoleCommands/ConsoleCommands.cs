@@ -95,10 +95,11 @@ namespace _Project.Scripts.ConsoleCommands
             var dustManager = FindObjectOfType<DustManager>();
             foreach (DustTypeId dustTypeId in DustManager.AllDustTypesOrderedInGame)
             {
-                // Types without an unlock-next-dust item are skipped and stay locked.
+                // Types without an unlock-next-dust item (the last) have no item to mark bought,
+                // but are unlocked too.
                 var item = shopManager.GetShop(dustTypeId).GetUpgradeItem(DustShopItemId.UnlockNextDust);
-                if (item == null) continue;
-                item.Level = 1;
+                if (item != null)
+                    item.Level = 1;
                 dustManager.GetDustSOById(dustTypeId).unlocked = true;
             }
         }
