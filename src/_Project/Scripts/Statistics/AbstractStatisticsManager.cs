@@ -85,6 +85,7 @@ namespace _Project.Scripts.Statistics
                 dustSO.OnParticleAmountChanged -= OnParticleAmountChanged;
             }
             currencyManager.GetCurrencyContainer(CurrencyId.Money).OnCurrencyAmountChanged -= OnMoneyAmountChanged;
+            playerMouseFollow.OnPlayerMove -= OnPlayerMove;
         }
         
         private void OnMoneyAmountChanged(double changedBy, double amount)
