@@ -26,6 +26,7 @@ namespace _Project.Scripts.WelcomeScreenScripts.Lumps
         private AVAWelcomeManager avaWelcomeManager;
         private Rigidbody2D lumpRigidbody;
         private DustSO dustSO;
+        private bool removed;
         
         private void Start()
         {
@@ -189,6 +190,9 @@ namespace _Project.Scripts.WelcomeScreenScripts.Lumps
 
         private void RemoveLump()
         {
+            // Destroy waits for the frame's end; a second removal before then is ignored.
+            if (removed) return;
+            removed = true;
             OnDustLumpCollected?.Invoke(dustSO);
             // The event fires before Destroy, while the object still exists.
             Destroy(gameObject);
