@@ -19,6 +19,7 @@ namespace _Project.Scripts.WelcomeScreenScripts
         private float animateIntervalOut = 1f;
         [SerializeField]
         private TextMeshProUGUI dustFactText;
+        private string lastQuote;
     
         private readonly List<string> quotes = new List<string>
         {
@@ -75,13 +76,14 @@ namespace _Project.Scripts.WelcomeScreenScripts
                 // The int overload of Random.Range excludes the maximum, so any index from 0 to
                 // Count - 1 can come up.
                 var randomQuote = quotes[Random.Range(0, quotes.Count)];
-                while (randomQuote == dustFactText.text)
+                while (randomQuote == lastQuote)
                 {
                     randomQuote = quotes[Random.Range(0, quotes.Count)];
                 }
                 // The label is cleared first because AnimateIn appends to whatever text is already
                 // there.
                 dustFactText.text = "";
+                lastQuote = randomQuote;
                 yield return AnimateIn(randomQuote);
                 yield return new WaitForSeconds(interval);
                 yield return AnimateOut();
