@@ -80,6 +80,19 @@ namespace Tests.Idle.Start
         }
 
         [Fact]
+        public void OnTheWelcomeScreenTheMousePushesALumpAway()
+        {
+            Welcome(wait: 1f);
+            var lump = GameObject.Find("LumpHolder").transform.GetChild(0);
+            var start = lump.position;
+            var side = start.x > 0 ? 0.3f : -0.3f;   // the mouse on the lump's outer side pushes it toward the middle
+            Host.MousePosition = (Vector2)Camera.main.WorldToScreenPoint(start + new Vector3(side, 0));   // as `mouse X Y`
+            Host.Run(0.1f);
+
+            Assert.True(Mathf.Abs(lump.position.x - start.x) > 1f, $"{start} -> {lump.position}");
+        }
+
+        [Fact]
         public void TheVacuumFollowsTheMouseAndVacuumedDustRisesOnTheHud()
         {
             NewGame();
@@ -281,6 +294,13 @@ namespace Tests.Idle.Start
             Click("Sound Effects");
             Click("SoundEffectRow(Clone)#1/SoundEffectToggle");
             Assert.False(SoundEffectsSettingsManager.GetSoundEffectState(SoundEffectId.VacuumOn));
+            var sound = GameObject.Find("Sound");   // hidden and shown again, it still follows the click sound's toggle
+            sound.SetActive(false);
+            sound.SetActive(true);
+            Host.Run(1.5f);
+            Click("SoundEffectRow(Clone)#7/SoundEffectToggle");
+            Find<_Project.Scripts.SoundScripts.Effects.ButtonClickSoundEffectPlayer>().Play();
+            Assert.DoesNotContain(sound.GetComponents<AudioSource>(), source => source.clip.name.EndsWith("ButtonClick") && source.isPlaying);
 
             Click("Hotkeys");
             Click("HotkeyRow(Clone)#1/HotkeyButton");
