@@ -20,8 +20,8 @@ public class CameraZoomArea : MonoBehaviour
         // create collider with zoom area size
         var boxCollider = gameObject.AddComponent<BoxCollider2D>();
         boxCollider.isTrigger = true;
-        // Bounds are in world space, so a scaled zone gets a collider sized in world units.
-        boxCollider.size = new Vector2(spriteRenderer.bounds.size.x, spriteRenderer.bounds.size.y);
+        // Bounds are in world space and the collider size is local, so the zone's scale is divided out.
+        boxCollider.size = new Vector2(spriteRenderer.bounds.size.x / transform.lossyScale.x, spriteRenderer.bounds.size.y / transform.lossyScale.y);
 
         // hide sprite
         spriteRenderer.enabled = false;

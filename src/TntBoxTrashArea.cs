@@ -17,8 +17,8 @@ public class TntBoxTrashArea : MonoBehaviour
         // create collider with trash area size
         var boxCollider = gameObject.AddComponent<BoxCollider2D>();
         boxCollider.isTrigger = true;
-        // Uses world bounds, so the collider matches the sprite as drawn, including its scale.
-        boxCollider.size = new Vector2(spriteRenderer.bounds.size.x, spriteRenderer.bounds.size.y);
+        // Uses world bounds with the scale divided out (the collider size is local), so the collider matches the sprite as drawn.
+        boxCollider.size = new Vector2(spriteRenderer.bounds.size.x / transform.lossyScale.x, spriteRenderer.bounds.size.y / transform.lossyScale.y);
 
         // hide sprite
         spriteRenderer.enabled = false;

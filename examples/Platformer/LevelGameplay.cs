@@ -116,8 +116,8 @@ namespace PlatformerExample
 
             SpringPowerButton spring = SpringButton(186f);
             BoxFactory(new Vector2(182f, 8f), smoke, null, PowerWire("Wire", spring.gameObject, new Vector2(-4f, 20f))).box = TntBox(Vector2.zero, explosion, true);
-            GameObject trash = Object("TNT Box Trash Area", null, new Vector2(181.2f, 4f), Vector2.one);
-            Sized(trash, "tnt_box_trash_area", new Vector2(2.5f, 2f));
+            GameObject trash = Object("TNT Box Trash Area", null, new Vector2(181.2f, 4f), new Vector2(2.5f, 2f));   // sized by its scale
+            Sprite(trash, "tnt_box_trash_area");
             trash.AddComponent<TntBoxTrashArea>();
             BoxFactory(new Vector2(186.837f, 8f), smoke, spring, null).box = WoodenBox(Vector2.zero, true);   // its box drops onto the button
 
@@ -144,8 +144,8 @@ namespace PlatformerExample
             board.AddComponent<HingeJoint2D>().enabled = false;
             sign.AddComponent<SurprizeSign>();
 
-            GameObject zoomArea = Object("Camera Zoom Area", null, new Vector2(232f, 4f), Vector2.one);
-            Sized(zoomArea, "camera_zoom_area", new Vector2(4f, 8f));
+            GameObject zoomArea = Object("Camera Zoom Area", null, new Vector2(232f, 4f), new Vector2(4f, 8f));   // sized by its scale
+            Sprite(zoomArea, "camera_zoom_area");
             zoomArea.AddComponent<CameraZoomArea>().zoom = Zoom.MAX;
         }
 

@@ -333,6 +333,8 @@ namespace Tests.Platformer
             Host.Run(1.5f);
             Assert.True(wooden.transform.position.y < 1f);
             Assert.True(tnt == null);
+            // the trash area (scaled 2.5 x 2) covers its sprite, not that size scaled again
+            Assert.Equal(new Vector2(2.5f, 2f), (Vector2)GameObject.Find("TNT Box Trash Area").GetComponent<BoxCollider2D>().bounds.size);
         }
 
         [Fact]
@@ -361,6 +363,8 @@ namespace Tests.Platformer
         public void TheZoomAreaZoomsTheCameraOut()
         {
             StartLevel(226f);
+            WalkTo(227.5f);   // short of the area (x 230..234, sized by its scale): no zoom yet
+            Assert.Equal(Objects.MainCamera.MinZoom, Camera.main.orthographicSize);
             WalkTo(233f);
             Host.Run(1.5f);
             Assert.True(Camera.main.orthographicSize > 9.5f);
