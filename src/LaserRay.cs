@@ -108,9 +108,9 @@ public class LaserRay : MonoBehaviour
             if (ropeHitCount > 0)
             {
                 // Only the first rope result is broken each frame, and it is cut at the height
-                // where the ray hits it.
+                // where the ray hits it; a rope behind the wall the beam stops at is left whole.
                 RaycastHit2D hit = ropeHitPointResults[0];
-                if (hit && hit.collider)
+                if (hit && hit.collider && hit.distance <= length)
                 {
                     Rope rope = hit.collider.GetComponent<Rope>();
                     
