@@ -245,6 +245,8 @@ public class SoundManager : MonoBehaviour
 
         if (clip)
         {
+            // A running fade-out ends here, so it neither fades nor clears the track asked for.
+            musicFadingOut = false;
             if (musicSource.clip != null && clip != null && musicSource.clip.name.Equals(clip.name))
             {
                 return;
@@ -259,6 +261,7 @@ public class SoundManager : MonoBehaviour
     private void StopBackgroundMusic()
     {
         musicSource.Stop();
+        musicSource.clip = null;
     }
 
     private void FadeOutBackgroundMusic()
@@ -279,17 +282,20 @@ public class SoundManager : MonoBehaviour
 
         float factor = 1;
         float initialVolume = musicSource.volume;
-        while (factor > 0)
+        while (factor > 0 && musicFadingOut)
         {
             factor -= Time.deltaTime / 2;
             musicSource.volume = initialVolume * factor;
             yield return null;
         }
 
-        // Volume is left at 0 after the fade, so music stays silent until SetMusicOn sets the
-        // volume again.
-        musicSource.clip = null;
-        musicSource.volume = 0;
+        // A fade ended by PlayMusic keeps the new track. The volume is given back either way (the
+        // cleared clip is silent), so the next track plays at the volume SetMusicOn set.
+        if (musicFadingOut)
+        {
+            musicSource.clip = null;
+        }
+        musicSource.volume = initialVolume;
 
         musicFadingOut = false;
     }

@@ -63,6 +63,28 @@ namespace Tests.Platformer
         }
 
         [Fact]
+        public void Music_PlaysAgainAfterAStopAndAFadeOut()
+        {
+            StartGame();
+            SoundManager.StopMusic();
+            SoundManager.PlayMusic(Audio.MUSIC_MENU);   // the same track again
+            Assert.True(Music.isPlaying);
+
+            SoundManager.StopMusicSlowly();
+            Host.Run(0.5f);
+            SoundManager.PlayMusic(Audio.MUSIC_LEVEL);  // another track while the fade runs
+            Host.Run(3f);
+            Assert.Equal("music_level", Music.clip?.name);
+            Assert.Equal(1f, Music.volume);
+
+            SoundManager.StopMusicSlowly();
+            Host.Run(3f);                               // the fade has ended
+            SoundManager.PlayMusic(Audio.MUSIC_MENU);
+            Assert.True(Music.isPlaying);
+            Assert.Equal(1f, Music.volume);
+        }
+
+        [Fact]
         public void Menus_OpenAndGoBack()
         {
             StartGame();
