@@ -293,9 +293,9 @@ public class AnalyticsManager : MonoBehaviour {
     /// </summary>
     private static void Log(string format, params object[] args) {
         if (Debug.isDebugBuild) {
-            // Callers that pass a pre-built message with no args still go through string.Format,
-            // so a literal '{' or '}' in that message would throw.
-            string msg = string.Format(format, args);
+            // Callers that pass a pre-built message with no args skip string.Format, so a literal
+            // '{' or '}' in that message is printed as it is.
+            string msg = args.Length > 0 ? string.Format(format, args) : format;
             Debug.Log("[ANALYTICS] " + msg);
         }
     }
