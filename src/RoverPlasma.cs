@@ -49,7 +49,7 @@ public class RoverPlasma : MonoBehaviour {
 		if (wallCheck.IsTriggered () || !groundCheck.IsTriggered ()) {
 			// Example: contact is lost at t=1.00 s. At t=1.05 s it keeps flying, and past t=1.10 s
 			// it starts fading.
-			if (Time.time - lastSatisfyTimestamp > jitterDelay) {
+			if (!complete && Time.time - lastSatisfyTimestamp > jitterDelay) {
 				complete = true;
 				StartCoroutine (Disppear ());
 			}
