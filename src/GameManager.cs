@@ -139,6 +139,12 @@ public class GameManager : MonoBehaviour
         }
     }
 
+    // unsubscribe when the level is left, so no handler of a destroyed manager stays on the static event
+    private void OnDestroy()
+    {
+        SceneManager.sceneUnloaded -= OnSceneUnloaded;
+    }
+
     // This is necessary since UA Ads plugin doesn't display banner for the first
     // time in UNIT_CREATED state and remains invisible forever.
     private IEnumerator AdsBannerWorkaround()

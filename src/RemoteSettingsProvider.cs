@@ -31,9 +31,9 @@ public class RemoteSettingsProvider : MonoBehaviour
         }
         else if (instance != this)
         {
-            // The duplicate is destroyed, but the code below still runs for it and adds another
-            // Completed handler.
+            // The duplicate is destroyed and adds no Completed handler.
             Destroy(gameObject);
+            return;
         }
 
         DontDestroyOnLoad(gameObject);
