@@ -42,6 +42,7 @@ public class LaserBeam : MonoBehaviour
         if (!sprite.isVisible)
         {
             Destroy(gameObject);
+            return;
         }
 
         if (Time.time - spawnTime > Objects.Laser.BeamTimeToLive)
