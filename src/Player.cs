@@ -443,7 +443,7 @@ public class Player : MonoBehaviour {
       } else  {
         if (IsLeftX(x)) {
           hasLeft = true;
-        } else {
+        } else if (IsRightX(x)) {
           hasRight = true;
         }
       }
