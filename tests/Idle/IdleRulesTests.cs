@@ -150,6 +150,7 @@ namespace Tests.Idle
 
             // Secondary effects begin at three stars.
             Assert.Equal(0f, ManagerEffectRateLookup.GetSecondaryEffectRate(ManagerSecondaryEffectType.AllAutoVacuum, 1));
+            Assert.Equal(0f, ManagerEffectRateLookup.GetSecondaryEffectRate(ManagerSecondaryEffectType.AllSpawnRate, 2));
             Assert.Equal(0.01f, ManagerEffectRateLookup.GetSecondaryEffectRate(ManagerSecondaryEffectType.AllAutoVacuum, 3));
             Assert.Equal(0.03f, ManagerEffectRateLookup.GetSecondaryEffectRate(ManagerSecondaryEffectType.AllAutoVacuum, 5));
             Assert.Equal(0.50f, ManagerEffectRateLookup.GetSecondaryEffectRate(ManagerSecondaryEffectType.PrestigeTokenMultiplier, 6));

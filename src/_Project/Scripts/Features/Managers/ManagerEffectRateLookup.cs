@@ -39,13 +39,13 @@ namespace _Project.Scripts.Features.Managers
 			// Secondary effects start from 3 stars, remove the first 2 from the queried amount.
 			stars -= 2;
 
-			// For stars 1 and 2 the shifted value is -1 or 0; only the negative case returns 0
-			// here, so 2 stars reaches index -1 and throws. Example: 5 stars gives index 2, so
+			// For stars 1 and 2 the shifted value is -1 or 0; both return 0 here, as secondary
+			// effects have no rate below 3 stars. Example: 5 stars gives index 2, so
 			// AllAutoVacuum is 0.03.
 			return effectType switch
 			{
 				ManagerSecondaryEffectType.None => 0,
-				_ when stars < 0 => 0,
+				_ when stars <= 0 => 0,
 				_ => SecondaryEffectRates[effectType][stars - 1]
 			};
 		}
