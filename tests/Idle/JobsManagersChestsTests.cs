@@ -125,6 +125,23 @@ namespace Tests.Idle
         }
 
         [Fact]
+        public void ThreeSixStarManagersHaveNoStarMoreToMergeIntoAndAreKept()
+        {
+            NewGame(welcomeWait: 0.3f);
+            var sixStars = Managers.AllManagers.First(m => m.Stars == 6);
+            foreach (var guid in new[] { "a", "b", "c" })   // as a save holding three six-star managers loads them
+                Managers.OwnedManagers.Add(guid, new ManagerModel { Guid = guid, ManagerId = sixStars.ManagerId, Manager = sixStars });
+            Key(KeyCode.M);
+            Click("MergeManagersButton");
+            for (var i = 1; i <= 3; i++) Click($"ManagerCard(Clone)#{i}");
+            Click("MergeButton");
+            Click("ConfirmButton");
+
+            Assert.Equal(new[] { "a", "b", "c" }, Managers.OwnedManagers.Keys.OrderBy(k => k));
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
         public void AChestOnTheFloorIsCollectedByTheVacuumThenOpenedAndAnotherIsBought()
         {
             NewGame(welcomeWait: 0.3f);

@@ -107,9 +107,10 @@ namespace _Project.Scripts.Features.Managers
 			return model;
 		}
 
-		/// <returns>The created manager</returns>
+		/// <returns>The created manager, or null when no asset has a star more; nothing is merged then</returns>
 		public ManagerModel MergeManagers(ManagerModel primary, List<ManagerModel> selectedManagers)
 		{
+			if (AllManagers.All(m => m.Stars != primary.Manager.Stars + 1)) return null;
 			// The primary and the consumed helpers are removed before the result is added, so none
 			// of them survive the merge.
 			OwnedManagers.Remove(primary.Guid);

@@ -172,8 +172,10 @@ namespace _Project.Scripts.Features.Managers.UI
             dialog.OnConfirm += () =>
             {
                 // Both the primary and selectedManagers are passed to the merge. Returning to the
-                // main menu refreshes its lists.
+                // main menu refreshes its lists. A merge at the top star count is refused, and the
+                // managers stay as they are.
                 var hiredManager = managersManager.MergeManagers(primaryManager.ManagerModel, selectedManagers);
+                if (hiredManager == null) return;
                 DeselectAll();
                 menuManager.OpenMenu(managerMenuSO, true);
                 NotificationManager.PublishNotification(
