@@ -33,6 +33,11 @@ namespace _Project.Scripts.Features.Managers
 		public int Slots { get; set; } = BaseManagerSlots;
 
 		/// <summary>
+		/// One generator for every roll, so rolls made within the same moment stay independent.
+		/// </summary>
+		private static readonly System.Random SharedRandom = new();
+
+		/// <summary>
 		/// The +1 and -1 cancel, so cost is 10 plus 10 per slot above 5, capped at 30. Example: 6
 		/// slots costs 20, 7 or more costs 30.
 		/// </summary>
@@ -62,7 +67,7 @@ namespace _Project.Scripts.Features.Managers
 		{
 			// School gives 1 star 75%, 2 stars 20%, 3 stars 5%; University gives 3 or 4; Academy
 			// gives 4 or 5, at 75/25.
-			var rolls = new System.Random().NextDouble();
+			var rolls = SharedRandom.NextDouble();
 
 			var randomStars = managerType switch
 			{
@@ -143,7 +148,7 @@ namespace _Project.Scripts.Features.Managers
 		private static T RandomEffect<T>()
 		{
 			var values = (T[])Enum.GetValues(typeof(T));
-			var random = new System.Random();
+			var random = SharedRandom;
 			// Starts from index 1 to skip the first enum value, which is expected to be None.
 			return values[random.Next(1, values.Length)];
 		}
