@@ -155,6 +155,8 @@ namespace _Project.Scripts.Features.Managers.UI
         {
             // An empty slot card passes null when clicked, and that does nothing.
             if (managerModel == null) return;
+            // Read before the unassign clears it, so the notification names where the manager was.
+            var locationId = managerModel.LocationId;
             // The slot card is cleared only if the manager sits at the location on screen. The
             // manager is unassigned in either case.
             if (managerModel.LocationId == currentLocationId)
@@ -175,7 +177,7 @@ namespace _Project.Scripts.Features.Managers.UI
             SetSlotsInfo();
             NotificationManager.PublishNotification(
                 managerModel.Manager.ManagerName + " has been unassigned from " +
-                currentLocationId.PrettyString() + "!", 3f);
+                locationId.PrettyString() + "!", 3f);
         }
 
 
