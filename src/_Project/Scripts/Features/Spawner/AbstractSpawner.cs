@@ -242,7 +242,7 @@ namespace _Project.Scripts.Features.Spawner
             }
 
             var currentCount = SpawnableHolder.Cast<Transform>()
-                .Count(child => SharedMapCapacity || child.GetComponent<AbstractSpawnable>().Key.Equals(key));
+                .Count(child => SharedMapCapacity || Equals(child.GetComponent<AbstractSpawnable>().Key, key));
             return currentCount >= MapCapacity(key);
         }
 
@@ -255,7 +255,7 @@ namespace _Project.Scripts.Features.Spawner
         {
             // A null key counts all spawned children.
             return SpawnableHolder.Cast<Transform>().Count(child =>
-                key == null || child.GetComponent<AbstractSpawnable>().Key.Equals(key));
+                key == null || Equals(child.GetComponent<AbstractSpawnable>().Key, key));
         }
 
         /// <summary>
