@@ -8,6 +8,7 @@ using _Project.Scripts.Persistence.Id;
 using _Project.Scripts.Player;
 using _Project.Scripts.ScriptableObjects.Vacuums;
 using _Project.Scripts.Shops.Manager;
+using _Project.Scripts.Shops.Manager.IGP;
 using _Project.Scripts.Statistics;
 using TMPro;
 using UnityEngine;
@@ -116,6 +117,35 @@ namespace Tests.Idle.Start
             Assert.True(lump == null);
             Assert.True(dust.StoredLumps - before >= 5);
             Assert.StartsWith("5<sprite", Text("FloatingLumpText(Clone)/Text"));
+        }
+
+        /// <summary>A new game whose fifth dust upgrade brought lumps, 12 s later: the first lump on the ground.</summary>
+        private static Transform FirstLump(bool expertPack = false)
+        {
+            NewGame();
+            Find<IGPShopManager>().Set("HasExpertPack", expertPack);   // the gutter comes with the expert pack
+            Dust(DustTypeId.CommonDust).StoredLumps += 20;
+            Click("DustMenuButton");
+            Click("UpgradeRow(Clone)#5/BuyButton");
+            Key(KeyCode.Escape);
+            Host.Run(12f);
+            return GameObject.Find("LumpSpawnerHolder").transform.GetChild(0);
+        }
+
+        [Fact]
+        public void WithTheGutterALumpLeavingTheMapIsCollectedOnceAtALowFrameRate()
+        {
+            var lump = FirstLump(expertPack: true);
+            var dust = Dust(DustTypeId.CommonDust);
+            var before = dust.StoredLumps;
+
+            lump.position = new Vector3(1000, 0);
+            Host.FrameTime = 0.1f;   // five physics steps in the frame
+            try { Host.Step(); }
+            finally { Host.FrameTime = 0.02f; }
+
+            Assert.True(lump == null);
+            Assert.Equal(Find<GameStats>().ComputedDustStats[DustTypeId.CommonDust].LumpVacuumedMultiplier, dust.StoredLumps - before);
         }
 
         [Fact]

@@ -35,6 +35,11 @@ namespace _Project.Scripts.Features.Spawner
         private VacuumManager vacuumManager;
 
         private float maxVelocity;
+        /// <summary>
+        /// Set by the first removal: Destroy waits for the frame's end, and the physics steps
+        /// before it must not remove or collect the object again.
+        /// </summary>
+        private bool removed;
         
 
         public delegate void CollectedEvent(AbstractSpawnable spawnable);
@@ -108,6 +113,8 @@ namespace _Project.Scripts.Features.Spawner
 
         private void RemoveSpawnable(bool vacuumed)
         {
+            if (removed) return;
+            removed = true;
             if (vacuumed)
             {
                 OnCollected();
