@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using _Project.Scripts.AVA;
+using _Project.Scripts.Dust;
 using _Project.Scripts.Locations;
 using _Project.Scripts.Logic;
 using _Project.Scripts.Persistence;
@@ -146,6 +147,25 @@ namespace Tests.Idle.Start
 
             Assert.True(lump == null);
             Assert.Equal(Find<GameStats>().ComputedDustStats[DustTypeId.CommonDust].LumpVacuumedMultiplier, dust.StoredLumps - before);
+        }
+
+        [Fact]
+        public void ALumpRightOnASamplePointBesideTheNozzleCentreIsVacuumed()
+        {
+            var lump = FirstLump();
+            var dust = Dust(DustTypeId.CommonDust);
+            MouseAt(Vector3.zero);
+            GameObject.Find("Player").transform.position = Vector3.zero;
+            Host.Step();
+            var point = Find<AttractPointManager>().GetEnabledAttractionPoints().First();
+            var segment = point.attractionAxisLength / (point.attractionAxisGranularity - 1);
+            lump.position = point.position - point.attractionAxis.normalized *
+                (point.attractionAxisGranularity % 2 == 0 ? segment / 2 : segment);   // the sample point on the axis' minus side
+            var before = dust.StoredLumps;
+
+            for (var frame = 0; frame < 50 && lump != null; frame++) Host.Step();
+
+            Assert.True(dust.StoredLumps > before);
         }
 
         [Fact]

@@ -220,8 +220,8 @@ namespace _Project.Scripts.Features.Spawner
                 float distance = Mathf.Sqrt(sqrDistance);
 
                 // The pull points at the attraction point's center, not at the sample point that
-                // matched, so the axis only widens the catch area.
-                Vector2 normalizedDirectionToVacuum = (positionToVacuumDirection - position) / distance;
+                // matched, so the axis only widens the catch area. At the center it is zero.
+                Vector2 normalizedDirectionToVacuum = (positionToVacuumDirection - position).normalized;
 
                 // The pull falls off linearly, from full strength at the sample point to zero at
                 // the radius edge.
