@@ -51,9 +51,9 @@ namespace _Project.Scripts.Features.Achievements.UI
         private IEnumerator ShowDropdownCoroutine(Animator animator)
         {
             // A pop-up destroyed by a click leaves the animator null, which ends the wait early.
-            // Otherwise this compares normalizedTime, which is counted in loops, against a length
-            // in seconds.
-            yield return new WaitUntil(() => animator == null || animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= animator.GetCurrentAnimatorStateInfo(0).length + idleTime);
+            // Otherwise normalizedTime, counted in loops, times the state's length gives seconds,
+            // so it closes as the bar ends, after the state's length plus idleTime.
+            yield return new WaitUntil(() => animator == null || animator.GetCurrentAnimatorStateInfo(0).normalizedTime * animator.GetCurrentAnimatorStateInfo(0).length >= animator.GetCurrentAnimatorStateInfo(0).length + idleTime);
             // Clears the holder so its childCount drops to zero for the next pop-up.
             holder.DestroyAllChildren();
             
