@@ -88,8 +88,8 @@ namespace _Project.Scripts.Features.Achievements.Implementations
 
             globalStatisticsManager.OpenedChests.TryGetValue(ChestId.Common, out var opened);
             // One level per opened chest at most; levels skipped in one frame are granted on later
-            // openings.
-            if (opened < chestSteps[Level])
+            // openings. A check queued before an earlier one reached the last level stops here.
+            if (IsMaxLevel || opened < chestSteps[Level])
             {
                 yield break;
             }
