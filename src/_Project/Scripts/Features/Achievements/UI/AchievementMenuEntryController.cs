@@ -115,11 +115,15 @@ namespace _Project.Scripts.Features.Achievements.UI
         private void UpdateIcon()
         {
             icon.sprite = achievement.AchievementSO.GetIcon(achievement.Level - 1);
-            // A blackout tint is set only at level 0. It is never reset here, so pooled or reused
-            // entries would keep it.
+            // A blackout tint is set only at level 0. Any other level shows the icon untinted, so
+            // a level-up while the menu is open clears it.
             if (achievement.AchievementSO.blackout && achievement.Level == 0)
             {
                 icon.color = Color.black;
+            }
+            else
+            {
+                icon.color = Color.white;
             }
 
             background.sprite = achievement.IsMaxLevel ? goldenBackground : normalBackground;
