@@ -76,10 +76,10 @@ namespace _Project.Scripts.Features.Chests
 
             while (chosenEntry == null || !chosenEntry.Available())
             {
-                // The int range is 0 to totalWeight inclusive, so 0 and 1 both land on the
-                // heaviest entry, giving it one more chance in totalWeight + 1 than its weight
-                // alone.
-                var randomNumber = UnityEngine.Random.Range(0, totalWeight + 1);
+                // The int range is 1 to totalWeight inclusive, and an entry takes the numbers up
+                // to its running weight sum, so each entry is hit by as many numbers as its
+                // weight, e.g. weights 41, 41, 10, 4, 4 give the first 41 chances in 100.
+                var randomNumber = UnityEngine.Random.Range(1, totalWeight + 1);
                 var weightSum = 0;
 
                 // Heaviest entries come first; OrderBy is stable, so equal weights keep their add
