@@ -134,7 +134,7 @@ namespace _Project.Scripts.Features.Spawner.Chests
                     5f,
                     HasRunningInterval(ChestId.Common)
                         ? GetRunningInterval(ChestId.Common)
-                        : GetSpawnIntervalSeconds(ChestId.Common))
+                        : restoredInterval > 0 ? restoredInterval : GetSpawnIntervalSeconds(ChestId.Common))
             };
 
             return JToken.FromObject(timerModel);
