@@ -66,7 +66,8 @@ namespace _Project.Scripts.Features.DailyReward
             }
 
             // Subscribing here, not in Awake, avoids ticking before the dates are computed; a
-            // second load would subscribe again.
+            // second load drops the earlier subscription first, so one handler stays.
+            GameTimeTracker.OnMinute -= OnMinute;
             GameTimeTracker.OnMinute += OnMinute;
         }
 
