@@ -54,8 +54,8 @@ namespace _Project.Scripts.Features.ShopAutomation.UI
             shopBotToggle.gameObject.SetActive(shopAutomationManager.OwnsShopBot(shopItem.ShopItemId));
 
             shopBotToggle.isOn = shopAutomationManager.IsShopBotEnabled(shopItem.ShopItemId);
-            // A listener is added on every setup and none is removed in OnDisable, so each
-            // re-enable adds another one.
+            // A listener is added on every setup and OnDisable removes it, so each re-enable has
+            // one.
             shopBotToggle.onValueChanged.AddListener(state =>
             {
                 shopAutomationManager.SetShopBotEnabledState(shopItem.ShopItemId, state);
@@ -68,6 +68,7 @@ namespace _Project.Scripts.Features.ShopAutomation.UI
         protected override void OnDisable()
         {
             base.OnDisable();
+            shopBotToggle.onValueChanged.RemoveAllListeners();
             shopAutomationManager.OnShopBotEnabledStateChange -= OnShopBotEnabledStateChange;
             ShopItem.OnItemPurchased -= OnItemPurchased;
         }
