@@ -35,6 +35,11 @@ namespace _Project.Scripts.Features.Spawner
         private VacuumManager vacuumManager;
 
         private float maxVelocity;
+        /// <summary>
+        /// Set by the first removal: Destroy waits for the frame's end, and the physics steps
+        /// before it must not remove or collect the object again.
+        /// </summary>
+        private bool removed;
         
 
         public delegate void CollectedEvent(AbstractSpawnable spawnable);
@@ -108,6 +113,8 @@ namespace _Project.Scripts.Features.Spawner
 
         private void RemoveSpawnable(bool vacuumed)
         {
+            if (removed) return;
+            removed = true;
             if (vacuumed)
             {
                 OnCollected();
@@ -213,8 +220,8 @@ namespace _Project.Scripts.Features.Spawner
                 float distance = Mathf.Sqrt(sqrDistance);
 
                 // The pull points at the attraction point's center, not at the sample point that
-                // matched, so the axis only widens the catch area.
-                Vector2 normalizedDirectionToVacuum = (positionToVacuumDirection - position) / distance;
+                // matched, so the axis only widens the catch area. At the center it is zero.
+                Vector2 normalizedDirectionToVacuum = (positionToVacuumDirection - position).normalized;
 
                 // The pull falls off linearly, from full strength at the sample point to zero at
                 // the radius edge.
