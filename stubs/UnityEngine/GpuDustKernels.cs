@@ -163,8 +163,10 @@ namespace UnityEngine
 
                 float distance = MathF.Sqrt(distanceSquared);
                 float toCentreX = point.x - p.x, toCentreY = point.y - p.y;
+                float toCentre = MathF.Sqrt(toCentreX * toCentreX + toCentreY * toCentreY);
                 float factor = 1f - distance / point.radius;
-                float pull = distance > 0 ? dt * point.force * 0.5f * factor / distance : 0;
+                // the direction to the centre at unit length, as the C# side's pull
+                float pull = toCentre > 0 ? dt * point.force * 0.5f * factor / toCentre : 0;
                 p.vx += toCentreX * pull;
                 p.vy += toCentreY * pull;
                 return;

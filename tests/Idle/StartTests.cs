@@ -95,6 +95,19 @@ namespace Tests.Idle.Start
         }
 
         [Fact]
+        public void OnTheWelcomeScreenALumpOnAnAVASamplePointIsVacuumed()
+        {
+            Welcome(wait: 1f);
+            var lump = GameObject.Find("LumpHolder").transform.GetChild(0);
+            var point = Find<_Project.Scripts.WelcomeScreenScripts.AVAWelcomeManager>().GetAVAAttractionPoints().First();
+            lump.position = point.position - point.attractionAxis.normalized * 0.1f;   // the sample point on the axis' minus side
+
+            Host.Step();
+
+            Assert.True(lump == null);   // vacuumed at once; a pull divided by a zero distance flung it to NaN, off the map
+        }
+
+        [Fact]
         public void TheVacuumFollowsTheMouseAndVacuumedDustRisesOnTheHud()
         {
             NewGame();

@@ -131,8 +131,8 @@ namespace _Project.Scripts.WelcomeScreenScripts.Lumps
                 var distance = Mathf.Sqrt(distanceSquared);
 
                 // The pull aims at the attraction centre, so every sample point pulls toward the
-                // same spot.
-                var directionVector = (attractionCenter - particlePosition) / distance;
+                // same spot, at unit length whatever the distance to the matched sample point.
+                var directionVector = (attractionCenter - particlePosition).normalized;
                 // The factor is 1 at the point and 0 at the radius edge. A radius of 3 at distance
                 // 1.5 gives 0.5.
                 var factor = 1.0f - distance / attractionPoint.attractionRadius;
