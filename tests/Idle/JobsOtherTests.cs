@@ -228,7 +228,7 @@ namespace Tests.Idle.JobsOther
             Assert.Equal(1, Currency(CurrencyId.CompressedDustTokens));
 
             Host.Console("unlockAllDust");
-            Assert.All(Find<DustManager>().DustTypesInGame.SkipLast(1), dust => Assert.True(dust.unlocked));   // the last has no unlock item
+            Assert.All(Find<DustManager>().DustTypesInGame, dust => Assert.True(dust.unlocked));   // the last too, though it has no unlock item
             Host.Console("freeManagers University 2");
             Assert.Equal(2, Find<ManagersManager>().FreeManagers[ManagerType.University]);
             Host.Console("boost 3");
