@@ -198,10 +198,10 @@ namespace _Project.Scripts.Features.Achievements
                     return;
                 }
             
-                float lastProgress, newProgress;
+                float lastProgress, steamProgress;
                 // A failed stat read counts as 0. The Steam stat is divided by 100 to turn it into
                 // a 0 to 1 fraction.
-                lastProgress = SteamUserStats.GetStat(steamAchievementId, out newProgress) ? newProgress : 0;
+                lastProgress = SteamUserStats.GetStat(steamAchievementId, out steamProgress) ? steamProgress : 0;
                 SetAchievementProgress(achievement, lastProgress / 100f, achievement.GetProgress());
             });
 

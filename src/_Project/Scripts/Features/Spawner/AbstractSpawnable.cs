@@ -148,10 +148,10 @@ namespace _Project.Scripts.Features.Spawner
 
         private void ComputeVelocity()
         {
-            Vector2 force = lumpRigidbody.velocity;
+            Vector2 velocity = lumpRigidbody.velocity;
             // Linear drag of 5 per second. At 0.02 s per step, velocity keeps 90% each step.
-            force -= force * (Time.deltaTime * 5);
-            lumpRigidbody.velocity = force;
+            velocity -= velocity * (Time.deltaTime * 5);
+            lumpRigidbody.velocity = velocity;
 
             foreach (AttractPoint attractPoint in attractPointManager.GetEnabledAttractionPoints())
             {
@@ -171,10 +171,10 @@ namespace _Project.Scripts.Features.Spawner
             // This needs a granularity of at least 2. A value of 1 divides by zero.
             float segmentLength = attractionPoint.attractionAxisLength / (attractionPoint.attractionAxisGranularity - 1);
             
-            // Despite the name, this is true for an even granularity. The sample points are then
-            // offset by half a segment, so they straddle the center instead of one sitting on it.
-            bool isOdd = attractionPoint.attractionAxisGranularity % 2 == 0;
-            float baseOffset = isOdd ? segmentLength / 2f : 0f;
+            // With an even granularity the sample points are offset by half a segment, so they
+            // straddle the center instead of one sitting on it.
+            bool isEven = attractionPoint.attractionAxisGranularity % 2 == 0;
+            float baseOffset = isEven ? segmentLength / 2f : 0f;
             
             Vector2 positionToVacuumDirection = attractionPoint.position;
 
@@ -184,11 +184,11 @@ namespace _Project.Scripts.Features.Spawner
             {
                 Vector2 attractDirection = attractionPoint.attractionAxis.normalized;
                 Vector2 centerOffset;
-                if (i == 0 && !isOdd)
+                if (i == 0 && !isEven)
                 {
                     centerOffset = new Vector2();
                 }
-                else if ((i % 2 == 0) == isOdd)
+                else if ((i % 2 == 0) == isEven)
                 {
                     centerOffset = -attractDirection * (baseOffset + Mathf.Ceil(i / 2f) * segmentLength);
                 } else

@@ -94,9 +94,9 @@ namespace _Project.Scripts.Features.Achievements.Implementations
 
             // Indexes the dictionary directly, so an entry for this dust type must already exist
             // once lumps change.
-            var neededClicks = globalStatisticsManager.DustStatistics[dustSO.dustTypeId].DustLumpsCollected;
-            var currentLevelRequiredClicks = collectSteps[Level];
-            if (neededClicks < currentLevelRequiredClicks)
+            var collected = globalStatisticsManager.DustStatistics[dustSO.dustTypeId].DustLumpsCollected;
+            var currentLevelRequiredCollected = collectSteps[Level];
+            if (collected < currentLevelRequiredCollected)
             {
                 InvokeProgressChange();
                 return;
@@ -115,10 +115,10 @@ namespace _Project.Scripts.Features.Achievements.Implementations
                 return 1;
             }
 
-            var neededClicks = globalStatisticsManager.DustStatistics[dustSO.dustTypeId].DustLumpsCollected;
-            var currentLevelRequiredClicks = collectSteps[Level];
+            var collected = globalStatisticsManager.DustStatistics[dustSO.dustTypeId].DustLumpsCollected;
+            var currentLevelRequiredCollected = collectSteps[Level];
             // Example: 250 collected with Level 1 (step 500) gives 0.5.
-            var progress = neededClicks / currentLevelRequiredClicks;
+            var progress = collected / currentLevelRequiredCollected;
 
             return (float)progress;
         }

@@ -107,9 +107,9 @@ namespace _Project.Scripts.Features.Achievements.Implementations
             }
 
             globalStatisticsManager.OpenedChests.TryGetValue(ChestId.Common, out var opened);
-            var currentLevelRequiredPurchases = chestSteps[Level];
+            var currentLevelRequiredOpened = chestSteps[Level];
             // Example: 3 opened against the 5-chest step gives 0.6.
-            var progress = (float)opened / currentLevelRequiredPurchases;
+            var progress = (float)opened / currentLevelRequiredOpened;
 
             return progress;
         }

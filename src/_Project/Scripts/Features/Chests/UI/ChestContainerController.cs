@@ -88,9 +88,9 @@ namespace _Project.Scripts.Features.Chests.UI
             hoverPanelInstantiator.OnHoverPanelInstantiated -= OnHoverPanelInstantiated;
         }
 
-        private void OnHoverPanelInstantiated(GameObject obj)
+        private void OnHoverPanelInstantiated(GameObject hoverPanel)
         {
-            var tooltipText = obj.GetComponentInChildren<TextMeshProUGUI>();
+            var tooltipText = hoverPanel.GetComponentInChildren<TextMeshProUGUI>();
             var lootTable = chestRewards.LootTables[chestId];
 
             var tooltip = "";

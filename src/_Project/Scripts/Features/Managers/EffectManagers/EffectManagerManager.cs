@@ -29,7 +29,7 @@ namespace _Project.Scripts.Features.Managers.EffectManagers
             GameStats.OnGameStatComputeEvent -= OnGameStatComputeEvent;
         }
 
-        private void OnOwnedManagersChanged(Dictionary<string, ManagerModel> obj)
+        private void OnOwnedManagersChanged(Dictionary<string, ManagerModel> ownedManagers)
         {
             // Manager changes are ignored until the first stat compute has run, so no recompute is
             // started before the effects have been set up.

@@ -103,13 +103,13 @@ namespace _Project.Scripts.Features.Managers.UI
             controller.ScrollToLocation(locationId);
         }
 
-        private void OnHoverPanelInstantiated(GameObject obj)
+        private void OnHoverPanelInstantiated(GameObject hoverPanel)
         {
-            var managerCard = obj.GetComponentInChildren<ManagerCard>();
+            var managerCard = hoverPanel.GetComponentInChildren<ManagerCard>();
             if (lockedOverlay.activeSelf)
             {
                 // Locked cards hide their hover panel rather than show a manager.
-                obj.SetActive(false);
+                hoverPanel.SetActive(false);
                 return;
             }
 

@@ -42,9 +42,9 @@ namespace _Project.Scripts.Features.ShopAutomation.UI
         /// <summary>
         /// true enables every bot, false disables every bought bot.
         /// </summary>
-        public void SetAllShopBotEnabledState(bool all)
+        public void SetAllShopBotEnabledState(bool enabled)
         {
-            if (all) shopAutomationManager.EnableAllShopBots();
+            if (enabled) shopAutomationManager.EnableAllShopBots();
             else shopAutomationManager.DisableAllShopBots();
         }
     }

@@ -39,13 +39,13 @@ namespace _Project.Scripts.Features.Spawner.Chests
 
             // The auto vacuum can collect a chest only once that chest type's collect upgrade is
             // at max level. Other chest types are never auto-collected.
-            var canByChestManual = (ChestId)Key switch
+            var avaCanCollect = (ChestId)Key switch
             {
                 ChestId.Common => shopManager.GetUpgradeItem(ChestShopItemId.AVACollectCommon).IsMaxLevel,
                 ChestId.Golden => shopManager.GetUpgradeItem(ChestShopItemId.AVACollectGolden).IsMaxLevel,
                 _ => false
             };
-            return col.gameObject.CompareTag("AVAVacuumCollider") && canByChestManual;
+            return col.gameObject.CompareTag("AVAVacuumCollider") && avaCanCollect;
         }
     }
 }
