@@ -137,7 +137,7 @@ namespace _Project.Scripts.Features.Hotkeys
                     // Defaults cycle keys 1 to 9 across four modifier groups: index 0-8 plain,
                     // 9-17 Ctrl, 18-26 Shift, 27-35 Ctrl+Shift. Example: index 20 gives key
                     // '0'+2+1 = '3' with Shift only.
-                    var hotkey = new Hotkey
+                    return new Hotkey
                     {
                         ID = dustTypeId.ToString(),
                         Title = dustTypeId.PrettyString() + " Shop",
@@ -168,8 +168,6 @@ namespace _Project.Scripts.Features.Hotkeys
                             }
                         }),
                     };
-
-                    return hotkey;
                 })
                 .Where(hotkey => hotkey != null)
                 .ToList();
@@ -249,7 +247,7 @@ namespace _Project.Scripts.Features.Hotkeys
 
             // Every hotkey in a colliding pair is visited, so both sides of a duplicate combo end
             // up set to None, not just one.
-            var hotkeysWithKey = Hotkeys.Where(hotkey => (int)hotkey.GetActiveKeyCombo().KeyCode != 0).ToList();
+            var hotkeysWithKey = Hotkeys.Where(hotkey => hotkey.GetActiveKeyCombo().KeyCode != KeyCode.None).ToList();
             foreach (var hotkey in hotkeysWithKey)
             {
                 var collidingHotkeys = hotkeysWithKey.Where(h =>

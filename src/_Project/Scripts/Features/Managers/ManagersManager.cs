@@ -95,7 +95,7 @@ namespace _Project.Scripts.Features.Managers
 			var primaryEffect = RandomEffect<ManagerPrimaryEffectType>();
 			// Helpers under 3 stars never get a secondary effect, since the rate table starts at 3
 			// stars.
-			var secondaryEffect = manager.Stars < 3 ? 0 : (ManagerSecondaryEffectType)RandomEffect<ManagerSecondaryEffectType>();
+			var secondaryEffect = manager.Stars < 3 ? ManagerSecondaryEffectType.None : RandomEffect<ManagerSecondaryEffectType>();
 
 			var guid = Guid.NewGuid().ToString();
 			var model = new ManagerModel
@@ -148,9 +148,8 @@ namespace _Project.Scripts.Features.Managers
 		private static T RandomEffect<T>()
 		{
 			var values = (T[])Enum.GetValues(typeof(T));
-			var random = SharedRandom;
 			// Starts from index 1 to skip the first enum value, which is expected to be None.
-			return values[random.Next(1, values.Length)];
+			return values[SharedRandom.Next(1, values.Length)];
 		}
 
 		public void AssignManagerToLocation(ManagerModel managerModel, LocationId locationId)

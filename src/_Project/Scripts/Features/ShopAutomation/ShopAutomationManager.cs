@@ -62,10 +62,9 @@ namespace _Project.Scripts.Features.ShopAutomation
         {
             // The AVA bot item maps to the AVA shop; every other bot id, a DustTypeId, is used as
             // the shop id as it stands.
-            shopItemId = shopItemId.Equals(ShopAutomationShopItemId.AvaAutoBuyer)
+            return shopItemId.Equals(ShopAutomationShopItemId.AvaAutoBuyer)
                 ? ShopId.AVAShop
                 : shopItemId;
-            return shopItemId;
         }
 
         public void EnableAllShopBots()

@@ -222,8 +222,7 @@ namespace _Project.Scripts.Features.Spawner
         public void SpawnSpawnable(Enum key)
         {
             // Spawn
-            var randomGo = Instantiate(spawnablePrefab, SpawnableHolder);
-            var go = randomGo;
+            var go = Instantiate(spawnablePrefab, SpawnableHolder);
             var t = go.transform;
             // The 0.4f argument is passed to the map's random position lookup.
             t.localPosition = worldInfo.GetRandomPositionOnMap(0.4f);

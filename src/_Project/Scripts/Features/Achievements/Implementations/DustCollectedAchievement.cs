@@ -118,9 +118,7 @@ namespace _Project.Scripts.Features.Achievements.Implementations
             var collected = globalStatisticsManager.DustStatistics[dustSO.dustTypeId].DustLumpsCollected;
             var currentLevelRequiredCollected = collectSteps[Level];
             // Example: 250 collected with Level 1 (step 500) gives 0.5.
-            var progress = collected / currentLevelRequiredCollected;
-
-            return (float)progress;
+            return (float)(collected / currentLevelRequiredCollected);
         }
     }
 }

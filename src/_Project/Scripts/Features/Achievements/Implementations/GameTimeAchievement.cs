@@ -108,9 +108,7 @@ namespace _Project.Scripts.Features.Achievements.Implementations
 
             var currentLevelRequiredPlaytime = playtimeSteps[Level].playtime;
             // Example: 7200 seconds played against the 14400 step gives 0.5.
-            var progress = playtime / currentLevelRequiredPlaytime;
-
-            return (float)progress;
+            return (float)(playtime / currentLevelRequiredPlaytime);
         }
     }
 }

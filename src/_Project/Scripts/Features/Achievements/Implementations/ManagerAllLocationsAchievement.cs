@@ -65,8 +65,7 @@ namespace _Project.Scripts.Features.Achievements.Implementations
             var numberOfAssignedManagers = managersManager.GetNumberOfAssignedManagers();
             // Requires exactly two assigned managers per location, so 3 locations need exactly 6;
             // any other count fails.
-            var currentlyManaging = numberOfAssignedManagers == locationIds.Count * 2;
-            return currentlyManaging;
+            return numberOfAssignedManagers == locationIds.Count * 2;
         }
     }
 }

@@ -109,9 +109,7 @@ namespace _Project.Scripts.Features.Achievements.Implementations
             globalStatisticsManager.OpenedChests.TryGetValue(ChestId.Common, out var opened);
             var currentLevelRequiredOpened = chestSteps[Level];
             // Example: 3 opened against the 5-chest step gives 0.6.
-            var progress = (float)opened / currentLevelRequiredOpened;
-
-            return progress;
+            return (float)opened / currentLevelRequiredOpened;
         }
     }
 }

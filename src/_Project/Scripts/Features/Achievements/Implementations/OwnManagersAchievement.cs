@@ -93,9 +93,7 @@ namespace _Project.Scripts.Features.Achievements.Implementations
             var owned = managersManager.OwnedManagers.Count;
             var currentLevelRequiredOwned = managerSteps[Level];
             // Example: 4 owned against the 5-manager step gives 0.8.
-            var progress = (float)owned / currentLevelRequiredOwned;
-
-            return progress;
+            return (float)owned / currentLevelRequiredOwned;
         }
     }
 }

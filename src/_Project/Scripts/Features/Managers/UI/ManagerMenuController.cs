@@ -293,10 +293,10 @@ namespace _Project.Scripts.Features.Managers.UI
         private void OnHire(ManagerType managerType, int price)
         {
             // The cap of 100 owned managers is checked before any currency or voucher is spent.
-            if (managersManager.OwnedManagers.Count >= 100)
+            if (managersManager.OwnedManagers.Count >= ManagersManager.MaxOwnedManagers)
             {
                 NotificationManager.PublishNotification(
-                    $"It is getting too crowded in here! You can only have {100} managers at a time!",
+                    $"It is getting too crowded in here! You can only have {ManagersManager.MaxOwnedManagers} managers at a time!",
                     3f);
                 return;
             }
