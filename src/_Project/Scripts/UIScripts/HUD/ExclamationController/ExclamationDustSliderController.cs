@@ -91,13 +91,13 @@ namespace _Project.Scripts.UIScripts.HUD.ExclamationController
         {
             // Only items priced in this dust's currency are compared, using the container cached
             // for this dust type.
-            var availableDust = shopManager.GetShop(dustType.dustTypeId).ShopItems.Values
+            var availableItems = shopManager.GetShop(dustType.dustTypeId).ShopItems.Values
                 .Where(item => item.Unlocked() && item.IsAvailable) // Filter for available items
                 .Where(item => dustCurrencyContainer.CurrencyAmount >= item.GetItemPrice())
                 .Select(item => item.ShopItemId.ToString())
                 .ToList();
             // An empty string means nothing is affordable.
-            return string.Join(", ", availableDust);
+            return string.Join(", ", availableItems);
         }
     }
 }

@@ -32,8 +32,8 @@ namespace _Project.Scripts.UIScripts.HUD.Notifications
         {
             // Fraction of lifetime elapsed, for example 2 s into 4 s gives 0.5, and it is capped
             // at 1.
-            float t = Mathf.Clamp01((Time.time - startTime) / destroySeconds);
-            timeToDestroySlider.value = t;
+            float elapsedFraction = Mathf.Clamp01((Time.time - startTime) / destroySeconds);
+            timeToDestroySlider.value = elapsedFraction;
         }
 
         public void OnPointerClick(PointerEventData eventData)

@@ -87,12 +87,12 @@ namespace _Project.Scripts.UIScripts.HUD.Notifications
         
         private IEnumerator RefreshContent()
         {
-            ContentSizeFitter cf = gameObject.GetComponent<ContentSizeFitter>();
+            ContentSizeFitter contentSizeFitter = gameObject.GetComponent<ContentSizeFitter>();
             // Switching the fit off for one frame and back forces the fitter to recompute the
             // height.
-            cf.verticalFit = ContentSizeFitter.FitMode.Unconstrained;
+            contentSizeFitter.verticalFit = ContentSizeFitter.FitMode.Unconstrained;
             yield return null;
-            cf.verticalFit = ContentSizeFitter.FitMode.PreferredSize;
+            contentSizeFitter.verticalFit = ContentSizeFitter.FitMode.PreferredSize;
         }
     }
 }

@@ -23,9 +23,9 @@ namespace _Project.Scripts.UIScripts.Menus.CharacterMenu
             {
                 GameObject newGameObject = Instantiate(rowPrefab, content, false);
                 newGameObject.transform.localScale = Vector3.one;
-                CharacterRow component = newGameObject.GetComponent<CharacterRow>();
-                component.SetCharacter(item.id, item.sprites);
-                characterRows.Add(component);
+                CharacterRow row = newGameObject.GetComponent<CharacterRow>();
+                row.SetCharacter(item.id, item.sprites);
+                characterRows.Add(row);
             }
         }
 
@@ -42,9 +42,9 @@ namespace _Project.Scripts.UIScripts.Menus.CharacterMenu
         private void UpdateRowAvailability()
         {
             CharacterId selectedCharacterId = playerCharacter.SelectedCharacterId;
-            foreach (var charThingy in characterRows)
+            foreach (var row in characterRows)
             {
-                charThingy.SetAvailable(selectedCharacterId != charThingy.CharacterId);
+                row.SetAvailable(selectedCharacterId != row.CharacterId);
             }
         }
 
@@ -62,7 +62,7 @@ namespace _Project.Scripts.UIScripts.Menus.CharacterMenu
             CharacterRow.OnCharacterSelected -= OnCharacterSelected;
         }
 
-        private void OnCharacterSelected(CharacterId obj)
+        private void OnCharacterSelected(CharacterId characterId)
         {
             UpdateRowAvailability();
         }

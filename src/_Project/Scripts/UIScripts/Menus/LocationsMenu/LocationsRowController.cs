@@ -166,9 +166,9 @@ namespace _Project.Scripts.UIScripts.Menus.LocationsMenu
         /// </summary>
         private void SetLocationHighlights()
         {
-            foreach (Transform t in locationHighlightContainer)
+            foreach (Transform child in locationHighlightContainer)
             {
-                Destroy(t.gameObject);
+                Destroy(child.gameObject);
             }
 
             List<DustTypeId> dustTypeIds = locationManager.LocationDustTypeIds(locationId);

@@ -78,11 +78,11 @@ namespace _Project.Scripts.UIScripts.Menus.PrestigeMenu
             // Money is always added, so the list is never empty and the random pick is always
             // valid.
             var sprites = dustManager.DustTypesInGame.Where(so => so.unlocked).Select(so => so.icon).Concat(new[] { moneySprite}).ToList();
-            var image = sprites.ElementAt(Random.Range(0, sprites.Count));
+            var sprite = sprites.ElementAt(Random.Range(0, sprites.Count));
 
             var dustIcon = new GameObject("DustLump", typeof(RectTransform), typeof(CanvasRenderer), typeof(Image));
             dustIcon.transform.SetParent(animationHolder, false);
-            dustIcon.GetComponent<Image>().sprite = image;
+            dustIcon.GetComponent<Image>().sprite = sprite;
 
             var rectTransform = dustIcon.GetComponent<RectTransform>();
             rectTransform.sizeDelta = new Vector2(40, 40);

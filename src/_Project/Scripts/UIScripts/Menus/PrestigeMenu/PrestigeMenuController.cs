@@ -68,8 +68,8 @@ namespace _Project.Scripts.UIScripts.Menus.PrestigeMenu
                 return;
             }
 
-            var creator = ConfirmationDialogCreator.CreateDialog("Are you sure?");
-            creator.OnConfirm += () => StartCoroutine(ConfirmedPrestige());
+            var dialog = ConfirmationDialogCreator.CreateDialog("Are you sure?");
+            dialog.OnConfirm += () => StartCoroutine(ConfirmedPrestige());
         }
 
         private IEnumerator Every100Ms()

@@ -164,9 +164,9 @@ namespace _Project.Scripts.UIScripts.Menus.SettingsMenu
             }
         }
 
-        public void SetHotkey(HotkeyManager.Hotkey hk)
+        public void SetHotkey(HotkeyManager.Hotkey hotkey)
         {
-            Hotkey = hk;
+            Hotkey = hotkey;
 
             RefreshMeta();
         }

@@ -76,8 +76,8 @@ namespace _Project.Scripts.UIScripts.Menus.SettingsMenu
             tabButtons[tabElement.title].GetComponent<Button>().interactable = false;
 
             // Quick and ugly way to delete the current content
-            foreach (Transform o in contentContainer)
-                Destroy(o.gameObject);
+            foreach (Transform child in contentContainer)
+                Destroy(child.gameObject);
 
             GameObject newTabElement = Instantiate(
                 tabElement.tabContent,

@@ -94,13 +94,13 @@ namespace _Project.Scripts.UIScripts.Menus.StatisticsMenu
             // With no previous entry the new line is appended at the end of the container.
             if (previous != null) go.transform.SetSiblingIndex(previous.transform.GetSiblingIndex() + 1);
 
-            var e = go.GetComponent<TextMeshProUGUI>();
-            e.text = text;
-            e.enableAutoSizing = true;
-            e.fontSizeMax = title ? 28 : 20;
-            e.fontStyle = title ? FontStyles.Bold : FontStyles.Normal;
+            var newEntry = go.GetComponent<TextMeshProUGUI>();
+            newEntry.text = text;
+            newEntry.enableAutoSizing = true;
+            newEntry.fontSizeMax = title ? 28 : 20;
+            newEntry.fontStyle = title ? FontStyles.Bold : FontStyles.Normal;
 
-            entryCache[id] = e;
+            entryCache[id] = newEntry;
             return go;
         }
 

@@ -203,11 +203,11 @@ namespace _Project.Scripts.UIScripts.Menus.VacuumShop
             var meetsRequirements = upgradeItem.Unlocked() || upgradeItem.IsMaxLevel;
             description.text = meetsRequirements ? upgradeItem.Description : "???";
 
-            var v = vacuumManager.GetVacuumById(vacuumId);
-            infoTexts[0].text = "Power: " + (meetsRequirements ? v.attractForce.ToString() : "?");
-            infoTexts[1].text = "Radius: " + (meetsRequirements ? v.attractRadius.ToString() : "?");
-            infoTexts[2].text = "Angle: " + (meetsRequirements ? v.angle + "°" : "?");
-            infoTexts[3].text = "Width: " + (meetsRequirements ? v.width.ToString() : "?");
+            var vacuum = vacuumManager.GetVacuumById(vacuumId);
+            infoTexts[0].text = "Power: " + (meetsRequirements ? vacuum.attractForce.ToString() : "?");
+            infoTexts[1].text = "Radius: " + (meetsRequirements ? vacuum.attractRadius.ToString() : "?");
+            infoTexts[2].text = "Angle: " + (meetsRequirements ? vacuum.angle + "°" : "?");
+            infoTexts[3].text = "Width: " + (meetsRequirements ? vacuum.width.ToString() : "?");
         }
 
         private void SetupBuyButton()

@@ -18,9 +18,9 @@ namespace _Project.Scripts.UIScripts.Menus.InGamePurchases.IGPShop
 
             // Only cards that are children when Awake runs get wired; cards added later are not
             // subscribed.
-            foreach (VacuumTokenCard t in GetComponentsInChildren<VacuumTokenCard>())
+            foreach (VacuumTokenCard card in GetComponentsInChildren<VacuumTokenCard>())
             {
-                t.ButtonClickedDelegate += OnVacuumTokensButtonClicked;
+                card.ButtonClickedDelegate += OnVacuumTokensButtonClicked;
             }
         }
 

@@ -21,10 +21,10 @@ namespace _Project.Scripts.UIScripts.Menus.InGamePurchases.IGPShop
             {
                 // Shows "?" when the pack id has no entry in the amounts table, so the title reads
                 // "? Vacuum Tokens".
-                string str = IGPShopManager.VacuumTokenPackAmounts.TryGetValue(shopItemId, out int amount)
+                string amountText = IGPShopManager.VacuumTokenPackAmounts.TryGetValue(shopItemId, out int amount)
                     ? amount.ToString()
                     : "?";
-                return $"{str} Vacuum Tokens";
+                return $"{amountText} Vacuum Tokens";
             }
         }
 
