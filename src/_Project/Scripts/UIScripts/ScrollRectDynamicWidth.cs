@@ -31,8 +31,6 @@ namespace _Project.Scripts.UIScripts
                 ScrollbarAxis.Vertical => layoutElement.preferredWidth,
                 _ => throw new ArgumentOutOfRangeException()
             };
-
-            var scrollbarComponent = scrollbar.GetComponent<Scrollbar>();
         }
 
         private void Update()
