@@ -49,8 +49,8 @@ namespace _Project.Scripts.UIScripts.HUD
             // The button stays disabled until the attempt ends, so repeated clicks cannot start
             // parallel uploads.
             sendButton.interactable = false;
-            string logContents = ReadPlayerLogFilePath();
-            // Empty also covers read failures, because ReadPlayerLogFilePath returns an empty
+            string logContents = ReadPlayerLogFile();
+            // Empty also covers read failures, because ReadPlayerLogFile returns an empty
             // string on any exception.
             if (string.IsNullOrEmpty(logContents))
             {
@@ -93,7 +93,7 @@ namespace _Project.Scripts.UIScripts.HUD
             sendButton.interactable = true;
         }
         
-        private string ReadPlayerLogFilePath()
+        private string ReadPlayerLogFile()
         {
             string playerLogPath = Path.Combine(Application.persistentDataPath, "Player.log");
             string logContents = string.Empty;

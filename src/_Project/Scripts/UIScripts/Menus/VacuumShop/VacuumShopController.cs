@@ -39,8 +39,8 @@ namespace _Project.Scripts.UIScripts.Menus.VacuumShop
                     shopItem as UpgradeItem, vacuumManager.Vacuums.Find(vacuumSO => vacuumSO.id == vacuumShopItemId).canvasPrefab);
             }
 
-            var fcgo = Instantiate(futureCardPrefab, transform, false);
-            fcgo.transform.SetParent(content.transform, false);
+            var futureCard = Instantiate(futureCardPrefab, transform, false);
+            futureCard.transform.SetParent(content.transform, false);
         }
     }
 }
