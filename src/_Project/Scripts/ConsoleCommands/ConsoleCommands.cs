@@ -83,10 +83,10 @@ namespace _Project.Scripts.ConsoleCommands
             foreach (DustTypeId dustTypeId in DustManager.AllDustTypesOrdered) AddDust(dustTypeId, amount);
         }
 
-        private void AddAllCurrency(double obj)
+        private void AddAllCurrency(double amount)
         {
             foreach (var currenyId in Enum.GetValues(typeof(CurrencyId)).Cast<CurrencyId>())
-                AddCurrency(currenyId, obj);
+                AddCurrency(currenyId, amount);
         }
 
         private void UnlockAllDust()

@@ -38,7 +38,7 @@ namespace _Project.Scripts.Dust
             // flag below only marks them.
             if (playerVacuum.VacuumEnabled)
                 attractPoints.AddRange(GetPlayerAttractionPoints());
-            attractPoints.AddRange(GetArvAttractionPoints());
+            attractPoints.AddRange(GetAVAAttractionPoints());
 
             return attractPoints;
         }
@@ -59,7 +59,7 @@ namespace _Project.Scripts.Dust
         /// <summary>
         /// avaManager is set in Start, so a call before Start has run would find it still unset.
         /// </summary>
-        public IEnumerable<AttractPoint> GetArvAttractionPoints() =>
+        public IEnumerable<AttractPoint> GetAVAAttractionPoints() =>
             !PrestigeManager.IsPrestiging  ? avaManager.GetAVAAttractionPoints() : new List<AttractPoint>();
 
         public IEnumerable<AttractPoint> GetEnabledAttractionPoints()

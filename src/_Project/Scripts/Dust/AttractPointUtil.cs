@@ -27,7 +27,7 @@ namespace _Project.Scripts.Dust
                 for (uint i = 0; i < point.attractionAxisGranularity; i++)
                 {
                     Vector2 offsetToApply;
-                    var semiAngle = point.attractionAxis.normalized;
+                    var axisNormalized = point.attractionAxis.normalized;
 
                     if (i == 0 && !isGranularityEven)
                     {
@@ -35,11 +35,11 @@ namespace _Project.Scripts.Dust
                     }
                     else if (i % 2 == 0 == isGranularityEven)
                     {
-                        offsetToApply = -semiAngle * (offset + Mathf.Ceil(i / 2f) * granularitySteps);
+                        offsetToApply = -axisNormalized * (offset + Mathf.Ceil(i / 2f) * granularitySteps);
                     }
                     else
                     {
-                        offsetToApply = semiAngle * (offset + Mathf.Ceil((i - 1) / 2f) * granularitySteps);
+                        offsetToApply = axisNormalized * (offset + Mathf.Ceil((i - 1) / 2f) * granularitySteps);
                     }
 
                     Gizmos.DrawSphere(point.position + offsetToApply, 0.01f);

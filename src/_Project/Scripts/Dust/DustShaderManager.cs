@@ -255,11 +255,11 @@ namespace _Project.Scripts.Dust
                         var ratio = gameStats.ComputedDustStats[dustType.dustTypeId].ParticlesVacuumedMultiplier;
                         // Credits the raw GPU count scaled by the per-type multiplier, e.g. 40
                         // particles at ratio 1.5 credits 60.
-                        double d = amount * ratio;
-                        dustType.StoredParticles += d;
-                        OnDustParticleCollected?.Invoke(dustType, d);
+                        double credited = amount * ratio;
+                        dustType.StoredParticles += credited;
+                        OnDustParticleCollected?.Invoke(dustType, credited);
                         numParticlesTogether += amount;
-                        numParticlesTogetherWithMultiplier += d;
+                        numParticlesTogetherWithMultiplier += credited;
 
                     }
                     OnDustParticlesCollected?.Invoke(numParticlesTogether, numParticlesTogetherWithMultiplier);
@@ -303,9 +303,9 @@ namespace _Project.Scripts.Dust
 
         private void UpdateAttractionPoints()
         {
-            var l = attractPointManager.GetAllAttractionPoints();
-            attractPointBuffer.SetData(l);
-            dustCompute.SetInt("num_attract_points", Mathf.Min(l.Count, MaxAttractPoints));
+            var attractPoints = attractPointManager.GetAllAttractionPoints();
+            attractPointBuffer.SetData(attractPoints);
+            dustCompute.SetInt("num_attract_points", Mathf.Min(attractPoints.Count, MaxAttractPoints));
             ComputeHelper.Dispatch(dustCompute, maxRecordedNumParticles, 1, 1, kernelIndex: UpdateDustKernel);
         }
 
@@ -313,10 +313,10 @@ namespace _Project.Scripts.Dust
         {
             int[] debugArray = new int[dustManager.DustTypesInGame.Count];
             particlesVacuumedBuffer.GetData(debugArray);
-            var l = debugArray.Where(f => true).Select(flo => flo.ToString()).ToArray();
-            string j = string.Join(", ", l);
-            if (j.Length <= 0) return;
-            Debug.Log($"{l.Length.ToString()}  {j}");
+            var counts = debugArray.Where(f => true).Select(count => count.ToString()).ToArray();
+            string joined = string.Join(", ", counts);
+            if (joined.Length <= 0) return;
+            Debug.Log($"{counts.Length.ToString()}  {joined}");
         }
 
         private ComputeBuffer CreateStructuredBuffer<T>(string bufferName, ref ComputeBuffer computeBuffer,

@@ -23,9 +23,9 @@ namespace _Project.Scripts.Shops
         
         public Dictionary<Enum, ShopItem> ShopItems { get; set; } = new Dictionary<Enum, ShopItem>();
 
-        public Shop(ShopId shopShopId)
+        public Shop(ShopId shopId)
         {
-            ShopId = shopShopId;
+            ShopId = shopId;
         }
 
         public Shop(DustTypeId dustTypeShopId)

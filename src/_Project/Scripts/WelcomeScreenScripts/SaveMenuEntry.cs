@@ -62,12 +62,12 @@ namespace _Project.Scripts.WelcomeScreenScripts
                 dateText.text = ((int)timeDiff.TotalHours).ToString() + " hours ago";
                 // Picks the largest non-zero unit, truncating. 90 minutes shows "1 hour ago", and
                 // 30 hours shows "1 day ago".
-                var num = days > 0 ? days : hours > 0 ? hours : mins > 0 ? mins : secs;
+                var count = days > 0 ? days : hours > 0 ? hours : mins > 0 ? mins : secs;
                 var subText = days > 0 ? "day" : hours > 0 ? "hour" : mins > 0 ? "minute" : "second";
-                var plural = num > 1 ? "s" : "";
+                var plural = count > 1 ? "s" : "";
                 // Anything under one second, including a write time in the future, shows "Just
                 // now".
-                dateText.text = secs < 1 ? "Just now" : $"{num} {subText}{plural} ago";
+                dateText.text = secs < 1 ? "Just now" : $"{count} {subText}{plural} ago";
                 
                 yield return wait;
             }

@@ -41,9 +41,9 @@ namespace _Project.Scripts.WelcomeScreenScripts
         {
             // GetComponentsInChildren skips inactive objects, so buttons under inactive children
             // keep their state.
-            foreach (var b in saveButtonParent.GetComponentsInChildren<Button>())
+            foreach (var button in saveButtonParent.GetComponentsInChildren<Button>())
             {
-                b.interactable = isGpuSupported;
+                button.interactable = isGpuSupported;
             }
             
             gpuUnsupportedOverlay.SetActive(!isGpuSupported);

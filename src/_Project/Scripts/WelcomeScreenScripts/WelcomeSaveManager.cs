@@ -23,7 +23,7 @@ namespace _Project.Scripts.WelcomeScreenScripts
             {
                 var saveEntry = Instantiate(saveMenuEntryPf, transform);
                 // Slots are numbered from 1; a missing save gives a "New Game" row.
-                saveEntry.GetComponent<SaveMenuEntry>().SetSaveInfo(saveDictionary.TryGetValue(i + 1, out var sm) ? sm : null, i + 1);
+                saveEntry.GetComponent<SaveMenuEntry>().SetSaveInfo(saveDictionary.TryGetValue(i + 1, out var fileInfo) ? fileInfo : null, i + 1);
             }
         }
     }

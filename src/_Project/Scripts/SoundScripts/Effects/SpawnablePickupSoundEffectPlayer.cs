@@ -43,7 +43,7 @@ namespace _Project.Scripts.SoundScripts.Effects
             soundEffectEnabled = state;
         }
 
-        private void OnSpawnableCollected(AbstractSpawnable obj)
+        private void OnSpawnableCollected(AbstractSpawnable spawnable)
         {
             Play();
         }
