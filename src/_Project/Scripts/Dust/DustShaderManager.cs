@@ -292,7 +292,7 @@ namespace _Project.Scripts.Dust
             // instance.
             uint[] args = new uint[5] {
                 mesh.GetIndexCount(0),
-                (uint) HardwareMaxNumParticles,
+                HardwareMaxNumParticles,
                 mesh.GetIndexStart(0),
                 mesh.GetBaseVertex(0),
                 0

@@ -65,7 +65,7 @@ namespace _Project.Scripts.Logic
             // Inverts the series from the current price p: n = log(money*(g-1)/p + 1)/log(g),
             // capped by remaining levels and floored. Example: p 40, g 2, money 120 gives log2(4)
             // = 2 levels.
-            return Math.Floor(Math.Min((double)upgradeItem.RemainingLevels,
+            return Math.Floor(Math.Min(upgradeItem.RemainingLevels,
                 Math.Log((currencyOnHand * (upgradeItem.PriceGrowthFactor - 1) + firstItemPrice) / firstItemPrice) /
                 Math.Log(upgradeItem.PriceGrowthFactor)));
         }
@@ -80,7 +80,7 @@ namespace _Project.Scripts.Logic
         {
             // Whole levels only, capped by the remaining levels (0 once maxed), as in the
             // exponential variant. Example: price 10, money 25 and 1 level left gives 1.
-            return Math.Floor(Math.Min((double)upgradeItem.RemainingLevels, currencyOnHand / (upgradeItem.BasePrice * upgradeItem.DiscountMultiplier)));
+            return Math.Floor(Math.Min(upgradeItem.RemainingLevels, currencyOnHand / (upgradeItem.BasePrice * upgradeItem.DiscountMultiplier)));
         }
     }
 }

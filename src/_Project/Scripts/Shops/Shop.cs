@@ -70,12 +70,10 @@ namespace _Project.Scripts.Shops
                 shopItemStates.Add(shopItem.GetSaveSectionId(), shopItem.CaptureState());
             }
 
-            JToken state = JObject.FromObject(new ShopModel
+            return JObject.FromObject(new ShopModel
             {
                 ShopItems = shopItemStates
             });
-
-            return state;
         }
 
         public void RestoreState(JToken state)

@@ -119,12 +119,10 @@ namespace _Project.Scripts.Shops
 
         public JToken CaptureState()
         {
-            JToken state = JObject.FromObject(new ShopItemModel
+            return JObject.FromObject(new ShopItemModel
             {
                 Level = Level
             });
-
-            return state;
         }
 
         public void RestoreState(JToken state)

@@ -66,8 +66,7 @@ namespace _Project.Scripts.Statistics
 
             // The model holds the live DustStatistics dictionary, which is serialized as it stands
             // at the moment of capture.
-            JToken state = JToken.FromObject(model);
-            return state;
+            return JToken.FromObject(model);
         }
 
         public override void RestoreState(JToken state)

@@ -37,7 +37,7 @@ namespace _Project.Scripts.WelcomeScreenScripts
 
             // Exact equality works because MoveTowards returns the target itself once it is within
             // one step.
-            if (transform.position.Equals((Vector3)targetPosition))
+            if (transform.position.Equals(targetPosition))
             {
                 NewRandomTarget();
                 rotating = true;

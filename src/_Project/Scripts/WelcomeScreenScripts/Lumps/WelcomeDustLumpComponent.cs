@@ -178,8 +178,7 @@ namespace _Project.Scripts.WelcomeScreenScripts.Lumps
             var attractDirectionVec = attractPositionForward - attractPosition;
             var dustDirectionVec = particlePosition - attractPosition;
 
-            var angle = Vector2.Angle(attractDirectionVec, dustDirectionVec);
-            return angle;
+            return Vector2.Angle(attractDirectionVec, dustDirectionVec);
         }
 
         private void CheckOnMap()
