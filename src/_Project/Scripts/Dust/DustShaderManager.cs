@@ -114,7 +114,7 @@ namespace _Project.Scripts.Dust
         private void InitializeBuffers()
         {
             // Kernels 0 and 1 write particles; the material reads the same buffer for drawing.
-            CreateStructuredBuffer<Particle>("particles", ref particleBuffer, HardwareMaxNumParticles,0,1)
+            CreateStructuredBuffer<Particle>("particles", ref particleBuffer, HardwareMaxNumParticles,SpawnDustKernel,UpdateDustKernel)
                 .SetData(Enumerable.Range(0, HardwareMaxNumParticles).Select(_ => new Particle
                 {
                     position = Vector2.zero, velocity = Vector2.zero, sizeMultiplier = 0, color = Vector4.zero,
@@ -124,16 +124,16 @@ namespace _Project.Scripts.Dust
             
             dustCompute.SetInt("particle_types", dustManager.DustTypesInGame.Count);
             // Only the spawn kernel reads this, capped at one batch of 32K particles.
-            CreateStructuredBuffer<Particle>("particles_to_spawn", ref particlesToSpawnBuffer, MaxParticleSpawnPerInvocation, 0);
+            CreateStructuredBuffer<Particle>("particles_to_spawn", ref particlesToSpawnBuffer, MaxParticleSpawnPerInvocation, SpawnDustKernel);
             // The update kernel accumulates counts and the retrieved kernel subtracts the
             // processed copy, so both kernels bind it.
-            CreateStructuredBuffer<int>("particles_vacuumed", ref particlesVacuumedBuffer, dustManager.DustTypesInGame.Count,1,2)
+            CreateStructuredBuffer<int>("particles_vacuumed", ref particlesVacuumedBuffer, dustManager.DustTypesInGame.Count,UpdateDustKernel,RetrievedDustKernel)
                 .SetData(new int[dustManager.DustTypesInGame.Count]);
-            CreateStructuredBuffer<int>("particles_vacuumed_processed", ref particlesVacuumedProcessedBuffer, dustManager.DustTypesInGame.Count,2)
+            CreateStructuredBuffer<int>("particles_vacuumed_processed", ref particlesVacuumedProcessedBuffer, dustManager.DustTypesInGame.Count,RetrievedDustKernel)
                 .SetData(new int[dustManager.DustTypesInGame.Count]);
             
             // Fixed at 128 entries; num_attract_points is clamped to the same limit.
-            CreateStructuredBuffer<AttractPoint>("attract_points", ref attractPointBuffer, MaxAttractPoints, 1);
+            CreateStructuredBuffer<AttractPoint>("attract_points", ref attractPointBuffer, MaxAttractPoints, UpdateDustKernel);
             
             dustCompute.SetVector("map_dimension", worldInfo.WorldDimension.ToVector2());
             dustCompute.SetInt("hardware_max_num_particles", HardwareMaxNumParticles);

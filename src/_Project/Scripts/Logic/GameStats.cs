@@ -133,7 +133,7 @@ namespace _Project.Scripts.Logic
             
             
             // Example: prestige level 5, premium level 2, expert pack: 1.5 * 1.5 * 2 = 4.5.
-            MoneyMultiplier = (1 + shopManager.GetUpgradeItem(PrestigeShopItemId.LumpSellMultiplier).Level * 0.1f) * // prestige
+            MoneyMultiplier = (1 + shopManager.GetUpgradeItem(PrestigeShopItemId.LumpSellMultiplier).Level * Globals.SkillMultiplierImprovement) * // prestige
                               (1 + shopManager.GetUpgradeItem(PremiumShopItemId.LumpSellMultiplier).Level * 0.25f) * // premium
                               (1 + (HasExpertPack ? 1 : 0));
 
@@ -151,13 +151,13 @@ namespace _Project.Scripts.Logic
                     ParticleSpawnAmount = 24 + dustShop.GetUpgradeItem(DustShopItemId.Carpet).Level * 8,
                     ParticleSpawnRate = GameStatsConstants.ParticleSpawnRate(dustSO.particleBaseSpawnRate, dustSO.particleSpawnRateMax, dustShop.GetUpgradeItem(DustShopItemId.SpawnRate).Level),
                     ParticlesPerLump = Mathf.Max(1, 100 - dustShop.GetUpgradeItem(DustShopItemId.ParticleSize).Level * 5),
-                    ParticlesVacuumedMultiplier = (1f +  1f * shopManager.GetShop(ShopId.PrestigeShop).GetUpgradeItem(enumId).Level) * // prestige
+                    ParticlesVacuumedMultiplier = (1f + Globals.DustDuplicatorIncrement * shopManager.GetShop(ShopId.PrestigeShop).GetUpgradeItem(enumId).Level) * // prestige
                                                   (1 + shopManager.GetUpgradeItem(PremiumShopItemId.ParticleMultiplier).Level * 0.2f) * // premium
                                                   (1 + (HasEnthusiastPack ? 1 : 0) + ( HasExpertPack ? 3 : 0 )) * PlayTestBoost,
                     LumpSpawning = dustShop.GetUpgradeItem(DustShopItemId.LumpSpawning).Level > 0,
                     LumpSpawnRate = GameStatsConstants.LumpSpawnRate(dustShop.GetUpgradeItem(DustShopItemId.LumpSpawning).Level - 1),
                     LumpSellWorth = dustSO.lumpBaseWorth * MoneyMultiplier,
-                    LumpVacuumedMultiplier = (5f * (1 + 1f * shopManager.GetShop(ShopId.PrestigeShop).GetUpgradeItem(enumId).Level)) *
+                    LumpVacuumedMultiplier = (5f * (1 + Globals.DustDuplicatorIncrement * shopManager.GetShop(ShopId.PrestigeShop).GetUpgradeItem(enumId).Level)) *
                                              (1 + (HasEnthusiastPack ? 1 : 0) + ( HasExpertPack ? 3 : 0 )) * PlayTestBoost
                 });
             }
@@ -167,7 +167,7 @@ namespace _Project.Scripts.Logic
         {
             // One percent off per level; at level 100 and above prices become zero or negative.
             var discount =
-                1 - shopManager.GetUpgradeItem(PrestigeShopItemId.DustShopDiscount).Level * 0.01f;
+                1 - shopManager.GetUpgradeItem(PrestigeShopItemId.DustShopDiscount).Level * Globals.DustShopDiscountLevelBonus;
 
             List<DustShopItemId> idsToDiscount = new()
             {
@@ -207,7 +207,7 @@ namespace _Project.Scripts.Logic
         {
             var multiplier = 1 + (HasEnthusiastPack ? 0.5f : 0) + ( HasExpertPack ? 1 : 0);
             // Example: level 4 with expert pack: 3000 * 2 = 6000 particles, capped at 500000.
-            MaxParticlesOnGround = (int)((1000 + shopManager.GetUpgradeItem(PrestigeShopItemId.DustBuildup).Level * 500) * multiplier);
+            MaxParticlesOnGround = (int)((1000 + shopManager.GetUpgradeItem(PrestigeShopItemId.DustBuildup).Level * Globals.MaxDustBuildupIncrement) * multiplier);
             MaxParticlesOnGround = Math.Min(500000, MaxParticlesOnGround);
             // One lump allowed per hundred particles, rounded up: 6000 gives 60.
             MaxLumpsOnGround = (int)Math.Ceiling(MaxParticlesOnGround * 0.01f);
@@ -228,7 +228,7 @@ namespace _Project.Scripts.Logic
 
         private void ComputePrestigeTokenMultiplier()
         {
-            var flatPrestigeMultiplier = 1 + shopManager.GetUpgradeItem(PrestigeShopItemId.PrestigeCoinMultiplier).Level * 0.25f;
+            var flatPrestigeMultiplier = 1 + shopManager.GetUpgradeItem(PrestigeShopItemId.PrestigeCoinMultiplier).Level * Globals.CoinMultiplierIncrement;
             var premiumPrestigeMultiplier = 1 + shopManager.GetUpgradeItem(PremiumShopItemId.PrestigeCoinMultiplier).Level * 0.25f;
             var igpMultiplier = 1 + (HasEnthusiastPack ? 1 : 0) + (HasExpertPack ? 2 : 0);
             PrestigeTokenMultiplier = flatPrestigeMultiplier * premiumPrestigeMultiplier * igpMultiplier;
@@ -266,7 +266,7 @@ namespace _Project.Scripts.Logic
         private void ComputeShopBotSpeed()
         {
             // Each level lowers the value by 0.14 from 3; it reaches zero near level 21.
-            ShopBotSpeed = 3 + (shopManager.GetUpgradeItem(ShopAutomationShopItemId.AutoBuyerSpeed).Level * (-1.4f/10));
+            ShopBotSpeed = 3 + (shopManager.GetUpgradeItem(ShopAutomationShopItemId.AutoBuyerSpeed).Level * Globals.AutoBuyerSpeedDecrease);
         }
 
         public delegate void GameStatComputeEvent();
