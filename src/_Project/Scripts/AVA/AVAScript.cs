@@ -79,10 +79,10 @@ namespace _Project.Scripts.AVA
             // target.
             var lookRotation = Quaternion.AngleAxis(Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg - 90, Vector3.forward);
             transform.rotation = Quaternion.RotateTowards(transform.rotation, lookRotation, Time.deltaTime * rotationSpeed);
-            var angle = Vector3.Dot(direction.normalized, transform.up);
+            var dot = Vector3.Dot(direction.normalized, transform.up);
             // A dot product above 0.999999 means the robot faces the target to within about 0.08
             // degrees.
-            return angle > 0.999999f;
+            return dot > 0.999999f;
         }
 
         private void NewRandomTarget()

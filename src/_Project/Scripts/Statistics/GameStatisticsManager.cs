@@ -78,10 +78,10 @@ namespace _Project.Scripts.Statistics
         /// Splits whole minutes into hours and minutes, e.g. 135 gives "2h 15m". Integer division
         /// truncates toward zero, so -75 gives "-1h -15m".
         /// </summary>
-        public static string FormatTime(int gameStatsMaxOfflineTimeMinutes)
+        public static string FormatTime(int totalMinutes)
         {
-            int hours = gameStatsMaxOfflineTimeMinutes / 60;
-            int minutes = gameStatsMaxOfflineTimeMinutes % 60;
+            int hours = totalMinutes / 60;
+            int minutes = totalMinutes % 60;
             return $"{hours}h {minutes}m";
         }
     }
