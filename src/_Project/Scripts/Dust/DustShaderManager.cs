@@ -114,7 +114,7 @@ namespace _Project.Scripts.Dust
         private void InitializeBuffers()
         {
             // Kernels 0 and 1 write particles; the material reads the same buffer for drawing.
-            CreateStructuredBuffer<Particle>("particles", ref particleBuffer, HardwareMaxNumParticles,0,1)
+            CreateStructuredBuffer<Particle>("particles", ref particleBuffer, HardwareMaxNumParticles,SpawnDustKernel,UpdateDustKernel)
                 .SetData(Enumerable.Range(0, HardwareMaxNumParticles).Select(_ => new Particle
                 {
                     position = Vector2.zero, velocity = Vector2.zero, sizeMultiplier = 0, color = Vector4.zero,
@@ -124,16 +124,16 @@ namespace _Project.Scripts.Dust
             
             dustCompute.SetInt("particle_types", dustManager.DustTypesInGame.Count);
             // Only the spawn kernel reads this, capped at one batch of 32K particles.
-            CreateStructuredBuffer<Particle>("particles_to_spawn", ref particlesToSpawnBuffer, MaxParticleSpawnPerInvocation, 0);
+            CreateStructuredBuffer<Particle>("particles_to_spawn", ref particlesToSpawnBuffer, MaxParticleSpawnPerInvocation, SpawnDustKernel);
             // The update kernel accumulates counts and the retrieved kernel subtracts the
             // processed copy, so both kernels bind it.
-            CreateStructuredBuffer<int>("particles_vacuumed", ref particlesVacuumedBuffer, dustManager.DustTypesInGame.Count,1,2)
+            CreateStructuredBuffer<int>("particles_vacuumed", ref particlesVacuumedBuffer, dustManager.DustTypesInGame.Count,UpdateDustKernel,RetrievedDustKernel)
                 .SetData(new int[dustManager.DustTypesInGame.Count]);
-            CreateStructuredBuffer<int>("particles_vacuumed_processed", ref particlesVacuumedProcessedBuffer, dustManager.DustTypesInGame.Count,2)
+            CreateStructuredBuffer<int>("particles_vacuumed_processed", ref particlesVacuumedProcessedBuffer, dustManager.DustTypesInGame.Count,RetrievedDustKernel)
                 .SetData(new int[dustManager.DustTypesInGame.Count]);
             
             // Fixed at 128 entries; num_attract_points is clamped to the same limit.
-            CreateStructuredBuffer<AttractPoint>("attract_points", ref attractPointBuffer, MaxAttractPoints, 1);
+            CreateStructuredBuffer<AttractPoint>("attract_points", ref attractPointBuffer, MaxAttractPoints, UpdateDustKernel);
             
             dustCompute.SetVector("map_dimension", worldInfo.WorldDimension.ToVector2());
             dustCompute.SetInt("hardware_max_num_particles", HardwareMaxNumParticles);
@@ -255,11 +255,11 @@ namespace _Project.Scripts.Dust
                         var ratio = gameStats.ComputedDustStats[dustType.dustTypeId].ParticlesVacuumedMultiplier;
                         // Credits the raw GPU count scaled by the per-type multiplier, e.g. 40
                         // particles at ratio 1.5 credits 60.
-                        double d = amount * ratio;
-                        dustType.StoredParticles += d;
-                        OnDustParticleCollected?.Invoke(dustType, d);
+                        double credited = amount * ratio;
+                        dustType.StoredParticles += credited;
+                        OnDustParticleCollected?.Invoke(dustType, credited);
                         numParticlesTogether += amount;
-                        numParticlesTogetherWithMultiplier += d;
+                        numParticlesTogetherWithMultiplier += credited;
 
                     }
                     OnDustParticlesCollected?.Invoke(numParticlesTogether, numParticlesTogetherWithMultiplier);
@@ -292,7 +292,7 @@ namespace _Project.Scripts.Dust
             // instance.
             uint[] args = new uint[5] {
                 mesh.GetIndexCount(0),
-                (uint) HardwareMaxNumParticles,
+                HardwareMaxNumParticles,
                 mesh.GetIndexStart(0),
                 mesh.GetBaseVertex(0),
                 0
@@ -303,9 +303,9 @@ namespace _Project.Scripts.Dust
 
         private void UpdateAttractionPoints()
         {
-            var l = attractPointManager.GetAllAttractionPoints();
-            attractPointBuffer.SetData(l);
-            dustCompute.SetInt("num_attract_points", Mathf.Min(l.Count, MaxAttractPoints));
+            var attractPoints = attractPointManager.GetAllAttractionPoints();
+            attractPointBuffer.SetData(attractPoints);
+            dustCompute.SetInt("num_attract_points", Mathf.Min(attractPoints.Count, MaxAttractPoints));
             ComputeHelper.Dispatch(dustCompute, maxRecordedNumParticles, 1, 1, kernelIndex: UpdateDustKernel);
         }
 
@@ -313,10 +313,10 @@ namespace _Project.Scripts.Dust
         {
             int[] debugArray = new int[dustManager.DustTypesInGame.Count];
             particlesVacuumedBuffer.GetData(debugArray);
-            var l = debugArray.Where(f => true).Select(flo => flo.ToString()).ToArray();
-            string j = string.Join(", ", l);
-            if (j.Length <= 0) return;
-            Debug.Log($"{l.Length.ToString()}  {j}");
+            var counts = debugArray.Where(f => true).Select(count => count.ToString()).ToArray();
+            string joined = string.Join(", ", counts);
+            if (joined.Length <= 0) return;
+            Debug.Log($"{counts.Length.ToString()}  {joined}");
         }
 
         private ComputeBuffer CreateStructuredBuffer<T>(string bufferName, ref ComputeBuffer computeBuffer,

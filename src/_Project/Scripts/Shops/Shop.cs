@@ -23,9 +23,9 @@ namespace _Project.Scripts.Shops
         
         public Dictionary<Enum, ShopItem> ShopItems { get; set; } = new Dictionary<Enum, ShopItem>();
 
-        public Shop(ShopId shopShopId)
+        public Shop(ShopId shopId)
         {
-            ShopId = shopShopId;
+            ShopId = shopId;
         }
 
         public Shop(DustTypeId dustTypeShopId)
@@ -70,12 +70,10 @@ namespace _Project.Scripts.Shops
                 shopItemStates.Add(shopItem.GetSaveSectionId(), shopItem.CaptureState());
             }
 
-            JToken state = JObject.FromObject(new ShopModel
+            return JObject.FromObject(new ShopModel
             {
                 ShopItems = shopItemStates
             });
-
-            return state;
         }
 
         public void RestoreState(JToken state)
