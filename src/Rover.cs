@@ -62,7 +62,7 @@ public class Rover : MonoBehaviour {
 
   private float playerHeight;
   private int collidersAndExplodableLayerMask;
-  private readonly RaycastHit2D[] hitPointResults = new RaycastHit2D[10];
+  private readonly RaycastHit2D[] hitPointResults = new RaycastHit2D[maxHitPoints];
 
   private readonly Vector3 rotationAxis = new Vector3(0, 0, 1);
   /// <summary>
@@ -253,7 +253,7 @@ public class Rover : MonoBehaviour {
         }
       }
       else if (hasPlayerLaserHit) {
-        bool toLeft = playerLaserDirection > 0 ? true : false;
+        bool toLeft = playerLaserDirection > 0;
         MoveToTurnState(toLeft, RoverState.IDLE);
         PlayRoverSeePlayerSound ();
 
@@ -734,32 +734,32 @@ public class Rover : MonoBehaviour {
     Vector2 roverPos = GetRoverPosition ();
     Vector2 playerPos = GetPlayerBottomPosition ();
 
-    float xv = Mathf.Abs (roverPos.x - playerPos.x);
-    float yv = roverPos.y - playerPos.y;
+    float distanceX = Mathf.Abs (roverPos.x - playerPos.x);
+    float distanceY = roverPos.y - playerPos.y;
 
     // The player is close on x (under 3 units) and between 1.7 and 2.7 units below the robot's aim
     // point.
-    return xv < 3f && yv > 1.7f && yv < 2.7f;
+    return distanceX < 3f && distanceY > 1.7f && distanceY < 2.7f;
   }
 
   bool IsTouchingPlayer() {
     Vector2 roverPos = GetRoverPosition ();
     Vector2 playerPos = GetPlayerBottomPosition ();
 
-    float xv = Mathf.Abs (roverPos.x - playerPos.x);
-    float yv = roverPos.y - playerPos.y;
+    float distanceX = Mathf.Abs (roverPos.x - playerPos.x);
+    float distanceY = roverPos.y - playerPos.y;
 
-    return xv < 2f && yv > -1f && yv < 4f;
+    return distanceX < 2f && distanceY > -1f && distanceY < 4f;
   }
 
   bool CanStomp() {
     Vector2 roverPos = GetRoverPosition ();
     Vector2 playerPos = GetPlayerBottomPosition ();
 
-    float xv = Mathf.Abs (roverPos.x - playerPos.x);
-    float yv = roverPos.y - playerPos.y;
+    float distanceX = Mathf.Abs (roverPos.x - playerPos.x);
+    float distanceY = roverPos.y - playerPos.y;
 
-    return xv < distanceToRecognize && yv > 1.7f && yv < 2.7f;
+    return distanceX < distanceToRecognize && distanceY > 1.7f && distanceY < 2.7f;
   }
 
   /// <summary>
@@ -853,11 +853,11 @@ public class Rover : MonoBehaviour {
     // Otherwise the arm goes level.
     if ((IsLookingLeft () && IsPlayerToLeft ()) || (IsLookingRight () && IsPlayerToRight ())) {
       Vector2 targetPos = bottomPoint ? GetPlayerBottomPosition () : GetPlayerTopPosition ();
-      float y1 = GetRoverPosition ().y;
-      float y2 = targetPos.y;
-      Vector2 d = targetPos - GetRoverPosition ();
-      float angle = Vector2.Angle (IsLookingRight () ? d : -d, new Vector2(1, 0));
-      SetArmAngles (y1 > y2 ? -angle : angle, 0, false);
+      float roverY = GetRoverPosition ().y;
+      float targetY = targetPos.y;
+      Vector2 direction = targetPos - GetRoverPosition ();
+      float angle = Vector2.Angle (IsLookingRight () ? direction : -direction, new Vector2(1, 0));
+      SetArmAngles (roverY > targetY ? -angle : angle, 0, false);
 
       PlayMoveArmSound ();
     } else {
@@ -894,8 +894,8 @@ public class Rover : MonoBehaviour {
     // Delays the shot by the sound manager's delay, so the projectile appears with its sound. Its
     // scale sign sets the flight direction.
     yield return new WaitForSeconds (SoundManager.AudioDelay);
-    GameObject obj = Instantiate (plasma, transform.position, Quaternion.identity);
-    obj.transform.localScale = new Vector2 (IsLookingLeft () ? -1f : 1f, 1f);
+    GameObject plasmaShot = Instantiate (plasma, transform.position, Quaternion.identity);
+    plasmaShot.transform.localScale = new Vector2 (IsLookingLeft () ? -1f : 1f, 1f);
   }
 
   public void PlayStepSoundLeft() {
