@@ -138,9 +138,9 @@ public class Player : MonoBehaviour {
         spriteRenderer.sprite = hurtStateSprite;
         // This shows the sprite only while Time.time % 0.15 > 0.075, which gives visible and
         // hidden halves of roughly 0.075 s each.
-        spriteRenderer.enabled = Time.time % blinkPeriod > walkSpeedStep;
+        spriteRenderer.enabled = Time.time % blinkPeriod > blinkPeriod / 2;
         // The highlight material is shown only for the first 0.25 s of the 0.5 s hurt window.
-        if (Time.time - hurtTimestamp < initAppearTime) {
+        if (Time.time - hurtTimestamp < 0.25f) {
           spriteRenderer.material = highlightMaterial;
         } else {
           spriteRenderer.material = originalMaterial;
@@ -151,7 +151,7 @@ public class Player : MonoBehaviour {
         }
       } else if (healthState == PlayerHealthState.BLINK) {
         animatior.enabled = true;
-        spriteRenderer.enabled = Time.time % blinkPeriod > walkSpeedStep;
+        spriteRenderer.enabled = Time.time % blinkPeriod > blinkPeriod / 2;
         spriteRenderer.material = originalMaterial;
         if (Time.time - blinkTimestamp > blinkDuration) {
           SetHealthState(PlayerHealthState.NORMAL);
@@ -351,8 +351,8 @@ public class Player : MonoBehaviour {
   private void MakeWhiteFlash() {
     // The full sprite height is halved here, so the flash is placed at the vertical centre of the
     // sprite.
-    var centerHeight = spriteRenderer.bounds.size.y;
-    var whiteFlashPosition = new Vector2(transform.position.x, transform.position.y + centerHeight / 2);
+    var spriteHeight = spriteRenderer.bounds.size.y;
+    var whiteFlashPosition = new Vector2(transform.position.x, transform.position.y + spriteHeight / 2);
     var whiteFlashScale = new Vector2(0.75f, 0.75f);
     var flashObject = Instantiate(whiteFlash, whiteFlashPosition, Quaternion.identity);
     flashObject.transform.localScale = whiteFlashScale;
@@ -497,9 +497,9 @@ public class Player : MonoBehaviour {
     // example, at 10 units/s it is 100 / 55 ≈ 1.82.
     var sqrVelocity = Mathf.Pow(body.velocity.x, 2f);
     if (sqrVelocity > float.Epsilon) {
-      var d = sqrVelocity / walkAnimationSpeedFactor;
+      var animationSpeed = sqrVelocity / walkAnimationSpeedFactor;
       animatior.SetBool(Objects.Player.Animation.WalkState, true);
-      animatior.speed = d < 1f ? 1f : d;
+      animatior.speed = animationSpeed < 1f ? 1f : animationSpeed;
 
       if (healthState != PlayerHealthState.HURT) {
         // Facing is updated only while moving and not hurt, so knockback does not flip the sprite.
