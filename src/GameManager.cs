@@ -45,8 +45,8 @@ public class GameManager : MonoBehaviour
     private readonly string completeTimeTextName = "Time Text";
     private readonly float bounceAnimationDuration = 0.15f;
 
-    // fade in speed for shadow in pause state
-    private readonly float shadowFadeInSpeed = 0.5f;
+    // alpha the shadow fades in to behind the level summary
+    private readonly float shadowTargetAlpha = 0.5f;
 
     // fade out speed for shadow in pause state
     private readonly float shadowFadeOutSpeed = 0.75f;
@@ -583,15 +583,15 @@ public class GameManager : MonoBehaviour
 
         // fade in background
         float alpha = 0;
-        // shadowFadeInSpeed is used as the target alpha of 0.5. At 7 alpha per second the fade
+        // The shadow fades in to shadowTargetAlpha, 0.5. At 7 alpha per second the fade
         // takes about 0.07 s, and the line after the loop sets the exact value.
-        while (alpha < shadowFadeInSpeed)
+        while (alpha < shadowTargetAlpha)
         {
             background.color = new Color(0, 0, 0, alpha);
             alpha += Time.deltaTime * 7;
             yield return null;
         }
-        background.color = new Color(0, 0, 0, shadowFadeInSpeed);
+        background.color = new Color(0, 0, 0, shadowTargetAlpha);
 
         // show back & next level buttons with bounce animation
         yield return StartCoroutine(BounceButton(backButton));
@@ -626,10 +626,10 @@ public class GameManager : MonoBehaviour
     }
 
     // Updates text
-    private void SetText(GameObject obj, string text)
+    private void SetText(GameObject textObject, string text)
     {
-        Text component = obj.GetComponent<Text>();
-        component.text = text;
+        Text textComponent = textObject.GetComponent<Text>();
+        textComponent.text = text;
     }
 
     private IEnumerator AnimateText(GameObject message, GameObject score, GameObject enemies, GameObject time)

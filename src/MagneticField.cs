@@ -33,10 +33,10 @@ public class MagneticField : MonoBehaviour
 
     private void Start()
     {
-        var meshRenderer = GetComponent<SpriteRenderer>();
-        if (meshRenderer)
+        var spriteRenderer = GetComponent<SpriteRenderer>();
+        if (spriteRenderer)
         {
-            meshRenderer.enabled = false;
+            spriteRenderer.enabled = false;
         }
         if (wave == null)
         {

@@ -131,24 +131,24 @@ public class MetalDoor : MonoBehaviour {
             var gateTopCoords = gateTopRenderer.transform.position;
             var gateBottomCoords = gateBottomRenderer.transform.position;
             // At 1.5 units per second and 60 fps each gate moves about 0.025 units per frame.
-            var depth = gatesMoveSpeed * Time.deltaTime;
-            var newGateTopY = gateTopCoords.y + depth;
-            var newGateBottomY = gateBottomCoords.y - depth;
-            var gatesReachedDestination = false;
-            var gatesReachedDestination2 = false;
+            var step = gatesMoveSpeed * Time.deltaTime;
+            var newGateTopY = gateTopCoords.y + step;
+            var newGateBottomY = gateBottomCoords.y - step;
+            var topGateReachedDestination = false;
+            var bottomGateReachedDestination = false;
             // Each gate is clamped to its end so it never overshoots; the two may arrive on
             // different frames.
             if (newGateTopY > gateTopEndY) {
                 newGateTopY = gateTopEndY;
-                gatesReachedDestination = true;
+                topGateReachedDestination = true;
             }
             if (newGateBottomY < gateBottomEndY) {
                 newGateBottomY = gateBottomEndY;
-                gatesReachedDestination2 = true;
+                bottomGateReachedDestination = true;
             }
             // The stop sound and collider removal wait for both halves, so the passage stays
             // blocked until the door is fully open.
-            if (gatesReachedDestination && gatesReachedDestination2) {
+            if (topGateReachedDestination && bottomGateReachedDestination) {
                 SoundManager.StopSound(Audio.METAL_DOOR_OPENING);
                 SoundManager.PlayOnce(Audio.METAL_DOOR_STOP);
                 complete = true;
