@@ -77,7 +77,7 @@ public class LaserRay : MonoBehaviour
             
             // Get points under the laser
             
-            int collidersHoleCount = Physics2D.RaycastNonAlloc(
+            int collidersHitCount = Physics2D.RaycastNonAlloc(
                 origin, direction,
                 collidersHitPointResults, maxBeamLength,
                 collidersLayerMask
@@ -91,13 +91,13 @@ public class LaserRay : MonoBehaviour
             
             // Calculate laser height
             
-            if (collidersHoleCount == 0)
+            if (collidersHitCount == 0)
             {
                 length = maxBeamLength;
             }
             else
             {
-                int i = GetPointIndexWithMinDistance(collidersHoleCount);
+                int i = GetPointIndexWithMinDistance(collidersHitCount);
                 length = collidersHitPointResults[i].distance;
                 
                 MakeSmoke(collidersHitPointResults[i].point);
@@ -116,8 +116,7 @@ public class LaserRay : MonoBehaviour
                     
                     if (rope)
                     {
-                        float y = hit.point.y;
-                        rope.Break(y);
+                        rope.Break(hit.point.y);
                     }
                 }
             }
@@ -130,13 +129,13 @@ public class LaserRay : MonoBehaviour
             float factor = length / beamLength;
             
             // Fix beam and drain height
-            Vector3 scale1 = beamRenderer.transform.lossyScale;
-            Vector3 scale2 = drainRenderer.transform.lossyScale;
+            Vector3 beamScale = beamRenderer.transform.lossyScale;
+            Vector3 drainScale = drainRenderer.transform.lossyScale;
             
-            beamRenderer.transform.localScale = new Vector2(factor, scale1.y);
+            beamRenderer.transform.localScale = new Vector2(factor, beamScale.y);
             // The drain is a child of the beam, so the inverse x scale cancels the beam's stretch
             // and keeps the drain at its natural size.
-            drainRenderer.transform.localScale = new Vector2(1 / factor, scale2.y);
+            drainRenderer.transform.localScale = new Vector2(1 / factor, drainScale.y);
             
             // Cut off laser after time threshold
             
@@ -192,10 +191,10 @@ public class LaserRay : MonoBehaviour
     private void BlinkLaser()
     {
         float dice = Random.value;
-        bool cacheInvert = dice > 0.5f;
-        float c = 0.8f + dice * 0.2f;
+        bool useFirstSprites = dice > 0.5f;
+        float brightness = 0.8f + dice * 0.2f;
         
-        Color color = new Color(c, c, c, 1); 
+        Color color = new Color(brightness, brightness, brightness, 1); 
         
         // Fade out
         if (Time.time - shootTime > shootDuration - beamFadeTime)
@@ -208,9 +207,9 @@ public class LaserRay : MonoBehaviour
         
         // Use sprite and colors with new values
         
-        sourceRenderer.sprite = cacheInvert ? sourceSprite1 : sourceSprite2;
-        beamRenderer.sprite = cacheInvert ? beamSprite1 : beamSprite2;
-        drainRenderer.sprite = cacheInvert ? drainSprite1 : drainSprite2;
+        sourceRenderer.sprite = useFirstSprites ? sourceSprite1 : sourceSprite2;
+        beamRenderer.sprite = useFirstSprites ? beamSprite1 : beamSprite2;
+        drainRenderer.sprite = useFirstSprites ? drainSprite1 : drainSprite2;
         
         sourceRenderer.color = color;
         beamRenderer.color = color;
@@ -264,7 +263,7 @@ public class LaserRay : MonoBehaviour
             lastSmokeTime = Time.time;
             
             float x = point.x + Random.value * 0.2f - 0.1f;
-            float y = point.y + Random.value * 0.1f + 0f;
+            float y = point.y + Random.value * 0.1f;
 
             LaserDrainSmoke smoke = Instantiate(smokeCloud, new Vector2(x, y), Quaternion.identity)
                 .GetComponent<LaserDrainSmoke>();

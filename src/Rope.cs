@@ -88,16 +88,16 @@ public class Rope : MonoBehaviour
     /// </summary>
     void CreateRopeCollider()
     {
-        var c = gameObject.AddComponent<BoxCollider2D>();
+        var ropeCollider = gameObject.AddComponent<BoxCollider2D>();
         var topEnd = topPart.rope.transform.position.y + topPart.rope.size.y / 2;
         var bottomEnd = bottomPart.rope.transform.position.y - bottomPart.rope.size.y / 2;
         var thickness = bottomPart.rope.size.x;
         var offsetY = topEnd - transform.position.y;
 
-        c.size = new Vector2(thickness, topEnd - bottomEnd);
+        ropeCollider.size = new Vector2(thickness, topEnd - bottomEnd);
         // Offset is measured from the rope's own origin; top at 3 with a height of 4 puts the
         // centre at 1.
-        c.offset = new Vector2(c.offset.x, offsetY - c.size.y / 2);
+        ropeCollider.offset = new Vector2(ropeCollider.offset.x, offsetY - ropeCollider.size.y / 2);
     }
 
     bool IsRopeVisible()
@@ -172,8 +172,8 @@ public class Rope : MonoBehaviour
             alpha -= Time.deltaTime * 4;
             var position = bottomPart.root.transform.position;
 
-            var diffY2 = hangObject.transform.position.y + diffY;
-            bottomPart.root.transform.position = new Vector2(position.x, diffY2);
+            var bottomPartY = hangObject.transform.position.y + diffY;
+            bottomPart.root.transform.position = new Vector2(position.x, bottomPartY);
 
             if (alpha < 0)
             {
