@@ -126,8 +126,7 @@ public class BoxParts : MonoBehaviour {
         var square = spriteRenderer.bounds.size.x * spriteRenderer.bounds.size.y;
         // Mass grows with area to the power 0.35, so a 1-unit part weighs about 0.33 and a 4-unit
         // part about 0.54.
-        var mass = Mathf.Pow(square, 0.35f) / 3;
-        return mass;
+        return Mathf.Pow(square, 0.35f) / 3;
     }
 
     /// <summary>Applies force to the part centers and crumbles the object.</summary>

@@ -20,9 +20,8 @@ public class MobHealthIndicator: MonoBehaviour
     {
         border = GetComponent<SpriteRenderer>();
         indicator = transform.Find(indicatorName).GetComponent<SpriteRenderer>();
-        // Double negation forces Unity's bool conversion, so a destroyed entity also counts as
-        // unset.
-        if (!!entity) {
+        // Unity's bool conversion makes a destroyed entity count as unset too.
+        if (entity) {
             StartCoroutine(Process());
         } else {
             Debug.LogError("Breakable entity is not set");
@@ -65,7 +64,7 @@ public class MobHealthIndicator: MonoBehaviour
                 SetAlpha(1 - value);
             }
             float curScale = indicator.transform.localScale.x;
-            float newScale = (float)entity.health / (float)entity.GetInitialHealth();
+            float newScale = (float)entity.health / entity.GetInitialHealth();
             float delta = curScale - newScale;
             // Alpha is read before the color change so the tint switch keeps the current fade
             // level.

@@ -19,8 +19,7 @@ public class ScreenItem {
 		// A trailing '/' gives an empty name.
 		if (path.Contains ("/")) {
 			string[] items = path.Split (new char[]{ '/' });
-			int length = items.Length;
-			return items [length - 1];
+			return items [items.Length - 1];
 		} else {
 			return path.Trim ();
 		}
