@@ -43,7 +43,7 @@ public class BoxParts : MonoBehaviour {
                     canReduceDetalization = false;
                     // The child count is cached; Destroy takes effect at the end of the frame, so
                     // the indices stay valid during the loop.
-                    for (int i = transform.childCount, j = 0; j < i; j++) {
+                    for (int childCount = transform.childCount, j = 0; j < childCount; j++) {
                         if (j % 2 == 0) {
                             var child = transform.GetChild(j).gameObject;
                             Destroy(child);
@@ -57,7 +57,7 @@ public class BoxParts : MonoBehaviour {
     
     /// <summary>Initializes the physics part of the box parts.</summary>
     private void AddPhysics() {
-        for (int i = transform.childCount, j = 0; j < i; j++) {
+        for (int childCount = transform.childCount, j = 0; j < childCount; j++) {
             var child = transform.GetChild(j).gameObject;
             // Mimic alpha ordering by using the negative child index.
             ConvertToRigidbody(child, -j);

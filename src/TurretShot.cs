@@ -82,17 +82,17 @@ public class TurretShot : MonoBehaviour {
 			if (back) {
 				float x = pump.transform.position.x;
 				float y = pump.transform.position.y;
-				float xx = x + pumpBackSpeed * Time.deltaTime;
-				pump.transform.position = new Vector2 (xx, y);
-				if (xx > initPumpX + pumpDeltaX) {
+				float newX = x + pumpBackSpeed * Time.deltaTime;
+				pump.transform.position = new Vector2 (newX, y);
+				if (newX > initPumpX + pumpDeltaX) {
 					back = false;
 				}
 			} else {
 				float x = pump.transform.position.x;
 				float y = pump.transform.position.y;
-				float xx = x - pumpForwardSpeed * Time.deltaTime;
-				pump.transform.position = new Vector2 (xx, y);
-				if (xx < initPumpX) {
+				float newX = x - pumpForwardSpeed * Time.deltaTime;
+				pump.transform.position = new Vector2 (newX, y);
+				if (newX < initPumpX) {
 					pump.transform.position = new Vector2 (initPumpX, y);
 					break;
 				}
@@ -108,17 +108,17 @@ public class TurretShot : MonoBehaviour {
 			if (back) {
 				float x = pump.transform.position.x;
 				float y = pump.transform.position.y;
-				float xx = x - pumpBackSpeed * Time.deltaTime;
-				pump.transform.position = new Vector2 (xx, y);
-				if (xx < initPumpX - pumpDeltaX) {
+				float newX = x - pumpBackSpeed * Time.deltaTime;
+				pump.transform.position = new Vector2 (newX, y);
+				if (newX < initPumpX - pumpDeltaX) {
 					back = false;
 				}
 			} else {
 				float x = pump.transform.position.x;
 				float y = pump.transform.position.y;
-				float xx = x + pumpForwardSpeed * Time.deltaTime;
-				pump.transform.position = new Vector2 (xx, y);
-				if (xx > initPumpX) {
+				float newX = x + pumpForwardSpeed * Time.deltaTime;
+				pump.transform.position = new Vector2 (newX, y);
+				if (newX > initPumpX) {
 					pump.transform.position = new Vector2 (initPumpX, y);
 					break;
 				}
