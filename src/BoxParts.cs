@@ -43,7 +43,7 @@ public class BoxParts : MonoBehaviour {
                     canReduceDetalization = false;
                     // The child count is cached; Destroy takes effect at the end of the frame, so
                     // the indices stay valid during the loop.
-                    for (int i = transform.childCount, j = 0; j < i; j++) {
+                    for (int childCount = transform.childCount, j = 0; j < childCount; j++) {
                         if (j % 2 == 0) {
                             var child = transform.GetChild(j).gameObject;
                             Destroy(child);
@@ -57,7 +57,7 @@ public class BoxParts : MonoBehaviour {
     
     /// <summary>Initializes the physics part of the box parts.</summary>
     private void AddPhysics() {
-        for (int i = transform.childCount, j = 0; j < i; j++) {
+        for (int childCount = transform.childCount, j = 0; j < childCount; j++) {
             var child = transform.GetChild(j).gameObject;
             // Mimic alpha ordering by using the negative child index.
             ConvertToRigidbody(child, -j);
@@ -126,8 +126,7 @@ public class BoxParts : MonoBehaviour {
         var square = spriteRenderer.bounds.size.x * spriteRenderer.bounds.size.y;
         // Mass grows with area to the power 0.35, so a 1-unit part weighs about 0.33 and a 4-unit
         // part about 0.54.
-        var mass = Mathf.Pow(square, 0.35f) / 3;
-        return mass;
+        return Mathf.Pow(square, 0.35f) / 3;
     }
 
     /// <summary>Applies force to the part centers and crumbles the object.</summary>
