@@ -86,7 +86,7 @@ namespace Duck.Http.Service
 
         public void Send()
         {
-            var task = Run();
+            var task = StandInHttp.Track(Run());
             ServiceRunner.WhenDone(task, () =>
             {
                 var (kind, text) = task.Result;

@@ -67,10 +67,17 @@ namespace UnityEngine
             for (int i = 0; i < frames; i++) Engine.Frame();
         }
 
-        // Runs frames for that many unscaled seconds.
+        // Runs frames for that many unscaled seconds. The frames run faster than real time, so after a frame a web
+        // answer still on its way is waited for, as long as those seconds of real time last.
         public static void Run(float seconds)
         {
-            Step(Math.Max(0, (int)Math.Ceiling(seconds / FrameTime - 1e-4)));
+            var realTime = System.Diagnostics.Stopwatch.StartNew();
+            for (int i = Math.Max(0, (int)Math.Ceiling(seconds / FrameTime - 1e-4)); i > 0; i--)
+            {
+                Engine.Frame();
+                var left = TimeSpan.FromSeconds(seconds) - realTime.Elapsed;
+                if (left > TimeSpan.Zero) Networking.StandInHttp.AwaitAnswers(left);
+            }
         }
 
         // A GameObject outside every scene (a prefab asset): no messages; Instantiate clones it into the scene.

@@ -54,7 +54,7 @@ namespace UnityEngine.Networking
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
-            sending = Send();
+            sending = StandInHttp.Track(Send());
             return new UnityWebRequestAsyncOperation(sending);
         }
 
@@ -112,6 +112,26 @@ namespace UnityEngine.Networking
     internal static class StandInHttp
     {
         internal static readonly HttpClient Client = new HttpClient { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
+        private static readonly List<Task> calls = new List<Task>();
+
+        /// <summary>Keeps the call, so that Host.Run can let its answer arrive.</summary>
+        internal static T Track<T>(T call) where T : Task
+        {
+            lock (calls) calls.Add(call);
+            return call;
+        }
+
+        /// <summary>Waits, at most the timeout, for the calls still without an answer.</summary>
+        internal static void AwaitAnswers(TimeSpan timeout)
+        {
+            Task[] open;
+            lock (calls)
+            {
+                calls.RemoveAll(call => call.IsCompleted);
+                open = calls.ToArray();
+            }
+            if (open.Length > 0) Task.WaitAny(new[] { Task.WhenAll(open) }, timeout);
+        }
 
         /// <summary>An exception that means the request got no answer (refused, unreachable, a bad URL).</summary>
         internal static bool IsNoAnswer(Exception e)

@@ -44,13 +44,6 @@ namespace Tests.Idle.JobsOther
             return new Undo(() => Environment.SetEnvironmentVariable("IDLE_API_URL", null));
         }
 
-        /// <summary>Runs frames until the game has handled the server's answer, which arrives on another thread (at most 10 s).</summary>
-        private static void StepUntil(Func<bool> handled)
-        {
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (!handled() && clock.Elapsed < TimeSpan.FromSeconds(10)) Host.Step();
-        }
-
         [Fact]
         public void AnAchievementIsReachedThenClaimedFromTheAchievementMenu()
         {
@@ -144,7 +137,7 @@ namespace Tests.Idle.JobsOther
                 Click("EnthusiastPack/BuyPackButton");
                 Click("ExpertPack/CheckPackButton");
                 Click("TokenPack1/BuyTokensButton");
-                StepUntil(() => output.ToString().Contains("Transaction initiated"));
+                Assert.True(server.Received.Wait(TimeSpan.FromSeconds(10)));
                 Host.Run(3.5f);
             }
             finally { Host.Out = console; }
@@ -178,7 +171,7 @@ namespace Tests.Idle.JobsOther
             typeof(Callback<MicroTxnAuthorizationResponse_t>).GetMethod("Raise", BindingFlags.NonPublic | BindingFlags.Static)
                 .Invoke(null, new object[] { new MicroTxnAuthorizationResponse_t { m_ulOrderID = orderId, m_bAuthorized = 1 } });
             Assert.True(server.Received.Wait(TimeSpan.FromSeconds(10)));
-            StepUntil(() => Notifications() != "");
+            Host.Run(0.5f);
 
             Assert.Equal("/FinalizePurchase", server.Requests[1].Path);
             Assert.StartsWith("Something went wrong with your purchase.", Notifications());
@@ -196,7 +189,8 @@ namespace Tests.Idle.JobsOther
             Assert.NotNull(GameObject.Find("EncounteredIssue"));
 
             Click("SendLogsButton");
-            StepUntil(() => Notifications() != "");
+            Assert.True(server.Received.Wait(TimeSpan.FromSeconds(10)));
+            Host.Run(0.5f);
 
             var request = Assert.Single(server.Requests);
             Assert.Equal("/send-log", request.Path);
